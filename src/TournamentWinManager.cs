@@ -1,0 +1,145 @@
+using System;
+using System.Collections.Generic;
+using Assets.Casino.Scripts.Common;
+using Assets.Casino.Scripts.Controller;
+using Assets.Casino.Scripts.Global;
+using Assets.Casino.Scripts.Model;
+using Assets.Casino.Scripts.PomeloClient;
+using Facebook.Unity;
+using SimpleJson;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Win popup for the top three: shows the prize, collects it from the server, and optionally shares
+/// on Facebook.
+/// </summary>
+public class TournamentWinManager : MonoBehaviour
+{
+
+    public Image prizeImage;
+
+    public Image checkBox;
+
+    public Text prizeText;
+
+    public AudioSource TournamentWinSound;
+
+    public Transform winPanel;
+
+    private bool shareToFacebook = false;
+
+    private TournamentResult result;
+
+    private long win;
+
+
+    private Dictionary<int, string> dict;
+
+    private bool bInited = false;
+
+    // Use this for initialization
+    void Start () {
+        InitPanel();
+	}
+	
+	// Update is called once per frame
+	void Update () {
+	
+	}
+
+    public void InitPanel()
+    {
+        winPanel.localPosition = Vector3.zero;
+        winPanel.gameObject.SetActive(true);
+        shareToFacebook = false;
+        this.dict = new Dictionary<int, string>();
+        // Keys 1-3 are prize sprites by placing, 4 and 5 the unticked and ticked checkbox sprites.
+        this.dict[1] = "TournamentResult-first";
+        this.dict[2] = "TournamentResult-second";
+        this.dict[3] = "TournamentResult-third";
+        this.dict[4] = "tick-box";
+        this.dict[5] = "tick-mark";
+        UpdateCheckBox();
+
+        bInited = true;
+        Debug.Log("Init win panel dict"); 
+    }
+        
+
+    public void Show(TournamentResult result, int rank, long win) {
+
+        // Show can arrive before Start has run, so the dictionary is built on demand.
+        if(!bInited)
+            InitPanel();
+
+        TournamentWinSound.Play ();
+        Debug.Log("Dict:" + this.dict);
+        Debug.Log("Rank:" + rank);
+        // rank must be 1, 2 or 3; any other key throws.
+        Sprite prizeSprite = Resources.Load<Sprite>(dict[rank]);
+        prizeImage.sprite = prizeSprite;
+        prizeText.text = win.ToString("#,##0");
+        this.win = win;
+        winPanel.localPosition = Vector3.zero;
+        this.result = result;
+    }
+
+    public void Collect() {
+        // Moving the panel 800 up takes it off screen while it stays active.
+        winPanel.localPosition = Vector3.up * 800;
+        JsonObject json = new JsonObject ();
+        json["tournamentId"] = result.id;
+        json ["awardChips"] = win;
+
+        Debug.Log ("Tournament ID is:" + result.id);
+        PomeloConnector.Instance.Execute(AppClient.TournamentCompleteRoute, json, data => {
+            HourlyAward hourlyAward = JsonHelper.DeserializeObject<HourlyAward>(data);
+            PlayerDataManager.Instance.DisplayPurchasePopup (hourlyAward.awardChips, 2f);
+            UserController.Instance.UpdateUser (hourlyAward.user);
+            PlayerDataManager.Instance.UpdatePlayerChipsText (UserController.Instance.User.player.chips, true, 2f, true);
+        });
+
+        if (shareToFacebook) {
+            Debug.Log ("I should share to facebook");
+            Promote promote = EconomyController.Instance.GetPromote ();
+            Debug.Log (promote.fbUrl);
+            Debug.Log (promote.fbImg);
+            Debug.Log (promote.storeUrl);
+
+            // Without an initialized SDK the share is skipped, and this return also skips the
+            // rate-app prompt.
+            if (!FB.IsInitialized) {
+                return;
+            }
+            string prizeWinText = "I win tournament prize of " + win.ToString("#,##0");
+            FB.ShareLink(
+                new Uri(promote.fbUrl),
+                "Come play Slots Red Hot 777- Free Vegas Jackpot Slot Machines!",
+                prizeWinText,
+                new Uri(promote.fbImg),
+                callback: null
+            );
+        }
+
+        if(UserController.Instance.CanRateApp())
+        {
+            PlayerDataManager.Instance.ratingManager.Open ();
+        }
+    }
+
+    public void ClickCheckbox() {
+        shareToFacebook = !shareToFacebook;
+        UpdateCheckBox ();
+    }
+
+    private void UpdateCheckBox() {
+        if (shareToFacebook) {
+            Sprite sprite = Resources.Load<Sprite> (dict [5]);
+            checkBox.sprite = sprite;
+        } else {
+            Sprite sprite = Resources.Load<Sprite> (dict [4]);
+            checkBox.sprite = sprite;
+        }
+    }
+}
