@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using Assets.Casino.Scripts.Common;
 using Assets.Casino.Scripts.PomeloClient;
 using DG.Tweening;
-using UnityStandardAssets.CrossPlatformInput;
 using Assets.Casino.Scripts.Controller;
 
 namespace Assets.Casino.Scripts.Global

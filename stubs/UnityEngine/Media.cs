@@ -1,0 +1,181 @@
+// Stand-in for the Unity engine's assets and renderers: art and sound are plain records (a sprite has a rect, a source remembers its clip and whether it plays).
+using System;
+
+namespace UnityEngine
+{
+    public class AudioClip : Object
+    {
+        public float length { get; set; } = 1f;
+        public static AudioClip Create(string name, float length) { return new AudioClip { name = name, length = length }; }
+    }
+
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip;
+        public float volume = 1f;
+        public float pitch = 1f;
+        public bool loop;
+        public bool mute;
+        public bool playOnAwake;
+        private bool playing;
+        private float stopsAt;
+
+        /// <summary>A one-shot clip plays for its length in engine time; a looped one until stopped.</summary>
+        public bool isPlaying { get { return playing && (loop || Time.time < stopsAt); } }
+        public void Play()
+        {
+            playing = clip != null;
+            stopsAt = Time.time + (clip != null ? clip.length : 0f);
+        }
+        public void PlayOneShot(AudioClip c) { PlayOneShot(c, 1f); }
+        public void PlayOneShot(AudioClip c, float volumeScale) { LastOneShot = c; }
+        public AudioClip LastOneShot { get; private set; }
+        public void Stop() { playing = false; }
+        public void Pause() { playing = false; }
+        public void UnPause() { playing = clip != null; }
+        public float time { get; set; }
+        internal override void GoToSleep() { playing = false; }
+    }
+
+    public enum TextureFormat { RGB24, ARGB32, RGBA32, Alpha8 }
+    public enum FilterMode { Point, Bilinear, Trilinear }
+
+    public class Texture : Object
+    {
+        public int width { get; protected set; }
+        public int height { get; protected set; }
+        public FilterMode filterMode { get; set; }
+    }
+
+    public class Texture2D : Texture
+    {
+        public Texture2D() : this(2, 2) { }
+        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { }
+        /// <summary>Reads the size from a PNG header; other data leaves the size as it is.</summary>
+        public bool LoadImage(byte[] data)
+        {
+            if (data == null || data.Length < 24 || data[1] != 'P' || data[2] != 'N' || data[3] != 'G') return false;
+            width = (data[16] << 24) | (data[17] << 16) | (data[18] << 8) | data[19];
+            height = (data[20] << 24) | (data[21] << 16) | (data[22] << 8) | data[23];
+            return true;
+        }
+        public void Apply() { }
+        public void SetPixel(int x, int y, Color c) { }
+        public Color GetPixel(int x, int y) { return Color.clear; }
+    }
+
+    /// <summary>A blank sprite: its rect and bounds, nothing drawn.</summary>
+    public class Sprite : Object
+    {
+        public Rect rect { get; private set; } = new Rect(0, 0, 100, 100);
+        public Texture2D texture { get; private set; }
+        public Vector2 pivot { get; private set; }
+        public float pixelsPerUnit { get; private set; } = 100f;
+        public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0)); } }
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
+        {
+            return new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture != null ? texture.name : "sprite" };
+        }
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
+        {
+            Sprite s = Create(texture, rect, pivot);
+            s.pixelsPerUnit = pixelsPerUnit;
+            return s;
+        }
+        /// <summary>A named blank sprite of the given size, for placeholders.</summary>
+        public static Sprite Blank(string name, float width = 100f, float height = 100f)
+        {
+            return new Sprite { name = name, rect = new Rect(0, 0, width, height) };
+        }
+    }
+
+    public class Material : Object
+    {
+        public Color color = Color.white;
+        public Shader shader;
+        public Material() { }
+        public Material(Shader shader) { this.shader = shader; }
+        public Material(Material source) { color = source.color; shader = source.shader; }
+        public void SetColor(string property, Color c) { color = c; }
+        public void SetFloat(string property, float f) { }
+    }
+
+    public class Shader : Object
+    {
+        public static Shader Find(string name) { return new Shader { name = name }; }
+    }
+
+    public class Renderer : Component
+    {
+        public bool enabled = true;
+        public Material material = new Material();
+        public int sortingOrder;
+        public string sortingLayerName = "Default";
+        public Bounds bounds { get { return new Bounds(transform.position, Vector3.one); } }
+    }
+
+    public class SpriteRenderer : Renderer
+    {
+        public Sprite sprite;
+        public Color color = Color.white;
+        public bool flipX, flipY;
+    }
+
+    public class Camera : Behaviour
+    {
+        public static Camera main { get { return Object.FindObjectOfType<Camera>(); } }
+        public float orthographicSize = 5f;
+        public Vector3 WorldToScreenPoint(Vector3 p) { return p; }
+        public Vector3 ScreenToWorldPoint(Vector3 p) { return p; }
+    }
+
+    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+
+    public class Canvas : Behaviour
+    {
+        public RenderMode renderMode;
+        public Camera worldCamera;
+        public int sortingOrder;
+        public bool overrideSorting;
+        public float scaleFactor = 1f;
+    }
+
+    public class CanvasGroup : Behaviour
+    {
+        public float alpha = 1f;
+        public bool interactable = true;
+        public bool blocksRaycasts = true;
+    }
+
+    public class Animator : Behaviour
+    {
+        public RuntimeAnimatorController runtimeAnimatorController;
+        public float speed = 1f;
+        public string LastTrigger { get; private set; }
+        public void SetTrigger(string name) { LastTrigger = name; }
+        public void ResetTrigger(string name) { }
+        public void SetBool(string name, bool value) { }
+        public void SetInteger(string name, int value) { }
+        public void SetFloat(string name, float value) { }
+        public void Play(string state) { LastTrigger = state; }
+        public void Play(string state, int layer, float normalizedTime) { LastTrigger = state; }
+    }
+    public class RuntimeAnimatorController : Object { }
+
+    public class Animation : Behaviour
+    {
+        public bool isPlaying { get; private set; }
+        public bool Play() { isPlaying = true; return true; }
+        public bool Play(string name) { isPlaying = true; return true; }
+        public void Stop() { isPlaying = false; }
+    }
+
+    public class ParticleSystem : Component
+    {
+        public bool isPlaying { get; private set; }
+        public void Play() { isPlaying = true; }
+        public void Stop() { isPlaying = false; }
+        public void Clear() { }
+    }
+}

@@ -1,0 +1,249 @@
+// Stand-in for the Unity engine's services: Time, Debug, Application (levels), PlayerPrefs, SystemInfo, WWW, Resources, Input, Screen, attributes.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Threading.Tasks;
+using Newtonsoft.Json;
+
+namespace UnityEngine
+{
+    public static class Time
+    {
+        public static float time { get { return Engine.Time; } }
+        public static float deltaTime { get { return Engine.DeltaTime * timeScale; } }
+        public static float unscaledDeltaTime { get { return Engine.DeltaTime; } }
+        public static float unscaledTime { get { return Engine.Time; } }
+        public static float realtimeSinceStartup { get { return Engine.Time; } }
+        public static float timeSinceLevelLoad { get { return Engine.Time; } }
+        public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static int frameCount { get { return Engine.FrameCount; } }
+        public static float timeScale { get; set; } = 1f;
+    }
+
+    /// <summary>Logs go to standard output.</summary>
+    public static class Debug
+    {
+        public static bool Quiet { get; set; }
+        public static event Action<string> Logged;
+        private static void Write(string prefix, object message)
+        {
+            string text = prefix + (message == null ? "Null" : message.ToString());
+            Logged?.Invoke(text);
+            if (!Quiet) Console.WriteLine(text);
+        }
+        public static void Log(object message) { Write("", message); }
+        public static void Log(object message, Object context) { Write("", message); }
+        public static void LogFormat(string format, params object[] args) { Write("", string.Format(format, args)); }
+        public static void LogWarning(object message) { Write("Warning: ", message); }
+        public static void LogWarning(object message, Object context) { Write("Warning: ", message); }
+        public static void LogWarningFormat(string format, params object[] args) { Write("Warning: ", string.Format(format, args)); }
+        public static void LogError(object message) { Write("Error: ", message); }
+        public static void LogError(object message, Object context) { Write("Error: ", message); }
+        public static void LogErrorFormat(string format, params object[] args) { Write("Error: ", string.Format(format, args)); }
+        public static void LogException(Exception e) { Write("Exception: ", e); }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
+        public static void Assert(bool condition) { if (!condition) Write("Assertion failed", ""); }
+    }
+
+    public enum RuntimePlatform { Android, IPhonePlayer, WindowsEditor, OSXEditor, LinuxPlayer, WindowsPlayer }
+    public enum SystemLanguage { English, Chinese, Unknown }
+    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+
+    public static class Application
+    {
+        public static string version { get; set; } = "1.0.3";
+        public static string productName { get; set; } = "Casino";
+        public static string identifier { get; set; } = "com.example.casino";
+        public static string bundleIdentifier { get { return identifier; } }
+        public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
+        public static bool isEditor { get { return false; } }
+        public static bool isMobilePlatform { get { return true; } }
+        public static bool isPlaying { get { return true; } }
+        public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
+        public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+        public static int targetFrameRate { get; set; } = 30;
+        public static bool runInBackground { get; set; }
+        /// <summary>The folder named by the setting UNITY_PERSISTENT_DATA_PATH, else a folder under the system's temp folder.</summary>
+        public static string persistentDataPath
+        {
+            get
+            {
+                string path = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
+                if (string.IsNullOrEmpty(path)) path = Path.Combine(Path.GetTempPath(), "casino-data");
+                Directory.CreateDirectory(path);
+                return path;
+            }
+        }
+        public static string dataPath { get { return persistentDataPath; } }
+        public static string streamingAssetsPath { get { return Path.Combine(persistentDataPath, "StreamingAssets"); } }
+        public static string temporaryCachePath { get { return Path.Combine(Path.GetTempPath(), "casino-cache"); } }
+
+        public static string loadedLevelName { get { return Engine.LoadedLevel; } }
+        public static void LoadLevel(string name) { Engine.RequestLevel(name, null); }
+        public static AsyncOperation LoadLevelAsync(string name)
+        {
+            var op = new AsyncOperation();
+            Engine.RequestLevel(name, op);
+            return op;
+        }
+
+        /// <summary>Set once Quit is called; the host stops its loop.</summary>
+        public static bool QuitRequested { get; private set; }
+        public static void Quit() { QuitRequested = true; Debug.Log("Application.Quit"); }
+        public static void OpenURL(string url) { Debug.Log("Application.OpenURL " + url); }
+    }
+
+    /// <summary>Kept in memory and written to prefs.json under Application.persistentDataPath on Save.</summary>
+    public static class PlayerPrefs
+    {
+        private static Dictionary<string, string> values;
+        private static string loadedFrom;
+        private static string FilePath { get { return Path.Combine(Application.persistentDataPath, "prefs.json"); } }
+
+        private static Dictionary<string, string> Values
+        {
+            get
+            {
+                string file = FilePath;
+                if (values == null || loadedFrom != file)
+                {
+                    values = File.Exists(file)
+                        ? JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(file)) ?? new Dictionary<string, string>()
+                        : new Dictionary<string, string>();
+                    loadedFrom = file;
+                }
+                return values;
+            }
+        }
+
+        /// <summary>Forgets what is held in memory, so the next read comes from the file (a new start of the game).</summary>
+        public static void Reload() { values = null; }
+
+        public static void SetString(string key, string value) { Values[key] = value ?? string.Empty; }
+        public static string GetString(string key) { return GetString(key, string.Empty); }
+        public static string GetString(string key, string defaultValue) { return Values.TryGetValue(key, out string v) ? v : defaultValue; }
+        public static void SetInt(string key, int value) { SetString(key, value.ToString()); }
+        public static int GetInt(string key, int defaultValue = 0) { return Values.TryGetValue(key, out string v) && int.TryParse(v, out int i) ? i : defaultValue; }
+        public static void SetFloat(string key, float value) { SetString(key, value.ToString(System.Globalization.CultureInfo.InvariantCulture)); }
+        public static float GetFloat(string key, float defaultValue = 0f)
+        {
+            return Values.TryGetValue(key, out string v) && float.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float f) ? f : defaultValue;
+        }
+        public static bool HasKey(string key) { return Values.ContainsKey(key); }
+        public static void DeleteKey(string key) { Values.Remove(key); }
+        public static void DeleteAll() { Values.Clear(); }
+        public static void Save() { File.WriteAllText(FilePath, JsonConvert.SerializeObject(Values)); }
+    }
+
+    public static class SystemInfo
+    {
+        /// <summary>The setting UNITY_DEVICE_ID, else one id per machine.</summary>
+        public static string deviceUniqueIdentifier
+        {
+            get { return Environment.GetEnvironmentVariable("UNITY_DEVICE_ID") ?? ("device-" + Environment.MachineName); }
+        }
+        public static string deviceModel { get { return "stand-in"; } }
+        public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
+        public static int systemMemorySize { get { return 4096; } }
+    }
+
+    /// <summary>A real HTTP GET, done off the main thread; a coroutine that yields it waits until it is done.</summary>
+    public class WWW : IDisposable
+    {
+        private static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
+        private volatile bool done;
+        private byte[] data = new byte[0];
+        public string url { get; }
+        public string error { get; private set; }
+
+        public WWW(string url)
+        {
+            this.url = url;
+            Task.Run(async () =>
+            {
+                try
+                {
+                    HttpResponseMessage response = await client.GetAsync(url);
+                    data = await response.Content.ReadAsByteArrayAsync();
+                    if (!response.IsSuccessStatusCode) error = ((int)response.StatusCode) + " " + response.ReasonPhrase;
+                }
+                catch (Exception e) { error = e.Message; }
+                finally { done = true; }
+            });
+        }
+
+        public bool isDone { get { return done; } }
+        public float progress { get { return done ? 1f : 0f; } }
+        public string text { get { return done ? System.Text.Encoding.UTF8.GetString(data) : string.Empty; } }
+        public byte[] bytes { get { return data; } }
+        public Texture2D texture { get { var t = new Texture2D(2, 2); t.LoadImage(data); return t; } }
+        public void LoadImageIntoTexture(Texture2D tex) { tex.LoadImage(data); }
+        public void Dispose() { }
+    }
+
+    public static class Resources
+    {
+        /// <summary>Art and sound are not shipped: a named blank asset stands in.</summary>
+        public static Object Load(string path) { return new AudioClip { name = Path.GetFileName(path) }; }
+        public static T Load<T>(string path) where T : Object, new() { return new T { name = Path.GetFileName(path) }; }
+        public static Object Load(string path, Type type) { var o = (Object)Activator.CreateInstance(type); o.name = Path.GetFileName(path); return o; }
+        public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true, progress = 1f }; }
+    }
+
+    public enum KeyCode
+    {
+        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        UpArrow = 273, DownArrow, RightArrow, LeftArrow, Menu = 319, Mouse0 = 323, Mouse1
+    }
+
+    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public struct Touch { public Vector2 position; public TouchPhase phase; public int fingerId; }
+
+    /// <summary>The host presses a key for one frame with Press.</summary>
+    public static class Input
+    {
+        private static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
+        private static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
+        public static void Press(KeyCode key) { down.Add(key); held.Add(key); }
+        internal static void EndFrame() { down.Clear(); held.Clear(); }
+        internal static void Clear() { EndFrame(); }
+        public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
+        public static bool GetKeyUp(KeyCode key) { return false; }
+        public static bool GetKey(KeyCode key) { return held.Contains(key); }
+        public static bool GetMouseButtonDown(int button) { return false; }
+        public static bool GetMouseButtonUp(int button) { return false; }
+        public static bool GetMouseButton(int button) { return false; }
+        public static Vector3 mousePosition { get { return Vector3.zero; } }
+        public static int touchCount { get { return 0; } }
+        public static Touch GetTouch(int index) { return new Touch(); }
+        public static bool anyKeyDown { get { return down.Count > 0; } }
+    }
+
+    public static class Screen
+    {
+        public static int width { get; private set; } = 1280;
+        public static int height { get; private set; } = 720;
+        public static bool fullScreen { get; set; }
+        public static int sleepTimeout { get; set; }
+        public static ScreenOrientation orientation { get; set; }
+        public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
+    }
+    public enum ScreenOrientation { Portrait, LandscapeLeft, LandscapeRight, AutoRotation }
+    public static class SleepTimeout { public const int NeverSleep = -1; }
+
+    [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
+    [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
+    [AttributeUsage(AttributeTargets.Field)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string h) { } }
+    [AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string t) { } }
+    [AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
+    [AttributeUsage(AttributeTargets.Field)] public sealed class SpaceAttribute : Attribute { public SpaceAttribute(float h = 8) { } }
+    [AttributeUsage(AttributeTargets.Field)] public sealed class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int a, int b) { } }
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public sealed class RequireComponent : Attribute { public RequireComponent(Type t) { } }
+    [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
+    [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
+    [AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string m) { } }
+}

@@ -1,0 +1,230 @@
+// Stand-in for UnityEngine.UI, UnityEngine.Events, UnityEngine.EventSystems and UnityEngine.SceneManagement: a Text holds its string, an Image its sprite and colour, a Button its listeners.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public abstract class UnityEventBase
+    {
+        internal abstract UnityEventBase CloneEvent(Dictionary<Object, Object> map);
+    }
+}
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+
+    public class UnityEvent : UnityEventBase
+    {
+        private readonly List<UnityAction> listeners = new List<UnityAction>();
+        public void AddListener(UnityAction call) { listeners.Add(call); }
+        public void RemoveListener(UnityAction call) { listeners.Remove(call); }
+        public void RemoveAllListeners() { listeners.Clear(); }
+        public void Invoke() { foreach (UnityAction a in listeners.ToArray()) a(); }
+        public int GetPersistentEventCount() { return listeners.Count; }
+        internal override UnityEventBase CloneEvent(Dictionary<Object, Object> map) { return Retarget(this, new UnityEvent(), listeners, map); }
+
+        /// <summary>Listeners wired to an object inside the cloned tree are wired to its clone.</summary>
+        internal static TEvent Retarget<TEvent, TAction>(UnityEventBase _, TEvent copy, List<TAction> from, Dictionary<Object, Object> map) where TEvent : UnityEventBase where TAction : Delegate
+        {
+            List<TAction> to = (List<TAction>)copy.GetType().GetField("listeners", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(copy);
+            foreach (TAction a in from)
+            {
+                if (a.Target is Object o && map.TryGetValue(o, out Object target)) to.Add((TAction)Delegate.CreateDelegate(typeof(TAction), target, a.Method));
+                else to.Add(a);
+            }
+            return copy;
+        }
+    }
+
+    public class UnityEvent<T0> : UnityEventBase
+    {
+        private readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
+        public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
+        public void RemoveListener(UnityAction<T0> call) { listeners.Remove(call); }
+        public void RemoveAllListeners() { listeners.Clear(); }
+        public void Invoke(T0 arg) { foreach (UnityAction<T0> a in listeners.ToArray()) a(arg); }
+        internal override UnityEventBase CloneEvent(Dictionary<Object, Object> map)
+        {
+            var copy = (UnityEvent<T0>)Activator.CreateInstance(GetType());
+            return UnityEvent.Retarget(this, copy, listeners, map);
+        }
+    }
+}
+
+namespace UnityEngine.EventSystems
+{
+    public class BaseEventData { }
+    public class PointerEventData : BaseEventData
+    {
+        public Vector2 position;
+        public int clickCount = 1;
+    }
+    public interface IEventSystemHandler { }
+    public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
+    public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
+    public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
+    public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
+    public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
+    public class UIBehaviour : MonoBehaviour { }
+    public class EventSystem : UIBehaviour
+    {
+        public static EventSystem current { get { return Object.FindObjectOfType<EventSystem>(); } }
+    }
+}
+
+namespace UnityEngine.UI
+{
+    using UnityEngine.Events;
+    using UnityEngine.EventSystems;
+
+    public class Graphic : UIBehaviour
+    {
+        public Color color = Color.white;
+        public Material material;
+        public bool raycastTarget = true;
+        public RectTransform rectTransform { get { return (RectTransform)transform; } }
+        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { color = new Color(color.r, color.g, color.b, alpha); }
+        public void CrossFadeColor(Color target, float duration, bool ignoreTimeScale, bool useAlpha) { color = target; }
+        public virtual void SetNativeSize() { }
+        public void SetAllDirty() { }
+    }
+
+    public class MaskableGraphic : Graphic
+    {
+        public bool maskable = true;
+    }
+
+    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+    public enum HorizontalWrapMode { Wrap, Overflow }
+    public enum VerticalWrapMode { Truncate, Overflow }
+
+    /// <summary>Holds its string; nothing is drawn.</summary>
+    public class Text : MaskableGraphic
+    {
+        [SerializeField] private string m_Text = string.Empty;
+        public int fontSize = 14;
+        public TextAnchor alignment;
+        public FontStyle fontStyle;
+        public Font font;
+        public bool supportRichText = true;
+        public bool resizeTextForBestFit;
+        public float lineSpacing = 1f;
+        public HorizontalWrapMode horizontalOverflow;
+        public VerticalWrapMode verticalOverflow;
+        public virtual string text { get { return m_Text; } set { m_Text = value ?? string.Empty; } }
+        public float preferredWidth { get { return m_Text.Length * fontSize * 0.5f; } }
+        public float preferredHeight { get { return fontSize; } }
+    }
+
+    public enum ImageType { Simple, Sliced, Tiled, Filled }
+
+    public class Image : MaskableGraphic
+    {
+        public enum Type { Simple, Sliced, Tiled, Filled }
+        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
+        public Sprite sprite;
+        public Sprite overrideSprite;
+        public Type type;
+        public FillMethod fillMethod;
+        public float fillAmount = 1f;
+        public bool fillClockwise = true;
+        public int fillOrigin;
+        public bool preserveAspect;
+        public override void SetNativeSize()
+        {
+            if (sprite != null) rectTransform.sizeDelta = new Vector2(sprite.rect.width, sprite.rect.height);
+        }
+    }
+
+    public class RawImage : MaskableGraphic
+    {
+        public Texture texture;
+        public Rect uvRect = new Rect(0, 0, 1, 1);
+    }
+
+    public class Selectable : UIBehaviour
+    {
+        public bool interactable = true;
+        public Graphic targetGraphic;
+        public bool IsInteractable() { return interactable && isActiveAndEnabled; }
+    }
+
+    public class Button : Selectable
+    {
+        public class ButtonClickedEvent : UnityEvent { }
+        public ButtonClickedEvent onClick = new ButtonClickedEvent();
+        /// <summary>What the engine does when the player taps the button.</summary>
+        public void Press() { if (IsInteractable()) onClick.Invoke(); }
+    }
+
+    public class Toggle : Selectable
+    {
+        public class ToggleEvent : UnityEvent<bool> { }
+        public ToggleEvent onValueChanged = new ToggleEvent();
+        private bool on;
+        public bool isOn { get { return on; } set { if (on != value) { on = value; onValueChanged.Invoke(value); } } }
+    }
+
+    public class Slider : Selectable
+    {
+        public class SliderEvent : UnityEvent<float> { }
+        public SliderEvent onValueChanged = new SliderEvent();
+        public float minValue;
+        public float maxValue = 1f;
+        public bool wholeNumbers;
+        private float current;
+        public float value
+        {
+            get { return current; }
+            set { float v = Mathf.Clamp(value, minValue, maxValue); if (v != current) { current = v; onValueChanged.Invoke(v); } }
+        }
+        public float normalizedValue { get { return maxValue == minValue ? 0 : (current - minValue) / (maxValue - minValue); } set { this.value = minValue + value * (maxValue - minValue); } }
+    }
+
+    public class ScrollRect : UIBehaviour
+    {
+        public RectTransform content;
+        public Vector2 normalizedPosition;
+        public float verticalNormalizedPosition;
+        public float horizontalNormalizedPosition;
+    }
+
+    public class Mask : UIBehaviour { public bool showMaskGraphic = true; }
+    public class Outline : UIBehaviour { public Color effectColor = Color.black; }
+    public class Shadow : UIBehaviour { public Color effectColor = Color.black; }
+    public class LayoutGroup : UIBehaviour { }
+    public class GridLayoutGroup : LayoutGroup { public Vector2 cellSize; public Vector2 spacing; }
+    public class HorizontalLayoutGroup : LayoutGroup { public float spacing; }
+    public class VerticalLayoutGroup : LayoutGroup { public float spacing; }
+    public class ContentSizeFitter : UIBehaviour { }
+    public class CanvasScaler : UIBehaviour { }
+    public static class LayoutRebuilder { public static void ForceRebuildLayoutImmediate(RectTransform t) { } }
+}
+
+namespace UnityEngine
+{
+    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+    public class Font : Object { }
+}
+
+namespace UnityEngine.SceneManagement
+{
+    public struct Scene
+    {
+        public string name { get; internal set; }
+        public bool isLoaded { get { return true; } }
+    }
+
+    public enum LoadSceneMode { Single, Additive }
+
+    public static class SceneManager
+    {
+        public static Scene GetActiveScene() { return new Scene { name = Application.loadedLevelName }; }
+        public static void LoadScene(string name) { Application.LoadLevel(name); }
+        public static void LoadScene(string name, LoadSceneMode mode) { Application.LoadLevel(name); }
+        public static AsyncOperation LoadSceneAsync(string name) { return Application.LoadLevelAsync(name); }
+    }
+}
