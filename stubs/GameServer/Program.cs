@@ -80,17 +80,22 @@ namespace GameServer
             while (true)
             {
                 var ctx = http.GetContext();
-                string body; int status = 200;
-                if (ctx.Request.Url.AbsolutePath == "/gateway")
-                    body = JsonConvert.SerializeObject(new { code = 200, host = "127.0.0.1", port = connectorPort });
-                else { status = 404; body = "{\"code\":404}"; }
-                var bytes = Encoding.UTF8.GetBytes(body);
-                ctx.Response.StatusCode = status;
-                ctx.Response.ContentType = "application/json";
-                ctx.Response.ContentLength64 = bytes.Length;
-                ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                ctx.Response.Close();
+                try { Answer(ctx, connectorPort); } catch (Exception e) { Console.Error.WriteLine("gateway: " + e.Message); }
             }
+        }
+
+        static void Answer(HttpListenerContext ctx, int connectorPort)
+        {
+            string body; int status = 200;
+            if (ctx.Request.Url.AbsolutePath == "/gateway")
+                body = JsonConvert.SerializeObject(new { code = 200, host = "127.0.0.1", port = connectorPort });
+            else { status = 404; body = "{\"code\":404}"; }
+            var bytes = Encoding.UTF8.GetBytes(body);
+            ctx.Response.StatusCode = status;
+            ctx.Response.ContentType = "application/json";
+            ctx.Response.ContentLength64 = bytes.Length;
+            ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
+            ctx.Response.Close();
         }
 
         static bool ReadExactly(Stream s, byte[] buf)
@@ -219,7 +224,7 @@ namespace GameServer
             var good = Economy["server"]["goods"].FirstOrDefault(g => string.Equals((string)g["id"], goodId, StringComparison.OrdinalIgnoreCase))
                        ?? Economy["server"]["goods"][0];
             long chips = (long)good["chips"];
-            float price = (float)good["price"];
+            double price = (double)good["price"];
             JToken slice = null;
             if (wheel)
             {

@@ -27,16 +27,16 @@ namespace GameServer
         // Wild symbols and the multiplier each puts on a line it completes.
         static readonly Dictionary<string, int> Wilds = new Dictionary<string, int>
         {
-            ["doublediamond"] = 2, ["respin"] = 1, ["wild5x"] = 5, ["nudge_wild"] = 5, ["wild2x"] = 2, ["wild3x"] = 3, ["tl"] = 3, ["wild"] = 1,
+            ["doublediamond"] = 2, ["respin"] = 1, ["wild5x"] = 5, ["nudge_wild"] = 5, ["wild2x"] = 2, ["wild3x"] = 3, ["tl"] = 3, ["wild"] = 1, ["nudge_respin"] = 1,
         };
 
         // Pay per line bet for three of a kind (five-reel machines: times count - 2); unlisted symbols do not pay.
         static readonly Dictionary<string, int> Pays = new Dictionary<string, int>
         {
-            ["doublediamond"] = 100, ["tl"] = 100, ["wild5x"] = 80, ["nudge_wild"] = 80, ["wild"] = 50, ["respin"] = 50, ["wild2x"] = 40, ["wild3x"] = 60,
-            ["wild5x"] = 80, ["seven"] = 40, ["r7"] = 40, ["nudge_seven"] = 40, ["b7"] = 30, ["w7"] = 20, ["monalisa"] = 30, ["girl"] = 25,
-            ["man"] = 20, ["diamond"] = 15, ["sapphire"] = 12, ["emerald"] = 10, ["ruby"] = 8, ["bell"] = 8, ["bar3"] = 20, ["bar2"] = 10,
-            ["bar1"] = 5, ["bar"] = 10, ["nudge_bar"] = 10, ["nudge_respin"] = 10, ["cherry"] = 5, ["cheery"] = 5, ["melon"] = 6, ["plum"] = 5, ["orange"] = 4, ["lemon"] = 3,
+            ["doublediamond"] = 25, ["tl"] = 25, ["wild5x"] = 20, ["nudge_wild"] = 20, ["wild"] = 15, ["respin"] = 15, ["wild2x"] = 10, ["wild3x"] = 15,
+            ["seven"] = 10, ["r7"] = 10, ["nudge_seven"] = 10, ["b7"] = 7, ["w7"] = 5, ["monalisa"] = 10, ["girl"] = 7,
+            ["man"] = 5, ["diamond"] = 4, ["sapphire"] = 3, ["emerald"] = 2, ["ruby"] = 2, ["bell"] = 2, ["bar3"] = 5, ["bar2"] = 2,
+            ["bar1"] = 1, ["bar"] = 2, ["nudge_bar"] = 2, ["nudge_respin"] = 2, ["cherry"] = 1, ["cheery"] = 1, ["melon"] = 1, ["plum"] = 1, ["orange"] = 1, ["lemon"] = 1,
         };
 
         static readonly Dictionary<string, long> Pools = new Dictionary<string, long>(StringComparer.OrdinalIgnoreCase);
@@ -45,16 +45,23 @@ namespace GameServer
         static bool Chance(double p) { return R.NextDouble() < p; }
         static T Pick<T>(IList<T> list) { return list[R.Next(list.Count)]; }
 
+        /// <summary>A symbol from the pool, a wild only one time in twelve.</summary>
+        static string Sym(string[] pool)
+        {
+            var wilds = pool.Where(Wilds.ContainsKey).ToArray();
+            return wilds.Length > 0 && (wilds.Length == pool.Length || Chance(1 / 12.0)) ? Pick(wilds) : Pick(pool.Where(p => !Wilds.ContainsKey(p)).ToArray());
+        }
+
         /// <summary>What one spin request is about; Win collects everything paid.</summary>
-        class Ctx { public string Slot; public long BetPerLine, Cost, Win, Pool; public bool Progressive; public string[] Syms; }
+        class Ctx { public long BetPerLine, Cost, Win, Pool; public bool Progressive; public string[] Syms; }
 
         public static JObject Spin(User user, JObject msg)
         {
             string slotId = (string)msg["slotId"] ?? "";
             var eco = SlotEconomy(slotId);
             if (eco == null || !Symbols.ContainsKey(slotId)) return Program.Fail(500, "unknown slot " + slotId);
-            long betPerLine = (long?)msg["betPerLine"] ?? 0, cost = betPerLine * ((long?)msg["betLines"] ?? 1);
-            if (cost <= 0) return Program.Fail(500, "bad bet");
+            long betPerLine = (long?)msg["betPerLine"] ?? 0, betLines = (long?)msg["betLines"] ?? 1, cost = betPerLine * betLines;
+            if (betPerLine <= 0 || betLines <= 0) return Program.Fail(500, "bad bet");
             if (cost > user.player.chips) return Program.Fail(500, "not enough chips");
             string slot = (string)eco["slotCode"];
             user.player.chips -= cost;
@@ -62,15 +69,15 @@ namespace GameServer
             var jackpot = eco["jackpot"];
             if (!Pools.ContainsKey(slot)) Pools[slot] = (long)jackpot["defaultBonus"];
             Pools[slot] += cost / 100;
-            var c = new Ctx { Slot = slot, BetPerLine = betPerLine, Cost = cost, Syms = Symbols[slot] };
-            if ((bool)jackpot["enabled"] && cost >= (long)jackpot["qualifyBet"] && Chance(0.03))
+            var c = new Ctx { BetPerLine = betPerLine, Cost = cost, Syms = Symbols[slot] };
+            if ((bool)jackpot["enabled"] && cost >= (long)jackpot["qualifyBet"] && Chance(0.005))
             {
                 c.Progressive = true; c.Pool = Pools[slot]; Pools[slot] = (long)jackpot["defaultBonus"];
             }
             JObject result;
             switch (slot)
             {
-                case "DoubleDiamond": result = ClassicResult(c, ClassicSpin(c, 2, 0.35)); break;
+                case "DoubleDiamond": result = ClassicResult(c, ClassicSpin(c, 2, 0.1)); break;
                 case "RedHotRespin": result = RedHotRespin(c); break;
                 case "DavinciDiamond": result = DavinciDiamond(c); break;
                 case "QuickHit": result = QuickHit(c); break;
@@ -120,7 +127,7 @@ namespace GameServer
         {
             var col = new List<string>();
             for (int r = 0; r < 5; r++)
-                col.Add(r == mid ? center : ((r - mid) % 2 == 0) == (center != "blank") ? Pick(pool) : "blank");
+                col.Add(r == mid ? center : ((r - mid) % 2 == 0) == (center != "blank") ? Sym(pool) : "blank");
             return col;
         }
 
@@ -129,21 +136,21 @@ namespace GameServer
             var pool = Paying(c, except ?? new string[0]);
             if (centers == null)
             {
-                string same = Pick(pool);
+                string same = Pick(pool.Where(p => !Wilds.ContainsKey(p)).ToArray());
                 bool force = Chance(forceWin);
-                centers = Enumerable.Range(0, 3).Select(_ => force ? same : Chance(0.3) ? "blank" : Pick(pool)).ToArray();
+                centers = Enumerable.Range(0, 3).Select(_ => force ? same : Chance(0.3) ? "blank" : Sym(pool)).ToArray();
             }
-            var pays = pool.Where(s => !s.StartsWith("nudge") || Pays.ContainsKey(s)).ToArray();
-            var m = centers.Select(s => ClassicReel(c, s, mid, pays.Where(p => !p.StartsWith("nudge")).ToArray())).ToList();
+            var around = pool.Where(p => !p.StartsWith("nudge")).ToArray();   // nudge symbols only ever sit on row mid
+            var m = centers.Select(s => ClassicReel(c, s, mid, around)).ToList();
             return Score(c, m, mid);
         }
 
-        /// <summary>Three on row mid pay: same symbol, wilds substituting and multiplying, or any mix of bars (5).</summary>
+        /// <summary>Three on row mid pay: same symbol, wilds substituting (the biggest wild multiplies), or any mix of bars (5).</summary>
         static Classic Score(Ctx c, Grid m, int mid)
         {
             var line = m.Select(col => col[mid]).ToList();
             var plain = line.Where(s => !Wilds.ContainsKey(s)).ToList();
-            int mult = line.Where(Wilds.ContainsKey).Aggregate(1, (a, s) => a * Wilds[s]);
+            int mult = line.Where(Wilds.ContainsKey).Select(s => Wilds[s]).DefaultIfEmpty(1).Max();
             int odd = 0;
             if (line.All(Pays.ContainsKey))
             {
@@ -156,28 +163,27 @@ namespace GameServer
 
         static JArray ClassicWins(Classic s) { return s.Odd > 0 ? JArray.FromObject(new[] { new { odd = s.Odd, line = new[] { 0, 0, 0 } } }) : new JArray(); }
 
-        static object NoScatter() { return new { odd = 0, scatterMatrix = new int[0][], chips = 0 }; }
-
         /// <summary>The DDSpinResult shape; the progressive pool goes to the first spin of a reply.</summary>
         static JObject ClassicResult(Ctx c, Classic s, bool first = true)
         {
             long chips = s.Chips + (first && c.Progressive ? c.Pool : 0);
             c.Win += chips;
-            return JObject.FromObject(new { matrix = s.Matrix, wins = ClassicWins(s), chips, fchips = chips, cost = c.Cost, odd = s.Odd, winProgressive = first && c.Progressive, scatterWins = NoScatter() });
+            return JObject.FromObject(new { matrix = s.Matrix, wins = ClassicWins(s), chips, fchips = chips, cost = c.Cost, winProgressive = first && c.Progressive });
         }
 
         static JObject RedHotRespin(Ctx c)
         {
-            var s = ClassicSpin(c, 2, 0.3);
+            var s = ClassicSpin(c, 2, 0.1);
             bool respin = Chance(0.25);
             if (respin && s.Odd == 0) { s.Matrix[1] = ClassicReel(c, "respin", 2, Paying(c, "respin")); s = Score(c, s.Matrix, 2); }
             var result = ClassicResult(c, s);
             if (s.Matrix[1][2] == "respin" && s.Odd == 0)
             {
-                var again = ClassicSpin(c, 2, 0.5);
+                var again = ClassicSpin(c, 2, 0.3);
                 again.Matrix[1] = s.Matrix[1];
                 again = Score(c, again.Matrix, 2);
                 var r = ClassicResult(c, again, false);
+                r.Remove("cost");   // RHRRespinResult has no cost
                 result["respin"] = r;
                 result["fchips"] = (long)result["chips"] + (long)r["chips"];
             }
@@ -189,9 +195,9 @@ namespace GameServer
         static JObject FreeSpinClassic(Ctx c, bool triple)
         {
             string trigger = triple ? "scatter" : "bonus";
-            var first = ClassicSpin(c, 2, 0.3, null, new[] { trigger });
+            var first = ClassicSpin(c, 2, 0.1, null, new[] { trigger });
             int count = 0;
-            if (Chance(0.15))
+            if (Chance(0.1))
             {
                 count = triple ? 5 : 3 + R.Next(4);
                 var centers = first.Matrix.Select(col => col[2]).ToArray();
@@ -202,8 +208,8 @@ namespace GameServer
             var free = new JArray();
             for (int i = 0; i < count && i < 15; i++)
             {
-                var s = ClassicSpin(c, 2, 0.4, null, new[] { trigger });
-                int multiplier = triple ? Pick(new[] { 2, 3, 5 }) : 1;
+                var s = ClassicSpin(c, 2, 0.2, null, new[] { trigger });
+                int multiplier = triple ? Pick(new[] { 1, 2, 3 }) : 1;
                 s.Chips *= multiplier; s.Odd *= multiplier;
                 var spin = ClassicResult(c, s, false);
                 if (triple)
@@ -226,7 +232,7 @@ namespace GameServer
         {
             const int mid = 3;
             var nudges = c.Syms.Where(s => s.StartsWith("nudge")).ToArray();
-            var s = ClassicSpin(c, mid, 0.3);
+            var s = ClassicSpin(c, mid, 0.1);
             Grid origin = new Grid();
             if (Chance(0.3))   // one reel lands a row off a nudge symbol and slides onto it
             {
@@ -243,7 +249,7 @@ namespace GameServer
             var respins = new JArray();
             if (s.Matrix[1][mid] == "nudge_respin")
             {
-                var again = ClassicSpin(c, mid, 0.5);
+                var again = ClassicSpin(c, mid, 0.3);
                 again.Matrix[1] = s.Matrix[1];
                 var r = ClassicResult(c, Score(c, again.Matrix, mid), false);
                 r["originMatrix"] = new JArray();
@@ -269,8 +275,8 @@ namespace GameServer
 
         static Grid Board(Ctx c, string[] pool, double forceWin)
         {
-            var g = Enumerable.Range(0, 5).Select(_ => Enumerable.Range(0, 3).Select(__ => Pick(pool)).ToList()).ToList();
-            if (Chance(forceWin)) { string s = Pick(pool); for (int i = 0; i < 3 + R.Next(3); i++) g[i][1] = s; }
+            var g = Enumerable.Range(0, 5).Select(_ => Enumerable.Range(0, 3).Select(__ => Sym(pool)).ToList()).ToList();
+            if (Chance(forceWin)) { string s = Pick(pool.Where(p => !Wilds.ContainsKey(p)).ToArray()); int n = 3 + R.Next(3); for (int i = 0; i < n; i++) g[i][1] = s; }
             return g;
         }
 
@@ -302,7 +308,7 @@ namespace GameServer
         static JObject QuickHit(Ctx c)
         {
             var g = Board(c, Paying(c, "quickhit"), 0.3);
-            if (Chance(0.2)) Scatter(g, "quickhit", 3 + R.Next(3));
+            if (Chance(0.1)) Scatter(g, "quickhit", 3 + R.Next(3));
             var wins = LineWins(g, 30);
             int hits = Count(g, "quickhit");
             int sOdd = hits >= 3 ? new[] { 2, 5, 20, 50, 100, 200, 1000 }[Math.Min(hits, 9) - 3] : 0;
@@ -310,7 +316,7 @@ namespace GameServer
             c.Win = chips;
             return JObject.FromObject(new
             {
-                matrix = g, wins = WinList(wins), chips, fchips = chips, cost = c.Cost, odd = wins.Sum(w => w.odd), winProgressive = c.Progressive,
+                matrix = g, wins = WinList(wins), chips, fchips = chips, cost = c.Cost, winProgressive = c.Progressive,
                 scatterWins = new { odd = sOdd, scatterMatrix = Marks(g, "quickhit"), chips = sOdd * c.Cost }
             });
         }
@@ -339,7 +345,7 @@ namespace GameServer
                 foreach (var w in wins) for (int reel = 0; reel < w.count; reel++) gone[reel].Add(w.line[reel]);
                 if (inFree && awarded > 0) for (int reel = 0; reel < 5; reel++) for (int row = 0; row < 3; row++) if (g[reel][row] == "bonus") gone[reel].Add(row);
                 if (gone.All(x => x.Count == 0) || step >= 3) break;
-                drops = gone.Select(x => x.Select(_ => Pick(pool)).ToList()).ToList();
+                drops = gone.Select(x => x.Select(_ => Sym(pool)).ToList()).ToList();
                 g = g.Select((col, reel) => drops[reel].Concat(col.Where((_, row) => !gone[reel].Contains(row))).ToList()).ToList();
             }
             return JObject.FromObject(new { spinResults = steps });
@@ -371,7 +377,7 @@ namespace GameServer
         static JObject LightningLink(Ctx c, string[] jackpots, int[] jackpotTimes)
         {
             var regular = Paying(c, "bonus", "ball");
-            var values = new Func<string>(() => Chance(0.1) ? Pick(jackpots) : (c.Cost * Pick(new[] { 1, 2, 3, 5 })).ToString());
+            var values = new Func<string>(() => Chance(0.02) ? Pick(jackpots) : (c.Cost * Pick(new[] { 1, 2, 4 }) / 4).ToString());
             Func<string, long> worth = v => Array.IndexOf(jackpots, v) is int j && j >= 0 ? c.Cost * jackpotTimes[j] : long.Parse(v);
             Func<bool, JObject> spin = null;
             int freeCount = 0;
@@ -379,8 +385,8 @@ namespace GameServer
             {
                 var g = Board(c, regular, 0.3);
                 double roll = R.NextDouble();
-                if (roll < 0.15) foreach (var cell in Enumerable.Range(0, 15).OrderBy(_ => R.Next()).Take(6 + R.Next(3))) g[cell / 3][cell % 3] = "ball";
-                else if (!inFree && roll < 0.3) Scatter(g, "bonus", 3);
+                if (roll < 0.05) foreach (var cell in Enumerable.Range(0, 15).OrderBy(_ => R.Next()).Take(6 + R.Next(3))) g[cell / 3][cell % 3] = "ball";
+                else if (!inFree && roll < 0.2) Scatter(g, "bonus", 3);
                 else if (Chance(0.5)) foreach (var cell in Enumerable.Range(0, 15).OrderBy(_ => R.Next()).Take(1 + R.Next(2))) g[cell / 3][cell % 3] = "ball";
                 var valueMatrix = g.Select(col => col.Select(s => s == "ball" ? values() : "").ToList()).ToList();
                 var wins = LineWins(g, 30);

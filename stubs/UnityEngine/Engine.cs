@@ -30,6 +30,11 @@ namespace UnityEngine
         /// <summary>Forgets every object, script, coroutine and level builder (a new start of the game).</summary>
         public static void Reset()
         {
+            foreach (GameObject go in objects)
+            {
+                go.destroyed = true;
+                foreach (Component c in go.components) c.destroyed = true;
+            }
             objects.Clear(); scripts.Clear(); routinesList.Clear(); timers.Clear(); destroyQueue.Clear(); levels.Clear();
             pendingLevel = null; pendingOperation = null;
             Time = 0; DeltaTime = 0; FrameCount = 0; LoadedLevel = string.Empty;

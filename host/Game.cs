@@ -1,0 +1,163 @@
+// The host's part of starting the game: the first level's persistent objects, the level builders, and the settings that point the game at this machine.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Assets.Casino.Scripts.Common;
+using Assets.Casino.Scripts.Controller;
+using Assets.Casino.Scripts.Global;
+using Assets.Casino.Scripts.PomeloClient;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Host
+{
+    public static partial class Game
+    {
+        /// <summary>
+        /// Starts the game as the engine does: forgets what a previous start left, points the
+        /// gateway at the setting GAME_GATEWAY (or the given address) and builds the first level.
+        /// </summary>
+        public static void Boot(string gateway = null)
+        {
+            Engine.Reset();
+            PlayerPrefs.Reload();
+            AppClient.HttpGatewayEndpoint = gateway ?? Environment.GetEnvironmentVariable("GAME_GATEWAY") ?? "http://127.0.0.1:5001/gateway";
+            Engine.RegisterLevel("Init", BuildInit);
+            Engine.RegisterLevel("Login", BuildLogin);
+            Engine.RegisterLevel("Loading", BuildLoading);
+            Engine.RegisterLevel("Lobby", BuildLobby);
+            foreach (var machine in Machines)
+            {
+                Action<Transform> build = machine.Value;
+                Engine.RegisterLevel(machine.Key, () => Ui.Root("Canvas", build));
+            }
+            Engine.StartLevel("Init");
+        }
+
+        /// <summary>The persistent objects of the first level, each its own root, as the scene holds them.</summary>
+        private static void BuildInit()
+        {
+            Ui.Root("Storage", t => t.gameObject.AddComponent<Storage>());
+            Ui.Root("Dispatcher", t => t.gameObject.AddComponent<Dispatcher>());
+            Ui.Root("UserController", t => t.gameObject.AddComponent<UserController>());
+            Ui.Root("EconomyController", t => t.gameObject.AddComponent<EconomyController>());
+            Ui.Root("PomeloConnector", t => t.gameObject.AddComponent<PomeloConnector>());
+            Ui.Root("AudioManager", t =>
+            {
+                var audio = t.gameObject.AddComponent<AudioManager>();
+                audio.m_AudioMgr = t.gameObject.AddComponent<AudioSource>();
+                audio.m_AudioMgr.loop = true;
+                GameObject prefab = Ui.Node("AudioPrefab", t, false);
+                prefab.AddComponent<AudioSource>();
+                prefab.AddComponent<Audio>();
+                audio.AudioPrefab = prefab;
+            });
+            Ui.Root("SceneManager", t =>
+            {
+                var scenes = t.gameObject.AddComponent<Assets.Casino.Scripts.Global.SceneManager>();
+                scenes.bgm = Ui.Clip("bgm", 60f);
+                scenes.GoldIncreaseSound = Ui.Sound("GoldIncrease", t);
+                scenes.GoldIncreaseSound.loop = true;
+                scenes.GoldIncreaseEndSound = Ui.Sound("GoldIncreaseEnd", t);
+                scenes.ClickButtonSound = Ui.Sound("ClickButton", t, 0.2f);
+            });
+            Ui.Root("MessageboxCanvas", t =>
+            {
+                var box = t.gameObject.AddComponent<MessageboxManager>();
+                GameObject mask = Ui.Picture("Mask", t).gameObject;
+                mask.SetActive(false);
+                var error = Ui.Add<GeneralErrorManager>("GeneralError", t);
+                error.ErrorMessage = Ui.Label("ErrorMessage", error.transform);
+                error.Mask = mask;
+                error.gameObject.SetActive(false);
+                var connecting = Ui.Add<ConnectToServerManager>("ConnectToServer", t);
+                connecting.ErrorMessage = Ui.Label("ErrorMessage", connecting.transform);
+                connecting.Loading = Ui.Picture("Loading", connecting.transform);
+                connecting.Mask = mask;
+                connecting.gameObject.SetActive(false);
+                box.generalErrorManager = error;
+                box.connectToServerManager = connecting;
+            });
+            Ui.Root("PopupCanvas", t =>
+            {
+                var popup = t.gameObject.AddComponent<PopupUIManager>();
+                popup.MessageBoxObj = Ui.Node("MessageBox", t, false);
+                popup.MessageBoxText = Ui.Label("MessageBoxText", popup.MessageBoxObj.transform);
+            });
+            foreach (Action<Transform> extra in InitExtras) extra(null);
+        }
+
+        /// <summary>Further persistent objects of the first level (the player bar, ads), added by the parts that own them.</summary>
+        public static readonly List<Action<Transform>> InitExtras = new List<Action<Transform>>();
+
+        private static void BuildLogin()
+        {
+            Ui.Root("Canvas", t =>
+            {
+                Ui.Label("Title", t, "Login");
+                Ui.Press("GuestLoginButton", t, Login);
+            });
+        }
+
+        private static void BuildLoading()
+        {
+            Ui.Root("Canvas", t => Ui.Label("Title", t, "Loading"));
+        }
+
+        private static void BuildLobby()
+        {
+            Ui.Root("Canvas", t =>
+            {
+                Ui.Label("Title", t, "Lobby");
+                foreach (string machine in Machines.Keys)
+                {
+                    string name = machine;
+                    Ui.Press(name + "Button", t, () => Assets.Casino.Scripts.Global.SceneManager.Instance.EnterSceneAsync(name));
+                }
+                foreach (Action<Transform> extra in LobbyExtras) extra(t);
+            });
+        }
+
+        /// <summary>Further objects of the lobby (the purchase bonus wheel), added by the parts that own them.</summary>
+        public static readonly List<Action<Transform>> LobbyExtras = new List<Action<Transform>>();
+
+        /// <summary>The Login level's guest button: no Facebook id, the device id.</summary>
+        public static void Login()
+        {
+            PomeloConnector.Instance.Login(string.Empty, UserController.Instance.DeviceId, string.Empty);
+        }
+
+        /// <summary>
+        /// Runs the frame loop for the given virtual seconds. Each frame also gives the server's
+        /// replies a moment of real time to arrive, as they would between the frames of a device.
+        /// </summary>
+        public static void Wait(float seconds)
+        {
+            int frames = Math.Max(1, (int)Math.Round(seconds / Engine.FrameLength));
+            for (int i = 0; i < frames && !Application.QuitRequested; i++)
+            {
+                Engine.Step(Engine.FrameLength);
+                System.Threading.Thread.Sleep(1);
+            }
+        }
+
+        /// <summary>Waits until the condition holds, at most the given virtual seconds; returns the condition.</summary>
+        public static bool WaitFor(Func<bool> condition, float maxSeconds)
+        {
+            for (float waited = 0; !condition(); waited += Engine.FrameLength)
+            {
+                if (waited >= maxSeconds) return false;
+                Wait(Engine.FrameLength);
+            }
+            return true;
+        }
+
+        /// <summary>The texts of the active Text components, top to bottom: the screen.</summary>
+        public static IEnumerable<string> Screen()
+        {
+            return UnityEngine.Object.FindObjectsOfType<Text>()
+                .Where(text => !string.IsNullOrEmpty(text.text))
+                .Select(text => text.name + ": " + text.text);
+        }
+    }
+}

@@ -1,0 +1,40 @@
+// The example host: starts the game and reads the player's actions from standard input, one a line, stepping virtual time between them.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using Assets.Casino.Scripts.Global;
+using UnityEngine;
+
+namespace Host
+{
+    public static class Program
+    {
+        /// <summary>What each action line does: the handler the scene would wire to the matching control.</summary>
+        public static readonly Dictionary<string, Action<string[]>> Actions = new Dictionary<string, Action<string[]>>
+        {
+            { "login", args => Game.Login() },
+            { "wait", args => Game.Wait(float.Parse(args[1], CultureInfo.InvariantCulture)) },
+            { "show", args => { foreach (string line in Game.Screen()) Console.WriteLine("| " + line); } },
+            { "enter", args => Assets.Casino.Scripts.Global.SceneManager.Instance.EnterSceneAsync(args[1]) },
+            { "escape", args => Input.Press(KeyCode.Escape) },
+        };
+
+        public static int Main(string[] args)
+        {
+            Game.Boot();
+            Game.Wait(0.5f);
+            string line;
+            while (!Application.QuitRequested && (line = Console.ReadLine()) != null)
+            {
+                string[] words = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                if (words.Length == 0 || words[0].StartsWith("#")) continue;
+                if (words[0] == "quit") break;
+                Console.WriteLine("> " + line.Trim());
+                if (Actions.TryGetValue(words[0], out Action<string[]> action)) action(words);
+                else Console.WriteLine("unknown action: " + words[0] + " (actions: quit, " + string.Join(", ", Actions.Keys) + ")");
+                Game.Wait(Engine.FrameLength);
+            }
+            return 0;
+        }
+    }
+}

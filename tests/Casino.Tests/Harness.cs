@@ -1,0 +1,84 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using Xunit;
+
+// The tests share the engine's static state, so they run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Casino.Tests
+{
+    /// <summary>The server stand-in in its own process, on free loopback ports.</summary>
+    public sealed class Server : IDisposable
+    {
+        private Process process;
+        public int HttpPort { get; private set; }
+        public int ConnectorPort { get; private set; }
+        public string Gateway { get { return "http://127.0.0.1:" + HttpPort + "/gateway"; } }
+
+        public Server(int seed = 7, string tournamentSeconds = null)
+        {
+            HttpPort = FreePort();
+            ConnectorPort = FreePort();
+            Start(seed, tournamentSeconds);
+        }
+
+        private void Start(int seed, string tournamentSeconds)
+        {
+            var info = new ProcessStartInfo("dotnet", "GameServer.dll " + HttpPort + " " + ConnectorPort + " " + seed)
+            {
+                WorkingDirectory = AppContext.BaseDirectory,
+                RedirectStandardOutput = true,
+                UseShellExecute = false,
+            };
+            if (tournamentSeconds != null) info.Environment["GAMESERVER_TOURNAMENT_SECONDS"] = tournamentSeconds;
+            process = Process.Start(info);
+            string line;
+            while ((line = process.StandardOutput.ReadLine()) != null && !line.StartsWith("GameServer listening")) { }
+            Assert.NotNull(line);
+            process.OutputDataReceived += (s, e) => { };
+            process.BeginOutputReadLine();
+        }
+
+        /// <summary>Stops the server, as when it goes down: users and tokens are gone.</summary>
+        public void Stop()
+        {
+            if (process != null && !process.HasExited) { process.Kill(); process.WaitForExit(); }
+        }
+
+        /// <summary>Starts it again on the same ports, with nothing remembered.</summary>
+        public void Restart(int seed = 7)
+        {
+            Stop();
+            Start(seed, null);
+        }
+
+        public void Dispose() { Stop(); }
+
+        public static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+    }
+
+    /// <summary>A new device: its own saved data folder and device id, so each test is a new player.</summary>
+    public static class Device
+    {
+        public static string New()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "casino-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", folder);
+            Environment.SetEnvironmentVariable("UNITY_DEVICE_ID", "device-" + Guid.NewGuid().ToString("N"));
+            UnityEngine.Debug.Quiet = true;
+            return folder;
+        }
+    }
+}
