@@ -19,6 +19,7 @@ namespace Host
         /// </summary>
         public static void Boot(string gateway = null)
         {
+            PomeloClient.Instance.disconnect();
             Engine.Reset();
             PlayerPrefs.Reload();
             AppClient.HttpGatewayEndpoint = gateway ?? Environment.GetEnvironmentVariable("GAME_GATEWAY") ?? "http://127.0.0.1:5001/gateway";

@@ -9,7 +9,6 @@ using Assets.Casino.Scripts.Common;
 using Assets.Casino.Scripts.Controller;
 using Assets.Casino.Scripts.Model;
 using Assets.Casino.Scripts.PomeloClient;
-using Assets.Casino.Scripts.PomeloClient.Protocol;
 using Assets.Casino.Scripts.Global;
 using SimpleJson;
 
@@ -152,10 +151,10 @@ public class DoubleDiamond : SlotMachine
 
         // The tournament and jackpot are set up with the starting bet per line after the arena
         // exists.
-        tournamentManager.InitTournament(SlotID, BetPerLines);
-        tournamentManager.UpdateBet(BetPerLines);
+        tournamentManager.InitTournament(SlotID, mTotalBetAmount);
+        tournamentManager.UpdateBet(mTotalBetAmount);
 
-        InitJackpotManager(BetPerLines);
+        InitJackpotManager(mTotalBetAmount);
     }
 
     private void InitSlotType()
@@ -181,7 +180,7 @@ public class DoubleDiamond : SlotMachine
     private void SetWin(long val, float time = 2.0f)
     {
         Debug.Log("Set Win");
-        NumberCounter.Instance.SetTextCountTo(this.TotalWin, val, time, "#,##0", null);
+        NumberCounter.Instance.SetTextCountTo(this.winLabel, val, time, "#,##0", null);
     }
 
     enum SpinStateType
@@ -225,8 +224,8 @@ public class DoubleDiamond : SlotMachine
 
         // Cell width divides the play area's width, less the gaps between reels, evenly across the
         // reels. Cell height divides the height by the number of visible cells per reel.
-        cellSize.x = (this.BottomRightPos.position.x - this.LeftTopPos.position.x - this.LineSepratorSpace * (GameDefines.MaxLineNum - 1)) / (float)GameDefines.MaxLineNum;
-        cellSize.y = (this.LeftTopPos.position.y - this.BottomRightPos.position.y) / (float)GameDefines.MaxShowCellsPerLine;
+        cellSize.x = (this.BottomRightLocPos.position.x - this.LeftTopLocPos.position.x - this.LineSepratorSpace * (GameDefines.MaxLineNum - 1)) / (float)GameDefines.MaxLineNum;
+        cellSize.y = (this.LeftTopLocPos.position.y - this.BottomRightLocPos.position.y) / (float)GameDefines.MaxShowCellsPerLine;
         Debug.Log("cellSize:" + cellSize);
 
         float spriteWidth = this.cellItemPrefab.GetComponent<SlotTile>().sprites[0].rect.width;
@@ -248,8 +247,8 @@ public class DoubleDiamond : SlotMachine
         float fCellHalfWidth = cellSize.x / 2;
         Debug.Log("haflCellSizeY:" + fCellHalfHeight);
         Debug.Log("LineSpace:" + LineSepratorSpace);
-        Debug.Log("LeftTopLocPos:" + LeftTopPos.localPosition);
-        Debug.Log("BottomRightLocPos:" + BottomRightPos.localPosition);
+        Debug.Log("LeftTopLocPos:" + LeftTopLocPos.localPosition);
+        Debug.Log("BottomRightLocPos:" + BottomRightLocPos.localPosition);
         
         for (int i = 0; i < this.totalLine; i++)
         {
@@ -271,7 +270,7 @@ public class DoubleDiamond : SlotMachine
 
             // The reels are laid out by the sprite's pixel width, not by cellSize. The gap is
             // added between neighbouring reels, and the position is centred on the sprite.
-            float x = LeftTopPos.localPosition.x + i * (spriteWidth  + LineSepratorSpace) + spriteWidth / 2;
+            float x = LeftTopLocPos.localPosition.x + i * (spriteWidth  + LineSepratorSpace) + spriteWidth / 2;
             float y = fSpriteHalfHeight;
             line.localPosition = new Vector3(x, y, 0);
             line.localScale = Vector3.one;
@@ -313,7 +312,7 @@ public class DoubleDiamond : SlotMachine
 
                 float cx = 0;
                 x = cx;
-                float cyy = LeftTopPos.localPosition.y + j * cellSize.y + fCellHalfHeight;
+                float cyy = LeftTopLocPos.localPosition.y + j * cellSize.y + fCellHalfHeight;
                 y = cyy;
                 
                 cell.localScale = Vector3.one;
@@ -757,7 +756,7 @@ public class DoubleDiamond : SlotMachine
                         var lineScript = line.GetComponent<SlotWheel>();
                         if (bHighlight)
                         {
-                            lineScript.ShowChoice(GameDefines.WheelMiddleLineIndex + win.line[j], 1f);
+                            lineScript.ShowChoice(GameDefines.WheelMiddleLineIndex + win.line[j], 1f, 0);
                         }
                         else
                         {
@@ -945,8 +944,8 @@ public class DoubleDiamond : SlotMachine
     
     void StopTextEffect()
     {
-        NumberCounter.Instance.Stop(TotalWin);
-        NumberCounter.Instance.Stop(Credits);
+        NumberCounter.Instance.Stop(winLabel);
+        NumberCounter.Instance.Stop(betLabel);
         NumberCounter.Instance.Stop(winPopupLabel);
         winPopupbox.SetActive(false);
     }
@@ -964,13 +963,13 @@ public class DoubleDiamond : SlotMachine
             bGetResult = false;
             // The bet is checked against chips before sending. The displayed chips drop by the bet
             // at once, ahead of the server's own number.
-            if (BetPerLines  <= UserController.Instance.User.player.chips)
+            if (mTotalBetAmount  <= UserController.Instance.User.player.chips)
             {
-                this.TotalWin.text = string.Empty + 0;
+                this.winLabel.text = string.Empty + 0;
                 winPopupLabel.text = string.Empty + 0;
                 // The request is sent before StartRoll. StartRoll then sets the state to ROLLING,
                 // so a second press during the same frame goes to the stop branch.
-                PlayerDataManager.Instance.UpdatePlayerChipsText(UserController.Instance.User.player.chips - BetPerLines, false, 2, false);
+                PlayerDataManager.Instance.UpdatePlayerChipsText(UserController.Instance.User.player.chips - mTotalBetAmount, false, 2, false);
                 DoRemoteSpin();
                 StartRoll();
             }
@@ -1075,9 +1074,9 @@ public class DoubleDiamond : SlotMachine
     {
         JsonObject argument = new JsonObject();
         argument["slotId"] = SlotID;
-        argument["betPerLine"] = BetPerLines;
+        argument["betPerLine"] = mTotalBetAmount;
         argument["betLines"] = 1;
-        AnalyticsManager.LogSlotSpin(SlotID, BetPerLines);
+        AnalyticsManager.LogSlotSpin(SlotID, mTotalBetAmount);
 
         string[,] resultMatrix = new string[GameDefines.MaxLineNum, GameDefines.ResultCellNumPerLine];
         // The blank flags are cleared before every request. RollWheel copies them into each wheel

@@ -185,7 +185,7 @@ public class ExpectWinStrategyFactory
                 {
                     theStrategy = new ExpectWinStrategy_DoubleDiamond(slotMachine);
                 }break;
-            case GameType.GT_DOUBLEGOLD:
+            case GameType.GT_DOUBLEGOD:
                 {
                     theStrategy = new ExpectWinStrategy_DoubleGold(slotMachine);
                 }break;

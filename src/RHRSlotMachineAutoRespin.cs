@@ -58,6 +58,7 @@ public class RHRSlotMachineAutoRespin : SlotMachineStateBase<RedHotRespin>
         {
             if (bStopAutoSpin)
             {
+                bStopAutoSpin = false;
                 CurSlotMachine.GoToState("Idle");
             }
             else
@@ -70,7 +71,7 @@ public class RHRSlotMachineAutoRespin : SlotMachineStateBase<RedHotRespin>
     }
 
     /// <summary>
-    /// Static, so a stop request is shared by every instance and is never cleared in this class.
+    /// Static, so a stop request is shared by every instance; it is used up on the return to Idle.
     /// </summary>
     public static bool bStopAutoSpin =false;
 }

@@ -55,7 +55,7 @@ public class RHRSlotMachineAutoSpin : SlotMachineStateBase<RedHotRespin>
         // resumes.
         if (CurSlotMachine.bNeedRespin)
         {
-            CurSlotMachine.GoToState("AutoRespin");
+            CurSlotMachine.GoToState(bStopAutoSpin ? "Respin" : "AutoRespin");
         }
         else
         {

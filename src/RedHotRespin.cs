@@ -7,6 +7,7 @@ using Assets.Casino.Scripts.Model;
 using Assets.Casino.Scripts.PomeloClient;
 using UnityEngine;
 using UnityEngine.UI;
+using SimpleJson;
 using DG.Tweening;
 
 public class RedHotRespin : SlotMachine
@@ -203,8 +204,8 @@ public class RedHotRespin : SlotMachine
 
 		ResultHaveBlank = new bool[GameDefines.MaxLineNum];
 
-		payTablePanel.gameObject.SetActive(false);
-		payTable = payTablePanel.GetComponentInChildren<PayTable>();
+		PayTableRoot.gameObject.SetActive(false);
+		payTable = PayTableRoot.GetComponentInChildren<PayTable>();
 		ClosePayTable();
 		InitLabels();
 		InitArena();
@@ -218,8 +219,8 @@ public class RedHotRespin : SlotMachine
 		WinSoundPlayTime[5] = 15.0f;
 		WinSoundPlayTime[6] = 18.0f;
 
-		tournamentManager.InitTournament(this.SlotID, this.curBet);
-		tournamentManager.UpdateBet(curBet);
+		tournamentManager.InitTournament(this.SlotID, this.mTotalBetAmount);
+		tournamentManager.UpdateBet(mTotalBetAmount);
 	}
 
 	private void InitSlotType()
@@ -282,8 +283,8 @@ public class RedHotRespin : SlotMachine
 
         // Splits the area between the anchors into equal columns after subtracting the gaps, e.g.
         // width 10 with 3 columns and a 0.2 gap gives (10 - 0.4) / 3 = 3.2 per column.
-        cellSize.x = (bottomRightAnchor.position.x - leftTopAnchor.position.x - LineSepratorSpace * (GameDefines.MaxLineNum - 1)) / GameDefines.MaxLineNum;
-        cellSize.y = (leftTopAnchor.position.y - bottomRightAnchor.position.y) / GameDefines.MaxShowCellsPerLine;
+        cellSize.x = (BottomRightLocPos.position.x - LeftTopLocPos.position.x - LineSepratorSpace * (GameDefines.MaxLineNum - 1)) / GameDefines.MaxLineNum;
+        cellSize.y = (LeftTopLocPos.position.y - BottomRightLocPos.position.y) / GameDefines.MaxShowCellsPerLine;
 
 		Debug.Log("cellSize:" + cellSize);
 
@@ -316,8 +317,8 @@ public class RedHotRespin : SlotMachine
 		Debug.Log("haflCellSizeY:" + haflCellSizeY);
 		Debug.Log("LineSpace:" + LineSepratorSpace);
 
-		Debug.Log("LeftTopLocPos:" + leftTopAnchor.localPosition);
-		Debug.Log("BottomRightLocPos:" + bottomRightAnchor.localPosition);
+		Debug.Log("LeftTopLocPos:" + LeftTopLocPos.localPosition);
+		Debug.Log("BottomRightLocPos:" + BottomRightLocPos.localPosition);
 
 		for (int i = 0; i < totalLine; i++)
 		{
@@ -339,7 +340,7 @@ public class RedHotRespin : SlotMachine
 
 			baseGameObjectTransform.localPosition = new Vector3(0, 0, 0);
 			// Columns are placed by the sprite's pixel width, not by the cellSize computed above.
-			float positionX = leftTopAnchor.localPosition.x + i * (spriteWidth + LineSepratorSpace) + spriteWidth / 2;
+			float positionX = LeftTopLocPos.localPosition.x + i * (spriteWidth + LineSepratorSpace) + spriteWidth / 2;
 			float positionY = wheelCenterOffsetY;
 			lineTransform.localPosition = new Vector3(positionX, positionY, 0);
 
@@ -379,7 +380,7 @@ public class RedHotRespin : SlotMachine
 				// above the column's origin.
 				cellTransform.localPosition = Vector3.down * (j * wheelCenterOffsetY - wheelCenterOffsetY);
 				float localPositionX = 0;
-				float localPositionY = leftTopAnchor.localPosition.y + j * cellSize.y + haflCellSizeY;
+				float localPositionY = LeftTopLocPos.localPosition.y + j * cellSize.y + haflCellSizeY;
 				cellTransform.localScale = Vector3.one;
 				cellTransform.localRotation = Quaternion.identity;
 			}
@@ -1029,13 +1030,13 @@ public class RedHotRespin : SlotMachine
         {
 			bGetResult = false;
 
-			if (curBet <= UserController.Instance.User.player.chips)
+			if (mTotalBetAmount <= UserController.Instance.User.player.chips)
 			{
 				winLabel.text = string.Empty + 0;
 				winPopupLabel.text = string.Empty + 0;
 				// Shows the bet as already taken before the server answers; the real balance is
 				// applied later from the server's user data.
-				PlayerDataManager.Instance.UpdatePlayerChipsText(Assets.Casino.Scripts.Controller.UserController.Instance.User.player.chips - curBet, false, 2f, false);
+				PlayerDataManager.Instance.UpdatePlayerChipsText(Assets.Casino.Scripts.Controller.UserController.Instance.User.player.chips - mTotalBetAmount, false, 2f, false);
 
 				// The request is sent before StartRoll resets the flags, so the reply callback may
 				// set bGetResult and expect-win flags at any later frame.
@@ -1086,10 +1087,10 @@ public class RedHotRespin : SlotMachine
 	{
 		JsonObject request = new JsonObject();
 		request["slotId"] = this.SlotID;
-		request["betPerLine"] = curBet;
+		request["betPerLine"] = mTotalBetAmount;
 		request["betLines"] = 1;
 
-		Assets.Casino.Scripts.Global.AnalyticsManager.LogSlotSpin(SlotID, curBet);
+		Assets.Casino.Scripts.Global.AnalyticsManager.LogSlotSpin(SlotID, mTotalBetAmount);
 
 		PomeloConnector.Instance.Execute(AppClient.SlotSpinRoute, request, delegate (JsonObject data)
 		{
@@ -1153,7 +1154,7 @@ public class RedHotRespin : SlotMachine
 		Spin();
 	}
 
-	public void DoRespinRoll()
+	public override void DoRespinRoll()
 	{
 		// With no respin pending, the spin ends normally through the current state.
 		if (bNeedRespin)

@@ -1,6 +1,5 @@
 using SimpleJson;
 using UnityEngine;
-using GameEnums;
 
 public class RespinExpectWinStrategy {
     protected RedHotRespin gameSlot;

@@ -41,4 +41,12 @@ public class SlotMachineState
     {
     }
 
+    public virtual void OnSpinButtonPressed()
+    {
+    }
+
+    public virtual void OnSpinButtonReleased()
+    {
+    }
+
 }

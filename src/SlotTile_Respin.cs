@@ -4,7 +4,6 @@ using System.Collections;
 using DG.Tweening;
 using TMPro;
 using SimpleJson;
-using Unity.Linq;
 
 /// <summary>
 /// One symbol cell on a respin reel; it owns its flash coroutines and positions itself in

@@ -122,6 +122,18 @@ namespace UnityEngine
         public bool flipX, flipY;
     }
 
+    /// <summary>Keeps its points and widths; nothing is drawn.</summary>
+    public class LineRenderer : Renderer
+    {
+        private Vector3[] positions = new Vector3[2];
+        public float startWidth = 1f, endWidth = 1f;
+        public int positionCount { get { return positions.Length; } set { Array.Resize(ref positions, value); } }
+        public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
+        public void SetVertexCount(int count) { positionCount = count; }
+        public void SetPosition(int index, Vector3 position) { positions[index] = position; }
+        public Vector3 GetPosition(int index) { return positions[index]; }
+    }
+
     public class Camera : Behaviour
     {
         public static Camera main { get { return Object.FindObjectOfType<Camera>(); } }

@@ -35,12 +35,12 @@ namespace Casino.Tests
                 UseShellExecute = false,
             };
             if (tournamentSeconds != null) info.Environment["GAMESERVER_TOURNAMENT_SECONDS"] = tournamentSeconds;
-            process = Process.Start(info);
-            string line;
-            while ((line = process.StandardOutput.ReadLine()) != null && !line.StartsWith("GameServer listening")) { }
-            Assert.NotNull(line);
-            process.OutputDataReceived += (s, e) => { };
+            var listening = new ManualResetEventSlim();
+            process = new Process { StartInfo = info };
+            process.OutputDataReceived += (s, e) => { if (e.Data != null && e.Data.StartsWith("GameServer listening")) listening.Set(); };
+            process.Start();
             process.BeginOutputReadLine();
+            Assert.True(listening.Wait(TimeSpan.FromSeconds(30)), "the server stand-in did not start");
         }
 
         /// <summary>Stops the server, as when it goes down: users and tokens are gone.</summary>

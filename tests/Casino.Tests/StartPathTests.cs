@@ -157,7 +157,6 @@ namespace Casino.Tests
                     Array.Copy(body, 0, frame, 4, 4);
                     Array.Copy(reply, 0, frame, 8, reply.Length);
                     s.Write(frame, 0, frame.Length);
-                    Thread.Sleep(200);
                 }
             });
             server.Start();
@@ -175,7 +174,7 @@ namespace Casino.Tests
             Assert.True(Host.Game.WaitFor(() => answer != null, 5f));
             Assert.Equal("ok", answer["echo"]);
             Assert.EndsWith("connector.entryHandler.tokenLogin{\"token\":\"t\"}", received);
-            Assert.Equal(34, received[4]);
+            Assert.Equal(33, received[4]);
 
             // The server going away without the client asking is an error.
             Assert.True(Host.Game.WaitFor(() => events.Contains("error"), 5f));

@@ -46,23 +46,23 @@ namespace Assets.Casino.Scripts.Global
 
         public void InvokePending()
         {
+            List<Action> actions;
             lock (_lock)
             {
                 if (pending.Count == 0)
                 {
                     return;
                 }
-                Debug.Log("Invoke Pending");
-                // Actions run while the lock is held, so one that calls Invoke on this same thread
-                // adds to the list mid-loop, which throws.
-                foreach (Action a in pending)
-                {
-                    Debug.Log("Invoke Pending:" + a);
-                    a.Invoke();
-                }
-                // Cleared only after every action ran; if one throws, all are kept and run again
-                // next frame.
+                // Taken off the list before they run, so an action may queue another one (it runs
+                // next frame).
+                actions = new List<Action>(pending);
                 pending.Clear();
+            }
+            Debug.Log("Invoke Pending");
+            foreach (Action a in actions)
+            {
+                Debug.Log("Invoke Pending:" + a);
+                a.Invoke();
             }
         }
     }

@@ -1,0 +1,91 @@
+using System.Collections;
+using UnityEngine;
+using UnityEngine.UI;
+using Assets.Casino.Scripts.Model;
+
+/// <summary>
+/// A machine's progressive jackpot: the pool grows from the slot's default bonus at its rate per
+/// second, shows grey while the bet is below the qualifying bet, and a jackpot win is counted up
+/// in its own panel.
+/// </summary>
+public class JackpotManager : MonoBehaviour
+{
+    public Text jackpotText;
+    public GameObject winPanel;
+    public Text winText;
+
+    /// <summary>
+    /// How long the win panel stays after its count ends.
+    /// </summary>
+    public float WinStayTime = 1f;
+
+    private JackPot jackpot;
+    private double pool;
+    private Coroutine winCoroutine;
+
+    /// <summary>
+    /// A slot without an enabled jackpot hides it.
+    /// </summary>
+    public void SetEconomy(SlotEconomy slotEconomy)
+    {
+        bool enabled = slotEconomy != null && slotEconomy.EnableJackpot();
+        jackpot = enabled ? slotEconomy.jackpot : null;
+        gameObject.SetActive(enabled);
+        if (enabled)
+        {
+            pool = jackpot.defaultBonus;
+            jackpotText.text = ((long)pool).ToString("#,##0");
+        }
+    }
+
+    void Update()
+    {
+        if (jackpot != null)
+        {
+            pool += jackpot.progressiveRatePerSecond * Time.deltaTime;
+            jackpotText.text = ((long)pool).ToString("#,##0");
+        }
+    }
+
+    public void UpdateBet(long bet)
+    {
+        if (jackpot != null)
+        {
+            jackpotText.color = bet >= jackpot.qualifyBet ? Color.white : Color.grey;
+        }
+    }
+
+    /// <summary>
+    /// Counts win up over time; the pool starts again from the default bonus.
+    /// </summary>
+    public void ShowJackPotWin(long win, float time)
+    {
+        CancelJackPotWinEffect();
+        if (jackpot != null)
+        {
+            pool = jackpot.defaultBonus;
+        }
+        winText.text = "0";
+        winPanel.SetActive(true);
+        NumberCounter.Instance.SetTextCountTo(winText, win, time, "#,##0");
+        winCoroutine = StartCoroutine(HideWinPanel(time + WinStayTime));
+    }
+
+    public void CancelJackPotWinEffect()
+    {
+        if (winCoroutine != null)
+        {
+            StopCoroutine(winCoroutine);
+            winCoroutine = null;
+        }
+        NumberCounter.Instance.Stop(winText);
+        winPanel.SetActive(false);
+    }
+
+    private IEnumerator HideWinPanel(float delayTime)
+    {
+        yield return new WaitForSeconds(delayTime);
+        winCoroutine = null;
+        winPanel.SetActive(false);
+    }
+}
