@@ -89,7 +89,7 @@ namespace Host
         }
 
         /// <summary>Further persistent objects of the first level (the player bar, ads), added by the parts that own them.</summary>
-        public static readonly List<Action<Transform>> InitExtras = new List<Action<Transform>>();
+        public static readonly List<Action<Transform>> InitExtras = new List<Action<Transform>> { BuildPlayerBar };
 
         private static void BuildLogin()
         {

@@ -17,7 +17,25 @@ namespace Host
             { "show", args => { foreach (string line in Game.Screen()) Console.WriteLine("| " + line); } },
             { "enter", args => Assets.Casino.Scripts.Global.SceneManager.Instance.EnterSceneAsync(args[1]) },
             { "escape", args => Input.Press(KeyCode.Escape) },
+            { "spin", args => Hold(Engine.FrameLength) },
+            { "hold", args => Hold(float.Parse(args[1], CultureInfo.InvariantCulture)) },
+            { "betup", args => Machine().BetUpButton.Press() },
+            { "betdown", args => Machine().BetDownButton.Press() },
         };
+
+        /// <summary>The slot machine of the current level.</summary>
+        public static SlotMachine Machine()
+        {
+            return UnityEngine.Object.FindObjectOfType<SlotMachine>();
+        }
+
+        /// <summary>The spin button: pressed, held for the given seconds, released.</summary>
+        public static void Hold(float seconds)
+        {
+            Machine().OnSpinButtonPressed();
+            Game.Wait(seconds);
+            Machine().OnSpinButtonReleased();
+        }
 
         public static int Main(string[] args)
         {
