@@ -143,8 +143,8 @@ public class FiveXSliding : SlotMachine
         InitSlotType();
         // The blank flags are sized before InitArena and cleared again on each spin and respin.
         ResultHaveBlank = new bool[GameDefines.MaxLineNum];             
-        machine.gameObject.SetActive(false);
-        payTable = machine.GetComponentInChildren<PayTable>();
+        PayTableRoot.gameObject.SetActive(false);
+        payTable = PayTableRoot.GetComponentInChildren<PayTable>();
         ClosePayTable();
         InitLabels();
         
@@ -165,8 +165,8 @@ public class FiveXSliding : SlotMachine
 
 
 
-        tournamentManager.InitTournament(this.SlotID, this.mv);
-        tournamentManager.UpdateBet(mv);
+        tournamentManager.InitTournament(this.SlotID, this.mTotalBetAmount);
+        tournamentManager.UpdateBet(mTotalBetAmount);
     }
 
     private void InitSlotType()
@@ -188,7 +188,7 @@ public class FiveXSliding : SlotMachine
     private void SetWin(long val, float time = 2f)
     {
         Debug.Log("Set Win");
-        NumberCounter.Instance.SetTextCountTo(mWin, val, time); 
+        NumberCounter.Instance.SetTextCountTo(winLabel, val, time); 
     }
 
     public void SetCurSpinState(SpinStateType sst)
@@ -221,8 +221,8 @@ public class FiveXSliding : SlotMachine
         float fMarginY = tileHeight / 2.0f;
         
         
-        Debug.Log("LeftTopLocPos:" + mLeftTop.localPosition);
-        Debug.Log("BottomRightLocPos:" + mBottomRight.localPosition);
+        Debug.Log("LeftTopLocPos:" + LeftTopLocPos.localPosition);
+        Debug.Log("BottomRightLocPos:" + BottomRightLocPos.localPosition);
         List<int> diamonds = new List<int>();
         diamonds.Add(5);
 
@@ -246,9 +246,9 @@ public class FiveXSliding : SlotMachine
             transLine.SetParent(baseLine.transform);
             rectTransform.localPosition = new Vector3(0f, 0f, 0f);
 
-            // Reels are laid out left to right from mLeftTop, one tile width plus
+            // Reels are laid out left to right from LeftTopLocPos, one tile width plus
             // LineSepratorSpace apart, with each reel centred in its slot.
-            float fLocX = mLeftTop.localPosition.x + nLoop * (tileWidth + LineSepratorSpace) + tileWidth / 2.0f;
+            float fLocX = LeftTopLocPos.localPosition.x + nLoop * (tileWidth + LineSepratorSpace) + tileWidth / 2.0f;
             float fLocY = tileHeight;
 
             transLine.localPosition = new Vector3(fLocX, fLocY, 0f);
@@ -880,7 +880,7 @@ public class FiveXSliding : SlotMachine
                     {
                         Transform transform = lines[j];
                         SlotWheel_FiveXSliding wheelscript = transform.GetComponent<SlotWheel_FiveXSliding>();                        
-                        if (bHighlight) wheelscript.ShowChoice(GameDefines.WheelMiddleLineIndex + cell.line[j], 1f);
+                        if (bHighlight) wheelscript.ShowChoice(GameDefines.WheelMiddleLineIndex + cell.line[j], 1f, 0);
                         else wheelscript.StopShowChoice(GameDefines.WheelMiddleLineIndex + cell.line[j]);
                     }
                 }                                
@@ -904,7 +904,7 @@ public class FiveXSliding : SlotMachine
             // previous cycle left off. The second sweep always starts from item 0.
             for (int i = 0; i < totalLine; ++i)
             {
-                HighLightItems[nHighlightIndex].ShowHighLight();
+                HighLightItems[nHighlightIndex].ShowHighLight(true);
                 nHighlightIndex = (nHighlightIndex + 1) % totalLine;
                 yield return new WaitForSeconds(waitTime);
             }
@@ -914,7 +914,7 @@ public class FiveXSliding : SlotMachine
             
             for (int i = 0; i < totalLine; ++i)
             {
-                HighLightItems[nHighlightIndex].ShowHighLight();
+                HighLightItems[nHighlightIndex].ShowHighLight(true);
                 nHighlightIndex = (nHighlightIndex + 1) % totalLine;
                 yield return new WaitForSeconds(waitTime);
             }
@@ -1113,8 +1113,8 @@ public class FiveXSliding : SlotMachine
     void StopTextEffect()
     {
         
-        NumberCounter.Instance.Stop(mWin);
-        NumberCounter.Instance.Stop(mTotalBet);
+        NumberCounter.Instance.Stop(winLabel);
+        NumberCounter.Instance.Stop(betLabel);
         
         NumberCounter.Instance.Stop(winPopupLabel);
         winPopupbox.SetActive(false);
@@ -1133,11 +1133,11 @@ public class FiveXSliding : SlotMachine
             bGetResult = false;
             // The chip display drops by the bet right away for feedback. The real balance comes
             // later from the server user in ShowSpinResult.
-            if (mv <= UserController.Instance.User.player.chips)
+            if (mTotalBetAmount <= UserController.Instance.User.player.chips)
             {
-                mWin.text = string.Empty + 0;
+                winLabel.text = string.Empty + 0;
                 winPopupLabel.text = string.Empty + 0;
-                PlayerDataManager.Instance.UpdatePlayerChipsText(UserController.Instance.User.player.chips - mv, false, 2.0f);                
+                PlayerDataManager.Instance.UpdatePlayerChipsText(UserController.Instance.User.player.chips - mTotalBetAmount, false, 2.0f);                
                 // The request is sent before the reels start. Its reply sets bGetResult, which
                 // both the roll loop and the auto stop in Update wait on.
                 DoRemoteSpin();
@@ -1183,9 +1183,9 @@ public class FiveXSliding : SlotMachine
     {
         var jsnParam = new JsonObject();
         jsnParam["slotId"] = SlotID;
-        jsnParam["betPerLine"] = mv;
+        jsnParam["betPerLine"] = mTotalBetAmount;
         jsnParam["betLines"] = 1;
-        AnalyticsManager.LogSlotSpin(SlotID, mv);
+        AnalyticsManager.LogSlotSpin(SlotID, mTotalBetAmount);
 
         PomeloConnector.Instance.Execute(AppClient.SlotSpinRoute, jsnParam, data =>
         {

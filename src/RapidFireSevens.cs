@@ -5,17 +5,13 @@ using UnityEngine;
 using UnityEngine.UI;
 using SimpleJson;
 using System.IO;
-using Slot;
 using static StarUtil.Timer;
 using System.Linq;
 using Assets.Casino.Scripts.Model;
 using Assets.Casino.Scripts.Controller;
 using Assets.Casino.Scripts.Global;
 using Assets.Casino.Scripts.Common;
-using Assets.Casino.Scripts.Model.Slot;
-using Assets.Scripts.Common;
 using Assets.Casino.Scripts.PomeloClient;
-using Assets.Casino.Scripts.Services;
 using TMPro;
 using DG.Tweening;
 
@@ -131,8 +127,8 @@ public class RapidFireSevens : SlotMachine
         PlayerDataManager.Instance.InitPlayerBar();
         InitStates();
         InitSlotType();
-        payTablePanel.gameObject.SetActive(false);
-        payTable = payTablePanel.GetComponentInChildren<PayTable>();
+        PayTableRoot.gameObject.SetActive(false);
+        payTable = PayTableRoot.GetComponentInChildren<PayTable>();
         ClosePayTable();
         InitLabels();
         InitArena();        
@@ -154,8 +150,8 @@ public class RapidFireSevens : SlotMachine
                 challengeManager.gameObject.SetActive(false);
 
             tournamentManager.gameObject.SetActive(true);
-            tournamentManager.InitTournament(SlotID, totalBet);
-            tournamentManager.UpdateBet(totalBet);
+            tournamentManager.InitTournament(SlotID, mTotalBetAmount);
+            tournamentManager.UpdateBet(mTotalBetAmount);
         }
         else
         {
@@ -166,7 +162,7 @@ public class RapidFireSevens : SlotMachine
             challengeManager.gameObject.SetActive(true);
         }
 
-        InitJackpotManager(totalBet);
+        InitJackpotManager(mTotalBetAmount);
     }
 
     void InitSlotType()
@@ -220,8 +216,8 @@ public class RapidFireSevens : SlotMachine
         float cellHeight = cellItemPrefab.GetComponent<SlotTile_RapidFireSevens>().ShapeHeight;
         float cellHeightHalf = cellHeight / 2;
 
-        Debug.Log("LeftTopLocPos:" + cellContainerTrans.localPosition);
-        Debug.Log("BottomRightLocPos:" + cellContainerTrans1.localPosition);
+        Debug.Log("LeftTopLocPos:" + LeftTopLocPos.localPosition);
+        Debug.Log("BottomRightLocPos:" + BottomRightLocPos.localPosition);
 
         List<int> ignoreList = new List<int>();
         ignoreList.Add(5);
@@ -241,7 +237,7 @@ public class RapidFireSevens : SlotMachine
             pLineTransform.SetParent(pLineBase.transform);
 
             pLineRectTransform.localPosition = new Vector3(0, 0, 0);
-            float x = cellContainerTrans.localPosition.x + i * (cellWidth + LineSepratorSpace) + (cellWidth / 2);
+            float x = LeftTopLocPos.localPosition.x + i * (cellWidth + LineSepratorSpace) + (cellWidth / 2);
             float y = cellHeightHalf;
             pLineTransform.localPosition = new Vector3(x, y, 0);
             pLineTransform.localScale = Vector3.one;
@@ -1070,7 +1066,7 @@ public class RapidFireSevens : SlotMachine
     void StopTextEffect()
     {
         NumberCounter.Instance.Stop(winLabel);
-        NumberCounter.Instance.Stop(totalWinLabel);
+        NumberCounter.Instance.Stop(betLabel);
         NumberCounter.Instance.Stop(winPopupLabel);
         winPopupbox.SetActive(false);
     }
@@ -1087,13 +1083,13 @@ public class RapidFireSevens : SlotMachine
         {
             bGetResult = false;
 
-            if (totalBet <= UserController.Instance.User.player.chips)
+            if (mTotalBetAmount <= UserController.Instance.User.player.chips)
             {
                 winLabel.text = string.Empty + 0;
                 winPopupLabel.text = string.Empty + 0;
                 // The bet is only taken off the displayed chips here, ahead of the server reply.
                 // The real balance comes later from UpdateUser in ShowSpinResult.
-                PlayerDataManager.Instance.UpdatePlayerChipsText(UserController.Instance.User.player.chips - totalBet, false, 2f, false);
+                PlayerDataManager.Instance.UpdatePlayerChipsText(UserController.Instance.User.player.chips - mTotalBetAmount, false, 2f, false);
                 DoRemoteSpin();
                 StartRoll();
             }
@@ -1138,14 +1134,14 @@ public class RapidFireSevens : SlotMachine
     }
 
     /// <summary>
-    /// Each spin is sent as one line at betPerLine = totalBet. The single reply holds the first
+    /// Each spin is sent as one line at betPerLine = mTotalBetAmount. The single reply holds the first
     /// spin and any free spins, plus fchips, the total for the whole response, which sets WinChips
     /// and CurWinType.
     /// </summary>
     public void RunRapidFireSevens() {
         JsonObject reqJson = new JsonObject();
         reqJson["slotId"] = SlotID;
-        reqJson["betPerLine"] = totalBet;
+        reqJson["betPerLine"] = mTotalBetAmount;
         reqJson["betLines"] = 1;
 
         if (EconomyController.Instance.GetSlotEconomy(SlotID).enableChallenge)
@@ -1153,7 +1149,7 @@ public class RapidFireSevens : SlotMachine
             reqJson["enableChallenge"] = true;
         }
 
-        AnalyticsManager.LogSlotSpin(SlotID, totalBet);
+        AnalyticsManager.LogSlotSpin(SlotID, mTotalBetAmount);
         PomeloConnector.Instance.Execute(AppClient.SlotSpinRoute, reqJson, (JsonObject data) =>
         {
             WinChips = 0;

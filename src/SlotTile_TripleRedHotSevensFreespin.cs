@@ -4,7 +4,6 @@ using System.Collections;
 using DG.Tweening;
 using TMPro;
 using SimpleJson;
-using Unity.Linq;
 
 /// <summary>
 /// Tile 九宫格中的一个格子，控制单个图片的相关变化

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using DG.Tweening;
-using Spine.Unity;
 
 /// <summary>
 /// 跑动结果序列控制

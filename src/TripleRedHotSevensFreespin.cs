@@ -194,8 +194,8 @@ public class TripleRedHotSevensFreespin : SlotMachine
 
         ResultHaveBlank = new bool[GameDefines.MaxLineNum];
 
-        ms.gameObject.SetActive(false); // set start amount to false
-        payTable = ms.GetComponentInChildren<PayTable>();
+        PayTableRoot.gameObject.SetActive(false); // set start amount to false
+        payTable = PayTableRoot.GetComponentInChildren<PayTable>();
         ClosePayTable();
 
         InitLabels();
@@ -218,8 +218,8 @@ public class TripleRedHotSevensFreespin : SlotMachine
             if (challengeManager != null) challengeManager.gameObject.SetActive(false);
 
             tournamentManager.gameObject.SetActive(true);
-            tournamentManager.InitTournament(SlotID, mv);
-            tournamentManager.UpdateBet(mv);
+            tournamentManager.InitTournament(SlotID, mTotalBetAmount);
+            tournamentManager.UpdateBet(mTotalBetAmount);
         }
         else
         {
@@ -229,7 +229,7 @@ public class TripleRedHotSevensFreespin : SlotMachine
             challengeManager.gameObject.SetActive(true);
         }
 
-        InitJackpotManager(mv);
+        InitJackpotManager(mTotalBetAmount);
     }
 
     private void InitSlotType()
@@ -254,7 +254,7 @@ public class TripleRedHotSevensFreespin : SlotMachine
     private void SetWin(long val, float time = 2f)
     {
         Debug.Log("Set Win");
-        NumberCounter.Instance.SetTextCountTo(mr, val, time, "#,##0");
+        NumberCounter.Instance.SetTextCountTo(winLabel, val, time, "#,##0");
     }
 
     private void SetCurSpinState(SpinStateType sst)
@@ -288,8 +288,8 @@ public class TripleRedHotSevensFreespin : SlotMachine
         float h = cellItemPrefab.GetComponent<SlotTile_TripleRedHotSevensFreespin>().ShapeHeight;
         float h_2 = h / 2;
 
-        Debug.Log("LeftTopLocPos:" + mo.localPosition);
-        Debug.Log("BottomRightLocPos:" + mp.localPosition);
+        Debug.Log("LeftTopLocPos:" + LeftTopLocPos.localPosition);
+        Debug.Log("BottomRightLocPos:" + BottomRightLocPos.localPosition);
        
         for (int i = 0; i < totalLine; i++)
         {
@@ -312,9 +312,9 @@ public class TripleRedHotSevensFreespin : SlotMachine
             trans.SetParent(obj_base.transform);
             //position
             p_base.localPosition = new Vector3(0, 0, 0);
-            // Reels are laid out left to right from the mo anchor, one tile width plus
+            // Reels are laid out left to right from the LeftTopLocPos anchor, one tile width plus
             // LineSepratorSpace apart.
-            float x = mo.localPosition.x + i * (w + LineSepratorSpace) + w / 2;
+            float x = LeftTopLocPos.localPosition.x + i * (w + LineSepratorSpace) + w / 2;
             float y = h_2;
             trans.localPosition = new Vector3(x, y, 0);
             //scale
@@ -1236,8 +1236,8 @@ public class TripleRedHotSevensFreespin : SlotMachine
 
     void StopTextEffect()
     {
-        NumberCounter.Instance.Stop(mr);
-        NumberCounter.Instance.Stop(mq);
+        NumberCounter.Instance.Stop(winLabel);
+        NumberCounter.Instance.Stop(betLabel);
         NumberCounter.Instance.Stop(winPopupLabel);
         winPopupbox.SetActive(false);
     }
@@ -1278,14 +1278,14 @@ public class TripleRedHotSevensFreespin : SlotMachine
             bGetResult = false;
 
             // check if the current bet is greater than user's amount
-            if (mv <= UserController.Instance.User.player.chips)
+            if (mTotalBetAmount <= UserController.Instance.User.player.chips)
             {
-                mr.text = string.Empty + 0;
+                winLabel.text = string.Empty + 0;
 
                 winPopupLabel.text = string.Empty + 0;
 
                 // for the visual effect of dropping credits
-                PlayerDataManager.Instance.UpdatePlayerChipsText(UserController.Instance.User.player.chips - mv, false, 2f);
+                PlayerDataManager.Instance.UpdatePlayerChipsText(UserController.Instance.User.player.chips - mTotalBetAmount, false, 2f);
 
                 // The request is sent before StartRoll, which resets the free-spin state used by
                 // the response handler.
@@ -1334,7 +1334,7 @@ public class TripleRedHotSevensFreespin : SlotMachine
     {
         JsonObject sendData = new JsonObject();
         sendData["slotId"] = SlotID;
-        sendData["betPerLine"] = mv;
+        sendData["betPerLine"] = mTotalBetAmount;
         sendData["betLines"] = 1;
 
         if (EconomyController.Instance.GetSlotEconomy(SlotID).enableChallenge)
@@ -1342,7 +1342,7 @@ public class TripleRedHotSevensFreespin : SlotMachine
             sendData["enableChallenge"] = true;
         }
 
-        AnalyticsManager.LogSlotSpin(SlotID, mv);
+        AnalyticsManager.LogSlotSpin(SlotID, mTotalBetAmount);
         string[,] res = new string[GameDefines.MaxLineNum, GameDefines.ResultCellNumPerLine];
         for (int i = 0; i < GameDefines.MaxLineNum; ++i)
         {

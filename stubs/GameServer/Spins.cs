@@ -209,7 +209,7 @@ namespace GameServer
             for (int i = 0; i < count && i < 15; i++)
             {
                 var s = ClassicSpin(c, 2, 0.2, null, new[] { trigger });
-                int multiplier = triple ? Pick(new[] { 1, 2, 3 }) : 1;
+                int multiplier = triple ? Pick(new[] { 2, 3, 4, 5 }) : 1;   // the client's multiplier art starts at 2x
                 s.Chips *= multiplier; s.Odd *= multiplier;
                 var spin = ClassicResult(c, s, false);
                 if (triple)
@@ -230,7 +230,7 @@ namespace GameServer
 
         static JObject FiveXSliding(Ctx c)
         {
-            const int mid = 3;
+            const int mid = 2;   // row 2 lands on the client's middle line (tile 3: rows start at tile 1)
             var nudges = c.Syms.Where(s => s.StartsWith("nudge")).ToArray();
             var s = ClassicSpin(c, mid, 0.1);
             Grid origin = new Grid();
