@@ -15,9 +15,6 @@ namespace Assets.Casino.Scripts.Model
         public TripleRedHotSevenFsSpin firstSpin { set; get; }
         public List<TripleRedHotSevenFsSpin> freeSpins { set; get; }
         public long fchips { set; get; }
-        public int odd { set; get; }
         public long cost { set; get; }
-        public bool winProgressive { set; get; }
-        public long progressivePrize { set; get; }
     }
 }
