@@ -89,7 +89,7 @@ namespace Host
         }
 
         /// <summary>Further persistent objects of the first level (the player bar, ads), added by the parts that own them.</summary>
-        public static readonly List<Action<Transform>> InitExtras = new List<Action<Transform>> { BuildPlayerBar };
+        public static readonly List<Action<Transform>> InitExtras = new List<Action<Transform>> { BuildPlayerBar, BuildAds };
 
         private static void BuildLogin()
         {
@@ -119,8 +119,8 @@ namespace Host
             });
         }
 
-        /// <summary>Further objects of the lobby (the purchase bonus wheel), added by the parts that own them.</summary>
-        public static readonly List<Action<Transform>> LobbyExtras = new List<Action<Transform>>();
+        /// <summary>Further objects of the lobby (the purchase bonus wheel) and what it readies (ads), added by the parts that own them.</summary>
+        public static readonly List<Action<Transform>> LobbyExtras = new List<Action<Transform>> { PreloadLobbyAds };
 
         /// <summary>The Login level's guest button: no Facebook id, the device id.</summary>
         public static void Login()

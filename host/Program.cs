@@ -21,6 +21,8 @@ namespace Host
             { "hold", args => Hold(float.Parse(args[1], CultureInfo.InvariantCulture)) },
             { "betup", args => Machine().BetUpButton.Press() },
             { "betdown", args => Machine().BetDownButton.Press() },
+            { "interstitial", args => Game.ShowInterstitial(args.Length > 1 && args[1] == "first") },
+            { "rewarded", args => AdsManager.Instance.ShowRewardedVideo() },
         };
 
         /// <summary>The slot machine of the current level.</summary>

@@ -75,8 +75,8 @@ public class PlayerDataManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Only a spin that reached a new level carries a bonus; the window shows the level and counts
-    /// the bonus up.
+    /// Only a spin that reached a new level carries a bonus; the new level goes to analytics, and the
+    /// window shows it and counts the bonus up.
     /// </summary>
     public void ShowLevelUpWindow(LevelUpBonus levelUpBonus)
     {
@@ -84,6 +84,7 @@ public class PlayerDataManager : MonoBehaviour
         {
             return;
         }
+        AnalyticsManager.LogLevelUp(levelUpBonus.level);
         levelUpLevelText.text = levelUpBonus.level.ToString();
         levelUpBonusText.text = "0";
         levelUpCoroutine = ShowPopup(levelUpWindow, levelUpBonusText, levelUpBonus.bonus, 1f, levelUpCoroutine);

@@ -7,6 +7,8 @@ namespace Facebook.Unity
     public static class FB
     {
         public static bool IsInitialized { get; private set; }
+        /// <summary>A new start of the game has the SDK uninitialized until FB.Init is called again.</summary>
+        static FB() { UnityEngine.Engine.Resetting += () => IsInitialized = false; }
         /// <summary>The events logged, newest last: name and parameters.</summary>
         public static readonly List<KeyValuePair<string, Dictionary<string, object>>> LoggedEvents = new List<KeyValuePair<string, Dictionary<string, object>>>();
 

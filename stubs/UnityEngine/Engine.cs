@@ -39,7 +39,11 @@ namespace UnityEngine
             pendingLevel = null; pendingOperation = null;
             Time = 0; DeltaTime = 0; FrameCount = 0; LoadedLevel = string.Empty;
             Input.Clear();
+            Resetting?.Invoke();
         }
+
+        /// <summary>Raised by Reset: the outside SDKs' stand-ins forget their state too, as at a new start of the game.</summary>
+        internal static event Action Resetting;
 
         /// <summary>The host's part of a level: builds the level's objects when the level is loaded.</summary>
         public static void RegisterLevel(string name, Action builder) { levels[name] = builder; }

@@ -119,8 +119,8 @@ namespace Assets.Casino.Scripts.PomeloClient
                     ExecuteConnect(AppClient.ConnectorLoginRoute, msg, (data2) =>
                     {
                         UserController.Instance.RegisterUser(data2);
-                        // Passes true when the registered user has an empty FacebookId.
-                        AnalyticsManager.LogLogin(UserController.Instance.FacebookId == string.Empty);
+                        // Passes true when the registered user has a FacebookId.
+                        AnalyticsManager.LogLogin(UserController.Instance.FacebookId != string.Empty);
                         SceneManager.Instance.EnterLobbyScene();
                     });
                     // The connecting box closes as soon as the request is sent, before any reply.
@@ -176,7 +176,7 @@ namespace Assets.Casino.Scripts.PomeloClient
                                 else
                                 {
                                     UserController.Instance.RegisterUser(data);
-                                    AnalyticsManager.LogLogin(UserController.Instance.FacebookId == string.Empty);
+                                    AnalyticsManager.LogLogin(UserController.Instance.FacebookId != string.Empty);
                                     // A supplied action takes precedence. The lobby is entered
                                     // only when there is no action and the current level is
                                     // "Loading".
