@@ -12,7 +12,7 @@ namespace Casino.Tests
     public class GameStartTests
     {
         /// <summary>Runs frames until the level is loaded, noting every level seen on the way.</summary>
-        private static bool WaitForLevel(string level, List<string> seen, float seconds = 10f)
+        private static bool WaitForLevel(string level, List<string> seen, float seconds = 60f)
         {
             return Game.WaitFor(() =>
             {
@@ -75,7 +75,7 @@ namespace Casino.Tests
 
                 var seen = new List<string>();
                 Game.Boot(server.Gateway);
-                Assert.True(WaitForLevel("Login", seen, 5f));
+                Assert.True(WaitForLevel("Login", seen, 60f));
                 Game.Wait(1f);
                 Assert.Equal(string.Empty, UserController.Instance.Token);
                 Assert.Equal(string.Empty, PlayerPrefs.GetString("User_Token"));

@@ -1,0 +1,298 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Assets.Casino.Scripts.Controller;
+using Assets.Casino.Scripts.Global;
+using Host;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Casino.Tests
+{
+    /// <summary>Playing DoubleDiamond and RedHotRespin as a player does, and the rules the play rests on.</summary>
+    public class SlotMachineTests
+    {
+        /// <summary>The spin replies the game receives, as it logs them.</summary>
+        private sealed class SpinReplies : IDisposable
+        {
+            public readonly List<JObject> All = new List<JObject>();
+            private const string Prefix = "Server returned data:";
+            public SpinReplies() { Debug.Logged += Take; }
+            private void Take(string line)
+            {
+                if (line.StartsWith(Prefix) && line.Contains("\"matrix\"")) All.Add(JObject.Parse(line.Substring(Prefix.Length)));
+            }
+            public JObject Last { get { return All.LastOrDefault(); } }
+            public void Dispose() { Debug.Logged -= Take; }
+        }
+
+        /// <summary>
+        /// A new player (server stand-in, new device) logs in and enters the machine from the lobby;
+        /// play runs once the machine is idle and its tournament has started.
+        /// </summary>
+        private static void Play<T>(string level, Action<T, SpinReplies> play) where T : SlotMachine
+        {
+            Device.New();
+            using (var server = new Server())
+            using (var replies = new SpinReplies())
+            {
+                Game.Boot(server.Gateway);
+                Assert.True(Game.WaitFor(() => Application.loadedLevelName == "Login", 60f));
+                Game.Login();
+                Assert.True(Game.WaitFor(() => Application.loadedLevelName == "Lobby", 60f));
+                SceneManager.Instance.EnterSceneAsync(level);
+                Assert.True(Game.WaitFor(() => Application.loadedLevelName == level && Program.Machine() != null && Program.Machine().IsInState("Idle"), 60f));
+                Assert.True(Game.WaitFor(() => Program.Machine().tournamentManager.InProgressManager.BetRangeText.text != "", 60f));
+                play(UnityEngine.Object.FindObjectOfType<T>(), replies);
+            }
+        }
+
+        /// <summary>Taps spin and runs frames until the spin and everything it shows are over and the machine is idle again.</summary>
+        private static void SpinOnce(SlotMachine machine)
+        {
+            Program.Hold(Engine.FrameLength);
+            Game.Wait(0.5f);
+            Assert.True(Game.WaitFor(() => machine.IsInState("Idle"), 120f));
+        }
+
+        /// <summary>Every reel shows the reply's column, top to bottom, by symbol id.</summary>
+        private static void AssertReelsShow(SlotMachine machine, JToken matrix)
+        {
+            foreach (var wheel in machine.GetComponentsInChildren<SlotWheel>()) AssertColumn(matrix[wheel.idx], row => wheel.GetHitTile(row).GetTileType());
+            foreach (var wheel in machine.GetComponentsInChildren<SlotWheel_Respin>()) AssertColumn(matrix[wheel.idx], row => wheel.GetHitTile(row).GetTileType());
+        }
+
+        private static void AssertColumn(JToken column, Func<int, int> shown)
+        {
+            for (int row = 0; row < GameDefines.ResultCellNumPerLine; row++) Assert.Equal(Globals.Instance.GetItemIdByName((string)column[row]), shown(row));
+        }
+
+        /// <summary>The player bar's chips and the win label end at the reply's numbers.</summary>
+        private static void AssertCountedUpTo(SlotMachine machine, JObject reply, long win)
+        {
+            long chips = (long)reply["user"]["player"]["chips"];
+            Assert.Equal(chips, UserController.Instance.User.player.chips);
+            Assert.True(Game.WaitFor(() => PlayerDataManager.Instance.chipsText.text == chips.ToString("#,##0"), 25f));
+            Assert.Equal(win.ToString("#,##0"), machine.winLabel.text);
+        }
+
+        [Theory]
+        [InlineData("DoubleDiamond")]
+        [InlineData("RedHotRespin")]
+        public void EnteringAMachineFromTheLobbyShowsItsReelsBetAndTournament(string level)
+        {
+            Play<SlotMachine>(level, (machine, replies) =>
+            {
+                Assert.Equal(level, machine.SlotID);
+                Assert.Equal(3, machine.GetComponentsInChildren<SlotWheel>().Length + machine.GetComponentsInChildren<SlotWheel_Respin>().Length);
+                Assert.Equal("300", machine.betLabel.text);
+                Assert.Equal("100,000", PlayerDataManager.Instance.chipsText.text);
+                Assert.Equal("300 - 1,500", machine.tournamentManager.InProgressManager.BetRangeText.text);
+            });
+        }
+
+        [Fact]
+        public void ASpinStopsOnTheServersSymbolsAndCountsTheWinAndChipsUpToTheReply()
+        {
+            Play<DoubleDiamond>("DoubleDiamond", (machine, replies) =>
+            {
+                for (int i = 0; i < 40 && (replies.Last == null || (long)replies.Last["result"]["fchips"] == 0); i++)
+                {
+                    long before = UserController.Instance.User.player.chips;
+                    SpinOnce(machine);
+                    Assert.Equal(i + 1, replies.All.Count);
+                    Assert.Equal(before - 300, (long)replies.Last["user"]["player"]["chips"] - (long)replies.Last["result"]["fchips"] - (long)replies.Last["expAndLevelAndBonus"]["bonus"]);
+                    AssertReelsShow(machine, replies.Last["result"]["matrix"]);
+                }
+                long win = (long)replies.Last["result"]["fchips"];
+                Assert.True(win > 0);
+                AssertCountedUpTo(machine, replies.Last, win);
+            });
+        }
+
+        [Fact]
+        public void HoldingSpinAutoSpinsUntilSpinIsPressedAgain()
+        {
+            Play<DoubleDiamond>("DoubleDiamond", (machine, replies) =>
+            {
+                Program.Hold(machine.HoldToAutoSpinTime + 0.5f);
+                Assert.True(machine.IsInState("AutoSpin"));
+                Assert.True(Game.WaitFor(() => replies.All.Count >= 3, 120f));
+                Assert.True(machine.IsInState("AutoSpin"));
+
+                Program.Hold(Engine.FrameLength);
+                Assert.True(Game.WaitFor(() => machine.IsInState("Idle"), 120f));
+                int spins = replies.All.Count;
+                Game.Wait(10f);
+                Assert.Equal(spins, replies.All.Count);
+            });
+        }
+
+        [Fact]
+        public void BetButtonsStepThroughTheTiersAndStopAtTheEnds()
+        {
+            Play<DoubleDiamond>("DoubleDiamond", (machine, replies) =>
+            {
+                for (int i = 0; i < 12; i++) Program.Actions["betup"](new[] { "betup" });
+                Assert.Equal(9, machine.betTierIndex);
+                Assert.Equal("300,000", machine.betLabel.text);
+                Program.Actions["betdown"](new[] { "betdown" });
+                Assert.Equal("150,000", machine.betLabel.text);
+                for (int i = 0; i < 12; i++) Program.Actions["betdown"](new[] { "betdown" });
+                Assert.Equal(0, machine.betTierIndex);
+                Assert.Equal(300, machine.mTotalBetAmount);
+                Assert.Equal("300", machine.betLabel.text);
+            });
+        }
+
+        [Fact]
+        public void ARedHotRespinSpinWithARespinRollsTheOuterReelsAgainAndPaysBothParts()
+        {
+            Play<RedHotRespin>("RedHotRespin", (machine, replies) =>
+            {
+                for (int i = 0; i < 40 && (replies.Last == null || replies.Last["result"]["respin"] == null); i++) SpinOnce(machine);
+                JObject reply = replies.Last;
+                JToken respin = reply["result"]["respin"];
+                Assert.NotNull(respin);
+                Assert.Equal("respin", (string)reply["result"]["matrix"][1][2]);
+                Assert.False(machine.bNeedRespin);
+                AssertReelsShow(machine, respin["matrix"]);
+                AssertCountedUpTo(machine, reply, (long)reply["result"]["chips"] + (long)respin["chips"]);
+            });
+        }
+
+        [Fact]
+        public void SpinningWithTooFewChipsOpensTheOutOfCreditPopupAndSendsNothing()
+        {
+            Play<DoubleDiamond>("DoubleDiamond", (machine, replies) =>
+            {
+                UserController.Instance.User.player.chips = 299;
+                Program.Hold(Engine.FrameLength);
+                Game.Wait(3f);
+                Assert.True(PlayerDataManager.Instance.outOfCreditManager.gameObject.activeSelf);
+                Assert.True(machine.IsInState("Idle"));
+                Assert.Empty(replies.All);
+                Assert.Equal("100,000", PlayerDataManager.Instance.chipsText.text);
+            });
+        }
+
+        [Fact]
+        public void EscapeGoesBackToTheLobby()
+        {
+            Play<RedHotRespin>("RedHotRespin", (machine, replies) =>
+            {
+                Program.Actions["escape"](new[] { "escape" });
+                Assert.True(Game.WaitFor(() => Application.loadedLevelName == "Lobby", 60f));
+                Assert.Null(Program.Machine());
+            });
+        }
+
+        // ---- the rules the play rests on ----
+
+        /// <summary>A machine that only counts its spins, so the generic states can be driven by hand.</summary>
+        private class CountingMachine : SlotMachine
+        {
+            public int Spins;
+            public override void DoSpin() { Spins++; }
+            public override void OnSpinButtonPressed() { GetCurState().OnSpinButtonPressed(); bSpinButtonPressed = true; }
+            public override void OnSpinButtonReleased() { GetCurState().OnSpinButtonReleased(); bSpinButtonPressed = false; }
+        }
+
+        private static CountingMachine NewCountingMachine()
+        {
+            Engine.Reset();
+            var machine = new GameObject("Machine").AddComponent<CountingMachine>();
+            machine.AddState(new SlotMachineStateIdle<CountingMachine>(machine, "Idle"));
+            machine.AddState(new SlotMachineStateSpinOnce<CountingMachine>(machine, "SpinOnce"));
+            machine.AddState(new SlotMachineStateAutoSpin<CountingMachine>(machine, "AutoSpin"));
+            machine.GoToState("Idle");
+            return machine;
+        }
+
+        [Fact]
+        public void ATapSpinsOnceAndTheSpinsEndReturnsToIdle()
+        {
+            var machine = NewCountingMachine();
+            machine.OnSpinButtonPressed();
+            machine.OnSpinButtonReleased();
+            Assert.True(machine.IsInState("SpinOnce"));
+            Assert.Equal(1, machine.Spins);
+            machine.GetCurState().OnSpinEnd();
+            Assert.True(machine.IsInState("Idle"));
+            Assert.Equal(SlotMachine.SpinButtonStateType.SBST_NORMAL, machine.CurSpinButtonState);
+        }
+
+        [Fact]
+        public void HoldingPastTheHoldTimeAutoSpinsAndAStopIsTakenAtTheSpinsEnd()
+        {
+            var machine = NewCountingMachine();
+            machine.OnSpinButtonPressed();
+            machine.GetCurState().Update(machine.HoldToAutoSpinTime / 2);
+            Assert.True(machine.IsInState("Idle"));
+            machine.GetCurState().Update(machine.HoldToAutoSpinTime);
+            Assert.True(machine.IsInState("AutoSpin"));
+            machine.OnSpinButtonReleased();
+            Assert.Equal(SlotMachine.SpinButtonStateType.SBST_AUTOSPIN, machine.CurSpinButtonState);
+
+            machine.GetCurState().OnSpinEnd();
+            Assert.Equal(2, machine.Spins);
+            machine.OnSpinButtonPressed();
+            machine.OnSpinButtonReleased();
+            Assert.True(machine.IsInState("AutoSpin"));
+            machine.GetCurState().OnSpinEnd();
+            Assert.True(machine.IsInState("Idle"));
+            Assert.Equal(2, machine.Spins);
+        }
+
+        [Fact]
+        public void SymbolNamesAndIdsAgreeWithTheServersTables()
+        {
+            foreach (string slot in new[] { "DoubleDiamond", "RedHotRespin" })
+            {
+                GameDefines.CurGameType = Globals.Instance.GetGameTypeBySlotID(slot);
+                Globals.Instance.InitGlobalsByGameType(GameDefines.CurGameType);
+                string[] names = GameServer.Game.Symbols[slot];
+                for (int id = 0; id < names.Length; id++) Assert.Equal(id, Globals.Instance.GetItemIdByName(names[id].ToUpperInvariant()));
+                Assert.Equal(GameDefines.MaxCellTypeNum - 1, Globals.Instance.GetCurBlankItemId());
+                Assert.Equal(-1, Globals.Instance.GetItemIdByName("nosuchsymbol"));
+            }
+            Assert.Equal(0, Globals.Instance.GetItemIdByEnumType(DoubleDiamondItemType.DDIT_DOUBLEDIAMOND));
+            Assert.True(Globals.Instance.IsRespinItem(Globals.Instance.GetItemIdByName("respin")));
+            Assert.False(Globals.Instance.IsRespinItem(Globals.Instance.GetItemIdByName("r7")));
+        }
+
+        [Fact]
+        public void InitBetPicksTheHighestTierAFiftiethOfTheChipsAffordsExceptOnTheFirstVisits()
+        {
+            Play<DoubleDiamond>("DoubleDiamond", (machine, replies) =>
+            {
+                var chipsToBet = new Dictionary<long, long> { { 1000, 300 }, { 100000, 1500 }, { 1000000, 15000 }, { 100000000, 300000 } };
+                UserController.Instance.EnterSlotCount = 0;
+                foreach (var pair in chipsToBet)
+                {
+                    UserController.Instance.User.player.chips = pair.Key;
+                    machine.InitBet();
+                    Assert.Equal(pair.Value, machine.mTotalBetAmount);
+                    Assert.Equal(pair.Value, EconomyController.Instance.GetSlotEconomy("DoubleDiamond").GetBet(machine.betTierIndex + 1));
+                }
+                UserController.Instance.EnterSlotCount = 1;
+                machine.InitBet();
+                Assert.Equal(0, machine.betTierIndex);
+            });
+        }
+
+        [Fact]
+        public void RepeatActionCountsDownWithStepsApartAndEndsWithLastBeginThenLast()
+        {
+            Engine.Reset();
+            var machine = new GameObject("Machine").AddComponent<SlotMachine>();
+            var calls = new List<string>();
+            Action<string> note = name => calls.Add(name + "@" + Math.Round(UnityEngine.Time.time, 1));
+            machine.StartCoroutine(machine.RepeatAction(0.5f, 3, n => note("step" + n), n => note("lastBegin" + n), n => note("last" + n)));
+            machine.StartCoroutine(machine.RepeatAction(0.5f, 0, n => note("never"), n => note("never"), n => note("never")));
+            Engine.Run(2f);
+            Assert.Equal(new[] { "step3@0", "step2@0.5", "lastBegin1@1", "last1@1" }, calls);
+        }
+    }
+}
