@@ -20,10 +20,19 @@ namespace Host
                 bar.purchasePopup = Ui.Node("PurchasePopup", t, false);
                 bar.purchasePopupText = Ui.Label("PurchaseChips", bar.purchasePopup.transform);
                 bar.ratingManager = Ui.Add<RatingManager>("RatingPopup", t);
+                Ui.Label("RatingMessage", bar.ratingManager.transform, "Enjoying the game? Please rate us!");
+                Ui.Press("RateButton", bar.ratingManager.transform, bar.ratingManager.Rate);
+                Ui.Press("CancelRateButton", bar.ratingManager.transform, bar.ratingManager.Cancel);
                 bar.ratingManager.gameObject.SetActive(false);
                 bar.bigWinWheelManager = Ui.Add<BigWinWheelManager>("BigWinWheelPopup", t);
+                bar.bigWinWheelManager.LuckyWheelRoll = WheelSlices(bar.bigWinWheelManager.transform);
+                bar.bigWinWheelManager.WinChipText = Ui.Label("BigWinWheelChips", bar.bigWinWheelManager.transform);
+                bar.bigWinWheelManager.PriceText = Ui.Label("BigWinWheelPrice", bar.bigWinWheelManager.transform);
+                Ui.Press("BigWinWheelCloseButton", bar.bigWinWheelManager.transform, bar.bigWinWheelManager.Close);
                 bar.bigWinWheelManager.gameObject.SetActive(false);
                 bar.outOfCreditManager = Ui.Add<OutOfCreditManager>("OutOfCreditPopup", t);
+                Ui.Label("OutOfCreditMessage", bar.outOfCreditManager.transform, "Not enough chips for this bet");
+                Ui.Press("OutOfCreditCloseButton", bar.outOfCreditManager.transform, bar.outOfCreditManager.Close);
                 bar.outOfCreditManager.gameObject.SetActive(false);
             });
         }
