@@ -10,7 +10,6 @@ using Assets.Casino.Scripts.Global;
 using Assets.Casino.Scripts.Model;
 
 using Assets.Casino.Scripts.PomeloClient;
-using SimpleJSON;
 
 namespace Assets.Casino.Scripts.SceneScripts.Lobby
 {
