@@ -89,7 +89,7 @@ namespace Host
         }
 
         /// <summary>Further persistent objects of the first level (the player bar, ads), added by the parts that own them.</summary>
-        public static readonly List<Action<Transform>> InitExtras = new List<Action<Transform>> { BuildPlayerBar };
+        public static readonly List<Action<Transform>> InitExtras = new List<Action<Transform>> { BuildPlayerBar, BuildPurchaseManager };
 
         private static void BuildLogin()
         {
@@ -120,7 +120,7 @@ namespace Host
         }
 
         /// <summary>Further objects of the lobby (the purchase bonus wheel), added by the parts that own them.</summary>
-        public static readonly List<Action<Transform>> LobbyExtras = new List<Action<Transform>>();
+        public static readonly List<Action<Transform>> LobbyExtras = new List<Action<Transform>> { BuildLobbyWheel };
 
         /// <summary>The Login level's guest button: no Facebook id, the device id.</summary>
         public static void Login()
@@ -153,10 +153,11 @@ namespace Host
             return true;
         }
 
-        /// <summary>The texts of the active Text components, top to bottom: the screen.</summary>
+        /// <summary>The texts of the active Text and TextMesh Pro components, top to bottom: the screen.</summary>
         public static IEnumerable<string> Screen()
         {
-            return UnityEngine.Object.FindObjectsOfType<Text>()
+            return UnityEngine.Object.FindObjectsOfType<Graphic>()
+                .Select(g => new { g.name, text = g is Text ? ((Text)g).text : (g as TMPro.TMP_Text)?.text })
                 .Where(text => !string.IsNullOrEmpty(text.text))
                 .Select(text => text.name + ": " + text.text);
         }

@@ -21,6 +21,9 @@ namespace Host
             { "hold", args => Hold(float.Parse(args[1], CultureInfo.InvariantCulture)) },
             { "betup", args => Machine().BetUpButton.Press() },
             { "betdown", args => Machine().BetDownButton.Press() },
+            { "wheel", args => Game.Touch("PbwWheelButton") },
+            { "buy", args => Game.Touch("PbwSpinButton") },
+            { "closewheel", args => Game.Touch("PbwCloseButton") },
         };
 
         /// <summary>The slot machine of the current level.</summary>
