@@ -1,0 +1,124 @@
+using System.Collections.Generic;
+using Assets.Casino.Scripts.Common;
+using Assets.Casino.Scripts.Controller;
+using Assets.Casino.Scripts.Model;
+using Assets.Casino.Scripts.PomeloClient;
+using Host;
+using SimpleJson;
+using UnityEngine;
+using Xunit;
+
+namespace Casino.Tests
+{
+    /// <summary>The persistent player bar and its pop-ups as a player meets them.</summary>
+    public class PlayerBarTests
+    {
+        /// <summary>A new player's first start, up to the lobby.</summary>
+        internal static void EnterLobby(Server server)
+        {
+            Game.Boot(server.Gateway);
+            Assert.True(Game.WaitFor(() => Application.loadedLevelName == "Login", 10f));
+            Game.Login();
+            Assert.True(Game.WaitFor(() => Application.loadedLevelName == "Lobby", 30f));
+        }
+
+        /// <summary>A player whose last rating award is long past, so only the prompt's answers decide.</summary>
+        private static bool CanRateLongAfterTheLastAward()
+        {
+            UserController.Instance.User.awardTimeStamps.lastRatingAwardTimeStamp = "2020-01-01T00:00:00.000Z";
+            return UserController.Instance.CanRateApp();
+        }
+
+        [Fact]
+        public void ALevelUpAfterASpinShowsTheWindowWithItsBonusAndTheBar()
+        {
+            Device.New();
+            using (var server = new Server())
+            {
+                EnterLobby(server);
+                PlayerDataManager bar = PlayerDataManager.Instance;
+                var spin = new JsonObject();
+                spin["slotId"] = "DoubleDiamond";
+                spin["betPerLine"] = 3000L;
+                spin["betLines"] = 1;
+                // What a machine's ShowSpinResult does with the spin reply.
+                PomeloConnector.Instance.Execute(AppClient.SlotSpinRoute, spin, data =>
+                {
+                    UserController.Instance.UpdateUser(JsonHelper.DeserializeObject<User>(data["user"]));
+                    bar.UpdateLevelBarProgress();
+                    bar.ShowLevelUpWindow(JsonHelper.DeserializeObject<LevelUpBonus>(data["expAndLevelAndBonus"]));
+                });
+                Assert.True(Game.WaitFor(() => bar.levelUpWindow.activeSelf, 5f));
+                Assert.Equal("2", bar.levelUpLevelText.text);
+                Assert.Equal("2", bar.levelText.text);
+                Assert.Equal(0.25f, bar.levelBar.fillAmount, 3);   // exp 3000 between 2000 and 6000
+                Game.Wait(1.5f);
+                Assert.Equal("2,000", bar.levelUpBonusText.text);
+                Game.Wait(bar.PopupStayTime);
+                Assert.False(bar.levelUpWindow.activeSelf);
+            }
+        }
+
+        [Fact]
+        public void OutOfCreditOpensWithItsMessageAndCloses()
+        {
+            Device.New();
+            using (var server = new Server())
+            {
+                EnterLobby(server);
+                OutOfCreditManager popup = PlayerDataManager.Instance.outOfCreditManager;
+                // What a machine's Spin does when the bet is above the player's chips.
+                popup.Open();
+                Assert.Contains("OutOfCreditMessage: Not enough chips for this bet", Game.Screen());
+                Game.Touch("OutOfCreditCloseButton");
+                Assert.False(popup.gameObject.activeSelf);
+            }
+        }
+
+        [Fact]
+        public void TheRatingPromptCancelledIsNotAskedAgainAfterARestart()
+        {
+            Device.New();
+            using (var server = new Server())
+            {
+                EnterLobby(server);
+                Assert.True(CanRateLongAfterTheLastAward());
+                RatingManager prompt = PlayerDataManager.Instance.ratingManager;
+                prompt.Open();
+                Game.Touch("CancelRateButton");
+                Assert.False(prompt.gameObject.activeSelf);
+
+                Game.Boot(server.Gateway);
+                Assert.True(Game.WaitFor(() => Application.loadedLevelName == "Lobby", 30f));
+                Assert.False(CanRateLongAfterTheLastAward());
+            }
+        }
+
+        [Fact]
+        public void RatingOpensTheStorePageAndIsAskedAgainOnlyForANewBuild()
+        {
+            Device.New();
+            string build = Application.version;
+            var logs = new List<string>();
+            Debug.Logged += logs.Add;
+            try
+            {
+                using (var server = new Server())
+                {
+                    EnterLobby(server);
+                    PlayerDataManager.Instance.ratingManager.Open();
+                    Game.Touch("RateButton");
+                    Assert.Contains("Application.OpenURL " + EconomyController.Instance.GetPromote().rateUrl, logs);
+                    Assert.False(CanRateLongAfterTheLastAward());
+                    Application.version = build + ".1";
+                    Assert.True(CanRateLongAfterTheLastAward());
+                }
+            }
+            finally
+            {
+                Application.version = build;
+                Debug.Logged -= logs.Add;
+            }
+        }
+    }
+}
