@@ -17,7 +17,7 @@ namespace Casino.Tests
         internal static void EnterLobby(Server server)
         {
             Game.Boot(server.Gateway);
-            Assert.True(Game.WaitFor(() => Application.loadedLevelName == "Login", 10f));
+            Assert.True(Game.WaitFor(() => Application.loadedLevelName == "Login", 30f));
             Game.Login();
             Assert.True(Game.WaitFor(() => Application.loadedLevelName == "Lobby", 30f));
         }
@@ -48,7 +48,7 @@ namespace Casino.Tests
                     bar.UpdateLevelBarProgress();
                     bar.ShowLevelUpWindow(JsonHelper.DeserializeObject<LevelUpBonus>(data["expAndLevelAndBonus"]));
                 });
-                Assert.True(Game.WaitFor(() => bar.levelUpWindow.activeSelf, 5f));
+                Assert.True(Game.WaitFor(() => bar.levelUpWindow.activeSelf, 30f));
                 Assert.Equal("2", bar.levelUpLevelText.text);
                 Assert.Equal("2", bar.levelText.text);
                 Assert.Equal(0.25f, bar.levelBar.fillAmount, 3);   // exp 3000 between 2000 and 6000

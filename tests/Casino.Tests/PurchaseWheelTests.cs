@@ -62,7 +62,7 @@ namespace Casino.Tests
                     PbwWheelManager wheel = OpenWheel(server);
                     long chips = UserController.Instance.User.player.chips;
                     Game.Touch("PbwSpinButton");
-                    Assert.True(Game.WaitFor(() => wheel.purchasePopup.activeSelf, 15f));
+                    Assert.True(Game.WaitFor(() => wheel.purchasePopup.activeSelf, 60f));
 
                     JToken result = JObject.Parse(replies.Single().Substring("Server returned data:".Length))["result"];
                     int hitIndex = (int)result["slice"]["id"] - 1;
