@@ -88,8 +88,8 @@ namespace Host
             foreach (Action<Transform> extra in InitExtras) extra(null);
         }
 
-        /// <summary>Further persistent objects of the first level (the player bar, ads), added by the parts that own them.</summary>
-        public static readonly List<Action<Transform>> InitExtras = new List<Action<Transform>> { BuildPlayerBar, BuildPurchaseManager };
+        /// <summary>Further persistent objects of the first level (the player bar, ads, the store), added by the parts that own them.</summary>
+        public static readonly List<Action<Transform>> InitExtras = new List<Action<Transform>> { BuildPlayerBar, BuildAds, BuildPurchaseManager };
 
         private static void BuildLogin()
         {
@@ -119,8 +119,8 @@ namespace Host
             });
         }
 
-        /// <summary>Further objects of the lobby (the purchase bonus wheel), added by the parts that own them.</summary>
-        public static readonly List<Action<Transform>> LobbyExtras = new List<Action<Transform>> { BuildLobbyWheel };
+        /// <summary>Further objects of the lobby (the purchase bonus wheel) and what it readies (ads), added by the parts that own them.</summary>
+        public static readonly List<Action<Transform>> LobbyExtras = new List<Action<Transform>> { PreloadLobbyAds, BuildLobbyWheel };
 
         /// <summary>The Login level's guest button: no Facebook id, the device id.</summary>
         public static void Login()
