@@ -23,6 +23,9 @@ namespace Host
             { "betdown", args => Machine().BetDownButton.Press() },
             { "interstitial", args => Game.ShowInterstitial(args.Length > 1 && args[1] == "first") },
             { "rewarded", args => AdsManager.Instance.ShowRewardedVideo() },
+            { "wheel", args => Game.Touch("PbwWheelButton") },
+            { "buy", args => Game.Touch("PbwSpinButton") },
+            { "closewheel", args => Game.Touch("PbwCloseButton") },
         };
 
         /// <summary>The slot machine of the current level.</summary>
