@@ -12,6 +12,9 @@ namespace Host
         {
             { "DoubleDiamond", BuildDoubleDiamond },
             { "RedHotRespin", BuildRedHotRespin },
+            { "FiveXSliding", BuildFiveXSliding },
+            { "RapidFireSevens", BuildRapidFireSevens },
+            { "TripleRedHotSevensFreespin", BuildTripleRedHotSevensFreespin },
         };
     }
 }

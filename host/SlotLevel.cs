@@ -37,15 +37,17 @@ namespace Host
         /// <summary>
         /// The reels' tile prefab, set as the machine's cellItemPrefab: an active object under an
         /// inactive holder (clones wake when instantiated, the prefab never runs) with a "Shape"
-        /// child Image. The tile's art fields, where its type has them, get blank placeholders:
+        /// child Image, wired as ShapeImage where the type has it (a SlotTileBase's sizes read it
+        /// from the prefab). The tile's art fields, where its type has them, get blank placeholders:
         /// sprites (or Sprites) one per symbol, HighLight and ExpectWinHighlight child Images,
         /// GrayFlashCurve a flash from 0 to 1 and back.
         /// </summary>
         public static T TilePrefab<T>(SlotMachine machine, Transform canvas, int symbols) where T : Component
         {
             GameObject tile = Prefab("Tile", canvas);
-            Ui.Picture("Shape", tile.transform);
+            Image shape = Ui.Picture("Shape", tile.transform);
             T script = tile.AddComponent<T>();
+            Set(script, "ShapeImage", shape);
             Sprite[] sprites = Sprites(machine.SlotID + "Symbol", symbols);
             Set(script, "sprites", sprites);
             Set(script, "Sprites", sprites);
@@ -143,9 +145,9 @@ namespace Host
 
         /// <summary>
         /// Blank art and sound for the public fields a machine declares itself that are still empty:
-        /// an AudioClip gets a clip named as the field, an AudioClip[] four, an ImageAnimator[] four
+        /// an AudioClip gets a clip named as the field, an AudioClip[] six, an ImageAnimator[] four
         /// hidden lights (Animators), an ImageAnimator one. Enough for the indexes the machines use
-        /// (rolling sounds 4, bonus sounds 3, respin anticipation lights 3).
+        /// (rolling sounds 6: three loops and their ends, bonus sounds 3, respin anticipation lights 3).
         /// </summary>
         public static void Placeholders(SlotMachine machine, Transform canvas)
         {
@@ -153,7 +155,7 @@ namespace Host
             {
                 if (field.DeclaringType == typeof(SlotMachine) || field.GetValue(machine) != null) continue;
                 if (field.FieldType == typeof(AudioClip)) field.SetValue(machine, Ui.Clip(field.Name));
-                else if (field.FieldType == typeof(AudioClip[])) field.SetValue(machine, Clips(field.Name, 4));
+                else if (field.FieldType == typeof(AudioClip[])) field.SetValue(machine, Clips(field.Name, 6));
                 else if (field.FieldType == typeof(ImageAnimator[])) field.SetValue(machine, Animators(field.Name, canvas, 4));
                 else if (field.FieldType == typeof(ImageAnimator)) field.SetValue(machine, Animators(field.Name, canvas, 1)[0]);
             }
