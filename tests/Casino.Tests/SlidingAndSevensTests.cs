@@ -35,6 +35,24 @@ namespace Casino.Tests
             Assert.True(Game.WaitFor(() => machine.IsInState("Idle"), maxSeconds));
         }
 
+        /// <summary>
+        /// A new player's first spin: the reels land the reply's matrix on the middle line, and the
+        /// chips drop by the first tier's bet and rise by the reply's whole win.
+        /// </summary>
+        private static void FirstSpinLandsAndPays<T>(string level, Func<T, DDSpinResult> firstSpin, Func<T, long> won) where T : SlotMachine
+        {
+            Device.New();
+            using (var server = new Server())
+            {
+                T machine = Enter<T>(server, level);
+                long chips = UserController.Instance.User.player.chips;
+                Assert.Equal("300", machine.betLabel.text);
+                SpinOnce(machine);
+                Assert.Equal(PayLine(firstSpin(machine).matrix), MiddleLine(machine));
+                Assert.Equal(chips - 300 + won(machine), UserController.Instance.User.player.chips);
+            }
+        }
+
         /// <summary>Spins until the reply has what `wanted` looks for, at most 60 spins; returns that reply.</summary>
         private static R SpinUntil<R>(SlotMachine machine, string replyField, Func<R, bool> wanted, Action<R> whileSpinning = null)
         {
@@ -89,16 +107,7 @@ namespace Casino.Tests
         [Fact]
         public void FiveXSlidingSpinLandsTheReplyOnTheMiddleLineAndPaysIt()
         {
-            Device.New();
-            using (var server = new Server())
-            {
-                var machine = Enter<FiveXSliding>(server, "FiveXSliding");
-                long chips = UserController.Instance.User.player.chips;
-                Assert.Equal("300", machine.betLabel.text);
-                SpinOnce(machine);
-                Assert.Equal(PayLine(machine.spinResult.firstSpin.matrix), MiddleLine(machine));
-                Assert.Equal(chips - 300 + machine.spinResult.fchips, UserController.Instance.User.player.chips);
-            }
+            FirstSpinLandsAndPays<FiveXSliding>("FiveXSliding", m => m.spinResult.firstSpin, m => m.spinResult.fchips);
         }
 
         [Fact]
@@ -138,15 +147,7 @@ namespace Casino.Tests
         [Fact]
         public void RapidFireSevensSpinLandsTheReplyOnTheMiddleLineAndPaysIt()
         {
-            Device.New();
-            using (var server = new Server())
-            {
-                var machine = Enter<RapidFireSevens>(server, "RapidFireSevens");
-                long chips = UserController.Instance.User.player.chips;
-                SpinOnce(machine);
-                Assert.Equal(PayLine(machine.spinResponse.firstSpin.matrix), MiddleLine(machine));
-                Assert.Equal(chips - 300 + machine.spinResponse.fchips, UserController.Instance.User.player.chips);
-            }
+            FirstSpinLandsAndPays<RapidFireSevens>("RapidFireSevens", m => m.spinResponse.firstSpin, m => m.spinResponse.fchips);
         }
 
         [Fact]
@@ -186,16 +187,8 @@ namespace Casino.Tests
         [Fact]
         public void TripleRedHotSevensFreespinSpinLandsTheReplyOnTheMiddleLineAndPaysIt()
         {
-            Device.New();
-            using (var server = new Server())
-            {
-                var machine = Enter<TripleRedHotSevensFreespin>(server, "TripleRedHotSevensFreespin");
-                long chips = UserController.Instance.User.player.chips;
-                SpinOnce(machine);
-                var reply = Field<TripleRedHotSevenFsResponse>(machine, "spinResponse");
-                Assert.Equal(PayLine(reply.firstSpin.matrix), MiddleLine(machine));
-                Assert.Equal(chips - 300 + reply.fchips, UserController.Instance.User.player.chips);
-            }
+            FirstSpinLandsAndPays<TripleRedHotSevensFreespin>("TripleRedHotSevensFreespin",
+                m => Field<TripleRedHotSevenFsResponse>(m, "spinResponse").firstSpin, m => Field<TripleRedHotSevenFsResponse>(m, "spinResponse").fchips);
         }
 
         [Fact]
