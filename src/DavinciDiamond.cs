@@ -162,8 +162,8 @@ public class DavinciDiamond : SlotMachine
 
         ResultHaveBlank = new bool[GameDefines.MaxLineNum];
 
-        payTableWindow.gameObject.SetActive(false);
-        payTable = payTableWindow.GetComponentInChildren<PayTable>();
+        PayTableRoot.gameObject.SetActive(false);
+        payTable = PayTableRoot.GetComponentInChildren<PayTable>();
         ClosePayTable();
 
         InitLabels();
@@ -185,8 +185,8 @@ public class DavinciDiamond : SlotMachine
                 challengeManager.gameObject.SetActive(false);
             }
             tournamentManager.gameObject.SetActive(true);
-            tournamentManager.InitTournament(SlotID, Bet);
-            tournamentManager.UpdateBet(Bet);
+            tournamentManager.InitTournament(SlotID, mTotalBetAmount);
+            tournamentManager.UpdateBet(mTotalBetAmount);
         }
         else
         {
@@ -198,7 +198,7 @@ public class DavinciDiamond : SlotMachine
             challengeManager.gameObject.SetActive(true);
         }
 
-        InitJackpotManager(Bet);
+        InitJackpotManager(mTotalBetAmount);
     }
 
     private void InitSlotType()
@@ -1206,7 +1206,7 @@ public class DavinciDiamond : SlotMachine
     private void StopTextEffect()
     {
         NumberCounter.Instance.Stop(winLabel);
-        NumberCounter.Instance.Stop(balanceLabel);
+        NumberCounter.Instance.Stop(betLabel);
         NumberCounter.Instance.Stop(winPopupLabel);
         winPopupbox.SetActive(false);
     }
@@ -1222,11 +1222,11 @@ public class DavinciDiamond : SlotMachine
             bGetResult = false;
             // Without enough chips the machine goes back to Idle and the out-of-credit window
             // opens, and no request is sent.
-            if (Bet <= UserController.Instance.User.player.chips)
+            if (mTotalBetAmount <= UserController.Instance.User.player.chips)
             {
                 winLabel.text = string.Empty + 0;
                 winPopupLabel.text = string.Empty + 0;
-                PlayerDataManager.Instance.UpdatePlayerChipsText(UserController.Instance.User.player.chips - Bet, false, 2f, false); 
+                PlayerDataManager.Instance.UpdatePlayerChipsText(UserController.Instance.User.player.chips - mTotalBetAmount, false, 2f, false); 
                 SetCurSpinState(SpinStateType.SST_ROLLING);
                 DoRemoteSpin();
             }
@@ -1243,8 +1243,8 @@ public class DavinciDiamond : SlotMachine
         JsonObject spinRequest = new JsonObject();
         spinRequest["slotId"] = SlotID;
         // The bet is split over a fixed 20 lines with integer division, so any remainder is
-        // dropped, e.g. Bet 1010 sends betPerLine 50.
-        spinRequest["betPerLine"] = Bet / 20L;
+        // dropped, e.g. mTotalBetAmount 1010 sends betPerLine 50.
+        spinRequest["betPerLine"] = mTotalBetAmount / 20L;
         spinRequest["betLines"] = 20;
         string[,] spinResult = new string[GameDefines.MaxLineNum, GameDefines.ResultCellNumPerLine];
         if (Assets.Casino.Scripts.Controller.EconomyController.Instance.GetSlotEconomy(SlotID).enableChallenge)
@@ -1252,7 +1252,7 @@ public class DavinciDiamond : SlotMachine
             spinRequest["enableChallenge"] = true;
         }
 
-        AnalyticsManager.LogSlotSpin(SlotID, Bet);
+        AnalyticsManager.LogSlotSpin(SlotID, mTotalBetAmount);
         for (int i = 0; i < GameDefines.MaxLineNum; i++)
         {
             ResultHaveBlank[i] = false;

@@ -163,8 +163,8 @@ public class QuickHit : SlotMachine
         InitSlotType();
         ResultHaveBlank = new bool[GameDefines.MaxLineNum];
 
-        ms.gameObject.SetActive(false);
-        payTable = ms.GetComponentInChildren<PayTable>();
+        PayTableRoot.gameObject.SetActive(false);
+        payTable = PayTableRoot.GetComponentInChildren<PayTable>();
         ClosePayTable();
         InitLabels();
         InitArena();
@@ -179,8 +179,8 @@ public class QuickHit : SlotMachine
         InitRedDots();
 
         // Tournament
-        tournamentManager.InitTournament(SlotID, mv);
-        tournamentManager.UpdateBet(mv);
+        tournamentManager.InitTournament(SlotID, mTotalBetAmount);
+        tournamentManager.UpdateBet(mTotalBetAmount);
     }
 
     void InitSlotType()
@@ -246,9 +246,9 @@ public class QuickHit : SlotMachine
     {
         for (int i = 0; i < QuickHitRewardTextList.Count; ++i)
         {
-            // Each reward label shows the bet times its multiple, e.g. mv 500 with multiple 20
+            // Each reward label shows the bet times its multiple, e.g. mTotalBetAmount 500 with multiple 20
             // shows "10,000".
-            QuickHitRewardTextList[i].text = (mv * QuickHitRewardMulti[i]).ToString("#,##0");
+            QuickHitRewardTextList[i].text = (mTotalBetAmount * QuickHitRewardMulti[i]).ToString("#,##0");
         }
     }
 
@@ -266,17 +266,17 @@ public class QuickHit : SlotMachine
        
         var t = EconomyController.Instance.GetBetTier(SlotID, UserController.Instance.User.player.chips);
 
-        mv = t.Value;
+        mTotalBetAmount = t.Value;
         QuickHitRewardMulti.Add(1000);
 
-        // The tier key is 1-based while mt is a 0-based index.
-        mt = t.Key - 1;
-        mu = mv / mw;
+        // The tier key is 1-based while betTierIndex is a 0-based index.
+        betTierIndex = t.Key - 1;
+        mPerLineBetAmount = mTotalBetAmount / lineCount;
 
-        mq.text = mv.ToString("#,##0");
+        betLabel.text = mTotalBetAmount.ToString("#,##0");
 
         if (jackpotManager != null)
-            jackpotManager.UpdateBet(mv);
+            jackpotManager.UpdateBet(mTotalBetAmount);
 
         UpdateQuickHitReward();
     }
@@ -284,7 +284,7 @@ public class QuickHit : SlotMachine
     void SetWin(long val, float time = 2)
     {
         Debug.Log("Set Win");
-        NumberCounter.Instance.SetTextCountTo(mr, val, time);
+        NumberCounter.Instance.SetTextCountTo(winLabel, val, time);
     }
 
     void SetCurSpinState(SpinStateType sst)
@@ -318,15 +318,15 @@ public class QuickHit : SlotMachine
         // Reel width is the span between the two corner anchors minus the gaps, split evenly.
         // Example: span 10, gap 0.2 and 5 reels gives (10 - 0.8)/5 = 1.84. Placement below uses
         // the prefab's ShapeWidth instead.
-        cellSize.x = (mp.position.x - mo.position.x - LineSepratorSpace*(GameDefines.MaxLineNum - 1))/GameDefines.MaxLineNum;
-        cellSize.y = (mo.position.y - mp.position.y)/ GameDefines.MaxShowCellsPerLine;
+        cellSize.x = (BottomRightLocPos.position.x - LeftTopLocPos.position.x - LineSepratorSpace*(GameDefines.MaxLineNum - 1))/GameDefines.MaxLineNum;
+        cellSize.y = (LeftTopLocPos.position.y - BottomRightLocPos.position.y)/ GameDefines.MaxShowCellsPerLine;
         Debug.Log("cellSize:" + cellSize);
         float cellWidth = cellItemPrefab.GetComponent<SlotTile_QuickHit>().ShapeWidth;
         float cellHeight = cellItemPrefab.GetComponent<SlotTile_QuickHit>().ShapeHeight;
 
         float cellHeightTimeD2 = cellHeight*0.5f;
-        Debug.Log("LeftTopLocPos:" + mo.localPosition);
-        Debug.Log("BottomRightLocPos:" + mp.localPosition);
+        Debug.Log("LeftTopLocPos:" + LeftTopLocPos.localPosition);
+        Debug.Log("BottomRightLocPos:" + BottomRightLocPos.localPosition);
         for (int i = 0; i< totalLine; i++)
         {
             GameObject Base = new GameObject();
@@ -347,7 +347,7 @@ public class QuickHit : SlotMachine
             baseRectTransform.localPosition = new Vector3(0.0f, 0.0f, 0.0f);
             // Reel centres start half a tile right of the left anchor and step by tile width plus
             // gap.
-            float x = mo.localPosition.x + i * (cellWidth + LineSepratorSpace) + cellWidth/2;
+            float x = LeftTopLocPos.localPosition.x + i * (cellWidth + LineSepratorSpace) + cellWidth/2;
             float y = cellHeightTimeD2;
 
             childTransform.localPosition = new Vector3(x, y, 0);
@@ -727,7 +727,7 @@ public class QuickHit : SlotMachine
                         // three-of-a-kind lights only reels 0 to 2.
                         if (j < number)
                         {
-                            lineWheel.ShowChoice(perWinLine.line[j], showAllLinesTime);
+                            lineWheel.ShowChoice(perWinLine.line[j], showAllLinesTime, 1);
                         }
 
                         ShowRedDotWithinTime(j, perWinLine.line[j], showAllLinesTime);
@@ -751,7 +751,7 @@ public class QuickHit : SlotMachine
                         SlotWheel_QuickHit lineWheel = line.GetComponent<SlotWheel_QuickHit>();
                         if (j < number)
                         {
-                            lineWheel.ShowChoice(perWinLine.line[j], showPerItemTime);
+                            lineWheel.ShowChoice(perWinLine.line[j], showPerItemTime, 1);
                         }
 
                         ShowRedDotWithinTime(j, perWinLine.line[j], showPerItemTime);
@@ -868,8 +868,8 @@ public class QuickHit : SlotMachine
 
     void StopTextEffect()
     {
-        NumberCounter.Instance.Stop(mr);
-        NumberCounter.Instance.Stop(mq);
+        NumberCounter.Instance.Stop(winLabel);
+        NumberCounter.Instance.Stop(betLabel);
 
         NumberCounter.Instance.Stop(winPopupLabel);
         winPopupbox.SetActive(false);
@@ -883,14 +883,14 @@ public class QuickHit : SlotMachine
             // The spin is allowed only when the whole bet is covered. Otherwise auto-spin stops
             // and the out-of-credit window opens. The chip text is lowered locally before the
             // server replies.
-            if (mv <= UserController.Instance.User.player.chips)
+            if (mTotalBetAmount <= UserController.Instance.User.player.chips)
             {
-                mr.text = "" + 0;
+                winLabel.text = "" + 0;
                 
                 winPopupLabel.text = "" + 0;
 
                 //Request
-                PlayerDataManager.Instance.UpdatePlayerChipsText(UserController.Instance.User.player.chips - mv, false);
+                PlayerDataManager.Instance.UpdatePlayerChipsText(UserController.Instance.User.player.chips - mTotalBetAmount, false);
                 DoRemoteSpin();
                 StartRoll();
             }
@@ -936,12 +936,12 @@ public class QuickHit : SlotMachine
     {
         JsonObject obj = new JsonObject();
         obj["slotId"] = SlotID;
-        // The bet is sent as 30 lines of mv/30. The integer division drops any remainder, e.g. mv
+        // The bet is sent as 30 lines of mTotalBetAmount/30. The integer division drops any remainder, e.g. mTotalBetAmount
         // 100 sends 3 per line.
-        obj["betPerLine"] = mv / 30;
+        obj["betPerLine"] = mTotalBetAmount / 30;
         obj["betLines"] = 30;
 
-        AnalyticsManager.LogSlotSpin(SlotID, mv);
+        AnalyticsManager.LogSlotSpin(SlotID, mTotalBetAmount);
 
         string[,] resultMatrix = new string[GameDefines.MaxLineNum,GameDefines.ResultCellNumPerLine];
         

@@ -308,7 +308,8 @@ namespace GameServer
         static JObject QuickHit(Ctx c)
         {
             var g = Board(c, Paying(c, "quickhit"), 0.3);
-            if (Chance(0.1)) Scatter(g, "quickhit", 3 + R.Next(3));
+            // quick hits anywhere on the board; 5 to 9 of them pay the rewards the machine shows by bet
+            if (Chance(0.1)) foreach (var cell in Enumerable.Range(0, 15).OrderBy(_ => R.Next()).Take(Chance(0.7) ? 3 + R.Next(3) : 6 + R.Next(4))) g[cell / 3][cell % 3] = "quickhit";
             var wins = LineWins(g, 30);
             int hits = Count(g, "quickhit");
             int sOdd = hits >= 3 ? new[] { 2, 5, 20, 50, 100, 200, 1000 }[Math.Min(hits, 9) - 3] : 0;
@@ -346,7 +347,8 @@ namespace GameServer
                 if (inFree && awarded > 0) for (int reel = 0; reel < 5; reel++) for (int row = 0; row < 3; row++) if (g[reel][row] == "bonus") gone[reel].Add(row);
                 if (gone.All(x => x.Count == 0) || step >= 3) break;
                 drops = gone.Select(x => x.Select(_ => Sym(pool)).ToList()).ToList();
-                g = g.Select((col, reel) => drops[reel].Concat(col.Where((_, row) => !gone[reel].Contains(row))).ToList()).ToList();
+                // drops[reel][0] lands lowest, on the last emptied row, as the client fills them
+                g = g.Select((col, reel) => Enumerable.Reverse(drops[reel]).Concat(col.Where((_, row) => !gone[reel].Contains(row))).ToList()).ToList();
             }
             return JObject.FromObject(new { spinResults = steps });
         }
