@@ -12,6 +12,8 @@ namespace Host
         {
             { "DoubleDiamond", BuildDoubleDiamond },
             { "RedHotRespin", BuildRedHotRespin },
+            { "DavinciDiamond", BuildDavinciDiamond },
+            { "QuickHit", BuildQuickHit },
         };
     }
 }

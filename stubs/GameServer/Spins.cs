@@ -308,8 +308,10 @@ namespace GameServer
         static JObject QuickHit(Ctx c)
         {
             var g = Board(c, Paying(c, "quickhit"), 0.3);
-            // quick hits anywhere on the board; 5 to 9 of them pay the rewards the machine shows by bet
-            if (Chance(0.1)) foreach (var cell in Enumerable.Range(0, 15).OrderBy(_ => R.Next()).Take(Chance(0.7) ? 3 + R.Next(3) : 6 + R.Next(4))) g[cell / 3][cell % 3] = "quickhit";
+            // quick hits anywhere on the board, now and then more than five: 5 to 9 pay the rewards the machine shows by bet
+            int quickHits = 3 + R.Next(3);
+            while (quickHits < 9 && Chance(0.15)) quickHits++;
+            if (Chance(0.1)) foreach (var cell in Enumerable.Range(0, 15).OrderBy(_ => R.Next()).Take(quickHits)) g[cell / 3][cell % 3] = "quickhit";
             var wins = LineWins(g, 30);
             int hits = Count(g, "quickhit");
             int sOdd = hits >= 3 ? new[] { 2, 5, 20, 50, 100, 200, 1000 }[Math.Min(hits, 9) - 3] : 0;

@@ -1,0 +1,127 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Assets.Casino.Scripts.Common;
+using Assets.Casino.Scripts.Controller;
+using Assets.Casino.Scripts.Model;
+using Host;
+using SimpleJson;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Casino.Tests
+{
+    /// <summary>DavinciDiamond (tumbling reels, free spins) and QuickHit (quick hit rewards by bet) as a player meets them.</summary>
+    public class DavinciQuickHitTests
+    {
+        /// <summary>A new player logs in and opens the machine from the lobby.</summary>
+        private static T Enter<T>(Server server, string level) where T : SlotMachine
+        {
+            Device.New();
+            Game.Boot(server.Gateway);
+            Assert.True(Game.WaitFor(() => Application.loadedLevelName == "Login", 10f));
+            Game.Login();
+            // the login waits on real replies; a busy machine may take a while
+            Assert.True(Game.WaitFor(() => Application.loadedLevelName == "Lobby", 120f));
+            GameObject.Find("Canvas").transform.Find(level + "Button").GetComponent<Button>().Press();
+            Assert.True(Game.WaitFor(() => Application.loadedLevelName == level && Object.FindObjectOfType<T>() != null, 10f));
+            Game.Wait(1f);
+            return Object.FindObjectOfType<T>();
+        }
+
+        /// <summary>Presses and releases spin, then waits until the machine is idle again.</summary>
+        private static void SpinOnce(SlotMachine machine)
+        {
+            Program.Hold(Engine.FrameLength);
+            Assert.True(Game.WaitFor(() => machine.IsInState("Idle"), 300f));
+        }
+
+        private static T Field<T>(object target, string name)
+        {
+            return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+        }
+
+        [Fact]
+        public void DavinciDiamondSpinTumblesThroughItsFreeSpinsToTheRepliesLastBoardAndPaysIt()
+        {
+            using (var server = new Server(49))
+            {
+                var machine = Enter<DavinciDiamond>(server, "DavinciDiamond");
+                long chips = UserController.Instance.User.player.chips;
+                SpinOnce(machine);
+
+                var reply = Field<DVSpinResponse>(machine, "spinResponse");
+                // the seed's first spin tumbles, then plays free spins that tumble too
+                Assert.True(reply.firstSpin.spinResults.Count > 1 && reply.bonusSpins.Count > 0 && reply.bonusSpins.Any(spin => spin.spinResults.Count > 1));
+                List<List<string>> board = reply.firstSpin.spinResults.Last().matrix;
+                var wheels = machine.GetComponentsInChildren<SlotWheel_Davinci>().OrderBy(w => w.idx).ToList();
+                for (int reel = 0; reel < 5; reel++)
+                    for (int row = 0; row < 3; row++)
+                        Assert.Equal(Globals.Instance.GetItemIdByName(board[reel][row]), wheels[reel].GetTileByIdx(row).GetTileType());
+                Assert.Equal(chips - reply.cost + reply.fchips, UserController.Instance.User.player.chips);
+                Assert.Equal(reply.fchips.ToString("#,##0"), machine.winLabel.text);
+            }
+        }
+
+        [Fact]
+        public void DavinciDiamondTumbleDropsNewSymbolsOntoTheEmptiedRowsLowestFirst()
+        {
+            using (var server = new Server())
+            {
+                var machine = Enter<DavinciDiamond>(server, "DavinciDiamond");
+                var wheel = machine.GetComponentsInChildren<SlotWheel_Davinci>().First(w => w.idx == 0);
+                for (int row = 0; row < 3; row++) wheel.SetTileType(row, row);
+
+                wheel.CancelItems(new List<int> { 0, 2 });
+                wheel.SetDropItmesAndDrop(new List<int> { 5, 6 }, 0.1f);
+                Game.Wait(3f);
+
+                // row 1 falls to the bottom; the first dropped symbol lands on row 1, the second on top
+                Assert.Equal(new[] { 6, 5, 1 }, Enumerable.Range(0, 3).Select(row => wheel.GetTileByIdx(row).GetTileType()));
+            }
+        }
+
+        [Fact]
+        public void QuickHitSpinStopsOnTheRepliesSymbolsAndPaysIt()
+        {
+            using (var server = new Server())
+            {
+                var machine = Enter<QuickHit>(server, "QuickHit");
+                long chips = UserController.Instance.User.player.chips;
+                SpinOnce(machine);
+
+                var reply = JsonHelper.DeserializeObject<DDSpinResult>((JsonObject)Field<JsonObject>(machine, "spinResult")["result"]);
+                var wheels = machine.GetComponentsInChildren<SlotWheel_QuickHit>().OrderBy(w => w.Index).ToList();
+                for (int reel = 0; reel < 5; reel++)
+                    for (int row = 0; row < 3; row++)
+                        Assert.Equal(Globals.Instance.GetItemIdByName(reply.matrix[reel][row]), wheels[reel].GetTileByIndex(row).GetTileType());
+                Assert.Equal(chips - reply.cost + reply.fchips, UserController.Instance.User.player.chips);
+            }
+        }
+
+        [Fact]
+        public void QuickHitRewardsFollowTheBet()
+        {
+            using (var server = new Server())
+            {
+                var machine = Enter<QuickHit>(server, "QuickHit");
+                machine.BetUpButton.Press();
+                Game.Wait(0.5f);
+
+                Assert.Equal(600, machine.mTotalBetAmount);
+                Assert.Equal(new[] { "12,000", "30,000", "60,000", "120,000", "600,000" }, machine.QuickHitRewardTextList.Select(label => label.text));
+            }
+        }
+
+        [Fact]
+        public void LineIntersectionPoint3DCrossesSegmentsInTheScreenPlaneAndTakesZAlongTheFirst()
+        {
+            // a win line leaves a framed cell where it crosses the frame's edge; an edge it misses gives none
+            Vector3 point;
+            Assert.True(UtilityFunctions.LineIntersectionPoint3D(new Vector3(0, 0, 0), new Vector3(4, 0, 8), new Vector3(1, -1, 5), new Vector3(1, 1, 5), out point));
+            Assert.Equal(new Vector3(1, 0, 2), point);
+            Assert.False(UtilityFunctions.LineIntersectionPoint3D(new Vector3(0, 0, 0), new Vector3(4, 0, 8), new Vector3(5, -1, 5), new Vector3(5, 1, 5), out point));
+        }
+    }
+}
