@@ -15,6 +15,8 @@ namespace Host
             { "FiveXSliding", BuildFiveXSliding },
             { "RapidFireSevens", BuildRapidFireSevens },
             { "TripleRedHotSevensFreespin", BuildTripleRedHotSevensFreespin },
+            { "DavinciDiamond", BuildDavinciDiamond },
+            { "QuickHit", BuildQuickHit },
         };
     }
 }
