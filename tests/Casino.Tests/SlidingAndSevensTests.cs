@@ -20,7 +20,14 @@ namespace Casino.Tests
             Game.Boot(server.Gateway);
             Assert.True(Game.WaitFor(() => Application.loadedLevelName == "Login", 30f));
             Game.Login();
-            Assert.True(Game.WaitFor(() => Application.loadedLevelName == "Lobby", 30f));
+            // A server process just started answers its first requests slowly: frames are given
+            // real time too, up to about 15 seconds.
+            for (int i = 0; i < 600 && Application.loadedLevelName != "Lobby"; i++)
+            {
+                Game.Wait(Engine.FrameLength);
+                System.Threading.Thread.Sleep(25);
+            }
+            Assert.Equal("Lobby", Application.loadedLevelName);
             GameObject.Find(level + "Button").GetComponent<Button>().Press();
             Assert.True(Game.WaitFor(() => Application.loadedLevelName == level && Program.Machine() != null, 30f));
             Game.Wait(1f);
