@@ -271,8 +271,8 @@ public class LightningLink : SlotMachine
         InitSlotType();
         // One flag per reel, sized by reel count, and cleared before every server request.
         ResultHaveBlank = new bool[GameDefines.MaxLineNum];
-        payTableWindow.gameObject.SetActive(false);
-        payTable = payTableWindow.GetComponentInChildren<PayTable>();
+        PayTableRoot.gameObject.SetActive(false);
+        payTable = PayTableRoot.GetComponentInChildren<PayTable>();
         ClosePayTable();
         InitLabels();
         InitArena();
@@ -298,8 +298,8 @@ public class LightningLink : SlotMachine
                 challengeManager.gameObject.SetActive(false);
             }
             tournamentManager.gameObject.SetActive(true);
-            tournamentManager.InitTournament(SlotID, totalBet);
-            tournamentManager.UpdateBet(totalBet);
+            tournamentManager.InitTournament(SlotID, mTotalBetAmount);
+            tournamentManager.UpdateBet(mTotalBetAmount);
         }
         else
         {
@@ -338,7 +338,7 @@ public class LightningLink : SlotMachine
     public override void SetBet()
     {
         base.SetBet();
-        InitJackpotNumberByBet(totalBet);
+        InitJackpotNumberByBet(mTotalBetAmount);
     }
 
     void InitJackpotNumberByBet(long betNumber)
@@ -378,16 +378,16 @@ public class LightningLink : SlotMachine
     void InitBet()
     {
         KeyValuePair<int, long> pair = EconomyController.Instance.GetBetTier(SlotID, UserController.Instance.User.player.chips);
-        totalBet = pair.Value;
+        mTotalBetAmount = pair.Value;
         betTierIndex = pair.Key - 1;
         // Integer division. A bet of 1,000 over 30 lines gives 33 per line, and the remainder is
         // dropped.
-        betPerLine = totalBet / lineCount;
-        betLabel.text = totalBet.ToString("#,##0");
-        InitJackpotNumberByBet(totalBet);
+        mPerLineBetAmount = mTotalBetAmount / lineCount;
+        betLabel.text = mTotalBetAmount.ToString("#,##0");
+        InitJackpotNumberByBet(mTotalBetAmount);
         if (jackpotManager != null)
         {
-            jackpotManager.UpdateBet(totalBet);
+            jackpotManager.UpdateBet(mTotalBetAmount);
         }
     }
 
@@ -430,12 +430,12 @@ public class LightningLink : SlotMachine
 
         float vel = totalHeight / 2;
 
-        Debug.Log("LeftTopLocPos:"+leftTopRectTrans.localPosition);
-        Debug.Log("BottomRightLocPos:" + bottomRightRectTrans.localPosition);
+        Debug.Log("LeftTopLocPos:"+LeftTopLocPos.localPosition);
+        Debug.Log("BottomRightLocPos:" + BottomRightLocPos.localPosition);
 
         // The gap between reels is the space left after the reel widths, split evenly. For
         // example, with a 1,000 unit frame and 5 reels of 180, the gap is (1000 - 900) / 5 = 20.
-        LineSepratorSpace = (bottomRightRectTrans.localPosition.x - leftTopRectTrans.localPosition.x - totalLine * totalWidth) / totalLine;
+        LineSepratorSpace = (BottomRightLocPos.localPosition.x - LeftTopLocPos.localPosition.x - totalLine * totalWidth) / totalLine;
 
         for (int i = 0; i < totalLine; i++) 
         {
@@ -458,7 +458,7 @@ public class LightningLink : SlotMachine
 
             // Reel centre = left edge + i × (width + gap) + half a width + half a gap. With left
             // -500, width 180 and gap 20, reel 0 sits at -400 and reel 1 at -200.
-            float x = leftTopRectTrans.localPosition.x + i * (totalWidth + LineSepratorSpace) + totalWidth / 2 + LineSepratorSpace / 2;
+            float x = LeftTopLocPos.localPosition.x + i * (totalWidth + LineSepratorSpace) + totalWidth / 2 + LineSepratorSpace / 2;
             float y = vel;
 
             lineTrans.localPosition = new Vector3(x, y, 0f);
@@ -1702,13 +1702,13 @@ public class LightningLink : SlotMachine
         if (CurSpinState == SpinStateType.SST_IDLE)
         {
             bGetResult = false;
-            if (totalBet <= UserController.Instance.User.player.chips)
+            if (mTotalBetAmount <= UserController.Instance.User.player.chips)
             {
                 winLabel.text = String.Empty + 0;
                 winPopupLabel.text = String.Empty + 0;
                 // The balance shown already has the bet taken off before the server replies. The
                 // real balance comes in ShowSpinResult.
-                PlayerDataManager.Instance.UpdatePlayerChipsText(UserController.Instance.User.player.chips - totalBet, false, 2);
+                PlayerDataManager.Instance.UpdatePlayerChipsText(UserController.Instance.User.player.chips - mTotalBetAmount, false, 2);
                 DoRemoteSpin();
                 StartRoll();
             }
@@ -1759,14 +1759,14 @@ public class LightningLink : SlotMachine
         instruction["slotId"] = SlotID;
         // The server gets 30 lines. The per-line bet is the integer quotient, so a bet of 1,000
         // sends 33.
-        instruction["betPerLine"] = totalBet / 30;
+        instruction["betPerLine"] = mTotalBetAmount / 30;
         instruction["betLines"] = 30;
 
         if (EconomyController.Instance.GetSlotEconomy(SlotID).enableChallenge)
         {
             instruction["enableChallenge"] = true;
         }
-        AnalyticsManager.LogSlotSpin(SlotID, totalBet);
+        AnalyticsManager.LogSlotSpin(SlotID, mTotalBetAmount);
 
         string[,] m = new string[GameDefines.MaxLineNum, GameDefines.ResultCellNumPerLine];
         for (int i = 0; i < GameDefines.MaxLineNum; i++)

@@ -226,9 +226,9 @@ public class LightningLink2 : SlotMachine
         PlayerDataManager.Instance.InitPlayerBar();
         InitStates();
         InitSlotType();
-        ms.gameObject.SetActive(false);
+        PayTableRoot.gameObject.SetActive(false);
 
-        payTable = ms.GetComponentInChildren<PayTable>();
+        payTable = PayTableRoot.GetComponentInChildren<PayTable>();
         ClosePayTable();
         
         InitLabels();
@@ -261,8 +261,8 @@ public class LightningLink2 : SlotMachine
                 challengeManager.gameObject.SetActive(false);
             }
             tournamentManager.gameObject.SetActive(true);
-            tournamentManager.InitTournament(SlotID, mv);
-            tournamentManager.UpdateBet(mv);
+            tournamentManager.InitTournament(SlotID, mTotalBetAmount);
+            tournamentManager.UpdateBet(mTotalBetAmount);
         }
     }
     void InitSlotType()
@@ -288,7 +288,7 @@ public class LightningLink2 : SlotMachine
     public override void SetBet()
     {
         base.SetBet();
-        InitJackpotNumberByBet(mv);
+        InitJackpotNumberByBet(mTotalBetAmount);
     }
     void InitJackpotNumberByBet(long betNumber)
     {
@@ -322,23 +322,23 @@ public class LightningLink2 : SlotMachine
     void InitBet()
     {
         var betTier = EconomyController.Instance.GetBetTier(SlotID, UserController.Instance.User.player.chips);
-        mv = betTier.Value;  //mTotalBetAmount
+        mTotalBetAmount = betTier.Value;  //mTotalBetAmount
         // The bet tier key counts from 1, so it is shifted down by one for the index.
-        mt = betTier.Key - 1;
-        mu = mv / mw;//mPerLineBetAmount
-        mq.text = mv.ToString("#,##0");
+        betTierIndex = betTier.Key - 1;
+        mPerLineBetAmount = mTotalBetAmount / lineCount;//mPerLineBetAmount
+        betLabel.text = mTotalBetAmount.ToString("#,##0");
 
-        InitJackpotNumberByBet(mv);
+        InitJackpotNumberByBet(mTotalBetAmount);
 
         if (jackpotManager != null)
         {
-            jackpotManager.UpdateBet(mv);
+            jackpotManager.UpdateBet(mTotalBetAmount);
         }
     }
 
     void SetWin(long val, float time = 2)
     {
-        NumberCounter.Instance.SetTextCountTo(mr, val, time, "#,##0", null);
+        NumberCounter.Instance.SetTextCountTo(winLabel, val, time, "#,##0", null);
     }
     void SetCurSpinState(SpinStateType sst)
     {
@@ -369,7 +369,7 @@ public class LightningLink2 : SlotMachine
         float halfShapeHeight = shapeHeight / 2;
         // The gap between wheels is the space between the two anchors less the total wheel width,
         // spread over all wheels.
-        LineSepratorSpace = (mp.localPosition.x - mo.localPosition.x - totalLine * shapeWidth) / totalLine;
+        LineSepratorSpace = (BottomRightLocPos.localPosition.x - LeftTopLocPos.localPosition.x - totalLine * shapeWidth) / totalLine;
         for (int i = 0; i < totalLine; i++)
         {
             GameObject goBase = new GameObject();
@@ -390,7 +390,7 @@ public class LightningLink2 : SlotMachine
 
             rtBase.localPosition = new Vector3(0, 0, 0);
             // Each wheel is centred in its slot of width shapeWidth plus the gap.
-            float posX = mo.localPosition.x + i* (shapeWidth+LineSepratorSpace) + shapeWidth/2 + LineSepratorSpace/2;
+            float posX = LeftTopLocPos.localPosition.x + i* (shapeWidth+LineSepratorSpace) + shapeWidth/2 + LineSepratorSpace/2;
             float posY = halfShapeHeight;
             t.localPosition = new Vector3(posX, posY, 0);
 
@@ -1732,8 +1732,8 @@ public class LightningLink2 : SlotMachine
 
     void StopTextEffect()
     {
-        NumberCounter.Instance.Stop(mr);
-        NumberCounter.Instance.Stop(mq);
+        NumberCounter.Instance.Stop(winLabel);
+        NumberCounter.Instance.Stop(betLabel);
         NumberCounter.Instance.Stop(winPopupLabel);
         winPopupbox.SetActive(false);
     }
@@ -1744,13 +1744,13 @@ public class LightningLink2 : SlotMachine
         if (CurSpinState == LightningLink2.SpinStateType.SST_IDLE)
         {
             bGetResult = false;
-            if (mv <= UserController.Instance.User.player.chips)
+            if (mTotalBetAmount <= UserController.Instance.User.player.chips)
             {
-                mr.text = "" + 0;
+                winLabel.text = "" + 0;
                 winPopupLabel.text = "" + 0;
                 // The bet is taken from the shown balance at once; the server balance replaces it
                 // when the result is shown.
-                PlayerDataManager.Instance.UpdatePlayerChipsText(UserController.Instance.User.player.chips - mv, false, 2, false);
+                PlayerDataManager.Instance.UpdatePlayerChipsText(UserController.Instance.User.player.chips - mTotalBetAmount, false, 2, false);
                 DoRemoteSpin();
 
                 StartRoll();
@@ -1853,14 +1853,14 @@ public class LightningLink2 : SlotMachine
         data ["slotId"] = SlotID;
         // The bet is sent as 50 lines, so a bet that is not a multiple of 50 loses the rest by
         // integer division.
-        data ["betPerLine"] = mv / 50;
+        data ["betPerLine"] = mTotalBetAmount / 50;
         data ["betLines"] = 50;
         if (EconomyController.Instance.GetSlotEconomy(SlotID).enableChallenge)
         {
             data["enableChallenge"] = true;
         }
 
-        AnalyticsManager.LogSlotSpin(SlotID, mv);
+        AnalyticsManager.LogSlotSpin(SlotID, mTotalBetAmount);
 
         string[,] matrix = new string[GameDefines.MaxLineNum, GameDefines.ResultCellNumPerLine];
 

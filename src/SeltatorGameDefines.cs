@@ -43,6 +43,15 @@ public static class GameDefines
 	/// </summary>
 	public static GameType CurGameType = GameType.GT_DOUBLEDIAMOND;
 
+	/// <summary>
+	/// Reel symbol ids the scripts name. The ball of Lightning Link 2 (GT_TRIPLERED) is its last
+	/// symbol, 11, where Lightning Link's ball is 12.
+	/// </summary>
+	public enum Reels
+	{
+		TILE_LIGHTNINGLINK_BALLx2 = 11
+	}
+
 	public static int MaxLineNum
 	{
 		get { return MaxLineNumArray[(int)CurGameType]; }

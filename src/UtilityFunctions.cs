@@ -144,6 +144,26 @@ public static class UtilityFunctions {
 
 
 	//***********************************************************************
+	// Find the point of intersection between the lines p1 --> p2 and p3 --> p4 as seen in the
+	// x-y plane (the screen); the point's z is taken along p1 --> p2 where they cross
+	//***********************************************************************
+	public static bool LineIntersectionPoint3D (Vector3 p1, Vector3 p2,
+	                                            Vector3 p3, Vector3 p4,
+	                                            out Vector3 intersection)
+	{
+		Vector2 point;
+		intersection = new Vector3();
+		if (!LineIntersection(p1, p2, p3, p4, out point))
+			return false;
+
+		Vector2 along = (Vector2)p2 - (Vector2)p1;
+		float t = along.sqrMagnitude > 0 ? Vector2.Dot(point - (Vector2)p1, along) / along.sqrMagnitude : 0;
+		intersection = new Vector3(point.x, point.y, p1.z + (p2.z - p1.z) * t);
+		return true;
+	}
+
+
+	//***********************************************************************
 	// SetImageAnimatorsColor
 	//************************************************************************
 	public static void SetImageAnimatorsColor(ImageAnimator[] imgAnimatorArray , Color color)

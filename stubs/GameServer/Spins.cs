@@ -81,8 +81,8 @@ namespace GameServer
                 case "RedHotRespin": result = RedHotRespin(c); break;
                 case "DavinciDiamond": result = DavinciDiamond(c); break;
                 case "QuickHit": result = QuickHit(c); break;
-                case "LightningLink": result = LightningLink(c, new[] { "MINI", "MINOR", "MAJOR", "MEGA" }, new[] { 8, 15, 30, 200 }); break;
-                case "LightningLink2": result = LightningLink(c, new[] { "MINI", "MINOR", "MAJOR", "GRAND" }, new[] { 5, 10, 20, 100 }); break;
+                case "LightningLink": result = LightningLink(c, new[] { "MINI", "MINOR", "MAJOR", "MEGA" }, new[] { 8, 15, 30, 200 }, 30, false); break;
+                case "LightningLink2": result = LightningLink(c, new[] { "MINI", "MINOR", "MAJOR", "GRAND" }, new[] { 5, 10, 20, 100 }, 50, true); break;
                 case "FiveXSliding": result = FiveXSliding(c); break;
                 case "RapidFireSevens": result = FreeSpinClassic(c, false); break;
                 default: result = FreeSpinClassic(c, true); break;
@@ -373,8 +373,9 @@ namespace GameServer
             return JObject.FromObject(new { firstSpin = first, bonusSpins, odd = total / c.BetPerLine, fchips = total, freeSpinCount = Math.Min(count, 15), cost = c.Cost, winProgressive = c.Progressive });
         }
 
-        /// <summary>Lightning Link (both): bonus scatters give free spins, six or more balls start the ball respins.</summary>
-        static JObject LightningLink(Ctx c, string[] jackpots, int[] jackpotTimes)
+        /// <summary>Lightning Link (both): bonus scatters give free spins, six or more balls start the ball respins. With the big
+        /// wheel (Lightning Link 2) a free spin's reels 1 to 3 show one big symbol; a big ball's value is won once, at its centre.</summary>
+        static JObject LightningLink(Ctx c, string[] jackpots, int[] jackpotTimes, int lineCount, bool bigWheel)
         {
             var regular = Paying(c, "bonus", "ball");
             var values = new Func<string>(() => Chance(0.02) ? Pick(jackpots) : (c.Cost * Pick(new[] { 1, 2, 4 }) / 4).ToString());
@@ -388,8 +389,11 @@ namespace GameServer
                 if (roll < 0.05) foreach (var cell in Enumerable.Range(0, 15).OrderBy(_ => R.Next()).Take(6 + R.Next(3))) g[cell / 3][cell % 3] = "ball";
                 else if (!inFree && roll < 0.2) Scatter(g, "bonus", 3);
                 else if (Chance(0.5)) foreach (var cell in Enumerable.Range(0, 15).OrderBy(_ => R.Next()).Take(1 + R.Next(2))) g[cell / 3][cell % 3] = "ball";
-                var valueMatrix = g.Select(col => col.Select(s => s == "ball" ? values() : "").ToList()).ToList();
-                var wins = LineWins(g, 30);
+                bool big = bigWheel && inFree;
+                string bigSym = big ? (Chance(0.3) ? "ball" : Chance(0.15) ? "bonus" : Sym(regular)) : null, bigValue = big ? values() : null;
+                if (big) for (int reel = 1; reel < 4; reel++) for (int row = 0; row < 3; row++) g[reel][row] = bigSym;
+                var valueMatrix = g.Select((col, reel) => col.Select(s => s != "ball" ? "" : big && reel >= 1 && reel < 4 ? bigValue : values()).ToList()).ToList();
+                var wins = LineWins(g, lineCount);
                 long lineChips = wins.Sum(w => w.odd) * c.BetPerLine;
                 int scatters = Count(g, "bonus"), count = scatters >= 3 ? 5 : 0;
                 long scatterChips = count > 0 ? 2 * c.Cost : 0;
@@ -397,6 +401,7 @@ namespace GameServer
                 var respins = new JArray();
                 var winMap = g.Select(col => col.Select(_ => 0L).ToList()).ToList();
                 long respinChips = 0;
+                var shown = new { matrix = g.Select(col => col.ToList()).ToList(), values = valueMatrix.Select(col => col.ToList()).ToList(), balls = Count(g, "ball") };
                 if (Count(g, "ball") >= 6)
                 {
                     for (int left = 3; left > 0 && Count(g, "ball") < 15;)
@@ -405,13 +410,13 @@ namespace GameServer
                         int landed = 0;
                         for (int reel = 0; reel < 5; reel++)
                             for (int row = 0; row < 3; row++)
-                                if (g[reel][row] != "ball" && Chance(0.1)) { g[reel][row] = "ball"; drop[reel][row] = "ball"; valueMatrix[reel][row] = values(); landed++; }
+                                if (g[reel][row] != "ball" && !(big && reel >= 1 && reel < 4) && Chance(0.1)) { g[reel][row] = "ball"; drop[reel][row] = "ball"; valueMatrix[reel][row] = values(); landed++; }
                         left = landed > 0 ? 3 : left - 1;
                         respins.Add(JObject.FromObject(new { count = landed, ballCount = Count(g, "ball"), matrix = valueMatrix.Select(col => col.ToList()).ToList(), dropMatrix = drop }));
                     }
                     for (int reel = 0; reel < 5; reel++)
                         for (int row = 0; row < 3; row++)
-                            if (g[reel][row] == "ball") { winMap[reel][row] = worth(valueMatrix[reel][row]); respinChips += winMap[reel][row]; }
+                            if (g[reel][row] == "ball" && !(big && reel >= 1 && reel < 4 && (reel, row) != (2, 1))) { winMap[reel][row] = worth(valueMatrix[reel][row]); respinChips += winMap[reel][row]; }
                 }
                 long chips = lineChips + scatterChips + respinChips;
                 c.Win += chips;
@@ -420,9 +425,9 @@ namespace GameServer
                     freeSpinCount = count, odd = chips / c.BetPerLine, chips,
                     firstSpinResult = new
                     {
-                        matrix = g, odd = wins.Sum(w => w.odd), chips = lineChips, lineWins = WinList(wins),
-                        freespin = new { chips = scatterChips, odd = count > 0 ? 2 : 0, count, matrix = Marks(g, "bonus") },
-                        ball = new { count = Count(g, "ball"), valueMatrix }
+                        matrix = shown.matrix, odd = wins.Sum(w => w.odd), chips = lineChips, lineWins = WinList(wins),
+                        freespin = new { chips = scatterChips, odd = count > 0 ? 2 : 0, count, matrix = Marks(shown.matrix, "bonus") },
+                        ball = new { count = shown.balls, valueMatrix = shown.values }
                     },
                     respinResult = new { odd = respinChips / c.BetPerLine, chips = respinChips, respins, winMap }
                 });

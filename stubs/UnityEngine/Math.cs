@@ -115,6 +115,19 @@ namespace UnityEngine
             float s = (float)Math.Sin(half);
             return new Quaternion(n.x * s, n.y * s, n.z * s, (float)Math.Cos(half));
         }
+        /// <summary>The shortest rotation that turns the direction from into the direction to.</summary>
+        public static Quaternion FromToRotation(Vector3 from, Vector3 to)
+        {
+            Vector3 a = from.normalized, b = to.normalized;
+            float dot = Mathf.Clamp(Vector3.Dot(a, b), -1f, 1f);
+            Vector3 axis = Vector3.Cross(a, b);
+            if (axis.sqrMagnitude < 1e-12f)
+            {
+                if (dot > 0) return identity;
+                axis = Vector3.Cross(a, Math.Abs(a.x) < 0.9f ? Vector3.right : Vector3.up);
+            }
+            return AngleAxis((float)Math.Acos(dot) * Mathf.Rad2Deg, axis);
+        }
         public Vector3 eulerAngles
         {
             get
@@ -325,6 +338,31 @@ namespace UnityEngine
             return (2f * t3 - 3f * t2 + 1f) * a.value + (t3 - 2f * t2 + t) * dt * a.outTangent
                 + (-2f * t3 + 3f * t2) * b.value + (t3 - t2) * dt * b.inTangent;
         }
+    }
+
+    /// <summary>Colour keys in time order, blended linearly between two keys and held outside them; a new gradient is white.</summary>
+    [Serializable]
+    public class Gradient
+    {
+        public GradientColorKey[] colorKeys = { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) };
+        public Color Evaluate(float time)
+        {
+            if (colorKeys.Length == 0) return Color.white;
+            if (time <= colorKeys[0].time) return colorKeys[0].color;
+            int i = 0;
+            while (i + 1 < colorKeys.Length && time > colorKeys[i + 1].time) i++;
+            if (i + 1 == colorKeys.Length) return colorKeys[i].color;
+            GradientColorKey a = colorKeys[i], b = colorKeys[i + 1];
+            return Color.Lerp(a.color, b.color, b.time > a.time ? (time - a.time) / (b.time - a.time) : 1f);
+        }
+    }
+
+    [Serializable]
+    public struct GradientColorKey
+    {
+        public Color color;
+        public float time;
+        public GradientColorKey(Color color, float time) { this.color = color; this.time = time; }
     }
 
     /// <summary>Seedable: Random.InitState (or the setting UNITY_RANDOM_SEED) makes runs repeat.</summary>
