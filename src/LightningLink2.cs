@@ -1152,13 +1152,12 @@ public class LightningLink2 : SlotMachine
             var expAndLevelAndBonus = JsonHelper.DeserializeObject<LevelUpBonus>((JsonObject)spinResultData["expAndLevelAndBonus"]);
 
             // WinChips was reset to 0 before the request, so the chip count is animated only for a
-            // win.
+            // win, up to the server copy's chips.
             if (WinChips > 0)
             {
-                PlayerDataManager.Instance.UpdatePlayerChipsText(UserController.Instance.User.player.chips, true, time, false);
+                PlayerDataManager.Instance.UpdatePlayerChipsText(user.player.chips, true, time, false);
             }
 
-            // The chip text is animated before the user is replaced with the server copy.
             UserController.Instance.UpdateUser(user);
 
             if (EconomyController.Instance.GetSlotEconomy(SlotID).enableChallenge)

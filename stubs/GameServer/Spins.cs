@@ -396,7 +396,7 @@ namespace GameServer
                 var wins = LineWins(g, lineCount);
                 long lineChips = wins.Sum(w => w.odd) * c.BetPerLine;
                 int scatters = Count(g, "bonus"), count = scatters >= 3 ? 5 : 0;
-                long scatterChips = count > 0 ? 2 * c.Cost : 0;
+                long scatterChips = count > 0 && !inFree ? 2 * c.Cost : 0;   // more free spins won in free spins pay nothing more
                 freeCount += count;
                 var respins = new JArray();
                 var winMap = g.Select(col => col.Select(_ => 0L).ToList()).ToList();
@@ -426,7 +426,7 @@ namespace GameServer
                     firstSpinResult = new
                     {
                         matrix = shown.matrix, odd = wins.Sum(w => w.odd), chips = lineChips, lineWins = WinList(wins),
-                        freespin = new { chips = scatterChips, odd = count > 0 ? 2 : 0, count, matrix = Marks(shown.matrix, "bonus") },
+                        freespin = new { chips = scatterChips, odd = scatterChips > 0 ? 2 : 0, count, matrix = Marks(shown.matrix, "bonus") },
                         ball = new { count = shown.balls, valueMatrix = shown.values }
                     },
                     respinResult = new { odd = respinChips / c.BetPerLine, chips = respinChips, respins, winMap }
