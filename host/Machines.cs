@@ -12,6 +12,8 @@ namespace Host
         {
             { "DoubleDiamond", BuildDoubleDiamond },
             { "RedHotRespin", BuildRedHotRespin },
+            { "LightningLink", BuildLightningLink },
+            { "LightningLink2", BuildLightningLink2 },
         };
     }
 }

@@ -15,7 +15,7 @@ namespace Host
             { "login", args => Game.Login() },
             { "wait", args => Game.Wait(float.Parse(args[1], CultureInfo.InvariantCulture)) },
             { "show", args => { foreach (string line in Game.Screen()) Console.WriteLine("| " + line); } },
-            { "enter", args => Assets.Casino.Scripts.Global.SceneManager.Instance.EnterSceneAsync(args[1]) },
+            { "enter", args => Enter(args[1]) },
             { "escape", args => Input.Press(KeyCode.Escape) },
             { "spin", args => Hold(Engine.FrameLength) },
             { "hold", args => Hold(float.Parse(args[1], CultureInfo.InvariantCulture)) },
@@ -32,6 +32,27 @@ namespace Host
         public static SlotMachine Machine()
         {
             return UnityEngine.Object.FindObjectOfType<SlotMachine>();
+        }
+
+        /// <summary>
+        /// The lobby's button of a machine. A remote level not yet downloaded only starts its
+        /// download (its progress is printed); once it is downloaded the button is pressed again,
+        /// as the player would, and that enters the level.
+        /// </summary>
+        public static void Enter(string level)
+        {
+            var scenes = Assets.Casino.Scripts.Global.SceneManager.Instance;
+            bool download = scenes.IsRemoteResource(level) && !scenes.IsDownloaded(level);
+            scenes.EnterSceneAsync(level);
+            if (!download) return;
+            int shown = -25;
+            while (!scenes.IsDownloaded(level) && !Application.QuitRequested)
+            {
+                int percent = (int)(scenes.GetDownloadProgress(level) * 100);
+                if (percent >= shown + 25) Console.WriteLine("downloading " + level + ": " + (shown = percent) + "%");
+                Game.Wait(Engine.FrameLength);
+            }
+            scenes.EnterSceneAsync(level);
         }
 
         /// <summary>The spin button: pressed, held for the given seconds, released.</summary>

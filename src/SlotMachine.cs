@@ -136,12 +136,13 @@ public class SlotMachine : SlotMachineStateManager
     }
 
     /// <summary>
-    /// Takes the bet of the tier at betTierIndex and tells the tournament.
+    /// Takes the bet of the tier at betTierIndex and tells the tournament, unless the machine has
+    /// turned it off (a slot with challenges shows the challenge instead).
     /// </summary>
     public virtual void SetBet()
     {
         ShowBet(EconomyController.Instance.GetSlotEconomy(SlotID).GetBet(betTierIndex + 1));
-        if (tournamentManager != null)
+        if (tournamentManager != null && tournamentManager.gameObject.activeSelf)
         {
             tournamentManager.UpdateBet(mTotalBetAmount);
         }

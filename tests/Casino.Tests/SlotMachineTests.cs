@@ -14,7 +14,7 @@ namespace Casino.Tests
     public class SlotMachineTests
     {
         /// <summary>The spin replies the game receives, as it logs them.</summary>
-        private sealed class SpinReplies : IDisposable
+        internal sealed class SpinReplies : IDisposable
         {
             public readonly List<JObject> All = new List<JObject>();
             private const string Prefix = "Server returned data:";
