@@ -75,7 +75,7 @@ namespace UnityEngine
             return true;
         }
 
-        /// <summary>One frame: level load, Start, Update, timers and coroutines, LateUpdate, then destruction.</summary>
+        /// <summary>One frame: level load, Start, Update, timers and coroutines, LateUpdate, OnGUI, then destruction.</summary>
         public static void Step(float deltaTime)
         {
             FrameCount++;
@@ -100,6 +100,8 @@ namespace UnityEngine
             }
             foreach (Routine r in routinesList.ToArray()) r.Resume();
             foreach (MonoBehaviour mb in Live()) if (mb.started && Running(mb)) Call(mb, "LateUpdate");
+            GUI.BeginFrame();
+            foreach (MonoBehaviour mb in Live()) if (mb.started && Running(mb)) Call(mb, "OnGUI");
             Input.EndFrame();
             FlushDestroyed();
         }

@@ -110,6 +110,7 @@ namespace UnityEngine
     {
         public bool enabled = true;
         public Material material = new Material();
+        public Material sharedMaterial { get { return material; } set { material = value; } }
         public int sortingOrder;
         public string sortingLayerName = "Default";
         public Bounds bounds { get { return new Bounds(transform.position, Vector3.one); } }

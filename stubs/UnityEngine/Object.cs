@@ -191,6 +191,7 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             if (typeof(Transform).IsAssignableFrom(type)) return GetComponent(type);
+            foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true)) if (GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
             var c = (Component)Activator.CreateInstance(type, true);
             c.Attach(this);
             components.Add(c);

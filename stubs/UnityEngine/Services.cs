@@ -203,16 +203,17 @@ namespace UnityEngine
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
     public struct Touch { public Vector2 position; public TouchPhase phase; public int fingerId; }
 
-    /// <summary>The host presses a key for one frame with Press.</summary>
+    /// <summary>The host presses a key for one frame with Press; it is released (GetKeyUp) the next frame.</summary>
     public static class Input
     {
         private static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
+        private static readonly HashSet<KeyCode> up = new HashSet<KeyCode>();
         public static void Press(KeyCode key) { down.Add(key); held.Add(key); }
-        internal static void EndFrame() { down.Clear(); held.Clear(); }
-        internal static void Clear() { EndFrame(); }
+        internal static void EndFrame() { up.Clear(); up.UnionWith(held); down.Clear(); held.Clear(); }
+        internal static void Clear() { EndFrame(); up.Clear(); }
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return false; }
+        public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
         public static bool GetKey(KeyCode key) { return held.Contains(key); }
         public static bool GetMouseButtonDown(int button) { return false; }
         public static bool GetMouseButtonUp(int button) { return false; }
@@ -242,7 +243,7 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
     [AttributeUsage(AttributeTargets.Field)] public sealed class SpaceAttribute : Attribute { public SpaceAttribute(float h = 8) { } }
     [AttributeUsage(AttributeTargets.Field)] public sealed class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int a, int b) { } }
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public sealed class RequireComponent : Attribute { public RequireComponent(Type t) { } }
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public sealed class RequireComponent : Attribute { public Type m_Type0; public RequireComponent(Type t) { m_Type0 = t; } }
     [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
     [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
     [AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string m) { } }

@@ -207,7 +207,7 @@ namespace UnityEngine.UI
 namespace UnityEngine
 {
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-    public class Font : Object { }
+    public class Font : Object { public Material material = new Material(); }
 }
 
 namespace UnityEngine.SceneManagement
