@@ -107,7 +107,7 @@ public static class FileManager  {
 		{
 			// The relative name cuts srcPath plus one separator, so srcPath must not end with a
 			// separator.
-			string destFileName = dstPath + "\\" + target.Substring(srcPath.Length + 1);
+			string destFileName = dstPath + "/" + target.Substring(srcPath.Length + 1);
 			//直接拷贝文件
 			if (File.Exists(destFileName))
 			{
@@ -137,7 +137,7 @@ public static class FileManager  {
 		string[] dirs = Directory.GetDirectories(srcPath);
 		foreach (string dir in dirs)
 		{
-			string destDir = dstPath + "\\" + dir.Substring(srcPath.Length + 1);
+			string destDir = dstPath + "/" + dir.Substring(srcPath.Length + 1);
 			CopyFolder(dir, destDir);
 		}
 	}
