@@ -27,6 +27,7 @@ namespace Host
             Engine.RegisterLevel("Login", BuildLogin);
             Engine.RegisterLevel("Loading", BuildLoading);
             Engine.RegisterLevel("Lobby", BuildLobby);
+            Engine.RegisterLevel("Tools", BuildTools);
             foreach (var machine in Machines)
             {
                 Action<Transform> build = machine.Value;
@@ -153,13 +154,13 @@ namespace Host
             return true;
         }
 
-        /// <summary>The texts of the active Text and TextMesh Pro components, top to bottom: the screen.</summary>
+        /// <summary>The texts of the active Text and TextMesh Pro components, top to bottom, then the world texts and GUI labels: the screen.</summary>
         public static IEnumerable<string> Screen()
         {
             return UnityEngine.Object.FindObjectsOfType<Graphic>()
                 .Select(g => new { g.name, text = g is Text ? ((Text)g).text : (g as TMPro.TMP_Text)?.text })
                 .Where(text => !string.IsNullOrEmpty(text.text))
-                .Select(text => text.name + ": " + text.text);
+                .Select(text => text.name + ": " + text.text).Concat(WorldTexts());
         }
     }
 }

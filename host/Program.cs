@@ -26,6 +26,12 @@ namespace Host
             { "wheel", args => Game.Touch("PbwWheelButton") },
             { "buy", args => Game.Touch("PbwSpinButton") },
             { "closewheel", args => Game.Touch("PbwCloseButton") },
+            { "tools", args => Application.LoadLevel("Tools") },
+            { "press", args => Game.Touch(args[1]) },
+            { "key", args => Input.Press((KeyCode)Enum.Parse(typeof(KeyCode), args[1], true)) },
+            { "objects", args => Game.PrintToolObjects() },
+            { "sounds", args => Game.PrintSounds() },
+            { "files", args => Game.Files(args[1]) },
         };
 
         /// <summary>The slot machine of the current level.</summary>
