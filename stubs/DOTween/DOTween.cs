@@ -1,6 +1,6 @@
 // Stand-in for the DOTween tweening plug-in (DG.Tweening): tweens that really move values over the engine's virtual time.
 // A hidden DontDestroyOnLoad object's Update advances every tween by Time.deltaTime each frame, as the real plug-in does.
-// Only the members the game calls: the Transform/Graphic shortcuts, SetEase, SetDelay and OnComplete.
+// Only the members the game calls: the Transform/Graphic shortcuts, DOTween.To on an int, SetEase, SetDelay, OnUpdate and OnComplete.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -10,6 +10,8 @@ using Object = UnityEngine.Object;
 namespace DG.Tweening
 {
     public delegate void TweenCallback();
+    public delegate T DOGetter<out T>();
+    public delegate void DOSetter<in T>(T pNewValue);
 
     public enum Ease { Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutCubic, OutBack, InBack, InOutBack, OutBounce, InBounce, InOutBounce, OutElastic, InElastic, InOutElastic, OutExpo, InExpo, InOutExpo }
 
@@ -26,6 +28,7 @@ namespace DG.Tweening
         internal float duration;
         internal Ease ease = Ease.OutQuad;       // the plug-in's default ease
         internal TweenCallback onComplete;
+        internal TweenCallback onUpdate;
         internal float elapsed;                 // time since the tween was started, delay included
         internal bool started, killed;
         private readonly Object target;
@@ -47,6 +50,7 @@ namespace DG.Tweening
             if (!started) { started = true; Startup(); }
             bool done = local >= duration;
             Render(done ? duration : local);
+            Fire(onUpdate);
             if (killed) return true;
             if (TargetGone) { killed = true; return true; }
             if (!done) return false;
@@ -111,6 +115,18 @@ namespace DG.Tweening
         }
 
 
+        /// <summary>Tweens a value that the getter reads (when the tween starts) and the setter sets, rounded to whole numbers.</summary>
+        public static Tweener To(DOGetter<int> getter, DOSetter<int> setter, int endValue, float duration)
+        {
+            var t = new Tweener(null, duration, () =>
+            {
+                int from = getter();
+                return p => setter((int)Math.Round(from + (endValue - from) * (double)p));
+            });
+            Add(t);
+            return t;
+        }
+
         /// <summary>Advances every playing tween by one frame; finished and stopped tweens leave the list.</summary>
         internal static void Update(float deltaTime)
         {
@@ -144,6 +160,13 @@ namespace DG.Tweening
         public static T SetDelay<T>(this T t, float delay) where T : Tween
         {
             if (t != null && !t.started) t.delay = Math.Max(0f, delay);
+            return t;
+        }
+
+        /// <summary>Called each frame the tween sets its values.</summary>
+        public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween
+        {
+            if (t != null) t.onUpdate = action;
             return t;
         }
 
