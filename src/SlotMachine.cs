@@ -198,6 +198,15 @@ public class SlotMachine : SlotMachineStateManager
     }
 
     /// <summary>
+    /// The same, handing arg to the callback.
+    /// </summary>
+    public IEnumerator DelayAction<T>(float delayTime, T arg, Action<T> callback)
+    {
+        yield return new WaitForSeconds(delayTime);
+        callback(arg);
+    }
+
+    /// <summary>
     /// Counts down from count to 1: each step above 1 calls onStep and waits interval; the last
     /// step, 1, calls onLastBegin and then onLast. For example count 3 gives onStep(3), wait,
     /// onStep(2), wait, onLastBegin(1), onLast(1). A count below 1 calls nothing.

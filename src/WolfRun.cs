@@ -153,7 +153,7 @@ public class WolfRun : SlotMachine
 
 	void TweenMoney(int val, Ease easeType)
 	{
-
+		DOTween.To(() => tweenMoney, x => tweenMoney = x, val, 1f).SetEase(easeType).OnUpdate(TweenMoneyUpdate);
 	}
 
 	void PlusMoney(int val)
@@ -176,6 +176,10 @@ public class WolfRun : SlotMachine
 	public void ToggleAuto()
 	{
 		bGetResult = true;
+		// Turned on, auto spin spins at once, and FindMatch starts each next spin.
+		isAuto = !isAuto;
+		if (isAuto)
+			Spin();
 
 	}
 
@@ -305,6 +309,12 @@ public class WolfRun : SlotMachine
 
 	private void DoRoll()
 	{
+		// Played without the server: the reels stop on a random result, [reel, row from the top].
+		Globals.Instance.ResultMatrix = new int[totalLine, GameDefines.MaxShowCellsPerLine];
+		for (int l = 0; l < totalLine; l++)
+			for (int r = 0; r < GameDefines.MaxShowCellsPerLine; r++)
+				Globals.Instance.ResultMatrix[l, r] = Random.Range(0, GameDefines.MaxCellTypeNum);
+
 		for (int l = 0; l < totalLine; l++)
 		{
 			Transform line = lines[l];
@@ -337,6 +347,7 @@ public class WolfRun : SlotMachine
 		StartCoroutine(DelayAction(2.2f, () =>
 		{
 			isInput = true;			
+			FindMatch(0, IndexFromBottom);
 			DisplayWinResult(0, IndexFromBottom);			
 		}));
 	}
@@ -465,7 +476,9 @@ public class WolfRun : SlotMachine
 			// 2.2 + 0.3 × 4 = 3.4 s.
 			StartCoroutine(DelayAction(2.2f + (0.3f) * (bingoList.Count+1), () =>
 			{
-				Spin();
+				// Auto spin turned off during the wait spins no more.
+				if (isAuto)
+					Spin();
 			}));
 		}
 
@@ -519,6 +532,16 @@ public class WolfRun : SlotMachine
 
 	private void DisplayHighlight(int baseX, int baseY)
 	{
+		// One winning line a step, in the order FindMatch found them; a new spin ends the steps.
+		if (!isHighlight)
+			return;
+
+		int line = bingoList[highlightCounter];
+		for (int j = 0; j < countList[highlightCounter]; j++)
+		{
+			lineList[baseX + j].items[baseY + PayData.line[line, j]].ShowChoice(0.3f);
+		}
+		highlightCounter++;
 	}
 
 	private void ClearChoice()
