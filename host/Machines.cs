@@ -10,6 +10,7 @@ namespace Host
         /// <summary>The slot machines the lobby offers, by level name, with their level builders.</summary>
         public static readonly Dictionary<string, Action<Transform>> Machines = new Dictionary<string, Action<Transform>>
         {
+            { "WolfRun", BuildWolfRun },
         };
     }
 }

@@ -21,6 +21,8 @@ namespace Host
             { "hold", args => Hold(float.Parse(args[1], CultureInfo.InvariantCulture)) },
             { "betup", args => Machine().BetUpButton.Press() },
             { "betdown", args => Machine().BetDownButton.Press() },
+            { "key", args => Input.Press((KeyCode)Enum.Parse(typeof(KeyCode), args[1])) },
+            { "press", args => Array.Find(UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>(), b => b.name == args[1]).Press() },
         };
 
         /// <summary>The slot machine of the current level.</summary>
