@@ -83,6 +83,18 @@ namespace Casino.Tests
             Assert.Equal("10,000", machine.moneyLabel.text);
         }
 
+        [Fact]
+        public void ThePayTableHasARowPerSymbolAndOpensAndCloses()
+        {
+            EnterDirectly();
+            Transform infoPanel = GameObject.Find("Canvas").transform.Find("InfoPanel");
+            Assert.Equal(PayData.table.GetLength(0), infoPanel.GetComponentsInChildren<PayItem>().Length);
+            Press("PayTableButton");
+            Assert.Equal(0f, infoPanel.localPosition.y);
+            Press("ClosePayTableButton");
+            Assert.Equal(800f, infoPanel.localPosition.y);
+        }
+
         /// <summary>
         /// The visible rows all show the scatter, which pays no line, and pay line 0 (the second row
         /// from the bottom) shows the given symbols; at 2 a line, the win is twice the table's points
