@@ -14,6 +14,7 @@ namespace Host
             { "RedHotRespin", BuildRedHotRespin },
             { "DavinciDiamond", BuildDavinciDiamond },
             { "QuickHit", BuildQuickHit },
+            { "WolfRun", BuildWolfRun },
         };
     }
 }
