@@ -38,6 +38,7 @@ namespace UnityEngine
             objects.Clear(); scripts.Clear(); routinesList.Clear(); timers.Clear(); destroyQueue.Clear(); levels.Clear();
             pendingLevel = null; pendingOperation = null;
             Time = 0; DeltaTime = 0; FrameCount = 0; LoadedLevel = string.Empty;
+            Application.QuitRequested = false;
             Input.Clear();
             Resetting?.Invoke();
         }

@@ -90,7 +90,7 @@ namespace UnityEngine
         }
 
         /// <summary>Set once Quit is called; the host stops its loop.</summary>
-        public static bool QuitRequested { get; private set; }
+        public static bool QuitRequested { get; internal set; }
         public static void Quit() { QuitRequested = true; Debug.Log("Application.Quit"); }
         public static void OpenURL(string url) { Debug.Log("Application.OpenURL " + url); }
     }

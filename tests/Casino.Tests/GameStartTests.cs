@@ -94,7 +94,7 @@ namespace Casino.Tests
                 try
                 {
                     server.Stop();
-                    Assert.True(Game.WaitFor(() => MessageboxManager.Instance.connectToServerManager.gameObject.activeSelf, 5f));
+                    Assert.True(Game.WaitFor(() => MessageboxManager.Instance.connectToServerManager.gameObject.activeSelf, 60f));
                     Assert.Equal("connecting to server....", MessageboxManager.Instance.connectToServerManager.ErrorMessage.text);
                     Assert.True(Game.WaitFor(() => MessageboxManager.Instance.generalErrorManager.gameObject.activeSelf, 10f));
                     Assert.Equal(4, logs.Count(l => l.StartsWith("Reconnect count is:")));

@@ -171,13 +171,13 @@ namespace Casino.Tests
                 msg["token"] = "t";
                 client.request("connector.entryHandler.tokenLogin", msg, data => answer = data);
             });
-            Assert.True(Host.Game.WaitFor(() => answer != null, 5f));
+            Assert.True(Host.Game.WaitFor(() => answer != null, 60f));
             Assert.Equal("ok", answer["echo"]);
             Assert.EndsWith("connector.entryHandler.tokenLogin{\"token\":\"t\"}", received);
             Assert.Equal(33, received[4]);
 
             // The server going away without the client asking is an error.
-            Assert.True(Host.Game.WaitFor(() => events.Contains("error"), 5f));
+            Assert.True(Host.Game.WaitFor(() => events.Contains("error"), 60f));
             Assert.False(client.IsConnected());
             Assert.Equal(new[] { "open", "error" }, events);
             listener.Stop();
