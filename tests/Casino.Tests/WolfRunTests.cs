@@ -84,6 +84,15 @@ namespace Casino.Tests
         }
 
         [Fact]
+        public void EscapeQuitsTheApplication()
+        {
+            EnterDirectly();
+            Input.Press(KeyCode.Escape);
+            Game.Wait(Engine.FrameLength);
+            Assert.True(Application.QuitRequested);
+        }
+
+        [Fact]
         public void ThePayTableHasARowPerSymbolAndOpensAndCloses()
         {
             EnterDirectly();
