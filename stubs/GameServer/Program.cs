@@ -51,6 +51,8 @@ namespace GameServer
             if (!string.IsNullOrEmpty(seed)) Rng = new Random(int.Parse(seed));
             string period = Environment.GetEnvironmentVariable("GAMESERVER_TOURNAMENT_SECONDS");
             if (!string.IsNullOrEmpty(period)) Game.TournamentSeconds = double.Parse(period, System.Globalization.CultureInfo.InvariantCulture);
+            string progressive = Environment.GetEnvironmentVariable("GAMESERVER_PROGRESSIVE_CHANCE");
+            if (!string.IsNullOrEmpty(progressive)) Game.ProgressiveChance = double.Parse(progressive, System.Globalization.CultureInfo.InvariantCulture);
             Economy = JObject.Parse(File.ReadAllText(FindEconomy()));
 
             var http = new HttpListener();

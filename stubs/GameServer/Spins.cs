@@ -39,7 +39,12 @@ namespace GameServer
             ["bar1"] = 1, ["bar"] = 2, ["nudge_bar"] = 2, ["nudge_respin"] = 2, ["cherry"] = 1, ["cheery"] = 1, ["melon"] = 1, ["plum"] = 1, ["orange"] = 1, ["lemon"] = 1,
         };
 
-        static readonly Dictionary<string, long> Pools = new Dictionary<string, long>(StringComparer.OrdinalIgnoreCase);
+        // When each slot's progressive pool last started from its default bonus; it grows at the economy's
+        // progressiveRatePerSecond, as the client's jackpot display counts it.
+        static readonly Dictionary<string, DateTime> PoolStarts = new Dictionary<string, DateTime>(StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>A qualifying spin's chance of winning the progressive pool (setting GAMESERVER_PROGRESSIVE_CHANCE).</summary>
+        public static double ProgressiveChance = 0.005;
 
         static Random R { get { return Program.Rng; } }
         static bool Chance(double p) { return R.NextDouble() < p; }
@@ -67,12 +72,12 @@ namespace GameServer
             user.player.chips -= cost;
 
             var jackpot = eco["jackpot"];
-            if (!Pools.ContainsKey(slot)) Pools[slot] = (long)jackpot["defaultBonus"];
-            Pools[slot] += cost / 100;
+            if (!PoolStarts.ContainsKey(slot)) PoolStarts[slot] = DateTime.UtcNow;
+            long pool = (long)jackpot["defaultBonus"] + (long)((DateTime.UtcNow - PoolStarts[slot]).TotalSeconds * (long)jackpot["progressiveRatePerSecond"]);
             var c = new Ctx { BetPerLine = betPerLine, Cost = cost, Syms = Symbols[slot] };
-            if ((bool)jackpot["enabled"] && cost >= (long)jackpot["qualifyBet"] && Chance(0.005))
+            if ((bool)jackpot["enabled"] && cost >= (long)jackpot["qualifyBet"] && Chance(ProgressiveChance))
             {
-                c.Progressive = true; c.Pool = Pools[slot]; Pools[slot] = (long)jackpot["defaultBonus"];
+                c.Progressive = true; c.Pool = pool; PoolStarts[slot] = DateTime.UtcNow;
             }
             JObject result;
             switch (slot)

@@ -39,7 +39,7 @@ namespace GameServer
             if (!create) return null;
             p = new Period { id = "T" + nextPeriodId++, slot = slot, groupId = (int)group["id"], groupBet = (long)group["bet"], start = DateTime.UtcNow };
             p.end = p.start.AddSeconds(TournamentSeconds);
-            for (int i = 1; i <= 3; i++) p.bots.Add(new Entry { userId = -i, facebookId = "bot" + i, chips = p.groupBet * R.Next(0, 20) });
+            for (int i = 1; i <= 3; i++) p.bots.Add(new Entry { userId = -i, facebookId = "bot" + i });
             periods[p.id] = currentPeriods[key] = p;
             return p;
         }
@@ -47,7 +47,8 @@ namespace GameServer
         static JObject PeriodResult(Period p, User user)
         {
             long prize = p.groupBet * 100 + p.entries.Values.Sum(e => e.betTotal) / 10;
-            var ranked = p.entries.Values.Concat(p.bots).OrderByDescending(e => e.chips).ThenByDescending(e => e.userId).ToList();
+            // Equal chips: bots first, so a player who has won nothing yet is last ("win to rank").
+            var ranked = p.entries.Values.Concat(p.bots).OrderByDescending(e => e.chips).ThenBy(e => e.userId).ToList();
             long[] shares = { prize / 2, prize * 3 / 10, prize / 5 };
             var me = p.entries[user.id];
             return JObject.FromObject(new
@@ -88,13 +89,13 @@ namespace GameServer
             return Program.Ok(new { awardChips = award, rank = (int)mine["rank"], user });
         }
 
-        /// <summary>A spin counts for the running period of its slot and bet group that the user joined.</summary>
+        /// <summary>A spin counts for the running period of its slot and bet group that the user joined; each bot plays a spin of the same bet beside it.</summary>
         static void AddTournamentWin(User user, string slot, long cost, long win)
         {
             var p = Current(slot, cost, false);
             if (p == null || !p.entries.TryGetValue(user.id, out var me)) return;
             me.chips += win; me.betTotal += cost;
-            foreach (var bot in p.bots) if (Chance(0.3)) bot.chips += p.groupBet * R.Next(1, 6);
+            foreach (var bot in p.bots) if (Chance(0.3)) bot.chips += cost * R.Next(1, 6);
         }
 
         public class ChallengeState { public long level = 1, count, total, award, goal, points; }
