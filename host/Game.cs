@@ -157,9 +157,20 @@ namespace Host
         public static IEnumerable<string> Screen()
         {
             return UnityEngine.Object.FindObjectsOfType<Graphic>()
+                .Where(g => OnScreen(g.transform))
                 .Select(g => new { g.name, text = g is Text ? ((Text)g).text : (g as TMPro.TMP_Text)?.text })
                 .Where(text => !string.IsNullOrEmpty(text.text))
                 .Select(text => text.name + ": " + text.text);
+        }
+
+        /// <summary>
+        /// Whether an active object is within the screen: a scene keeps its controls near the
+        /// canvas centre, and a popup parked 800 or more away (as TournamentWinManager parks its
+        /// panel 800 up) is off the screen.
+        /// </summary>
+        public static bool OnScreen(Transform t)
+        {
+            return t.position.magnitude < 800f;
         }
     }
 }

@@ -73,7 +73,7 @@ namespace Host
         public static void Touch(string name)
         {
             GameObject button = GameObject.Find(name);
-            if (button == null) Console.WriteLine(name + " is not on screen");
+            if (button == null || !OnScreen(button.transform)) Console.WriteLine(name + " is not on screen");
             else button.GetComponent<Button>().Press();
         }
     }

@@ -21,6 +21,7 @@ namespace Host
             { "hold", args => Hold(float.Parse(args[1], CultureInfo.InvariantCulture)) },
             { "betup", args => Machine().BetUpButton.Press() },
             { "betdown", args => Machine().BetDownButton.Press() },
+            { "collect", args => Game.Touch("TournamentCollectButton") },
             { "interstitial", args => Game.ShowInterstitial(args.Length > 1 && args[1] == "first") },
             { "rewarded", args => AdsManager.Instance.ShowRewardedVideo() },
             { "wheel", args => Game.Touch("PbwWheelButton") },

@@ -159,7 +159,7 @@ namespace Host
             }
         }
 
-        /// <summary>The tournament panel: in progress (message, panel, three rank rows, rank up/down effects) and result (with its win popup).</summary>
+        /// <summary>The tournament panel: in progress (message, panel, three rank rows, rank up/down effects) and result (with its win popup and collect button).</summary>
         private static TournamentManager Tournament(Transform canvas)
         {
             var tournament = Ui.Add<TournamentManager>("Tournament", canvas);
@@ -185,6 +185,7 @@ namespace Host
             win.checkBox = Ui.Picture("TournamentShareCheckBox", win.winPanel);
             win.prizeText = Ui.Label("TournamentPrizeChips", win.winPanel);
             win.TournamentWinSound = Ui.Sound("TournamentWinSound", win.transform);
+            Ui.Press("TournamentCollectButton", win.winPanel, win.Collect);
             result.winManager = win;
 
             tournament.InProgressManager = progress;
