@@ -13,15 +13,16 @@ namespace Casino.Tests
     /// <summary>Playing DoubleDiamond and RedHotRespin as a player does, and the rules the play rests on.</summary>
     public class SlotMachineTests
     {
-        /// <summary>The spin replies the game receives, as it logs them.</summary>
-        private sealed class SpinReplies : IDisposable
+        /// <summary>The spin replies the game receives (or those holding another field), as it logs them.</summary>
+        internal sealed class SpinReplies : IDisposable
         {
             public readonly List<JObject> All = new List<JObject>();
             private const string Prefix = "Server returned data:";
-            public SpinReplies() { Debug.Logged += Take; }
+            private readonly string field;
+            public SpinReplies(string field = "matrix") { this.field = "\"" + field + "\""; Debug.Logged += Take; }
             private void Take(string line)
             {
-                if (line.StartsWith(Prefix) && line.Contains("\"matrix\"")) All.Add(JObject.Parse(line.Substring(Prefix.Length)));
+                if (line.StartsWith(Prefix) && line.Contains(field)) All.Add(JObject.Parse(line.Substring(Prefix.Length)));
             }
             public JObject Last { get { return All.LastOrDefault(); } }
             public void Dispose() { Debug.Logged -= Take; }
@@ -31,10 +32,10 @@ namespace Casino.Tests
         /// A new player (server stand-in, new device) logs in and enters the machine from the lobby;
         /// play runs once the machine is idle and its tournament has started.
         /// </summary>
-        private static void Play<T>(string level, Action<T, SpinReplies> play) where T : SlotMachine
+        internal static void Play<T>(string level, Action<T, SpinReplies> play, string tournamentSeconds = null) where T : SlotMachine
         {
             Device.New();
-            using (var server = new Server())
+            using (var server = new Server(tournamentSeconds: tournamentSeconds))
             using (var replies = new SpinReplies())
             {
                 Game.Boot(server.Gateway);
@@ -49,7 +50,7 @@ namespace Casino.Tests
         }
 
         /// <summary>Taps spin and runs frames until the spin and everything it shows are over and the machine is idle again.</summary>
-        private static void SpinOnce(SlotMachine machine)
+        internal static void SpinOnce(SlotMachine machine)
         {
             Program.Hold(Engine.FrameLength);
             Game.Wait(0.5f);
