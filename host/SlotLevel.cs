@@ -159,7 +159,7 @@ namespace Host
             }
         }
 
-        /// <summary>The tournament panel: in progress (message, panel, three rank rows, rank up/down effects) and result (with its win popup and collect button).</summary>
+        /// <summary>The tournament panel: in progress (message, panel, three rank rows, rank up/down effects) and result (with its win popup, hidden, and its collect button).</summary>
         private static TournamentManager Tournament(Transform canvas)
         {
             var tournament = Ui.Add<TournamentManager>("Tournament", canvas);
@@ -179,14 +179,16 @@ namespace Host
             var result = Ui.Add<TournamentResultManager>("TournamentResult", tournament.transform);
             result.NextInTimeText = Ui.Label("TournamentNextIn", result.transform);
             result.FinalRankText = Ui.Label("TournamentFinalRank", result.transform);
+            // The win popup is the manager's own object, hidden until Show's InitPanel shows it (its Start would show it too).
             var win = Ui.Add<TournamentWinManager>("TournamentWin", result.transform);
-            win.winPanel = Ui.Node("TournamentWinPanel", win.transform).transform;
+            win.winPanel = win.transform;
             win.prizeImage = Ui.Picture("TournamentPrize", win.winPanel);
             win.checkBox = Ui.Picture("TournamentShareCheckBox", win.winPanel);
             win.prizeText = Ui.Label("TournamentPrizeChips", win.winPanel);
             win.TournamentWinSound = Ui.Sound("TournamentWinSound", win.transform);
             Ui.Press("TournamentCollectButton", win.winPanel, win.Collect);
             result.winManager = win;
+            win.gameObject.SetActive(false);
 
             tournament.InProgressManager = progress;
             tournament.ResultManager = result;

@@ -99,6 +99,20 @@ namespace Casino.Tests
         }
 
         [Fact]
+        public void APlayerWhoWonNothingSeesTheResultWithoutTheWinPopup()
+        {
+            SlotMachineTests.Play<RedHotRespin>("RedHotRespin", (machine, spins) =>
+            {
+                TournamentManager tournament = machine.tournamentManager;
+                Assert.True(Game.WaitFor(() => tournament.ResultManager.gameObject.activeSelf, 1200f));
+                Game.Wait(1f);
+                Assert.Equal("4th", tournament.ResultManager.FinalRankText.text);
+                Assert.False(tournament.winManager.gameObject.activeSelf);
+                Assert.DoesNotContain(Game.Screen(), line => line.StartsWith("TournamentPrizeChips"));
+            }, "12");
+        }
+
+        [Fact]
         public void ARankReplyForAnUnknownTournamentIsLoggedAndLeavesThePanelAsItWas()
         {
             SlotMachineTests.Play<DoubleDiamond>("DoubleDiamond", (machine, spins) =>
