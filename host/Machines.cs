@@ -12,6 +12,9 @@ namespace Host
         {
             { "DoubleDiamond", BuildDoubleDiamond },
             { "RedHotRespin", BuildRedHotRespin },
+            { "DavinciDiamond", BuildDavinciDiamond },
+            { "QuickHit", BuildQuickHit },
+            { "WolfRun", BuildWolfRun },
             { "LightningLink", BuildLightningLink },
             { "LightningLink2", BuildLightningLink2 },
         };

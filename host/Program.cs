@@ -21,11 +21,18 @@ namespace Host
             { "hold", args => Hold(float.Parse(args[1], CultureInfo.InvariantCulture)) },
             { "betup", args => Machine().BetUpButton.Press() },
             { "betdown", args => Machine().BetDownButton.Press() },
+            { "collect", args => Game.Touch("TournamentCollectButton") },
             { "interstitial", args => Game.ShowInterstitial(args.Length > 1 && args[1] == "first") },
             { "rewarded", args => AdsManager.Instance.ShowRewardedVideo() },
             { "wheel", args => Game.Touch("PbwWheelButton") },
             { "buy", args => Game.Touch("PbwSpinButton") },
             { "closewheel", args => Game.Touch("PbwCloseButton") },
+            { "tools", args => Application.LoadLevel("Tools") },
+            { "press", args => Game.Touch(args[1]) },
+            { "key", args => Input.Press((KeyCode)Enum.Parse(typeof(KeyCode), args[1], true)) },
+            { "objects", args => Game.PrintToolObjects() },
+            { "sounds", args => Game.PrintSounds() },
+            { "files", args => Game.Files(args[1]) },
         };
 
         /// <summary>The slot machine of the current level.</summary>

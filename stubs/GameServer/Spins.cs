@@ -39,7 +39,12 @@ namespace GameServer
             ["bar1"] = 1, ["bar"] = 2, ["nudge_bar"] = 2, ["nudge_respin"] = 2, ["cherry"] = 1, ["cheery"] = 1, ["melon"] = 1, ["plum"] = 1, ["orange"] = 1, ["lemon"] = 1,
         };
 
-        static readonly Dictionary<string, long> Pools = new Dictionary<string, long>(StringComparer.OrdinalIgnoreCase);
+        // When each slot's progressive pool last started from its default bonus; it grows at the economy's
+        // progressiveRatePerSecond, as the client's jackpot display counts it.
+        static readonly Dictionary<string, DateTime> PoolStarts = new Dictionary<string, DateTime>(StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>A qualifying spin's chance of winning the progressive pool (setting GAMESERVER_PROGRESSIVE_CHANCE).</summary>
+        public static double ProgressiveChance = 0.005;
 
         static Random R { get { return Program.Rng; } }
         static bool Chance(double p) { return R.NextDouble() < p; }
@@ -67,12 +72,12 @@ namespace GameServer
             user.player.chips -= cost;
 
             var jackpot = eco["jackpot"];
-            if (!Pools.ContainsKey(slot)) Pools[slot] = (long)jackpot["defaultBonus"];
-            Pools[slot] += cost / 100;
+            if (!PoolStarts.ContainsKey(slot)) PoolStarts[slot] = DateTime.UtcNow;
+            long pool = (long)jackpot["defaultBonus"] + (long)((DateTime.UtcNow - PoolStarts[slot]).TotalSeconds * (long)jackpot["progressiveRatePerSecond"]);
             var c = new Ctx { BetPerLine = betPerLine, Cost = cost, Syms = Symbols[slot] };
-            if ((bool)jackpot["enabled"] && cost >= (long)jackpot["qualifyBet"] && Chance(0.005))
+            if ((bool)jackpot["enabled"] && cost >= (long)jackpot["qualifyBet"] && Chance(ProgressiveChance))
             {
-                c.Progressive = true; c.Pool = Pools[slot]; Pools[slot] = (long)jackpot["defaultBonus"];
+                c.Progressive = true; c.Pool = pool; PoolStarts[slot] = DateTime.UtcNow;
             }
             JObject result;
             switch (slot)
@@ -308,7 +313,10 @@ namespace GameServer
         static JObject QuickHit(Ctx c)
         {
             var g = Board(c, Paying(c, "quickhit"), 0.3);
-            if (Chance(0.1)) Scatter(g, "quickhit", 3 + R.Next(3));
+            // quick hits anywhere on the board, now and then more than five: 5 to 9 pay the rewards the machine shows by bet
+            int quickHits = 3 + R.Next(3);
+            while (quickHits < 9 && Chance(0.15)) quickHits++;
+            if (Chance(0.1)) foreach (var cell in Enumerable.Range(0, 15).OrderBy(_ => R.Next()).Take(quickHits)) g[cell / 3][cell % 3] = "quickhit";
             var wins = LineWins(g, 30);
             int hits = Count(g, "quickhit");
             int sOdd = hits >= 3 ? new[] { 2, 5, 20, 50, 100, 200, 1000 }[Math.Min(hits, 9) - 3] : 0;
@@ -346,7 +354,8 @@ namespace GameServer
                 if (inFree && awarded > 0) for (int reel = 0; reel < 5; reel++) for (int row = 0; row < 3; row++) if (g[reel][row] == "bonus") gone[reel].Add(row);
                 if (gone.All(x => x.Count == 0) || step >= 3) break;
                 drops = gone.Select(x => x.Select(_ => Sym(pool)).ToList()).ToList();
-                g = g.Select((col, reel) => drops[reel].Concat(col.Where((_, row) => !gone[reel].Contains(row))).ToList()).ToList();
+                // drops[reel][0] lands lowest, on the last emptied row, as the client fills them
+                g = g.Select((col, reel) => Enumerable.Reverse(drops[reel]).Concat(col.Where((_, row) => !gone[reel].Contains(row))).ToList()).ToList();
             }
             return JObject.FromObject(new { spinResults = steps });
         }

@@ -38,6 +38,7 @@ namespace UnityEngine
             objects.Clear(); scripts.Clear(); routinesList.Clear(); timers.Clear(); destroyQueue.Clear(); levels.Clear();
             pendingLevel = null; pendingOperation = null;
             Time = 0; DeltaTime = 0; FrameCount = 0; LoadedLevel = string.Empty;
+            Application.QuitRequested = false;
             Input.Clear();
             Resetting?.Invoke();
         }
@@ -75,7 +76,7 @@ namespace UnityEngine
             return true;
         }
 
-        /// <summary>One frame: level load, Start, Update, timers and coroutines, LateUpdate, then destruction.</summary>
+        /// <summary>One frame: level load, Start, Update, timers and coroutines, LateUpdate, OnGUI, then destruction.</summary>
         public static void Step(float deltaTime)
         {
             FrameCount++;
@@ -100,6 +101,8 @@ namespace UnityEngine
             }
             foreach (Routine r in routinesList.ToArray()) r.Resume();
             foreach (MonoBehaviour mb in Live()) if (mb.started && Running(mb)) Call(mb, "LateUpdate");
+            GUI.BeginFrame();
+            foreach (MonoBehaviour mb in Live()) if (mb.started && Running(mb)) Call(mb, "OnGUI");
             Input.EndFrame();
             FlushDestroyed();
         }
