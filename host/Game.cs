@@ -27,6 +27,7 @@ namespace Host
             Engine.RegisterLevel("Login", BuildLogin);
             Engine.RegisterLevel("Loading", BuildLoading);
             Engine.RegisterLevel("Lobby", BuildLobby);
+            Engine.RegisterLevel("Tools", BuildTools);
             foreach (var machine in Machines)
             {
                 Action<Transform> build = machine.Value;
@@ -153,13 +154,24 @@ namespace Host
             return true;
         }
 
-        /// <summary>The texts of the active Text and TextMesh Pro components, top to bottom: the screen.</summary>
+        /// <summary>The texts of the active Text and TextMesh Pro components, top to bottom, then the world texts and GUI labels: the screen.</summary>
         public static IEnumerable<string> Screen()
         {
             return UnityEngine.Object.FindObjectsOfType<Graphic>()
+                .Where(g => OnScreen(g.transform))
                 .Select(g => new { g.name, text = g is Text ? ((Text)g).text : (g as TMPro.TMP_Text)?.text })
                 .Where(text => !string.IsNullOrEmpty(text.text))
-                .Select(text => text.name + ": " + text.text);
+                .Select(text => text.name + ": " + text.text).Concat(WorldTexts());
+        }
+
+        /// <summary>
+        /// Whether an active object is within the screen: a scene keeps its controls near the
+        /// canvas centre, and a popup parked 800 or more away (as TournamentWinManager parks its
+        /// panel 800 up) is off the screen.
+        /// </summary>
+        public static bool OnScreen(Transform t)
+        {
+            return t.position.magnitude < 800f;
         }
     }
 }

@@ -17,6 +17,9 @@ namespace Host
             { "TripleRedHotSevensFreespin", BuildTripleRedHotSevensFreespin },
             { "DavinciDiamond", BuildDavinciDiamond },
             { "QuickHit", BuildQuickHit },
+            { "WolfRun", BuildWolfRun },
+            { "LightningLink", BuildLightningLink },
+            { "LightningLink2", BuildLightningLink2 },
         };
     }
 }

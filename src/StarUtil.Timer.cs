@@ -5,24 +5,25 @@ using UnityEngine;
 namespace StarUtil
 {
     /// <summary>
-    /// A one-shot timer on game time: Register(duration, onComplete) calls onComplete once duration
-    /// seconds have passed. The timers run on a "TimerManager" object of the current level, so the
-    /// pending ones go with the level (their callbacks touch its objects). CompleteRightNow ends a
-    /// timer early and calls its callback at once, e.g. when the player skips a win show.
+    /// A one-shot timer on game time: Register(duration, onComplete) calls onComplete once, when
+    /// duration seconds have passed, or at once through CompleteRightNow. The timers run on a
+    /// manager object of the current level, so loading another level drops the pending ones.
     /// </summary>
     public class Timer
     {
         private static TimerManager manager;
 
-        private readonly float duration;
+        private readonly float fireTime;
         private readonly Action onComplete;
-        private float elapsed;
 
+        /// <summary>
+        /// True once the callback has run, on time or through CompleteRightNow.
+        /// </summary>
         public bool isDone { get; private set; }
 
         private Timer(float duration, Action onComplete)
         {
-            this.duration = duration;
+            this.fireTime = Time.time + duration;
             this.onComplete = onComplete;
         }
 
@@ -37,6 +38,9 @@ namespace StarUtil
             return timer;
         }
 
+        /// <summary>
+        /// Runs the callback now rather than at its time; a done timer does nothing.
+        /// </summary>
         public void CompleteRightNow()
         {
             if (isDone)
@@ -50,27 +54,21 @@ namespace StarUtil
             }
         }
 
-        private void Tick(float deltaTime)
-        {
-            elapsed += deltaTime;
-            if (elapsed >= duration)
-            {
-                CompleteRightNow();
-            }
-        }
-
         private class TimerManager : MonoBehaviour
         {
             public readonly List<Timer> timers = new List<Timer>();
 
             void Update()
             {
-                // A callback may register the next timer, so the list is walked as it was.
+                // A callback may register further timers; they wait for their own time.
                 foreach (Timer timer in timers.ToArray())
                 {
-                    timer.Tick(Time.deltaTime);
+                    if (!timer.isDone && Time.time >= timer.fireTime)
+                    {
+                        timer.CompleteRightNow();
+                    }
                 }
-                timers.RemoveAll(t => t.isDone);
+                timers.RemoveAll(timer => timer.isDone);
             }
         }
     }
