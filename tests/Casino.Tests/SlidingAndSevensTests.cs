@@ -43,10 +43,11 @@ namespace Casino.Tests
         }
 
         /// <summary>
-        /// A new player's first spin: the reels land the reply's matrix on the middle line, and the
-        /// chips drop by the first tier's bet and rise by the reply's whole win.
+        /// A new player's first spin: the reels end on the reply's last board (the first spin's, or
+        /// its last respin's or free spin's) on the middle line, and the chips drop by the first
+        /// tier's bet and rise by the reply's whole win.
         /// </summary>
-        private static void FirstSpinLandsAndPays<T>(string level, Func<T, DDSpinResult> firstSpin, Func<T, long> won) where T : SlotMachine
+        private static void FirstSpinLandsAndPays<T>(string level, Func<T, DDSpinResult> lastSpin, Func<T, long> won) where T : SlotMachine
         {
             Device.New();
             using (var server = new Server())
@@ -55,7 +56,7 @@ namespace Casino.Tests
                 long chips = UserController.Instance.User.player.chips;
                 Assert.Equal("300", machine.betLabel.text);
                 SpinOnce(machine);
-                Assert.Equal(PayLine(firstSpin(machine).matrix), MiddleLine(machine));
+                Assert.Equal(PayLine(lastSpin(machine).matrix), MiddleLine(machine));
                 Assert.Equal(chips - 300 + won(machine), UserController.Instance.User.player.chips);
             }
         }
@@ -114,7 +115,8 @@ namespace Casino.Tests
         [Fact]
         public void FiveXSlidingSpinLandsTheReplyOnTheMiddleLineAndPaysIt()
         {
-            FirstSpinLandsAndPays<FiveXSliding>("FiveXSliding", m => m.spinResult.firstSpin, m => m.spinResult.fchips);
+            FirstSpinLandsAndPays<FiveXSliding>("FiveXSliding",
+                m => m.spinResult.firstSpin.respins.Cast<DDSpinResult>().LastOrDefault() ?? m.spinResult.firstSpin, m => m.spinResult.fchips);
         }
 
         [Fact]
@@ -154,7 +156,8 @@ namespace Casino.Tests
         [Fact]
         public void RapidFireSevensSpinLandsTheReplyOnTheMiddleLineAndPaysIt()
         {
-            FirstSpinLandsAndPays<RapidFireSevens>("RapidFireSevens", m => m.spinResponse.firstSpin, m => m.spinResponse.fchips);
+            FirstSpinLandsAndPays<RapidFireSevens>("RapidFireSevens",
+                m => m.spinResponse.freeSpins.LastOrDefault() ?? m.spinResponse.firstSpin, m => m.spinResponse.fchips);
         }
 
         [Fact]
@@ -194,8 +197,9 @@ namespace Casino.Tests
         [Fact]
         public void TripleRedHotSevensFreespinSpinLandsTheReplyOnTheMiddleLineAndPaysIt()
         {
+            Func<TripleRedHotSevensFreespin, TripleRedHotSevenFsResponse> reply = m => Field<TripleRedHotSevenFsResponse>(m, "spinResponse");
             FirstSpinLandsAndPays<TripleRedHotSevensFreespin>("TripleRedHotSevensFreespin",
-                m => Field<TripleRedHotSevenFsResponse>(m, "spinResponse").firstSpin, m => Field<TripleRedHotSevenFsResponse>(m, "spinResponse").fchips);
+                m => reply(m).freeSpins.LastOrDefault() ?? reply(m).firstSpin, m => reply(m).fchips);
         }
 
         [Fact]
