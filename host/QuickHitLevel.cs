@@ -1,6 +1,5 @@
 // The host's part of the QuickHit level: the machine's script, its tile prefab, the reward labels and the red dots of its scene; the rest is what every machine's scene holds (SlotLevel).
 using UnityEngine;
-using UnityEngine.UI;
 
 namespace Host
 {
@@ -16,7 +15,6 @@ namespace Host
             QuickHit machine = SlotLevel.Build<QuickHit, SlotTile_QuickHit>(canvas, "QuickHit", 7);
             machine.lineCount = 30;
             var tile = machine.cellItemPrefab.GetComponent<SlotTile_QuickHit>();
-            tile.ShapeImage = tile.transform.Find("Shape").GetComponent<Image>();
             tile.QuickHitEffect = SlotLevel.Animators("QuickHitEffect", tile.transform, 1)[0];
 
             foreach (int times in new[] { 20, 50, 100, 200, 1000 })
