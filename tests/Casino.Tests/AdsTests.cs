@@ -21,10 +21,7 @@ namespace Casino.Tests
             FirebaseAnalytics.LoggedEvents.Clear();
             Analytics.SentEvents.Clear();
             FB.LoggedEvents.Clear();
-            Game.Boot(server.Gateway);
-            Assert.True(Game.WaitFor(() => Application.loadedLevelName == "Login", 10f));
-            Game.Login();
-            Assert.True(Game.WaitFor(() => Application.loadedLevelName == "Lobby", 30f));
+            Device.EnterLobby(server);
         }
 
         private static int FirebaseCount(string name)

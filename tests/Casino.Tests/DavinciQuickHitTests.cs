@@ -15,20 +15,7 @@ namespace Casino.Tests
     /// <summary>DavinciDiamond (tumbling reels, free spins) and QuickHit (quick hit rewards by bet) as a player meets them.</summary>
     public class DavinciQuickHitTests
     {
-        /// <summary>A new player logs in and opens the machine from the lobby.</summary>
-        private static T Enter<T>(Server server, string level) where T : SlotMachine
-        {
-            Device.New();
-            Game.Boot(server.Gateway);
-            Assert.True(Game.WaitFor(() => Application.loadedLevelName == "Login", 10f));
-            Game.Login();
-            // the login waits on real replies; a busy machine may take a while
-            Assert.True(Game.WaitFor(() => Application.loadedLevelName == "Lobby", 120f));
-            GameObject.Find("Canvas").transform.Find(level + "Button").GetComponent<Button>().Press();
-            Assert.True(Game.WaitFor(() => Application.loadedLevelName == level && Object.FindObjectOfType<T>() != null, 10f));
-            Game.Wait(1f);
-            return Object.FindObjectOfType<T>();
-        }
+
 
         /// <summary>Presses and releases spin, then waits until the machine is idle again.</summary>
         private static void SpinOnce(SlotMachine machine)
@@ -47,7 +34,7 @@ namespace Casino.Tests
         {
             using (var server = new Server(49))
             {
-                var machine = Enter<DavinciDiamond>(server, "DavinciDiamond");
+                var machine = Device.EnterMachine<DavinciDiamond>(server, "DavinciDiamond");
                 long chips = UserController.Instance.User.player.chips;
                 SpinOnce(machine);
 
@@ -69,7 +56,7 @@ namespace Casino.Tests
         {
             using (var server = new Server())
             {
-                var machine = Enter<DavinciDiamond>(server, "DavinciDiamond");
+                var machine = Device.EnterMachine<DavinciDiamond>(server, "DavinciDiamond");
                 var wheel = machine.GetComponentsInChildren<SlotWheel_Davinci>().First(w => w.idx == 0);
                 for (int row = 0; row < 3; row++) wheel.SetTileType(row, row);
 
@@ -87,7 +74,7 @@ namespace Casino.Tests
         {
             using (var server = new Server())
             {
-                var machine = Enter<QuickHit>(server, "QuickHit");
+                var machine = Device.EnterMachine<QuickHit>(server, "QuickHit");
                 long chips = UserController.Instance.User.player.chips;
                 SpinOnce(machine);
 
@@ -105,7 +92,7 @@ namespace Casino.Tests
         {
             using (var server = new Server())
             {
-                var machine = Enter<QuickHit>(server, "QuickHit");
+                var machine = Device.EnterMachine<QuickHit>(server, "QuickHit");
                 machine.BetUpButton.Press();
                 Game.Wait(0.5f);
 

@@ -80,5 +80,33 @@ namespace Casino.Tests
             UnityEngine.Debug.Quiet = true;
             return folder;
         }
+
+        /// <summary>
+        /// A player's start up to the lobby: the game boots, shows Login, and the guest login goes
+        /// through. The login waits on the server's real replies, which a server process that has
+        /// just started gives slowly, so these frames get real time too (up to about 30 seconds).
+        /// </summary>
+        public static void EnterLobby(Server server)
+        {
+            Host.Game.Boot(server.Gateway);
+            Assert.True(Host.Game.WaitFor(() => UnityEngine.Application.loadedLevelName == "Login", 60f));
+            Host.Game.Login();
+            for (int i = 0; i < 1200 && UnityEngine.Application.loadedLevelName != "Lobby"; i++)
+            {
+                Host.Game.Wait(UnityEngine.Engine.FrameLength);
+                Thread.Sleep(25);
+            }
+            Assert.Equal("Lobby", UnityEngine.Application.loadedLevelName);
+        }
+
+        /// <summary>Up to the lobby, then the machine's lobby button (pressed again after a download), until the machine is idle.</summary>
+        public static T EnterMachine<T>(Server server, string level) where T : SlotMachine
+        {
+            EnterLobby(server);
+            Host.Program.Enter(level);
+            Assert.True(Host.Game.WaitFor(() => UnityEngine.Application.loadedLevelName == level && Host.Program.Machine() != null && Host.Program.Machine().IsInState("Idle"), 60f));
+            Host.Game.Wait(1f);
+            return (T)Host.Program.Machine();
+        }
     }
 }

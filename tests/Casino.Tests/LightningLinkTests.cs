@@ -14,18 +14,11 @@ namespace Casino.Tests
     /// <summary>Playing LightningLink and LightningLink2 as a player does, and the rules only they have.</summary>
     public class LightningLinkTests
     {
-        /// <summary>A new install: a new player logs in and presses the machine's lobby button (twice for a download).</summary>
+        /// <summary>A new install (no bundle downloaded) of the game, up to the machine.</summary>
         private static T Enter<T>(Server server, string level) where T : SlotMachine
         {
             AssetBundleManager.Reset();
-            Game.Boot(server.Gateway);
-            Assert.True(Game.WaitFor(() => Application.loadedLevelName == "Login", 60f));
-            Game.Login();
-            Assert.True(Game.WaitFor(() => Application.loadedLevelName == "Lobby", 60f));
-            Program.Enter(level);
-            Assert.True(Game.WaitFor(() => Application.loadedLevelName == level && Program.Machine() != null && Program.Machine().IsInState("Idle"), 10f));
-            Game.Wait(1f);
-            return UnityEngine.Object.FindObjectOfType<T>();
+            return Device.EnterMachine<T>(server, level);
         }
 
         /// <summary>
@@ -175,10 +168,7 @@ namespace Casino.Tests
             using (var server = new Server())
             {
                 AssetBundleManager.Reset();
-                Game.Boot(server.Gateway);
-                Assert.True(Game.WaitFor(() => Application.loadedLevelName == "Login", 60f));
-                Game.Login();
-                Assert.True(Game.WaitFor(() => Application.loadedLevelName == "Lobby", 60f));
+                Device.EnterLobby(server);
 
                 SceneManager.Instance.EnterSceneAsync("LightningLink");
                 Game.Wait(1f);

@@ -13,14 +13,7 @@ namespace Casino.Tests
     /// <summary>The persistent player bar and its pop-ups as a player meets them.</summary>
     public class PlayerBarTests
     {
-        /// <summary>A new player's first start, up to the lobby.</summary>
-        internal static void EnterLobby(Server server)
-        {
-            Game.Boot(server.Gateway);
-            Assert.True(Game.WaitFor(() => Application.loadedLevelName == "Login", 30f));
-            Game.Login();
-            Assert.True(Game.WaitFor(() => Application.loadedLevelName == "Lobby", 30f));
-        }
+
 
         /// <summary>A player whose last rating award is long past, so only the prompt's answers decide.</summary>
         private static bool CanRateLongAfterTheLastAward()
@@ -35,7 +28,7 @@ namespace Casino.Tests
             Device.New();
             using (var server = new Server())
             {
-                EnterLobby(server);
+                Device.EnterLobby(server);
                 PlayerDataManager bar = PlayerDataManager.Instance;
                 var spin = new JsonObject();
                 spin["slotId"] = "DoubleDiamond";
@@ -65,7 +58,7 @@ namespace Casino.Tests
             Device.New();
             using (var server = new Server())
             {
-                EnterLobby(server);
+                Device.EnterLobby(server);
                 OutOfCreditManager popup = PlayerDataManager.Instance.outOfCreditManager;
                 // What a machine's Spin does when the bet is above the player's chips.
                 popup.Open();
@@ -81,7 +74,7 @@ namespace Casino.Tests
             Device.New();
             using (var server = new Server())
             {
-                EnterLobby(server);
+                Device.EnterLobby(server);
                 Assert.True(CanRateLongAfterTheLastAward());
                 RatingManager prompt = PlayerDataManager.Instance.ratingManager;
                 prompt.Open();
@@ -105,7 +98,7 @@ namespace Casino.Tests
             {
                 using (var server = new Server())
                 {
-                    EnterLobby(server);
+                    Device.EnterLobby(server);
                     PlayerDataManager.Instance.ratingManager.Open();
                     Game.Touch("RateButton");
                     Assert.Contains("Application.OpenURL " + EconomyController.Instance.GetPromote().rateUrl, logs);

@@ -18,7 +18,7 @@ namespace Casino.Tests
     {
         private static PbwWheelManager OpenWheel(Server server)
         {
-            PlayerBarTests.EnterLobby(server);
+            Device.EnterLobby(server);
             Game.Touch("PbwWheelButton");
             Game.Wait(0.5f);
             return UnityEngine.Object.FindObjectOfType<PbwWheelManager>();

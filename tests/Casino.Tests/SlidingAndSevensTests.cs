@@ -14,25 +14,7 @@ namespace Casino.Tests
     /// <summary>FiveXSliding, RapidFireSevens and TripleRedHotSevensFreespin as a new player meets them.</summary>
     public class SlidingAndSevensTests
     {
-        /// <summary>A new player logs in and opens the machine with its lobby button.</summary>
-        private static T Enter<T>(Server server, string level) where T : SlotMachine
-        {
-            Game.Boot(server.Gateway);
-            Assert.True(Game.WaitFor(() => Application.loadedLevelName == "Login", 30f));
-            Game.Login();
-            // A server process just started answers its first requests slowly: frames are given
-            // real time too, up to about 15 seconds.
-            for (int i = 0; i < 600 && Application.loadedLevelName != "Lobby"; i++)
-            {
-                Game.Wait(Engine.FrameLength);
-                System.Threading.Thread.Sleep(25);
-            }
-            Assert.Equal("Lobby", Application.loadedLevelName);
-            GameObject.Find(level + "Button").GetComponent<Button>().Press();
-            Assert.True(Game.WaitFor(() => Application.loadedLevelName == level && Program.Machine() != null, 30f));
-            Game.Wait(1f);
-            return (T)Program.Machine();
-        }
+
 
         /// <summary>One tap of the spin button; waits for the whole spin (respins, free spins) to end.</summary>
         private static void SpinOnce(SlotMachine machine, float maxSeconds = 120f)
@@ -52,7 +34,7 @@ namespace Casino.Tests
             Device.New();
             using (var server = new Server())
             {
-                T machine = Enter<T>(server, level);
+                T machine = Device.EnterMachine<T>(server, level);
                 long chips = UserController.Instance.User.player.chips;
                 Assert.Equal("300", machine.betLabel.text);
                 SpinOnce(machine);
@@ -125,7 +107,7 @@ namespace Casino.Tests
             Device.New();
             using (var server = new Server())
             {
-                var machine = Enter<FiveXSliding>(server, "FiveXSliding");
+                var machine = Device.EnterMachine<FiveXSliding>(server, "FiveXSliding");
                 FiveXSlidingResponse reply = SpinUntil<FiveXSlidingResponse>(machine, "spinResult",
                     r => r.firstSpin.originMatrix.Count > 0 && r.firstSpin.respins.Count == 0);
                 string[] landed = PayLine(reply.firstSpin.originMatrix);
@@ -142,7 +124,7 @@ namespace Casino.Tests
             Device.New();
             using (var server = new Server())
             {
-                var machine = Enter<FiveXSliding>(server, "FiveXSliding");
+                var machine = Device.EnterMachine<FiveXSliding>(server, "FiveXSliding");
                 FiveXSlidingResponse reply = SpinUntil<FiveXSlidingResponse>(machine, "spinResult", r => r.firstSpin.respins.Count > 0);
                 FiveXSlidingSpin respin = reply.firstSpin.respins.Last();
                 Assert.Equal("nudge_respin", MiddleLine(machine)[1]);
@@ -166,7 +148,7 @@ namespace Casino.Tests
             Device.New();
             using (var server = new Server())
             {
-                var machine = Enter<RapidFireSevens>(server, "RapidFireSevens");
+                var machine = Device.EnterMachine<RapidFireSevens>(server, "RapidFireSevens");
                 Assert.True(machine.challengeManager.gameObject.activeSelf);
                 Assert.False(machine.tournamentManager.gameObject.activeSelf);
                 machine.BetUpButton.Press();
@@ -184,7 +166,7 @@ namespace Casino.Tests
             Device.New();
             using (var server = new Server())
             {
-                var machine = Enter<RapidFireSevens>(server, "RapidFireSevens");
+                var machine = Device.EnterMachine<RapidFireSevens>(server, "RapidFireSevens");
                 RapidFireSevensResponse reply = SpinUntil<RapidFireSevensResponse>(machine, "spinResponse", r => r.freeSpins.Count > 0);
                 Assert.Equal("bonus", PayLine(reply.firstSpin.matrix)[2]);
                 Assert.Equal(PayLine(reply.freeSpins.Last().matrix), MiddleLine(machine));
@@ -208,7 +190,7 @@ namespace Casino.Tests
             Device.New();
             using (var server = new Server())
             {
-                var machine = Enter<TripleRedHotSevensFreespin>(server, "TripleRedHotSevensFreespin");
+                var machine = Device.EnterMachine<TripleRedHotSevensFreespin>(server, "TripleRedHotSevensFreespin");
                 var shown = new List<string>();
                 var multipliers = new List<Sprite>();
                 TripleRedHotSevenFsResponse reply = SpinUntil<TripleRedHotSevenFsResponse>(machine, "spinResponse", r => r.freeSpins.Count > 0, r =>

@@ -38,12 +38,7 @@ namespace Casino.Tests
             using (var server = new Server(tournamentSeconds: tournamentSeconds))
             using (var replies = new SpinReplies())
             {
-                Game.Boot(server.Gateway);
-                Assert.True(Game.WaitFor(() => Application.loadedLevelName == "Login", 60f));
-                Game.Login();
-                Assert.True(Game.WaitFor(() => Application.loadedLevelName == "Lobby", 60f));
-                SceneManager.Instance.EnterSceneAsync(level);
-                Assert.True(Game.WaitFor(() => Application.loadedLevelName == level && Program.Machine() != null && Program.Machine().IsInState("Idle"), 60f));
+                Device.EnterMachine<T>(server, level);
                 Assert.True(Game.WaitFor(() => Program.Machine().tournamentManager.InProgressManager.BetRangeText.text != "", 60f));
                 play(UnityEngine.Object.FindObjectOfType<T>(), replies);
             }

@@ -41,10 +41,7 @@ namespace Casino.Tests
             Device.New();
             using (var server = new Server())
             {
-                Game.Boot(server.Gateway);
-                Assert.True(Game.WaitFor(() => Application.loadedLevelName == "Login", 60f));
-                Game.Login();
-                Assert.True(Game.WaitFor(() => Application.loadedLevelName == "Lobby", 60f));
+                Device.EnterLobby(server);
                 Press("WolfRunButton");
                 Assert.True(Game.WaitFor(() => Application.loadedLevelName == "WolfRun", 60f));
                 Game.Wait(0.1f);
