@@ -38,13 +38,11 @@ namespace UnityEngine
     }
 
     public enum TextureFormat { RGB24, ARGB32, RGBA32, Alpha8 }
-    public enum FilterMode { Point, Bilinear, Trilinear }
 
     public class Texture : Object
     {
         public int width { get; protected set; }
         public int height { get; protected set; }
-        public FilterMode filterMode { get; set; }
     }
 
     public class Texture2D : Texture
@@ -93,18 +91,12 @@ namespace UnityEngine
     public class Material : Object
     {
         public Color color = Color.white;
-        public Shader shader;
         public Material() { }
-        public Material(Shader shader) { this.shader = shader; }
-        public Material(Material source) { color = source.color; shader = source.shader; }
+        public Material(Material source) { color = source.color; }
         public void SetColor(string property, Color c) { color = c; }
         public void SetFloat(string property, float f) { }
     }
 
-    public class Shader : Object
-    {
-        public static Shader Find(string name) { return new Shader { name = name }; }
-    }
 
     public class Renderer : Component
     {
@@ -143,38 +135,16 @@ namespace UnityEngine
         public Vector3 ScreenToWorldPoint(Vector3 p) { return p; }
     }
 
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
 
     public class Canvas : Behaviour
     {
-        public RenderMode renderMode;
         public Camera worldCamera;
         public int sortingOrder;
         public bool overrideSorting;
         public float scaleFactor = 1f;
     }
 
-    public class CanvasGroup : Behaviour
-    {
-        public float alpha = 1f;
-        public bool interactable = true;
-        public bool blocksRaycasts = true;
-    }
 
-    public class Animator : Behaviour
-    {
-        public RuntimeAnimatorController runtimeAnimatorController;
-        public float speed = 1f;
-        public string LastTrigger { get; private set; }
-        public void SetTrigger(string name) { LastTrigger = name; }
-        public void ResetTrigger(string name) { }
-        public void SetBool(string name, bool value) { }
-        public void SetInteger(string name, int value) { }
-        public void SetFloat(string name, float value) { }
-        public void Play(string state) { LastTrigger = state; }
-        public void Play(string state, int layer, float normalizedTime) { LastTrigger = state; }
-    }
-    public class RuntimeAnimatorController : Object { }
 
     public class Animation : Behaviour
     {
@@ -184,11 +154,4 @@ namespace UnityEngine
         public void Stop() { isPlaying = false; }
     }
 
-    public class ParticleSystem : Component
-    {
-        public bool isPlaying { get; private set; }
-        public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
-        public void Clear() { }
-    }
 }

@@ -13,7 +13,6 @@ namespace UnityEngine
         private readonly int instanceId = nextId++;
         internal bool destroyed;
         public virtual string name { get; set; }
-        public HideFlags hideFlags { get; set; }
 
         public int GetInstanceID() { return instanceId; }
         public override int GetHashCode() { return instanceId; }
@@ -38,7 +37,6 @@ namespace UnityEngine
             if (t > 0f) Engine.After(t, () => Engine.QueueDestroy(obj));
             else Engine.QueueDestroy(obj);
         }
-        public static void DestroyImmediate(Object obj) { if (obj != null) Engine.DestroyNow(obj); }
         public static void DestroyObject(Object obj, float t = 0f) { Destroy(obj, t); }
 
         public static void DontDestroyOnLoad(Object target)
@@ -111,8 +109,6 @@ namespace UnityEngine
         }
     }
 
-    public enum HideFlags { None = 0, HideAndDontSave = 61 }
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
     public sealed class GameObject : Object
     {
@@ -213,15 +209,6 @@ namespace UnityEngine
             Collect(type, includeInactive, list, false);
             return list.ToArray();
         }
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = transform; t != null; t = t.parent)
-            {
-                T c = t.gameObject.GetComponent<T>();
-                if (c != null) return c;
-            }
-            return default(T);
-        }
         internal void Collect(Type type, bool includeInactive, List<Component> list, bool parentsOnly)
         {
             if (!includeInactive && !activeInHierarchy) return;
@@ -229,9 +216,9 @@ namespace UnityEngine
             foreach (Transform child in transform.children) child.gameObject.Collect(type, includeInactive, list, parentsOnly);
         }
 
-        public bool CompareTag(string t) { return tag == t; }
 
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+
+        public void SendMessage(string methodName, object value = null)
         {
             foreach (Component c in components.ToArray())
             {
@@ -239,12 +226,6 @@ namespace UnityEngine
                 if (m != null) m.Invoke(c, m.GetParameters().Length == 0 ? null : new[] { value });
             }
         }
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            SendMessage(methodName, value, options);
-            foreach (Transform child in transform.children.ToArray()) child.gameObject.BroadcastMessage(methodName, value, options);
-        }
-
         /// <summary>Finds an active object by name, or by a path of names from a root object.</summary>
         public static GameObject Find(string name)
         {
@@ -263,9 +244,6 @@ namespace UnityEngine
             }
             return Engine.AllObjects().FirstOrDefault(go => go.name == name && go.activeInHierarchy);
         }
-        public static GameObject FindWithTag(string tag) { return Engine.AllObjects().FirstOrDefault(go => go.tag == tag && go.activeInHierarchy); }
-        public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-        public static GameObject[] FindGameObjectsWithTag(string tag) { return Engine.AllObjects().Where(go => go.tag == tag && go.activeInHierarchy).ToArray(); }
     }
 
     public class Component : Object
@@ -288,10 +266,6 @@ namespace UnityEngine
         public T GetComponentInChildren<T>(bool includeInactive = false) { return owner.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return owner.GetComponentsInChildren<T>(includeInactive); }
         public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return owner.GetComponentsInChildren(type, includeInactive); }
-        public T GetComponentInParent<T>() { return owner.GetComponentInParent<T>(); }
-        public bool CompareTag(string t) { return owner.CompareTag(t); }
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { owner.SendMessage(methodName, value, options); }
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { owner.BroadcastMessage(methodName, value, options); }
     }
 
     public class Behaviour : Component
@@ -342,23 +316,10 @@ namespace UnityEngine
         internal override void OnDisabledNow() { Engine.Call(this, "OnDisable"); }
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.Start(this, routine); }
-        public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            MethodInfo m = Engine.FindMethod(GetType(), methodName);
-            var e = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value });
-            Coroutine c = StartCoroutine(e);
-            c.methodName = methodName;
-            return c;
-        }
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.routine.Stop(); }
         public void StopCoroutine(IEnumerator routine)
         {
             foreach (var r in routines.ToArray()) if (r.Root == routine) r.Stop();
-        }
-        public void StopCoroutine(string methodName)
-        {
-            foreach (var r in routines.ToArray()) if (r.handle.methodName == methodName) r.Stop();
         }
         public void StopAllCoroutines() { foreach (var r in routines.ToArray()) r.Stop(); }
 
@@ -366,20 +327,9 @@ namespace UnityEngine
         {
             Engine.After(time, () => { if (this != null) Engine.Call(this, methodName); }, this, methodName);
         }
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            Engine.After(time, () =>
-            {
-                if (this == null) return;
-                Engine.Call(this, methodName);
-                InvokeRepeating(methodName, repeatRate, repeatRate);
-            }, this, methodName);
-        }
         public void CancelInvoke() { Engine.CancelTimers(this, null); }
         public void CancelInvoke(string methodName) { Engine.CancelTimers(this, methodName); }
-        public bool IsInvoking(string methodName) { return Engine.HasTimer(this, methodName); }
 
-        public static void print(object message) { Debug.Log(message); }
     }
 
     /// <summary>Copies serialized fields into a clone, pointing references inside the original at the clone.</summary>

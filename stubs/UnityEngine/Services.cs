@@ -13,12 +13,6 @@ namespace UnityEngine
     {
         public static float time { get { return Engine.Time; } }
         public static float deltaTime { get { return Engine.DeltaTime * timeScale; } }
-        public static float unscaledDeltaTime { get { return Engine.DeltaTime; } }
-        public static float unscaledTime { get { return Engine.Time; } }
-        public static float realtimeSinceStartup { get { return Engine.Time; } }
-        public static float timeSinceLevelLoad { get { return Engine.Time; } }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static int frameCount { get { return Engine.FrameCount; } }
         public static float timeScale { get; set; } = 1f;
     }
 
@@ -38,34 +32,19 @@ namespace UnityEngine
         public static void LogFormat(string format, params object[] args) { Write("", string.Format(format, args)); }
         public static void LogWarning(object message) { Write("Warning: ", message); }
         public static void LogWarning(object message, Object context) { Write("Warning: ", message); }
-        public static void LogWarningFormat(string format, params object[] args) { Write("Warning: ", string.Format(format, args)); }
         public static void LogError(object message) { Write("Error: ", message); }
         public static void LogError(object message, Object context) { Write("Error: ", message); }
-        public static void LogErrorFormat(string format, params object[] args) { Write("Error: ", string.Format(format, args)); }
         public static void LogException(Exception e) { Write("Exception: ", e); }
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void Assert(bool condition) { if (!condition) Write("Assertion failed", ""); }
     }
 
-    public enum RuntimePlatform { Android, IPhonePlayer, WindowsEditor, OSXEditor, LinuxPlayer, WindowsPlayer }
-    public enum SystemLanguage { English, Chinese, Unknown }
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
     public static class Application
     {
         public static string version { get; set; } = "1.0.3";
-        public static string productName { get; set; } = "Casino";
-        public static string identifier { get; set; } = "com.example.casino";
-        public static string bundleIdentifier { get { return identifier; } }
-        public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
-        public static bool isEditor { get { return false; } }
-        public static bool isMobilePlatform { get { return true; } }
-        public static bool isPlaying { get { return true; } }
-        public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
-        public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static int targetFrameRate { get; set; } = 30;
-        public static bool runInBackground { get; set; }
         /// <summary>The folder named by the setting UNITY_PERSISTENT_DATA_PATH, else a folder under the system's temp folder.</summary>
+        public static string dataPath { get { return persistentDataPath; } }
         public static string persistentDataPath
         {
             get
@@ -76,9 +55,6 @@ namespace UnityEngine
                 return path;
             }
         }
-        public static string dataPath { get { return persistentDataPath; } }
-        public static string streamingAssetsPath { get { return Path.Combine(persistentDataPath, "StreamingAssets"); } }
-        public static string temporaryCachePath { get { return Path.Combine(Path.GetTempPath(), "casino-cache"); } }
 
         public static string loadedLevelName { get { return Engine.LoadedLevel; } }
         public static void LoadLevel(string name) { Engine.RequestLevel(name, null); }
@@ -144,9 +120,6 @@ namespace UnityEngine
         {
             get { return Environment.GetEnvironmentVariable("UNITY_DEVICE_ID") ?? ("device-" + Environment.MachineName); }
         }
-        public static string deviceModel { get { return "stand-in"; } }
-        public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
-        public static int systemMemorySize { get { return 4096; } }
     }
 
     /// <summary>A real HTTP GET, done off the main thread; a coroutine that yields it waits until it is done.</summary>
@@ -189,7 +162,6 @@ namespace UnityEngine
         public static Object Load(string path) { return new AudioClip { name = Path.GetFileName(path) }; }
         public static T Load<T>(string path) where T : Object, new() { return new T { name = Path.GetFileName(path) }; }
         public static Object Load(string path, Type type) { var o = (Object)Activator.CreateInstance(type); o.name = Path.GetFileName(path); return o; }
-        public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true, progress = 1f }; }
     }
 
     public enum KeyCode
@@ -200,8 +172,6 @@ namespace UnityEngine
         UpArrow = 273, DownArrow, RightArrow, LeftArrow, Menu = 319, Mouse0 = 323, Mouse1
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-    public struct Touch { public Vector2 position; public TouchPhase phase; public int fingerId; }
 
     /// <summary>The host presses a key for one frame with Press; it is released (GetKeyUp) the next frame.</summary>
     public static class Input
@@ -215,13 +185,6 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
         public static bool GetKey(KeyCode key) { return held.Contains(key); }
-        public static bool GetMouseButtonDown(int button) { return false; }
-        public static bool GetMouseButtonUp(int button) { return false; }
-        public static bool GetMouseButton(int button) { return false; }
-        public static Vector3 mousePosition { get { return Vector3.zero; } }
-        public static int touchCount { get { return 0; } }
-        public static Touch GetTouch(int index) { return new Touch(); }
-        public static bool anyKeyDown { get { return down.Count > 0; } }
     }
 
     public static class Screen
@@ -229,23 +192,11 @@ namespace UnityEngine
         public static int width { get; private set; } = 1280;
         public static int height { get; private set; } = 720;
         public static bool fullScreen { get; set; }
-        public static int sleepTimeout { get; set; }
-        public static ScreenOrientation orientation { get; set; }
         public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
     }
-    public enum ScreenOrientation { Portrait, LandscapeLeft, LandscapeRight, AutoRotation }
-    public static class SleepTimeout { public const int NeverSleep = -1; }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
     public sealed class HideInInspector : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string h) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string t) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class SpaceAttribute : Attribute { public SpaceAttribute(float h = 8) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int a, int b) { } }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public sealed class RequireComponent : Attribute { public Type m_Type0; public RequireComponent(Type t) { m_Type0 = t; } }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string m) { } }
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)] public sealed class ContextMenu : Attribute { public ContextMenu(string itemName) { } }
 }

@@ -42,21 +42,12 @@ namespace UnityEngine
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
         public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
-        public int GetSiblingIndex() { return parentTransform == null ? 0 : parentTransform.children.IndexOf(this); }
-        public void SetSiblingIndex(int index)
+        public void SetAsFirstSibling()
         {
             if (parentTransform == null) return;
             parentTransform.children.Remove(this);
-            parentTransform.children.Insert(Math.Min(index, parentTransform.children.Count), this);
+            parentTransform.children.Insert(0, this);
         }
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
-        public bool IsChildOf(Transform p)
-        {
-            for (Transform t = this; t != null; t = t.parentTransform) if (t == p) return true;
-            return false;
-        }
-        public void DetachChildren() { foreach (Transform c in children.ToArray()) c.SetParent(null); }
 
         /// <summary>Finds a descendant by a path of names ("a/b/c"), inactive ones included.</summary>
         public Transform Find(string path)
@@ -71,6 +62,7 @@ namespace UnityEngine
             }
             return current;
         }
+
         public Transform FindChild(string path) { return Find(path); }
 
         public Vector3 localPosition { get { return local; } set { local = value; } }
@@ -84,10 +76,6 @@ namespace UnityEngine
         public Vector3 localEulerAngles { get { return localRot.eulerAngles; } set { localRot = Quaternion.Euler(value); } }
         public Vector3 eulerAngles { get { return localEulerAngles; } set { localEulerAngles = value; } }
         public Vector3 localScale { get { return scale; } set { scale = value; } }
-        public Vector3 lossyScale
-        {
-            get { return parentTransform == null ? scale : Vector3.Scale(parentTransform.lossyScale, scale); }
-        }
         public Vector3 up { get { return localRot * Vector3.up; } }
         public Vector3 right { get { return localRot * Vector3.right; } }
         public Vector3 forward { get { return localRot * Vector3.forward; } }
@@ -97,16 +85,11 @@ namespace UnityEngine
         public void Rotate(Vector3 eulers) { localRot = localRot * Quaternion.Euler(eulers); }
         public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
         public void Rotate(Vector3 axis, float angle) { localRot = localRot * Quaternion.AngleAxis(angle, axis); }
-        public void LookAt(Transform target) { }
         public Vector3 TransformPoint(Vector3 p) { return position + p; }
-        public Vector3 InverseTransformPoint(Vector3 p) { return p - position; }
-        public Vector3 TransformDirection(Vector3 d) { return d; }
     }
 
     public class RectTransform : Transform
     {
-        public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
         public Vector2 pivot = new Vector2(0.5f, 0.5f);
         public Vector2 sizeDelta = new Vector2(100f, 100f);
         public Vector2 offsetMin;
@@ -117,22 +100,7 @@ namespace UnityEngine
             get { return new Vector2(localPosition.x, localPosition.y); }
             set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
         }
-        public Vector3 anchoredPosition3D { get { return localPosition; } set { localPosition = value; } }
         public Rect rect { get { return new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y); } }
 
-        public enum Axis { Horizontal, Vertical }
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            if (axis == Axis.Horizontal) sizeDelta = new Vector2(size, sizeDelta.y); else sizeDelta = new Vector2(sizeDelta.x, size);
-        }
-        public void GetWorldCorners(Vector3[] corners)
-        {
-            Rect r = rect;
-            Vector3 p = position;
-            corners[0] = p + new Vector3(r.xMin, r.yMin);
-            corners[1] = p + new Vector3(r.xMin, r.yMax);
-            corners[2] = p + new Vector3(r.xMax, r.yMax);
-            corners[3] = p + new Vector3(r.xMax, r.yMin);
-        }
     }
 }

@@ -56,23 +56,7 @@ namespace UnityEngine.Events
 
 namespace UnityEngine.EventSystems
 {
-    public class BaseEventData { }
-    public class PointerEventData : BaseEventData
-    {
-        public Vector2 position;
-        public int clickCount = 1;
-    }
-    public interface IEventSystemHandler { }
-    public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
-    public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
-    public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
-    public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
-    public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
     public class UIBehaviour : MonoBehaviour { }
-    public class EventSystem : UIBehaviour
-    {
-        public static EventSystem current { get { return Object.FindObjectOfType<EventSystem>(); } }
-    }
 }
 
 namespace UnityEngine.UI
@@ -86,8 +70,6 @@ namespace UnityEngine.UI
         public Material material;
         public bool raycastTarget = true;
         public RectTransform rectTransform { get { return (RectTransform)transform; } }
-        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { color = new Color(color.r, color.g, color.b, alpha); }
-        public void CrossFadeColor(Color target, float duration, bool ignoreTimeScale, bool useAlpha) { color = target; }
         public virtual void SetNativeSize() { }
         public void SetAllDirty() { }
     }
@@ -97,9 +79,6 @@ namespace UnityEngine.UI
         public bool maskable = true;
     }
 
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
-    public enum HorizontalWrapMode { Wrap, Overflow }
-    public enum VerticalWrapMode { Truncate, Overflow }
 
     /// <summary>Holds its string; nothing is drawn.</summary>
     public class Text : MaskableGraphic
@@ -107,31 +86,23 @@ namespace UnityEngine.UI
         [SerializeField] private string m_Text = string.Empty;
         public int fontSize = 14;
         public TextAnchor alignment;
-        public FontStyle fontStyle;
         public Font font;
         public bool supportRichText = true;
         public bool resizeTextForBestFit;
         public float lineSpacing = 1f;
-        public HorizontalWrapMode horizontalOverflow;
-        public VerticalWrapMode verticalOverflow;
         public virtual string text { get { return m_Text; } set { m_Text = value ?? string.Empty; } }
         public float preferredWidth { get { return m_Text.Length * fontSize * 0.5f; } }
         public float preferredHeight { get { return fontSize; } }
     }
 
-    public enum ImageType { Simple, Sliced, Tiled, Filled }
 
     public class Image : MaskableGraphic
     {
         public enum Type { Simple, Sliced, Tiled, Filled }
-        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
         public Sprite sprite;
         public Sprite overrideSprite;
         public Type type;
-        public FillMethod fillMethod;
         public float fillAmount = 1f;
-        public bool fillClockwise = true;
-        public int fillOrigin;
         public bool preserveAspect;
         public override void SetNativeSize()
         {
@@ -139,11 +110,6 @@ namespace UnityEngine.UI
         }
     }
 
-    public class RawImage : MaskableGraphic
-    {
-        public Texture texture;
-        public Rect uvRect = new Rect(0, 0, 1, 1);
-    }
 
     public class Selectable : UIBehaviour
     {
@@ -160,13 +126,6 @@ namespace UnityEngine.UI
         public void Press() { if (IsInteractable()) onClick.Invoke(); }
     }
 
-    public class Toggle : Selectable
-    {
-        public class ToggleEvent : UnityEvent<bool> { }
-        public ToggleEvent onValueChanged = new ToggleEvent();
-        private bool on;
-        public bool isOn { get { return on; } set { if (on != value) { on = value; onValueChanged.Invoke(value); } } }
-    }
 
     public class Slider : Selectable
     {
@@ -184,24 +143,8 @@ namespace UnityEngine.UI
         public float normalizedValue { get { return maxValue == minValue ? 0 : (current - minValue) / (maxValue - minValue); } set { this.value = minValue + value * (maxValue - minValue); } }
     }
 
-    public class ScrollRect : UIBehaviour
-    {
-        public RectTransform content;
-        public Vector2 normalizedPosition;
-        public float verticalNormalizedPosition;
-        public float horizontalNormalizedPosition;
-    }
 
     public class Mask : UIBehaviour { public bool showMaskGraphic = true; }
-    public class Outline : UIBehaviour { public Color effectColor = Color.black; }
-    public class Shadow : UIBehaviour { public Color effectColor = Color.black; }
-    public class LayoutGroup : UIBehaviour { }
-    public class GridLayoutGroup : LayoutGroup { public Vector2 cellSize; public Vector2 spacing; }
-    public class HorizontalLayoutGroup : LayoutGroup { public float spacing; }
-    public class VerticalLayoutGroup : LayoutGroup { public float spacing; }
-    public class ContentSizeFitter : UIBehaviour { }
-    public class CanvasScaler : UIBehaviour { }
-    public static class LayoutRebuilder { public static void ForceRebuildLayoutImmediate(RectTransform t) { } }
 }
 
 namespace UnityEngine
@@ -218,13 +161,11 @@ namespace UnityEngine.SceneManagement
         public bool isLoaded { get { return true; } }
     }
 
-    public enum LoadSceneMode { Single, Additive }
 
     public static class SceneManager
     {
         public static Scene GetActiveScene() { return new Scene { name = Application.loadedLevelName }; }
         public static void LoadScene(string name) { Application.LoadLevel(name); }
-        public static void LoadScene(string name, LoadSceneMode mode) { Application.LoadLevel(name); }
         public static AsyncOperation LoadSceneAsync(string name) { return Application.LoadLevelAsync(name); }
     }
 }
