@@ -53,6 +53,8 @@ namespace GameServer
             if (!string.IsNullOrEmpty(period)) Game.TournamentSeconds = double.Parse(period, System.Globalization.CultureInfo.InvariantCulture);
             string progressive = Environment.GetEnvironmentVariable("GAMESERVER_PROGRESSIVE_CHANCE");
             if (!string.IsNullOrEmpty(progressive)) Game.ProgressiveChance = double.Parse(progressive, System.Globalization.CultureInfo.InvariantCulture);
+            string goal = Environment.GetEnvironmentVariable("GAMESERVER_CHALLENGE_GOAL");
+            if (!string.IsNullOrEmpty(goal)) Game.ChallengeGoal = long.Parse(goal);
             Economy = JObject.Parse(File.ReadAllText(FindEconomy()));
 
             var http = new HttpListener();

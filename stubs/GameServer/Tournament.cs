@@ -102,6 +102,9 @@ namespace GameServer
 
         static readonly Dictionary<string, ChallengeState> challenges = new Dictionary<string, ChallengeState>();
 
+        /// <summary>The first level's goal in chips won (GAMESERVER_CHALLENGE_GOAL); 0 for 50 minimum bets. Level n's goal is n times it.</summary>
+        public static long ChallengeGoal;
+
         /// <summary>The user's challenge on a slot; a won or used-up one is replaced by the next (or a retry) when asked again.</summary>
         public static ChallengeState Challenge(User user, string slotId)
         {
@@ -110,7 +113,7 @@ namespace GameServer
             if (!challenges.TryGetValue(key, out var ch) || ch.points >= ch.goal || ch.count >= ch.total)
             {
                 long level = ch == null ? 1 : ch.points >= ch.goal ? ch.level + 1 : ch.level;
-                ch = challenges[key] = new ChallengeState { level = level, total = 30 + 10 * level, goal = minBet * 50 * level, award = minBet * 10 * level };
+                ch = challenges[key] = new ChallengeState { level = level, total = 30 + 10 * level, goal = (ChallengeGoal > 0 ? ChallengeGoal : minBet * 50) * level, award = minBet * 10 * level };
             }
             return ch;
         }
