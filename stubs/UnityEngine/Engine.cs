@@ -48,7 +48,6 @@ namespace UnityEngine
 
         /// <summary>The host's part of a level: builds the level's objects when the level is loaded.</summary>
         public static void RegisterLevel(string name, Action builder) { levels[name] = builder; }
-        public static bool HasLevel(string name) { return levels.ContainsKey(name); }
 
         /// <summary>Builds the first level at once, as the engine does when the game starts.</summary>
         public static void StartLevel(string name) { LoadLevelNow(name); }
@@ -64,17 +63,6 @@ namespace UnityEngine
             for (int i = 0; i < frames; i++) Step(FrameLength);
         }
 
-        /// <summary>Runs frames until the condition holds or the virtual time runs out; returns the condition.</summary>
-        public static bool RunUntil(Func<bool> condition, float maxSeconds)
-        {
-            float end = Time + maxSeconds;
-            while (!condition())
-            {
-                if (Time >= end) return false;
-                Step(FrameLength);
-            }
-            return true;
-        }
 
         /// <summary>One frame: level load, Start, Update, timers and coroutines, LateUpdate, OnGUI, then destruction.</summary>
         public static void Step(float deltaTime)
@@ -226,10 +214,6 @@ namespace UnityEngine
         internal static void CancelTimers(MonoBehaviour owner, string name)
         {
             timers.RemoveAll(t => t.owner == (object)owner && (name == null || t.name == name));
-        }
-        internal static bool HasTimer(MonoBehaviour owner, string name)
-        {
-            return timers.Any(t => t.owner == (object)owner && t.name == name);
         }
 
         // ---- coroutines ----

@@ -27,13 +27,7 @@ namespace UnityEngine
             playing = clip != null;
             stopsAt = Time.time + (clip != null ? clip.length : 0f);
         }
-        public void PlayOneShot(AudioClip c) { PlayOneShot(c, 1f); }
-        public void PlayOneShot(AudioClip c, float volumeScale) { LastOneShot = c; }
-        public AudioClip LastOneShot { get; private set; }
         public void Stop() { playing = false; }
-        public void Pause() { playing = false; }
-        public void UnPause() { playing = clip != null; }
-        public float time { get; set; }
         internal override void GoToSleep() { playing = false; }
     }
 

@@ -80,10 +80,6 @@ namespace UnityEngine
         public Vector3 right { get { return localRot * Vector3.right; } }
         public Vector3 forward { get { return localRot * Vector3.forward; } }
 
-        public void Translate(Vector3 translation) { position += translation; }
-        public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
-        public void Rotate(Vector3 eulers) { localRot = localRot * Quaternion.Euler(eulers); }
-        public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
         public void Rotate(Vector3 axis, float angle) { localRot = localRot * Quaternion.AngleAxis(angle, axis); }
         public Vector3 TransformPoint(Vector3 p) { return position + p; }
     }
