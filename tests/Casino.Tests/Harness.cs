@@ -81,15 +81,26 @@ namespace Casino.Tests
             return folder;
         }
 
-        /// <summary>
-        /// A player's start up to the lobby: the game boots, shows Login, and the guest login goes
-        /// through. The login waits on the server's real replies, which a server process that has
-        /// just started gives slowly, so these frames get real time too (up to about 30 seconds).
-        /// </summary>
+        /// <summary>A player's start up to the lobby: the game boots to Login, then the guest login goes through.</summary>
         public static void EnterLobby(Server server)
+        {
+            BootToLogin(server);
+            LoginAsGuest();
+        }
+
+        public static void BootToLogin(Server server)
         {
             Host.Game.Boot(server.Gateway);
             Assert.True(Host.Game.WaitFor(() => UnityEngine.Application.loadedLevelName == "Login", 60f));
+        }
+
+        /// <summary>
+        /// The Login level's guest button, until the lobby. The login waits on the server's real
+        /// replies, which a server process that has just started gives slowly, so these frames get
+        /// real time too (up to about 30 seconds).
+        /// </summary>
+        public static void LoginAsGuest()
+        {
             Host.Game.Login();
             for (int i = 0; i < 1200 && UnityEngine.Application.loadedLevelName != "Lobby"; i++)
             {

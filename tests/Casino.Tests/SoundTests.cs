@@ -22,11 +22,9 @@ namespace Casino.Tests
             Device.New();
             using (var server = new Server())
             {
-                Game.Boot(server.Gateway);
-                Assert.True(Game.WaitFor(() => Application.loadedLevelName == "Login", 10f));
+                Device.BootToLogin(server);
                 Assert.True(AudioManager.Instance.IsBGPlaying());
-                Game.Login();
-                Assert.True(Game.WaitFor(() => Application.loadedLevelName == "Lobby", 30f));
+                Device.LoginAsGuest();
                 Assert.True(AudioManager.Instance.IsBGPlaying());
 
                 Engine.RegisterLevel("Machine", () => Ui.Root("Canvas", t => { }));
