@@ -76,7 +76,7 @@ public class PlayerDataManager : MonoBehaviour
 
     /// <summary>
     /// Only a spin that reached a new level carries a bonus; the new level goes to analytics, and the
-    /// window shows it and counts the bonus up.
+    /// window shows it and counts the bonus up, with the bar counting up to the user's chips.
     /// </summary>
     public void ShowLevelUpWindow(LevelUpBonus levelUpBonus)
     {
@@ -88,6 +88,7 @@ public class PlayerDataManager : MonoBehaviour
         levelUpLevelText.text = levelUpBonus.level.ToString();
         levelUpBonusText.text = "0";
         levelUpCoroutine = ShowPopup(levelUpWindow, levelUpBonusText, levelUpBonus.bonus, 1f, levelUpCoroutine);
+        UpdatePlayerChipsText(UserController.Instance.User.player.chips, true, 1f);
     }
 
     /// <summary>

@@ -47,6 +47,7 @@ namespace Casino.Tests
                 Assert.Equal(0.25f, bar.levelBar.fillAmount, 3);   // exp 3000 between 2000 and 6000
                 Game.Wait(1.5f);
                 Assert.Equal("2,000", bar.levelUpBonusText.text);
+                Assert.Equal(UserController.Instance.User.player.chips.ToString("#,##0"), bar.chipsText.text);   // the server's, bonus in
                 Game.Wait(bar.PopupStayTime);
                 Assert.False(bar.levelUpWindow.activeSelf);
             }
