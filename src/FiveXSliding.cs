@@ -840,9 +840,9 @@ public class FiveXSliding : SlotMachine
             User mUser = JsonHelper.DeserializeObject<User>(spinResultData["user"] as JsonObject);
             LevelUpBonus levelUpBonus = JsonHelper.DeserializeObject<LevelUpBonus>(spinResultData["expAndLevelAndBonus"] as JsonObject);
 
-            // WinChips is reset to 0 when each reply arrives and then set to firstSpin.chips. So
-            // the counting animation runs only when the first spin won. The user is still updated
-            // from the server either way.
+            // WinChips is reset to 0 when each reply arrives and then set to the spin's total,
+            // fchips. So the counting animation runs when the spin or its respins won. The user is
+            // still updated from the server either way.
             if (WinChips > 0 && updateUserChips)
             {
                 StartCoroutine(DelayAction(0.5f, () =>
@@ -1219,7 +1219,7 @@ public class FiveXSliding : SlotMachine
                 SetResultMatrix(firstSpin.matrix);
             }
             bGetResult = true;
-            WinChips = firstSpin.chips;
+            WinChips = spinResult.fchips;
             
             // CurWinType comes from fchips, the total of the spin with its respins. It drives
             // bWinGame, the big win wheel check and GetCurWinSoundPlayTime. The per-step effects

@@ -27,7 +27,7 @@ namespace Casino.Tests
         /// <summary>
         /// A new player's first spin: the reels end on the reply's last board (the first spin's, or
         /// its last respin's or free spin's) on the middle line, and the chips drop by the first
-        /// tier's bet and rise by the reply's whole win.
+        /// tier's bet and rise by the reply's whole win, which the player bar shows.
         /// </summary>
         private static void FirstSpinLandsAndPays<T>(string level, Func<T, DDSpinResult> lastSpin, Func<T, long> won) where T : SlotMachine
         {
@@ -40,6 +40,7 @@ namespace Casino.Tests
                 SpinOnce(machine);
                 Assert.Equal(PayLine(lastSpin(machine).matrix), MiddleLine(machine));
                 Assert.Equal(chips - 300 + won(machine), UserController.Instance.User.player.chips);
+                Assert.True(Game.WaitFor(() => PlayerDataManager.Instance.chipsText.text == UserController.Instance.User.player.chips.ToString("#,##0"), 25f));
             }
         }
 
