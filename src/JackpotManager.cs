@@ -1,12 +1,15 @@
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
+using Assets.Casino.Scripts.Common;
 using Assets.Casino.Scripts.Model;
+using Assets.Casino.Scripts.PomeloClient;
+using SimpleJson;
 
 /// <summary>
-/// A machine's progressive jackpot: the pool grows from the slot's default bonus at its rate per
-/// second, shows grey while the bet is below the qualifying bet, and a jackpot win is counted up
-/// in its own panel.
+/// A machine's progressive jackpot: the pool is the server's, growing from its last reply at the
+/// slot's rate per second; it shows grey while the bet is below the qualifying bet, and a jackpot
+/// win is counted up in its own panel.
 /// </summary>
 public class JackpotManager : MonoBehaviour
 {
@@ -20,11 +23,13 @@ public class JackpotManager : MonoBehaviour
     public float WinStayTime = 1f;
 
     private JackPot jackpot;
+    private string slotId;
     private double pool;
     private Coroutine winCoroutine;
 
     /// <summary>
-    /// A slot without an enabled jackpot hides it.
+    /// A slot without an enabled jackpot hides it; one with it shows the default bonus until the
+    /// server's pool comes.
     /// </summary>
     public void SetEconomy(SlotEconomy slotEconomy)
     {
@@ -33,9 +38,25 @@ public class JackpotManager : MonoBehaviour
         gameObject.SetActive(enabled);
         if (enabled)
         {
+            slotId = slotEconomy.slotCode;
             pool = jackpot.defaultBonus;
             jackpotText.text = ((long)pool).ToString("#,##0");
+            GetProgressiveBonus();
         }
+    }
+
+    private void GetProgressiveBonus()
+    {
+        var msg = new JsonObject();
+        msg["slotId"] = slotId;
+        PomeloConnector.Instance.Execute(AppClient.SlotGetProgressiveBonus, msg, data =>
+        {
+            var result = JsonHelper.DeserializeObject<ProgressiveResult>(data["result"]);
+            if (result != null)
+            {
+                pool = result.bonus;
+            }
+        });
     }
 
     void Update()
@@ -56,14 +77,14 @@ public class JackpotManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Counts win up over time; the pool starts again from the default bonus.
+    /// Counts win up over time; the pool starts again from what the server says.
     /// </summary>
     public void ShowJackPotWin(long win, float time)
     {
         CancelJackPotWinEffect();
         if (jackpot != null)
         {
-            pool = jackpot.defaultBonus;
+            GetProgressiveBonus();
         }
         winText.text = "0";
         winPanel.SetActive(true);

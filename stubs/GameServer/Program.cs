@@ -179,6 +179,7 @@ namespace GameServer
             switch (route)
             {
                 case "slot.slotHandler.spin": return Game.Spin(user, msg);
+                case "slot.slotHandler.getProgressiveBonus": return Game.ProgressiveBonus((string)msg["slotId"]);
                 case "slot.slotHandler.getChallenge": return Ok(new { result = Game.Challenge(user, (string)msg["slotId"]) });
                 case "user.tournamentHandler.startPeriod": return Game.StartPeriod(user, msg);
                 case "user.tournamentHandler.currentRankById": return Game.CurrentRank(user, (string)msg["tournamentId"]);

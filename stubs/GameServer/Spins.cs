@@ -1,4 +1,4 @@
-// Stand-in for the game server: the spin route, one method per slot machine, in the reply shape each machine reads.
+// Stand-in for the game server: the spin route, one method per slot machine, in the reply shape each machine reads; the progressive pool's route.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -72,12 +72,11 @@ namespace GameServer
             user.player.chips -= cost;
 
             var jackpot = eco["jackpot"];
-            if (!PoolStarts.ContainsKey(slot)) PoolStarts[slot] = DateTime.UtcNow;
-            long pool = (long)jackpot["defaultBonus"] + (long)((DateTime.UtcNow - PoolStarts[slot]).TotalSeconds * (long)jackpot["progressiveRatePerSecond"]);
+            long pool = Pool(slot, jackpot);
             var c = new Ctx { BetPerLine = betPerLine, Cost = cost, Syms = Symbols[slot] };
             if ((bool)jackpot["enabled"] && cost >= (long)jackpot["qualifyBet"] && Chance(ProgressiveChance))
             {
-                c.Progressive = true; c.Pool = pool; PoolStarts[slot] = DateTime.UtcNow;
+                c.Progressive = true; c.Pool = pool;
             }
             JObject result;
             switch (slot)
@@ -93,6 +92,7 @@ namespace GameServer
                 default: result = FreeSpinClassic(c, true); break;
             }
             user.player.chips += c.Win;
+            if (c.Progressive) PoolStarts[slot] = DateTime.UtcNow;
 
             long bonus = 0;
             user.player.exp += cost;
@@ -105,6 +105,30 @@ namespace GameServer
             AddTournamentWin(user, slot, cost, c.Win);
             var challenge = ChallengeSpin(user, slot, c.Win, (bool?)msg["enableChallenge"] == true);
             return Program.Ok(new { result, user, expAndLevelAndBonus = new { level = user.player.level, exp = user.player.exp, bonus }, challenge });
+        }
+
+        /// <summary>The slot's progressive pool now: its default bonus grown since it last started.</summary>
+        static long Pool(string slot, JToken jackpot)
+        {
+            if (!PoolStarts.ContainsKey(slot)) PoolStarts[slot] = DateTime.UtcNow;
+            return (long)jackpot["defaultBonus"] + (long)((DateTime.UtcNow - PoolStarts[slot]).TotalSeconds * (long)jackpot["progressiveRatePerSecond"]);
+        }
+
+        /// <summary>The getProgressiveBonus route: the ProgressiveResult shape, the slot's pool as its bonus.</summary>
+        public static JObject ProgressiveBonus(string slotId)
+        {
+            var eco = SlotEconomy(slotId);
+            if (eco == null) return Program.Fail(500, "unknown slot " + slotId);
+            string slot = (string)eco["slotCode"];
+            long bonus = Pool(slot, eco["jackpot"]);
+            return Program.Ok(new { result = new { slotCode = slot, bonus, resetTime = PoolStarts[slot].ToString("yyyy-MM-dd'T'HH:mm:ss.fff'Z'") } });
+        }
+
+        /// <summary>The progressive pool, won only on a spin with a line win (the machines show it in their line-win effects).</summary>
+        static long Prize(Ctx c, bool lineWin)
+        {
+            c.Progressive &= lineWin;
+            return c.Progressive ? c.Pool : 0;
         }
 
         public static JToken SlotEconomy(string slotId)
@@ -171,7 +195,7 @@ namespace GameServer
         /// <summary>The DDSpinResult shape; the progressive pool goes to the first spin of a reply.</summary>
         static JObject ClassicResult(Ctx c, Classic s, bool first = true)
         {
-            long chips = s.Chips + (first && c.Progressive ? c.Pool : 0);
+            long chips = s.Chips + (first ? Prize(c, s.Odd > 0) : 0);
             c.Win += chips;
             return JObject.FromObject(new { matrix = s.Matrix, wins = ClassicWins(s), chips, fchips = chips, cost = c.Cost, winProgressive = first && c.Progressive });
         }
@@ -320,7 +344,7 @@ namespace GameServer
             var wins = LineWins(g, 30);
             int hits = Count(g, "quickhit");
             int sOdd = hits >= 3 ? new[] { 2, 5, 20, 50, 100, 200, 1000 }[Math.Min(hits, 9) - 3] : 0;
-            long chips = wins.Sum(w => w.odd) * c.BetPerLine + sOdd * c.Cost + (c.Progressive ? c.Pool : 0);
+            long chips = wins.Sum(w => w.odd) * c.BetPerLine + sOdd * c.Cost + Prize(c, wins.Count > 0);
             c.Win = chips;
             return JObject.FromObject(new
             {
@@ -377,7 +401,7 @@ namespace GameServer
                 spin["chips"] = chips; spin["odd"] = chips / c.BetPerLine; spin["freeSpinCount"] = more; spin["leftFreeSpinCount"] = Math.Min(count, 15) - i - 1;
                 bonusSpins.Add(spin);
             }
-            total += c.Progressive ? c.Pool : 0;
+            total += Prize(c, firstChips > 0);
             c.Win = total;
             return JObject.FromObject(new { firstSpin = first, bonusSpins, odd = total / c.BetPerLine, fchips = total, freeSpinCount = Math.Min(count, 15), cost = c.Cost, winProgressive = c.Progressive });
         }
@@ -444,7 +468,7 @@ namespace GameServer
             var firstSpin = spin(false);
             var freeSpins = new JArray();
             for (int i = 0; i < freeCount && i < 15; i++) freeSpins.Add(spin(true));
-            c.Win += c.Progressive ? c.Pool : 0;
+            c.Win += Prize(c, firstSpin["firstSpinResult"]["lineWins"].HasValues);
             return JObject.FromObject(new { firstSpin, freeSpins, odd = c.Win / c.BetPerLine, fchips = c.Win, cost = c.Cost, winProgressive = c.Progressive });
         }
     }

@@ -141,12 +141,15 @@ namespace Casino.Tests
             Environment.SetEnvironmentVariable("GAMESERVER_PROGRESSIVE_CHANCE", "1");
             try
             {
+                using (var pools = new SlotMachineTests.SpinReplies("resetTime"))
                 SlotMachineTests.Play<DoubleDiamond>("DoubleDiamond", (machine, spins) =>
                 {
                     JackpotManager jackpot = machine.jackpotManager;
                     Func<long> pool = () => long.Parse(jackpot.jackpotText.text.Replace(",", ""));
+                    long bonus = (long)pools.Last["result"]["bonus"];   // the server's pool on entering
                     Assert.Equal(Color.grey, jackpot.jackpotText.color);
                     long before = pool();
+                    Assert.InRange(before - bonus, 0, 500);   // grown from it since
                     Game.Wait(2f);
                     Assert.InRange(pool() - before, 90, 110);   // 50 a second
 
@@ -155,13 +158,22 @@ namespace Casino.Tests
 
                     Program.Actions["betup"](new[] { "betup" });
                     Assert.Equal(Color.white, jackpot.jackpotText.color);
-                    Program.Hold(Engine.FrameLength);
-                    Assert.True(Game.WaitFor(() => jackpot.winPanel.activeSelf, 30f));
+                    long shown = 0;
+                    for (int i = 0; i < 40 && !jackpot.winPanel.activeSelf; i++)   // the progressive comes with a line win
+                    {
+                        shown = pool();
+                        Program.Hold(Engine.FrameLength);
+                        Game.Wait(0.5f);
+                        Game.WaitFor(() => jackpot.winPanel.activeSelf || machine.IsInState("Idle"), 120f);
+                    }
+                    Assert.True(jackpot.winPanel.activeSelf);
                     Assert.True((bool)spins.Last["result"]["winProgressive"]);
-                    Game.Wait(1f);
-                    Assert.InRange(pool(), 20000, 20100);   // the pool starts again from the default bonus
-                    Assert.False(machine.winPopupbox.activeSelf);
                     long win = (long)spins.Last["result"]["fchips"];
+                    Assert.InRange(win - (long)spins.Last["result"]["wins"][0]["odd"] * 600, bonus, shown);   // paid from the pool shown
+                    Assert.True(Game.WaitFor(() => pools.All.Count == 2, 10f));
+                    Game.Wait(1f);
+                    Assert.InRange(pool() - (long)pools.Last["result"]["bonus"], 0, 100);   // the pool starts again from the server's
+                    Assert.False(machine.winPopupbox.activeSelf);
                     Assert.True(Game.WaitFor(() => jackpot.winText.text == win.ToString("#,##0"), 30f));
                     Assert.True(Game.WaitFor(() => !jackpot.winPanel.activeSelf, 30f));
                 });
