@@ -243,7 +243,7 @@ namespace GameServer
                 var spin = ClassicResult(c, s, false);
                 if (triple)
                 {
-                    int more = Chance(0.1) ? 3 : 0;
+                    int more = Chance(0.1) ? Math.Min(3, 15 - count) : 0;
                     count += more;
                     spin["multiplier"] = multiplier; spin["freeSpinCount"] = more;
                 }

@@ -217,6 +217,7 @@ namespace Casino.Tests
                     total += reply.freeSpins[i].freeSpinCount;
                 }
                 Assert.Equal(expected, shown);
+                Assert.Equal(reply.freeSpins.Count + "/" + reply.freeSpins.Count + " SPINS", shown.Last());   // the last spin ends the count
                 Assert.Equal(reply.freeSpins.Select(s => machine.FreespinMultiSprites[s.multiplier - 2]), multipliers);
                 Assert.Equal(reply.freeSpins.Sum(s => s.chips), reply.fchips - reply.firstSpin.chips);
                 Assert.True(machine.BuyCreditButton.gameObject.activeSelf);
