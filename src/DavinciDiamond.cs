@@ -1206,7 +1206,7 @@ public class DavinciDiamond : SlotMachine
     private void StopTextEffect()
     {
         NumberCounter.Instance.Stop(winLabel);
-        NumberCounter.Instance.Stop(betLabel);
+        NumberCounter.Instance.Stop(PlayerDataManager.Instance.chipsText);
         NumberCounter.Instance.Stop(winPopupLabel);
         winPopupbox.SetActive(false);
     }

@@ -945,7 +945,7 @@ public class DoubleDiamond : SlotMachine
     void StopTextEffect()
     {
         NumberCounter.Instance.Stop(winLabel);
-        NumberCounter.Instance.Stop(betLabel);
+        NumberCounter.Instance.Stop(PlayerDataManager.Instance.chipsText);
         NumberCounter.Instance.Stop(winPopupLabel);
         winPopupbox.SetActive(false);
     }

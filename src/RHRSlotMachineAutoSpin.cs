@@ -51,8 +51,8 @@ public class RHRSlotMachineAutoSpin : SlotMachineStateBase<RedHotRespin>
     public override void OnSpinEnd()
     {
         Debug.Log("Auto Spin End -> move to AutoRespin");
-        // Respins take priority over auto spin; the respin state decides whether auto spin
-        // resumes.
+        // Respins take priority over auto spin: after a stop they play in "Respin", which ends in
+        // Idle; otherwise in "AutoRespin", which goes on with auto spin.
         if (CurSlotMachine.bNeedRespin)
         {
             CurSlotMachine.GoToState(bStopAutoSpin ? "Respin" : "AutoRespin");

@@ -1066,7 +1066,7 @@ public class RapidFireSevens : SlotMachine
     void StopTextEffect()
     {
         NumberCounter.Instance.Stop(winLabel);
-        NumberCounter.Instance.Stop(betLabel);
+        NumberCounter.Instance.Stop(PlayerDataManager.Instance.chipsText);
         NumberCounter.Instance.Stop(winPopupLabel);
         winPopupbox.SetActive(false);
     }
