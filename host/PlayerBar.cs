@@ -1,4 +1,5 @@
 // The host's part of the persistent player bar: PlayerDataManager with the texts, bar and pop-up panels its prefab holds.
+using Assets.Casino.Scripts.Global;
 using UnityEngine;
 
 namespace Host
@@ -13,7 +14,7 @@ namespace Host
                 bar.chipsText = Ui.Label("Chips", t);
                 bar.levelText = Ui.Label("Level", t);
                 bar.levelBar = Ui.Picture("LevelBar", t);
-                bar.homeButton = Ui.Press("HomeButton", t);
+                bar.homeButton = Ui.Press("HomeButton", t, Home);
                 bar.levelUpWindow = Ui.Node("LevelUpWindow", t, false);
                 bar.levelUpLevelText = Ui.Label("LevelUpLevel", bar.levelUpWindow.transform);
                 bar.levelUpBonusText = Ui.Label("LevelUpBonus", bar.levelUpWindow.transform);
@@ -35,6 +36,13 @@ namespace Host
                 Ui.Press("OutOfCreditCloseButton", bar.outOfCreditManager.transform, bar.outOfCreditManager.Close);
                 bar.outOfCreditManager.gameObject.SetActive(false);
             });
+        }
+
+        /// <summary>The player bar's home button: auto spin stops and the player goes back to the lobby, as Escape does.</summary>
+        private static void Home()
+        {
+            SceneManager.Instance.StopAutoSpin();
+            SceneManager.Instance.EnterSceneAsync("Lobby");
         }
     }
 }

@@ -161,7 +161,7 @@ namespace Host
             }
         }
 
-        /// <summary>The tournament panel: in progress (message, panel, three rank rows, rank up/down effects) and result (with its win popup, hidden, and its collect button).</summary>
+        /// <summary>The tournament panel: in progress (message, panel, three rank rows, rank up/down effects) and result (with its win popup, hidden, its share check box and its collect button).</summary>
         private static TournamentManager Tournament(Transform canvas)
         {
             var tournament = Ui.Add<TournamentManager>("Tournament", canvas);
@@ -185,7 +185,7 @@ namespace Host
             var win = Ui.Add<TournamentWinManager>("TournamentWin", result.transform);
             win.winPanel = win.transform;
             win.prizeImage = Ui.Picture("TournamentPrize", win.winPanel);
-            win.checkBox = Ui.Picture("TournamentShareCheckBox", win.winPanel);
+            win.checkBox = Ui.Press("TournamentShareCheckBox", win.winPanel, win.ClickCheckbox).GetComponent<Image>();
             win.prizeText = Ui.Label("TournamentPrizeChips", win.winPanel);
             win.TournamentWinSound = Ui.Sound("TournamentWinSound", win.transform);
             Ui.Press("TournamentCollectButton", win.winPanel, win.Collect);
@@ -211,7 +211,7 @@ namespace Host
             return item;
         }
 
-        /// <summary>The spin challenge panel, hidden until a machine that has challenges opens it, with the coins that fly from it.</summary>
+        /// <summary>The spin challenge panel, hidden until a machine that has challenges opens it, with its info button and the description it opens (closed by its own button), and the coins that fly from it.</summary>
         private static ChallengeManager Challenge(Transform canvas)
         {
             var challenge = Ui.Add<ChallengeManager>("Challenge", canvas);
@@ -229,6 +229,8 @@ namespace Host
             challenge.descriptionGoalText = Ui.Add<TextMeshProUGUI>("ChallengeDescriptionGoal", challenge.descriptionPanel.transform);
             challenge.descriptionAwardText = Ui.Add<TextMeshProUGUI>("ChallengeDescriptionAward", challenge.descriptionPanel.transform);
             challenge.descriptionSpinCountText = Ui.Add<TextMeshProUGUI>("ChallengeDescriptionSpinCount", challenge.descriptionPanel.transform);
+            Ui.Press("ChallengeDescriptionCloseButton", challenge.descriptionPanel.transform, challenge.CloseDescriptionPanel);
+            Ui.Press("ChallengeInfoButton", t, challenge.OpenDescriptionPanel);
             challenge.awardAudio = Ui.Sound("ChallengeAwardSound", t);
             challenge.gameObject.SetActive(false);
 

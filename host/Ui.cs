@@ -1,5 +1,6 @@
 // The host's part of building levels: small helpers that make the objects a scene would hold, with blank placeholders for art.
 using System;
+using Assets.Casino.Scripts.Global;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -37,12 +38,16 @@ namespace Host
             return image;
         }
 
-        /// <summary>A button whose click calls what the scene would wire to it.</summary>
+        /// <summary>
+        /// A button whose click plays the click sound (SceneManager's, when the first level has
+        /// been built) and calls what the scene would wire to it.
+        /// </summary>
         public static Button Press(string name, Transform parent, UnityAction onClick = null)
         {
             GameObject go = Node(name, parent);
             go.AddComponent<Image>().sprite = Sprite.Blank(name);
             Button button = go.AddComponent<Button>();
+            button.onClick.AddListener(() => { if (SceneManager.Instance != null) SceneManager.Instance.GeneralClickButtonSound(); });
             if (onClick != null) button.onClick.AddListener(onClick);
             return button;
         }

@@ -108,7 +108,7 @@ namespace Casino.Tests
         }
 
         [Fact]
-        public void HoldingSpinAutoSpinsUntilSpinIsPressedAgain()
+        public void HoldingSpinAutoSpinsUntilSpinIsPressedAgainThenHomeGoesToTheLobby()
         {
             Play<DoubleDiamond>("DoubleDiamond", (machine, replies) =>
             {
@@ -122,6 +122,9 @@ namespace Casino.Tests
                 int spins = replies.All.Count;
                 Game.Wait(10f);
                 Assert.Equal(spins, replies.All.Count);
+
+                Game.Touch("HomeButton");
+                Assert.True(Game.WaitFor(() => Application.loadedLevelName == "Lobby", 60f));
             });
         }
 

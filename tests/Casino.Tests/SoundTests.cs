@@ -64,11 +64,11 @@ namespace Casino.Tests
         }
 
         [Fact]
-        public void TheClickSoundPlaysOnceAndTheGoldSoundLoopsThenEnds()
+        public void AButtonPressPlaysTheClickSoundOnceAndTheGoldSoundLoopsThenEnds()
         {
             BootToLogin();
             SceneManager scenes = SceneManager.Instance;
-            scenes.GeneralClickButtonSound();
+            Game.Touch("GuestLoginButton");
             Assert.True(scenes.ClickButtonSound.isPlaying);
             Game.Wait(0.3f);
             Assert.False(scenes.ClickButtonSound.isPlaying);
