@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Assets.Casino.Scripts.Common;
 using Assets.Casino.Scripts.Controller;
 using Assets.Casino.Scripts.Global;
@@ -131,16 +132,40 @@ namespace Host
 
         /// <summary>
         /// Runs the frame loop for the given virtual seconds. Each frame also gives the server's
-        /// replies a moment of real time to arrive, as they would between the frames of a device.
+        /// replies a moment of real time to arrive, and while one is awaited a frame's full real
+        /// time, as between the frames of a device. While the player is away (Pause) no frames
+        /// run: the seconds pass in real time.
         /// </summary>
         public static void Wait(float seconds)
         {
+            if (away) { System.Threading.Thread.Sleep((int)(seconds * 1000)); return; }
             int frames = Math.Max(1, (int)Math.Round(seconds / Engine.FrameLength));
             for (int i = 0; i < frames && !Application.QuitRequested; i++)
             {
                 Engine.Step(Engine.FrameLength);
-                System.Threading.Thread.Sleep(1);
+                System.Threading.Thread.Sleep(ServerAwaited() ? (int)(Engine.FrameLength * 1000) : 1);
             }
+        }
+
+        /// <summary>PomeloClient's callbacks of the requests it has sent, by request id, until their replies come.</summary>
+        private static readonly FieldInfo Requests = typeof(PomeloClient).GetField("callbacks", BindingFlags.Instance | BindingFlags.NonPublic);
+
+        /// <summary>Whether the game awaits the server: connecting (its connecting box is open) or a request sent without its reply yet.</summary>
+        private static bool ServerAwaited()
+        {
+            return ((System.Collections.ICollection)Requests.GetValue(PomeloClient.Instance)).Count > 0 || (MessageboxManager.Instance != null && MessageboxManager.Instance.connectToServerManager.gameObject.activeSelf);
+        }
+
+        private static bool away;
+
+        /// <summary>
+        /// The player leaves the game (paused) or comes back to it, as on a device: the scripts get
+        /// OnApplicationPause, and until the player is back no frames run.
+        /// </summary>
+        public static void Pause(bool paused)
+        {
+            away = paused;
+            Engine.Pause(paused);
         }
 
         /// <summary>Waits until the condition holds, at most the given virtual seconds; returns the condition.</summary>

@@ -69,12 +69,13 @@ namespace Host
             return roll;
         }
 
-        /// <summary>Touches the button of that name on screen, as the player does; says so when it is not there.</summary>
-        public static void Touch(string name)
+        /// <summary>Touches the button of that name on screen, as the player does; says so when it is not there. Returns whether it was there.</summary>
+        public static bool Touch(string name)
         {
             GameObject button = GameObject.Find(name);
             if (button == null || !OnScreen(button.transform)) Console.WriteLine(name + " is not on screen");
             else button.GetComponent<Button>().Press();
+            return button != null && OnScreen(button.transform);
         }
     }
 }

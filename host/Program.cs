@@ -19,8 +19,8 @@ namespace Host
             { "escape", args => Input.Press(KeyCode.Escape) },
             { "spin", args => Hold(Engine.FrameLength) },
             { "hold", args => Hold(float.Parse(args[1], CultureInfo.InvariantCulture)) },
-            { "betup", args => Machine().BetUpButton.Press() },
-            { "betdown", args => Machine().BetDownButton.Press() },
+            { "betup", args => Playing().BetUpButton.Press() },
+            { "betdown", args => Playing().BetDownButton.Press() },
             { "collect", args => Game.Touch("TournamentCollectButton") },
             { "interstitial", args => Game.ShowInterstitial(args.Length > 1 && args[1] == "first") },
             { "rewarded", args => AdsManager.Instance.ShowRewardedVideo() },
@@ -29,10 +29,12 @@ namespace Host
             { "closewheel", args => Game.Touch("PbwCloseButton") },
             { "tools", args => Application.LoadLevel("Tools") },
             { "press", args => Game.Touch(args[1]) },
-            { "key", args => Input.Press((KeyCode)Enum.Parse(typeof(KeyCode), args[1], true)) },
+            { "key", args => { if (Enum.TryParse(args[1], true, out KeyCode key)) Input.Press(key); else Console.WriteLine("unknown key: " + args[1]); } },
             { "objects", args => Game.PrintToolObjects() },
             { "sounds", args => Game.PrintSounds() },
             { "files", args => Game.Files(args[1]) },
+            { "pause", args => Game.Pause(true) },
+            { "resume", args => Game.Pause(false) },
         };
 
         /// <summary>The slot machine of the current level.</summary>
@@ -41,17 +43,22 @@ namespace Host
             return UnityEngine.Object.FindObjectOfType<SlotMachine>();
         }
 
+        /// <summary>The slot machine on screen, for the actions that act on one.</summary>
+        private static SlotMachine Playing()
+        {
+            return Machine() ?? throw new InvalidOperationException("no slot machine on screen");
+        }
+
         /// <summary>
-        /// The lobby's button of a machine. A remote level not yet downloaded only starts its
-        /// download (its progress is printed); once it is downloaded the button is pressed again,
-        /// as the player would, and that enters the level.
+        /// Touches the lobby's button of a machine (saying so when it is not on screen). A remote
+        /// level not yet downloaded only starts its download (its progress is printed); once it is
+        /// downloaded the button is pressed again, as the player would, and that enters the level.
         /// </summary>
         public static void Enter(string level)
         {
             var scenes = Assets.Casino.Scripts.Global.SceneManager.Instance;
             bool download = scenes.IsRemoteResource(level) && !scenes.IsDownloaded(level);
-            scenes.EnterSceneAsync(level);
-            if (!download) return;
+            if (!Game.Touch(level + "Button") || !download) return;
             int shown = -25;
             while (!scenes.IsDownloaded(level) && !Application.QuitRequested)
             {
@@ -59,13 +66,17 @@ namespace Host
                 if (percent >= shown + 25) Console.WriteLine("downloading " + level + ": " + (shown = percent) + "%");
                 Game.Wait(Engine.FrameLength);
             }
-            scenes.EnterSceneAsync(level);
+            Game.Touch(level + "Button");
         }
 
-        /// <summary>The spin button: pressed, held for the given seconds, released.</summary>
+        /// <summary>
+        /// The spin button: pressed, held for the given seconds, released. WolfRun spins from its
+        /// SpinButton's click, which comes when the touch ends.
+        /// </summary>
         public static void Hold(float seconds)
         {
-            Machine().OnSpinButtonPressed();
+            if (Machine() is WolfRun) { Game.Wait(seconds); Game.Touch("SpinButton"); return; }
+            Playing().OnSpinButtonPressed();
             Game.Wait(seconds);
             Machine().OnSpinButtonReleased();
         }
@@ -81,8 +92,13 @@ namespace Host
                 if (words.Length == 0 || words[0].StartsWith("#")) continue;
                 if (words[0] == "quit") break;
                 Console.WriteLine("> " + line.Trim());
-                if (Actions.TryGetValue(words[0], out Action<string[]> action)) action(words);
-                else Console.WriteLine("unknown action: " + words[0] + " (actions: quit, " + string.Join(", ", Actions.Keys) + ")");
+                try
+                {
+                    if (Actions.TryGetValue(words[0], out Action<string[]> action)) action(words);
+                    else Console.WriteLine("unknown action: " + words[0] + " (actions: quit, " + string.Join(", ", Actions.Keys) + ")");
+                }
+                catch (IndexOutOfRangeException) { Console.WriteLine(words[0] + " needs an argument"); }
+                catch (InvalidOperationException e) { Console.WriteLine(words[0] + ": " + e.Message); }
                 Game.Wait(Engine.FrameLength);
             }
             return 0;

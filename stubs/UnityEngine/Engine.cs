@@ -95,6 +95,12 @@ namespace UnityEngine
             FlushDestroyed();
         }
 
+        /// <summary>The player leaves the game (paused) or comes back: OnApplicationPause to the running scripts that have it.</summary>
+        public static void Pause(bool paused)
+        {
+            foreach (MonoBehaviour mb in Live()) if (Running(mb)) Call(mb, "OnApplicationPause", paused);
+        }
+
         private static MonoBehaviour[] Live() { return scripts.Where(s => !s.destroyed).ToArray(); }
         private static bool Running(MonoBehaviour mb) { return !mb.destroyed && mb.enabled && mb.gameObject.activeInHierarchy; }
 
@@ -166,14 +172,14 @@ namespace UnityEngine
             c.destroyed = true;
         }
 
-        /// <summary>Calls a message method (Awake, Start, Update, …) of a script by name, whatever its access.</summary>
-        internal static void Call(MonoBehaviour mb, string name)
+        /// <summary>Calls a message method (Awake, Start, Update, OnApplicationPause, …) of a script by name, whatever its access, with its argument if it takes one.</summary>
+        internal static void Call(MonoBehaviour mb, string name, object argument = null)
         {
             MethodInfo m = FindMethod(mb.GetType(), name);
             if (m == null) return;
             try
             {
-                object result = m.Invoke(mb, m.GetParameters().Length == 0 ? null : new object[m.GetParameters().Length]);
+                object result = m.Invoke(mb, m.GetParameters().Length == 0 ? null : new[] { argument });
                 if (result is IEnumerator e) mb.StartCoroutine(e);
             }
             catch (TargetInvocationException ex)
