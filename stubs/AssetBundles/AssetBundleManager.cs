@@ -40,9 +40,8 @@ namespace AssetBundles
         public static float DownloadSeconds = 2f;
         private static readonly Dictionary<string, float> started = new Dictionary<string, float>();
         private static readonly HashSet<string> downloaded = new HashSet<string>();
-        public static string BaseDownloadingURL { get; private set; }
 
-        public static void SetSourceAssetBundleURL(string url) { BaseDownloadingURL = url; }
+        public static void SetSourceAssetBundleURL(string url) { }
         public static AssetBundleLoadManifestOperation Initialize() { return new AssetBundleLoadManifestOperation(); }
 
         public static bool IsDownloaded(string bundle)

@@ -37,9 +37,6 @@ namespace DG.Tweening
 
         private bool TargetGone { get { return !ReferenceEquals(target, null) && target == null; } }
 
-        /// <summary>Total length: delay plus duration.</summary>
-        internal virtual float FullDuration { get { return delay + duration; } }
-
         /// <summary>Moves the tween to the given time (delay included); true once it has finished or was stopped.</summary>
         internal bool GoTo(float time)
         {

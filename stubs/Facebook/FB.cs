@@ -22,19 +22,14 @@ namespace Facebook.Unity
 
         public static void ShareLink(Uri contentURL, string contentTitle = "", string contentDescription = "", Uri photoURL = null, FacebookDelegate<IShareResult> callback = null)
         {
-            callback?.Invoke(new ShareResult { Cancelled = true });
+            callback?.Invoke(new ShareResult());
         }
     }
 
     public delegate void FacebookDelegate<T>(T result) where T : IResult;
-    public interface IResult { string Error { get; } bool Cancelled { get; } }
-    public interface IShareResult : IResult { string PostId { get; } }
-    internal class ShareResult : IShareResult
-    {
-        public string Error { get; set; }
-        public bool Cancelled { get; set; }
-        public string PostId { get; set; }
-    }
+    public interface IResult { }
+    public interface IShareResult : IResult { }
+    internal class ShareResult : IShareResult { }
 
     public static class AppEventName
     {

@@ -5,11 +5,10 @@ namespace Firebase.Analytics
 {
     public class Parameter
     {
-        public string Name { get; }
         public object Value { get; }
-        public Parameter(string name, string value) { Name = name; Value = value; }
-        public Parameter(string name, long value) { Name = name; Value = value; }
-        public Parameter(string name, double value) { Name = name; Value = value; }
+        public Parameter(string name, string value) { Value = value; }
+        public Parameter(string name, long value) { Value = value; }
+        public Parameter(string name, double value) { Value = value; }
     }
 
     public static class FirebaseAnalytics

@@ -13,11 +13,7 @@ namespace GoogleMobileAds.Api
     }
 
     /// <summary>What a watched video gives, as the ad unit is set up.</summary>
-    public class Reward : EventArgs
-    {
-        public string Type { get; set; }
-        public double Amount { get; set; }
-    }
+    public class Reward : EventArgs { }
 
     public class InterstitialAd
     {
@@ -62,7 +58,7 @@ namespace GoogleMobileAds.Api
             loaded = false;
             OnAdOpening?.Invoke(this, EventArgs.Empty);
             OnAdStarted?.Invoke(this, EventArgs.Empty);
-            Engine.After(VideoSeconds, () => OnAdRewarded?.Invoke(this, new Reward { Type = "coins", Amount = 1 }));
+            Engine.After(VideoSeconds, () => OnAdRewarded?.Invoke(this, new Reward()));
         }
     }
 }

@@ -96,7 +96,7 @@ namespace UnityEngine
         }
 
         private static MonoBehaviour[] Live() { return scripts.Where(s => !s.destroyed).ToArray(); }
-        private static bool Running(MonoBehaviour mb) { return !mb.destroyed && mb.enabled && mb.gameObject.activeInHierarchy; }
+        private static bool Running(MonoBehaviour mb) { return !mb.destroyed && mb.gameObject.activeInHierarchy; }
 
         internal static void RequestLevel(string name, AsyncOperation op)
         {
@@ -262,7 +262,6 @@ namespace UnityEngine
                     case Coroutine c: return !c.done;
                     case WWW www: return !www.isDone;
                     case AsyncOperation op: return !op.isDone;
-                    case CustomYieldInstruction y: return y.keepWaiting;
                     default: return false;
                 }
             }
@@ -282,16 +281,16 @@ namespace UnityEngine
                     if (handle.done) return;
                     if (!more) { stack.Pop(); continue; }
                     object y = top.Current;
-                    if (y is IEnumerator nested && !(y is CustomYieldInstruction)) { stack.Push(nested); continue; }
+                    if (y is IEnumerator nested) { stack.Push(nested); continue; }
                     if (y is WaitForSeconds w) { w.until = Time + w.seconds; waitingFor = w; return; }
-                    if (y is Coroutine || y is WWW || y is AsyncOperation || y is CustomYieldInstruction)
+                    if (y is Coroutine || y is WWW || y is AsyncOperation)
                     {
                         waitingFor = y;
                         if (Waiting()) return;
                         waitingFor = null;
                         continue;
                     }
-                    // null, WaitForEndOfFrame and any other value: go on next frame.
+                    // null and any other value: go on next frame.
                     return;
                 }
                 Stop();
@@ -303,7 +302,6 @@ namespace UnityEngine
     {
         internal Engine.Routine routine;
         internal bool done;
-        internal string methodName;
     }
 
     public class YieldInstruction { }
@@ -315,35 +313,9 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
-
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current { get { return null; } }
-        public bool MoveNext() { return keepWaiting; }
-        public void Reset() { }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return !predicate(); } }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return predicate(); } }
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
         public float progress { get; internal set; }
-        public bool allowSceneActivation { get; set; } = true;
     }
 }

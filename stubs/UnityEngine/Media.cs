@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine's assets and renderers: art and sound are plain records (a sprite has a rect, a source remembers its clip and whether it plays).
-using System;
 
 namespace UnityEngine
 {
@@ -15,8 +14,6 @@ namespace UnityEngine
         public float volume = 1f;
         public float pitch = 1f;
         public bool loop;
-        public bool mute;
-        public bool playOnAwake;
         private bool playing;
         private float stopsAt;
 
@@ -52,22 +49,17 @@ namespace UnityEngine
             height = (data[20] << 24) | (data[21] << 16) | (data[22] << 8) | data[23];
             return true;
         }
-        public void Apply() { }
-        public void SetPixel(int x, int y, Color c) { }
-        public Color GetPixel(int x, int y) { return Color.clear; }
     }
 
     /// <summary>A blank sprite: its rect and bounds, nothing drawn.</summary>
     public class Sprite : Object
     {
         public Rect rect { get; private set; } = new Rect(0, 0, 100, 100);
-        public Texture2D texture { get; private set; }
-        public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; } = 100f;
         public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0)); } }
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture != null ? texture.name : "sprite" };
+            return new Sprite { rect = rect, name = texture != null ? texture.name : "sprite" };
         }
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
         {
@@ -82,14 +74,7 @@ namespace UnityEngine
         }
     }
 
-    public class Material : Object
-    {
-        public Color color = Color.white;
-        public Material() { }
-        public Material(Material source) { color = source.color; }
-        public void SetColor(string property, Color c) { color = c; }
-        public void SetFloat(string property, float f) { }
-    }
+    public class Material : Object { }
 
 
     public class Renderer : Component
@@ -97,55 +82,34 @@ namespace UnityEngine
         public bool enabled = true;
         public Material material = new Material();
         public Material sharedMaterial { get { return material; } set { material = value; } }
-        public int sortingOrder;
-        public string sortingLayerName = "Default";
-        public Bounds bounds { get { return new Bounds(transform.position, Vector3.one); } }
     }
 
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX, flipY;
     }
 
-    /// <summary>Keeps its points and widths; nothing is drawn.</summary>
+    /// <summary>Nothing is drawn.</summary>
     public class LineRenderer : Renderer
     {
-        private Vector3[] positions = new Vector3[2];
-        public float startWidth = 1f, endWidth = 1f;
-        public int positionCount { get { return positions.Length; } set { Array.Resize(ref positions, value); } }
-        public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
-        public void SetVertexCount(int count) { positionCount = count; }
-        public void SetPosition(int index, Vector3 position) { positions[index] = position; }
-        public Vector3 GetPosition(int index) { return positions[index]; }
+        public void SetWidth(float start, float end) { }
+        public void SetVertexCount(int count) { }
+        public void SetPosition(int index, Vector3 position) { }
     }
 
-    public class Camera : Behaviour
-    {
-        public static Camera main { get { return Object.FindObjectOfType<Camera>(); } }
-        public float orthographicSize = 5f;
-        public Vector3 WorldToScreenPoint(Vector3 p) { return p; }
-        public Vector3 ScreenToWorldPoint(Vector3 p) { return p; }
-    }
+    public class Camera : Behaviour { }
 
 
-    public class Canvas : Behaviour
-    {
-        public Camera worldCamera;
-        public int sortingOrder;
-        public bool overrideSorting;
-        public float scaleFactor = 1f;
-    }
+    public class Canvas : Behaviour { }
 
 
 
     public class Animation : Behaviour
     {
-        public bool isPlaying { get; private set; }
-        public bool Play() { isPlaying = true; return true; }
-        public bool Play(string name) { isPlaying = true; return true; }
-        public void Stop() { isPlaying = false; }
+        public bool Play() { return true; }
+        public bool Play(string name) { return true; }
+        public void Stop() { }
     }
 
 }

@@ -115,8 +115,6 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         internal bool keepOnLoad;
         private bool selfActive = true;
-        public string tag = "Untagged";
-        public int layer;
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name, params Type[] types)
@@ -136,7 +134,6 @@ namespace UnityEngine
         {
             get { return !destroyed && selfActive && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
         }
-        public bool active { get { return activeSelf; } set { SetActive(value); } }
 
         public void SetActive(bool value)
         {
@@ -166,8 +163,6 @@ namespace UnityEngine
         {
             var clone = new GameObject(name);
             clone.selfActive = selfActive;
-            clone.tag = tag;
-            clone.layer = layer;
             map[this] = clone;
             map[transform] = clone.transform;
             clone.transform.AttachParent(parent);
@@ -255,14 +250,12 @@ namespace UnityEngine
         public GameObject gameObject { get { return owner; } }
         public Transform transform { get { return owner.transform; } }
         public override string name { get { return owner.name; } set { owner.name = value; } }
-        public string tag { get { return owner.tag; } set { owner.tag = value; } }
 
         internal virtual void WakeUp() { awoken = true; }
         internal virtual void GoToSleep() { }
 
         public T GetComponent<T>() { return owner.GetComponent<T>(); }
         public Component GetComponent(Type type) { return owner.GetComponent(type); }
-        public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return owner.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return owner.GetComponentsInChildren<T>(includeInactive); }
         public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return owner.GetComponentsInChildren(type, includeInactive); }
@@ -270,21 +263,7 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        private bool isEnabled = true;
-        internal bool isActiveAndEnabledInternal;
-        public bool enabled
-        {
-            get { return isEnabled; }
-            set
-            {
-                if (isEnabled == value) return;
-                isEnabled = value;
-                if (awoken && gameObject.activeInHierarchy) { if (value) OnEnabledNow(); else OnDisabledNow(); }
-            }
-        }
-        public bool isActiveAndEnabled { get { return isEnabled && gameObject != null && gameObject.activeInHierarchy; } }
-        internal virtual void OnEnabledNow() { }
-        internal virtual void OnDisabledNow() { }
+        public bool isActiveAndEnabled { get { return gameObject != null && gameObject.activeInHierarchy; } }
     }
 
     /// <summary>
@@ -305,15 +284,13 @@ namespace UnityEngine
                 if (destroyed) return;
                 Engine.Track(this);
             }
-            if (enabled) Engine.Call(this, "OnEnable");
+            Engine.Call(this, "OnEnable");
         }
         internal override void GoToSleep()
         {
             StopAllCoroutines();
-            if (awoken && enabled) Engine.Call(this, "OnDisable");
+            if (awoken) Engine.Call(this, "OnDisable");
         }
-        internal override void OnEnabledNow() { Engine.Call(this, "OnEnable"); }
-        internal override void OnDisabledNow() { Engine.Call(this, "OnDisable"); }
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.Start(this, routine); }
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.routine.Stop(); }
@@ -346,7 +323,6 @@ namespace UnityEngine
                     if (t == typeof(MonoBehaviour) || t == typeof(Component)) continue;
                     bool serialized = engineFields || f.IsPublic || f.IsDefined(typeof(SerializeField), false);
                     if (!serialized || f.IsDefined(typeof(NonSerializedAttribute), false) || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
-                    if (t == typeof(Behaviour) && f.Name != "isEnabled") continue;
                     object value = f.GetValue(from);
                     if (!engineFields && !Serializable(f.FieldType)) continue;
                     f.SetValue(to, Copy(value, map, engineFields));

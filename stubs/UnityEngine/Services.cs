@@ -12,8 +12,7 @@ namespace UnityEngine
     public static class Time
     {
         public static float time { get { return Engine.Time; } }
-        public static float deltaTime { get { return Engine.DeltaTime * timeScale; } }
-        public static float timeScale { get; set; } = 1f;
+        public static float deltaTime { get { return Engine.DeltaTime; } }
     }
 
     /// <summary>Logs go to standard output.</summary>
@@ -29,9 +28,6 @@ namespace UnityEngine
         }
         public static void Log(object message) { Write("", message); }
         public static void Log(object message, Object context) { Write("", message); }
-        public static void LogFormat(string format, params object[] args) { Write("", string.Format(format, args)); }
-        public static void LogWarning(object message) { Write("Warning: ", message); }
-        public static void LogWarning(object message, Object context) { Write("Warning: ", message); }
         public static void LogError(object message) { Write("Error: ", message); }
         public static void LogError(object message, Object context) { Write("Error: ", message); }
         public static void LogException(Exception e) { Write("Exception: ", e); }
@@ -100,13 +96,6 @@ namespace UnityEngine
         public static void SetString(string key, string value) { Values[key] = value ?? string.Empty; }
         public static string GetString(string key) { return GetString(key, string.Empty); }
         public static string GetString(string key, string defaultValue) { return Values.TryGetValue(key, out string v) ? v : defaultValue; }
-        public static void SetInt(string key, int value) { SetString(key, value.ToString()); }
-        public static int GetInt(string key, int defaultValue = 0) { return Values.TryGetValue(key, out string v) && int.TryParse(v, out int i) ? i : defaultValue; }
-        public static void SetFloat(string key, float value) { SetString(key, value.ToString(System.Globalization.CultureInfo.InvariantCulture)); }
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            return Values.TryGetValue(key, out string v) && float.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float f) ? f : defaultValue;
-        }
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
         public static void DeleteKey(string key) { Values.Remove(key); }
         public static void DeleteAll() { Values.Clear(); }
@@ -128,30 +117,23 @@ namespace UnityEngine
         private static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
         private volatile bool done;
         private byte[] data = new byte[0];
-        public string url { get; }
-        public string error { get; private set; }
 
         public WWW(string url)
         {
-            this.url = url;
             Task.Run(async () =>
             {
                 try
                 {
                     HttpResponseMessage response = await client.GetAsync(url);
                     data = await response.Content.ReadAsByteArrayAsync();
-                    if (!response.IsSuccessStatusCode) error = ((int)response.StatusCode) + " " + response.ReasonPhrase;
                 }
-                catch (Exception e) { error = e.Message; }
+                catch (Exception) { }
                 finally { done = true; }
             });
         }
 
         public bool isDone { get { return done; } }
-        public float progress { get { return done ? 1f : 0f; } }
         public string text { get { return done ? System.Text.Encoding.UTF8.GetString(data) : string.Empty; } }
-        public byte[] bytes { get { return data; } }
-        public Texture2D texture { get { var t = new Texture2D(2, 2); t.LoadImage(data); return t; } }
         public void LoadImageIntoTexture(Texture2D tex) { tex.LoadImage(data); }
         public void Dispose() { }
     }
@@ -189,10 +171,8 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width { get; private set; } = 1280;
-        public static int height { get; private set; } = 720;
-        public static bool fullScreen { get; set; }
-        public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
+        public static int width { get; } = 1280;
+        public static int height { get; } = 720;
     }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }

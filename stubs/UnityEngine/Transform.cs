@@ -73,12 +73,9 @@ namespace UnityEngine
         }
         public Quaternion localRotation { get { return localRot; } set { localRot = value; } }
         public Quaternion rotation { get { return localRot; } set { localRot = value; } }
-        public Vector3 localEulerAngles { get { return localRot.eulerAngles; } set { localRot = Quaternion.Euler(value); } }
-        public Vector3 eulerAngles { get { return localEulerAngles; } set { localEulerAngles = value; } }
+        public Vector3 localEulerAngles { get { return localRot.eulerAngles; } }
+        public Vector3 eulerAngles { get { return localEulerAngles; } }
         public Vector3 localScale { get { return scale; } set { scale = value; } }
-        public Vector3 up { get { return localRot * Vector3.up; } }
-        public Vector3 right { get { return localRot * Vector3.right; } }
-        public Vector3 forward { get { return localRot * Vector3.forward; } }
 
         public void Rotate(Vector3 axis, float angle) { localRot = localRot * Quaternion.AngleAxis(angle, axis); }
         public Vector3 TransformPoint(Vector3 p) { return position + p; }
@@ -91,11 +88,6 @@ namespace UnityEngine
         public Vector2 offsetMin;
         public Vector2 offsetMax;
 
-        public Vector2 anchoredPosition
-        {
-            get { return new Vector2(localPosition.x, localPosition.y); }
-            set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
-        }
         public Rect rect { get { return new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y); } }
 
     }

@@ -14,16 +14,12 @@ namespace UnityEngine
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
 
     public class UnityEvent : UnityEventBase
     {
         private readonly List<UnityAction> listeners = new List<UnityAction>();
         public void AddListener(UnityAction call) { listeners.Add(call); }
-        public void RemoveListener(UnityAction call) { listeners.Remove(call); }
-        public void RemoveAllListeners() { listeners.Clear(); }
         public void Invoke() { foreach (UnityAction a in listeners.ToArray()) a(); }
-        public int GetPersistentEventCount() { return listeners.Count; }
         internal override UnityEventBase CloneEvent(Dictionary<Object, Object> map) { return Retarget(this, new UnityEvent(), listeners, map); }
 
         /// <summary>Listeners wired to an object inside the cloned tree are wired to its clone.</summary>
@@ -36,20 +32,6 @@ namespace UnityEngine.Events
                 else to.Add(a);
             }
             return copy;
-        }
-    }
-
-    public class UnityEvent<T0> : UnityEventBase
-    {
-        private readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
-        public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { listeners.Remove(call); }
-        public void RemoveAllListeners() { listeners.Clear(); }
-        public void Invoke(T0 arg) { foreach (UnityAction<T0> a in listeners.ToArray()) a(arg); }
-        internal override UnityEventBase CloneEvent(Dictionary<Object, Object> map)
-        {
-            var copy = (UnityEvent<T0>)Activator.CreateInstance(GetType());
-            return UnityEvent.Retarget(this, copy, listeners, map);
         }
     }
 }
@@ -67,17 +49,9 @@ namespace UnityEngine.UI
     public class Graphic : UIBehaviour
     {
         public Color color = Color.white;
-        public Material material;
-        public bool raycastTarget = true;
-        public RectTransform rectTransform { get { return (RectTransform)transform; } }
-        public virtual void SetNativeSize() { }
-        public void SetAllDirty() { }
     }
 
-    public class MaskableGraphic : Graphic
-    {
-        public bool maskable = true;
-    }
+    public class MaskableGraphic : Graphic { }
 
 
     /// <summary>Holds its string; nothing is drawn.</summary>
@@ -85,36 +59,20 @@ namespace UnityEngine.UI
     {
         [SerializeField] private string m_Text = string.Empty;
         public int fontSize = 14;
-        public TextAnchor alignment;
-        public Font font;
-        public bool supportRichText = true;
-        public bool resizeTextForBestFit;
-        public float lineSpacing = 1f;
         public virtual string text { get { return m_Text; } set { m_Text = value ?? string.Empty; } }
-        public float preferredWidth { get { return m_Text.Length * fontSize * 0.5f; } }
-        public float preferredHeight { get { return fontSize; } }
     }
 
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
         public Sprite sprite;
-        public Sprite overrideSprite;
-        public Type type;
         public float fillAmount = 1f;
-        public bool preserveAspect;
-        public override void SetNativeSize()
-        {
-            if (sprite != null) rectTransform.sizeDelta = new Vector2(sprite.rect.width, sprite.rect.height);
-        }
     }
 
 
     public class Selectable : UIBehaviour
     {
         public bool interactable = true;
-        public Graphic targetGraphic;
         public bool IsInteractable() { return interactable && isActiveAndEnabled; }
     }
 
@@ -129,22 +87,16 @@ namespace UnityEngine.UI
 
     public class Slider : Selectable
     {
-        public class SliderEvent : UnityEvent<float> { }
-        public SliderEvent onValueChanged = new SliderEvent();
         public float minValue;
         public float maxValue = 1f;
-        public bool wholeNumbers;
         private float current;
         public float value
         {
             get { return current; }
-            set { float v = Mathf.Clamp(value, minValue, maxValue); if (v != current) { current = v; onValueChanged.Invoke(v); } }
+            set { current = Mathf.Clamp(value, minValue, maxValue); }
         }
-        public float normalizedValue { get { return maxValue == minValue ? 0 : (current - minValue) / (maxValue - minValue); } set { this.value = minValue + value * (maxValue - minValue); } }
     }
 
-
-    public class Mask : UIBehaviour { public bool showMaskGraphic = true; }
 }
 
 namespace UnityEngine
@@ -158,14 +110,11 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name { get; internal set; }
-        public bool isLoaded { get { return true; } }
     }
 
 
     public static class SceneManager
     {
         public static Scene GetActiveScene() { return new Scene { name = Application.loadedLevelName }; }
-        public static void LoadScene(string name) { Application.LoadLevel(name); }
-        public static AsyncOperation LoadSceneAsync(string name) { return Application.LoadLevelAsync(name); }
     }
 }
