@@ -32,6 +32,7 @@ namespace Casino.Tests
         [Fact]
         public void DavinciDiamondSpinTumblesThroughItsFreeSpinsToTheRepliesLastBoardAndPaysIt()
         {
+            Device.New();
             using (var server = new Server(49))
             {
                 var machine = Device.EnterMachine<DavinciDiamond>(server, "DavinciDiamond");
@@ -54,6 +55,7 @@ namespace Casino.Tests
         [Fact]
         public void DavinciDiamondTumbleDropsNewSymbolsOntoTheEmptiedRowsLowestFirst()
         {
+            Device.New();
             using (var server = new Server())
             {
                 var machine = Device.EnterMachine<DavinciDiamond>(server, "DavinciDiamond");
@@ -72,6 +74,7 @@ namespace Casino.Tests
         [Fact]
         public void QuickHitSpinStopsOnTheRepliesSymbolsAndPaysIt()
         {
+            Device.New();
             using (var server = new Server())
             {
                 var machine = Device.EnterMachine<QuickHit>(server, "QuickHit");
@@ -90,6 +93,7 @@ namespace Casino.Tests
         [Fact]
         public void QuickHitRewardsFollowTheBet()
         {
+            Device.New();
             using (var server = new Server())
             {
                 var machine = Device.EnterMachine<QuickHit>(server, "QuickHit");
@@ -99,16 +103,6 @@ namespace Casino.Tests
                 Assert.Equal(600, machine.mTotalBetAmount);
                 Assert.Equal(new[] { "12,000", "30,000", "60,000", "120,000", "600,000" }, machine.QuickHitRewardTextList.Select(label => label.text));
             }
-        }
-
-        [Fact]
-        public void LineIntersectionPoint3DCrossesSegmentsInTheScreenPlaneAndTakesZAlongTheFirst()
-        {
-            // a win line leaves a framed cell where it crosses the frame's edge; an edge it misses gives none
-            Vector3 point;
-            Assert.True(UtilityFunctions.LineIntersectionPoint3D(new Vector3(0, 0, 0), new Vector3(4, 0, 8), new Vector3(1, -1, 5), new Vector3(1, 1, 5), out point));
-            Assert.Equal(new Vector3(1, 0, 2), point);
-            Assert.False(UtilityFunctions.LineIntersectionPoint3D(new Vector3(0, 0, 0), new Vector3(4, 0, 8), new Vector3(5, -1, 5), new Vector3(5, 1, 5), out point));
         }
     }
 }

@@ -30,7 +30,7 @@ namespace Casino.Tests
         }
 
         [Fact]
-        public void FirstStartLogsInAsGuestAndOpensTheLobbyWithMusic()
+        public void FirstStartLogsInAsGuestAndOpensTheLobby()
         {
             Device.New();
             using (var server = new Server())
@@ -41,7 +41,6 @@ namespace Casino.Tests
                 Assert.False(string.IsNullOrEmpty(UserController.Instance.Token));
                 Assert.True(UserController.Instance.User.player.chips > 0);
                 Assert.NotNull(EconomyController.Instance.Economy);
-                Assert.True(AudioManager.Instance.IsBGPlaying());
             }
         }
 

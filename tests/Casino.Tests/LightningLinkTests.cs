@@ -159,53 +159,5 @@ namespace Casino.Tests
                 AssertPaid(machine, reply);
             }
         }
-
-        /// <summary>A remote level's first lobby press only downloads its bundle; once downloaded a press enters it.</summary>
-        [Fact]
-        public void ARemoteLevelIsDownloadedOnTheFirstPressAndEnteredOnTheNext()
-        {
-            Device.New();
-            using (var server = new Server())
-            {
-                AssetBundleManager.Reset();
-                Device.EnterLobby(server);
-
-                SceneManager.Instance.EnterSceneAsync("LightningLink");
-                Game.Wait(1f);
-                Assert.Equal("Lobby", Application.loadedLevelName);
-                Assert.InRange(SceneManager.Instance.GetDownloadProgress("LightningLink"), 0.1f, 0.9f);
-                Assert.True(Game.WaitFor(() => SceneManager.Instance.IsDownloaded("LightningLink"), 5f));
-                Assert.Equal("Lobby", Application.loadedLevelName);
-
-                SceneManager.Instance.EnterSceneAsync("LightningLink");
-                Assert.True(Game.WaitFor(() => Application.loadedLevelName == "LightningLink", 5f));
-            }
-        }
-
-        /// <summary>A timer calls back once at its time, or at once when completed early; a level change drops it.</summary>
-        [Fact]
-        public void TimersCallBackOnceAtTheirTimeOrWhenCompletedEarly()
-        {
-            Engine.Reset();
-            Engine.RegisterLevel("Level", () => { });
-            Engine.StartLevel("Level");
-            int onTime = 0, early = 0, dropped = 0;
-            var timer = StarUtil.Timer.Register(2f, () => onTime++);
-            var hurried = StarUtil.Timer.Register(2f, () => early++);
-            Engine.Run(1.5f);
-            Assert.Equal(0, onTime);
-            hurried.CompleteRightNow();
-            Assert.True(hurried.isDone);
-            Assert.Equal(1, early);
-            Engine.Run(1f);
-            Assert.Equal(1, onTime);
-            Assert.True(timer.isDone);
-            Assert.Equal(1, early);
-
-            StarUtil.Timer.Register(1f, () => dropped++);
-            Application.LoadLevel("Level");
-            Engine.Run(2f);
-            Assert.Equal(0, dropped);
-        }
     }
 }

@@ -1,10 +1,6 @@
 using System.Collections.Generic;
-using Assets.Casino.Scripts.Common;
 using Assets.Casino.Scripts.Controller;
-using Assets.Casino.Scripts.Model;
-using Assets.Casino.Scripts.PomeloClient;
 using Host;
-using SimpleJson;
 using UnityEngine;
 using Xunit;
 
@@ -13,8 +9,6 @@ namespace Casino.Tests
     /// <summary>The persistent player bar and its pop-ups as a player meets them.</summary>
     public class PlayerBarTests
     {
-
-
         /// <summary>A player whose last rating award is long past, so only the prompt's answers decide.</summary>
         private static bool CanRateLongAfterTheLastAward()
         {
@@ -25,48 +19,22 @@ namespace Casino.Tests
         [Fact]
         public void ALevelUpAfterASpinShowsTheWindowWithItsBonusAndTheBar()
         {
-            Device.New();
-            using (var server = new Server())
+            SlotMachineTests.Play<DoubleDiamond>("DoubleDiamond", (machine, replies) =>
             {
-                Device.EnterLobby(server);
                 PlayerDataManager bar = PlayerDataManager.Instance;
-                var spin = new JsonObject();
-                spin["slotId"] = "DoubleDiamond";
-                spin["betPerLine"] = 3000L;
-                spin["betLines"] = 1;
-                // What a machine's ShowSpinResult does with the spin reply.
-                PomeloConnector.Instance.Execute(AppClient.SlotSpinRoute, spin, data =>
-                {
-                    UserController.Instance.UpdateUser(JsonHelper.DeserializeObject<User>(data["user"]));
-                    bar.UpdateLevelBarProgress();
-                    bar.ShowLevelUpWindow(JsonHelper.DeserializeObject<LevelUpBonus>(data["expAndLevelAndBonus"]));
-                });
+                while (machine.mTotalBetAmount < 3000) Program.Actions["betup"](new[] { "betup" });
+                Program.Hold(Engine.FrameLength);
                 Assert.True(Game.WaitFor(() => bar.levelUpWindow.activeSelf, 30f));
                 Assert.Equal("2", bar.levelUpLevelText.text);
                 Assert.Equal("2", bar.levelText.text);
                 Assert.Equal(0.25f, bar.levelBar.fillAmount, 3);   // exp 3000 between 2000 and 6000
                 Game.Wait(1.5f);
                 Assert.Equal("2,000", bar.levelUpBonusText.text);
-                Assert.Equal(UserController.Instance.User.player.chips.ToString("#,##0"), bar.chipsText.text);   // the server's, bonus in
+                Assert.Equal((long)replies.Last["user"]["player"]["chips"], UserController.Instance.User.player.chips);
+                Assert.True(Game.WaitFor(() => bar.chipsText.text == UserController.Instance.User.player.chips.ToString("#,##0"), 25f));   // the server's, bonus in
                 Game.Wait(bar.PopupStayTime);
                 Assert.False(bar.levelUpWindow.activeSelf);
-            }
-        }
-
-        [Fact]
-        public void OutOfCreditOpensWithItsMessageAndCloses()
-        {
-            Device.New();
-            using (var server = new Server())
-            {
-                Device.EnterLobby(server);
-                OutOfCreditManager popup = PlayerDataManager.Instance.outOfCreditManager;
-                // What a machine's Spin does when the bet is above the player's chips.
-                popup.Open();
-                Assert.Contains("OutOfCreditMessage: Not enough chips for this bet", Game.Screen());
-                Game.Touch("OutOfCreditCloseButton");
-                Assert.False(popup.gameObject.activeSelf);
-            }
+            });
         }
 
         [Fact]

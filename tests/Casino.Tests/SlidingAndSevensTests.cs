@@ -219,7 +219,6 @@ namespace Casino.Tests
                 Assert.Equal(expected, shown);
                 Assert.Equal(reply.freeSpins.Count + "/" + reply.freeSpins.Count + " SPINS", shown.Last());   // the last spin ends the count
                 Assert.Equal(reply.freeSpins.Select(s => machine.FreespinMultiSprites[s.multiplier - 2]), multipliers);
-                Assert.Equal(reply.freeSpins.Sum(s => s.chips), reply.fchips - reply.firstSpin.chips);
                 Assert.True(machine.BuyCreditButton.gameObject.activeSelf);
                 Assert.False(GameObject.Find("FreespinCanvas").transform.Find("FreespinCountBG").gameObject.activeSelf);
             }

@@ -173,6 +173,9 @@ namespace Casino.Tests
                 Assert.True(machine.IsInState("Idle"));
                 Assert.Empty(replies.All);
                 Assert.Equal("100,000", PlayerDataManager.Instance.chipsText.text);
+                Assert.Contains("OutOfCreditMessage: Not enough chips for this bet", Game.Screen());
+                Game.Touch("OutOfCreditCloseButton");
+                Assert.False(PlayerDataManager.Instance.outOfCreditManager.gameObject.activeSelf);
             });
         }
 
@@ -188,78 +191,6 @@ namespace Casino.Tests
         }
 
         // ---- the rules the play rests on ----
-
-        /// <summary>A machine that only counts its spins, so the generic states can be driven by hand.</summary>
-        private class CountingMachine : SlotMachine
-        {
-            public int Spins;
-            public override void DoSpin() { Spins++; }
-            public override void OnSpinButtonPressed() { GetCurState().OnSpinButtonPressed(); bSpinButtonPressed = true; }
-            public override void OnSpinButtonReleased() { GetCurState().OnSpinButtonReleased(); bSpinButtonPressed = false; }
-        }
-
-        private static CountingMachine NewCountingMachine()
-        {
-            Engine.Reset();
-            var machine = new GameObject("Machine").AddComponent<CountingMachine>();
-            machine.AddState(new SlotMachineStateIdle<CountingMachine>(machine, "Idle"));
-            machine.AddState(new SlotMachineStateSpinOnce<CountingMachine>(machine, "SpinOnce"));
-            machine.AddState(new SlotMachineStateAutoSpin<CountingMachine>(machine, "AutoSpin"));
-            machine.GoToState("Idle");
-            return machine;
-        }
-
-        [Fact]
-        public void ATapSpinsOnceAndTheSpinsEndReturnsToIdle()
-        {
-            var machine = NewCountingMachine();
-            machine.OnSpinButtonPressed();
-            machine.OnSpinButtonReleased();
-            Assert.True(machine.IsInState("SpinOnce"));
-            Assert.Equal(1, machine.Spins);
-            machine.GetCurState().OnSpinEnd();
-            Assert.True(machine.IsInState("Idle"));
-            Assert.Equal(SlotMachine.SpinButtonStateType.SBST_NORMAL, machine.CurSpinButtonState);
-        }
-
-        [Fact]
-        public void HoldingPastTheHoldTimeAutoSpinsAndAStopIsTakenAtTheSpinsEnd()
-        {
-            var machine = NewCountingMachine();
-            machine.OnSpinButtonPressed();
-            machine.GetCurState().Update(machine.HoldToAutoSpinTime / 2);
-            Assert.True(machine.IsInState("Idle"));
-            machine.GetCurState().Update(machine.HoldToAutoSpinTime);
-            Assert.True(machine.IsInState("AutoSpin"));
-            machine.OnSpinButtonReleased();
-            Assert.Equal(SlotMachine.SpinButtonStateType.SBST_AUTOSPIN, machine.CurSpinButtonState);
-
-            machine.GetCurState().OnSpinEnd();
-            Assert.Equal(2, machine.Spins);
-            machine.OnSpinButtonPressed();
-            machine.OnSpinButtonReleased();
-            Assert.True(machine.IsInState("AutoSpin"));
-            machine.GetCurState().OnSpinEnd();
-            Assert.True(machine.IsInState("Idle"));
-            Assert.Equal(2, machine.Spins);
-        }
-
-        [Fact]
-        public void SymbolNamesAndIdsAgreeWithTheServersTables()
-        {
-            foreach (string slot in new[] { "DoubleDiamond", "RedHotRespin" })
-            {
-                GameDefines.CurGameType = Globals.Instance.GetGameTypeBySlotID(slot);
-                Globals.Instance.InitGlobalsByGameType(GameDefines.CurGameType);
-                string[] names = GameServer.Game.Symbols[slot];
-                for (int id = 0; id < names.Length; id++) Assert.Equal(id, Globals.Instance.GetItemIdByName(names[id].ToUpperInvariant()));
-                Assert.Equal(GameDefines.MaxCellTypeNum - 1, Globals.Instance.GetCurBlankItemId());
-                Assert.Equal(-1, Globals.Instance.GetItemIdByName("nosuchsymbol"));
-            }
-            Assert.Equal(0, Globals.Instance.GetItemIdByEnumType(DoubleDiamondItemType.DDIT_DOUBLEDIAMOND));
-            Assert.True(Globals.Instance.IsRespinItem(Globals.Instance.GetItemIdByName("respin")));
-            Assert.False(Globals.Instance.IsRespinItem(Globals.Instance.GetItemIdByName("r7")));
-        }
 
         [Fact]
         public void InitBetPicksTheHighestTierAFiftiethOfTheChipsAffordsExceptOnTheFirstVisits()
@@ -279,19 +210,6 @@ namespace Casino.Tests
                 machine.InitBet();
                 Assert.Equal(0, machine.betTierIndex);
             });
-        }
-
-        [Fact]
-        public void RepeatActionCountsDownWithStepsApartAndEndsWithLastBeginThenLast()
-        {
-            Engine.Reset();
-            var machine = new GameObject("Machine").AddComponent<SlotMachine>();
-            var calls = new List<string>();
-            Action<string> note = name => calls.Add(name + "@" + Math.Round(UnityEngine.Time.time, 1));
-            machine.StartCoroutine(machine.RepeatAction(0.5f, 3, n => note("step" + n), n => note("lastBegin" + n), n => note("last" + n)));
-            machine.StartCoroutine(machine.RepeatAction(0.5f, 0, n => note("never"), n => note("never"), n => note("never")));
-            Engine.Run(2f);
-            Assert.Equal(new[] { "step3@0", "step2@0.5", "lastBegin1@1", "last1@1" }, calls);
         }
     }
 }

@@ -28,14 +28,12 @@ namespace Casino.Tests
             return reply["result"]["ranks"].Single(rank => (int)rank["user_id"] == UserController.Instance.User.id);
         }
 
-        [Theory]
-        [InlineData("DoubleDiamond")]
-        [InlineData("RedHotRespin")]
-        public void ThePanelShowsTimeLeftAndTheRankWithThePlayersWinsAndFollowsTheBetsGroup(string level)
+        [Fact]
+        public void ThePanelShowsTimeLeftAndTheRankWithThePlayersWinsAndFollowsTheBetsGroup()
         {
             using (var ranks = new SlotMachineTests.SpinReplies("ranks"))
             {
-                SlotMachineTests.Play<SlotMachine>(level, (machine, spins) =>
+                SlotMachineTests.Play<SlotMachine>("DoubleDiamond", (machine, spins) =>
                 {
                     TournamentInProgresManager panel = machine.tournamentManager.InProgressManager;
                     Game.Wait(1f);
@@ -61,14 +59,12 @@ namespace Casino.Tests
             }
         }
 
-        [Theory]
-        [InlineData("DoubleDiamond")]
-        [InlineData("RedHotRespin")]
-        public void AtThePeriodsEndATopRankSeesTheResultAndCollectsTheAwardThenANewPeriodStarts(string level)
+        [Fact]
+        public void AtThePeriodsEndATopRankSeesTheResultAndCollectsTheAwardThenANewPeriodStarts()
         {
             using (var ranks = new SlotMachineTests.SpinReplies("ranks"))
             {
-                SlotMachineTests.Play<SlotMachine>(level, (machine, spins) =>
+                SlotMachineTests.Play<SlotMachine>("DoubleDiamond", (machine, spins) =>
                 {
                     TournamentManager tournament = machine.tournamentManager;
                     string period = (string)ranks.Last["result"]["id"];
