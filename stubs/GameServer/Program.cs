@@ -186,9 +186,8 @@ namespace GameServer
                 case "user.awardHandler.getUserAdsAward":
                     user.player.chips += Cfg("adsAwardChips");
                     return Ok(new { awardChips = Cfg("adsAwardChips"), user });
-                case "user.purchaseHandler.getClientPbwWheel": return Ok(new { result = Economy["economy"]["pbwWheel"] });
-                case "user.purchaseHandler.purchase": return Purchase(user, msg, false);
-                case "user.purchaseHandler.pbwPurchase": return Purchase(user, msg, true);
+                case "user.purchaseHandler.pbwPurchase": return Purchase(user, msg, "pbwWheel");
+                case "user.purchaseHandler.bigWinPurchase": return Purchase(user, msg, "bigWinWheel");
             }
             return Fail(500, "unknown route " + route);
         }
@@ -215,33 +214,30 @@ namespace GameServer
             return Ok(new { user, token });
         }
 
-        /// <summary>Any non-empty receipt is valid; its transaction id may be used once.</summary>
-        static JObject Purchase(User user, JObject msg, bool wheel)
+        /// <summary>
+        /// Any non-empty receipt is valid; its transaction id may be used once. A slice of the
+        /// economy's wheel multiplies the good's chips, on the big-win wheel the win it was offered for.
+        /// </summary>
+        static JObject Purchase(User user, JObject msg, string wheel)
         {
-            JToken receipt = msg["receipt"] ?? msg["receiptToken"];
+            JToken receipt = msg["receipt"];
             if (receipt != null && receipt.Type == JTokenType.String && ((string)receipt).TrimStart().StartsWith("{"))
                 receipt = JObject.Parse((string)receipt);
-            string tx = (string)msg["transactionId"] ?? (receipt as JObject)?.Value<string>("TransactionID") ?? receipt?.ToString();
+            string tx = (receipt as JObject)?.Value<string>("TransactionID") ?? receipt?.ToString();
             if (string.IsNullOrEmpty(tx)) return Fail(6002, "UNABLE_TO_VALIDATE_PURCHASE");
+            string goodId = (string)msg["goodId"] ?? "";
+            var good = Economy["server"]["goods"].FirstOrDefault(g => string.Equals((string)g["id"], goodId, StringComparison.OrdinalIgnoreCase));
+            if (good == null) return Fail(6004, "UNABLE_TO_MAP_ECONOMY_FROM_PURCHASE");
             if (!transactions.Add(tx)) return Fail(6003, "TRANSACTION_EXIST");
-            string goodId = (string)msg["goodId"] ?? (string)msg["productId"] ?? (string)msg["id"] ?? "";
-            var good = Economy["server"]["goods"].FirstOrDefault(g => string.Equals((string)g["id"], goodId, StringComparison.OrdinalIgnoreCase))
-                       ?? Economy["server"]["goods"][0];
-            long chips = (long)good["chips"];
             double price = (double)good["price"];
-            JToken slice = null;
-            if (wheel)
-            {
-                var slices = (JArray)Economy["economy"]["pbwWheel"]["wheel"];
-                slice = slices[Rng.Next(slices.Count)];
-                chips *= (int)slice["multiplier"];
-            }
+            var slices = (JArray)Economy["economy"][wheel]["wheel"];
+            JToken slice = slices[Rng.Next(slices.Count)];
+            long chips = (wheel == "bigWinWheel" ? (long)msg["winChips"] : (long)good["chips"]) * (int)slice["multiplier"];
             user.player.chips += chips;
             user.player.spent += price;
             user.player.vip += (long)good["vipPoint"];
             var item = new { id = (string)good["id"], chips, price, vipPoint = (long)good["vipPoint"] };
-            return wheel ? Ok(new { result = new { slice, spent = price, chips }, item, user })
-                         : Ok(new { result = item, user });
+            return Ok(new { result = new { slice, spent = price, chips }, item, user });
         }
     }
 }
