@@ -1,4 +1,4 @@
-// The host's part of the lobby's purchase bonus wheel: the store manager of the first level, the wheel with the fields its scene wires, and the lobby's button that opens it.
+// The host's part of the lobby's purchase bonus wheel: the store manager of the first level (selling the big-win wheel's good too), the wheel with the fields its scene wires, and the lobby's button that opens it.
 using System;
 using Assets.Casino.Scripts.Global;
 using Assets.Casino.Scripts.SceneScripts.Lobby;
@@ -21,7 +21,7 @@ namespace Host
             Ui.Root("PurchaseManager", t =>
             {
                 var store = t.gameObject.AddComponent<PurchaseManager>();
-                store.ConsumableProductIds = new[] { "Wheel_499", "Wheel_999", "Wheel_1999", "Wheel_4999", "Wheel_9999" };
+                store.ConsumableProductIds = new[] { "Wheel_499", "Wheel_999", "Wheel_1999", "Wheel_4999", "Wheel_9999", "BigWin_499" };
             });
         }
 

@@ -28,6 +28,7 @@ namespace Host
                 bar.bigWinWheelManager.LuckyWheelRoll = WheelSlices(bar.bigWinWheelManager.transform);
                 bar.bigWinWheelManager.WinChipText = Ui.Label("BigWinWheelChips", bar.bigWinWheelManager.transform);
                 bar.bigWinWheelManager.PriceText = Ui.Label("BigWinWheelPrice", bar.bigWinWheelManager.transform);
+                Ui.Press("BigWinWheelBuyButton", bar.bigWinWheelManager.transform, bar.bigWinWheelManager.BuyBundle);
                 Ui.Press("BigWinWheelCloseButton", bar.bigWinWheelManager.transform, bar.bigWinWheelManager.Close);
                 bar.bigWinWheelManager.gameObject.SetActive(false);
                 bar.outOfCreditManager = Ui.Add<OutOfCreditManager>("OutOfCreditPopup", t);

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Casino.Tests
 {
-    /// <summary>The lobby's purchase bonus wheel: opened, bought unpaid and paid.</summary>
+    /// <summary>The lobby's purchase bonus wheel: opened, bought unpaid and paid; the big-win wheel's offer bought unpaid and paid.</summary>
     public class PurchaseWheelTests
     {
         private static PbwWheelManager OpenWheel(Server server)
@@ -78,6 +78,54 @@ namespace Casino.Tests
                     Transaction transaction = JsonHelper.DeserializeObject<Transactions>(PlayerPrefs.GetString("TransactionKey")).transactionList.Single();
                     Assert.True(transaction.complete);
                     Assert.Equal("pbw", transaction.goodType);
+                }
+            }
+            finally
+            {
+                StandInStore.Pays = false;
+                Debug.Logged -= keepReply;
+            }
+        }
+
+        [Fact]
+        public void TheBigWinWheelsOfferBoughtUnpaidAwardsNothingAndPaidSpinsToTheServersSliceOnTheWin()
+        {
+            Device.New();
+            var replies = new List<string>();
+            Action<string> keepReply = line => { if (line.StartsWith("Server returned data:") && line.Contains("slice")) replies.Add(line); };
+            Debug.Logged += keepReply;
+            try
+            {
+                using (var server = new Server())
+                {
+                    Device.EnterLobby(server);
+                    BigWinWheelManager wheel = PlayerDataManager.Instance.bigWinWheelManager;
+                    long chips = UserController.Instance.User.player.chips;
+                    wheel.Open(40000);
+                    Game.Touch("BigWinWheelBuyButton");
+                    Game.Wait(12f);
+                    Assert.Equal(0f, wheel.LuckyWheelRoll.transform.localEulerAngles.z);
+                    Assert.Equal("40,000 x ?", wheel.WinChipText.text);
+                    Assert.Equal(chips, UserController.Instance.User.player.chips);
+                    Assert.Equal(string.Empty, PlayerPrefs.GetString("TransactionKey"));
+                    Game.Touch("BigWinWheelCloseButton");
+                    Assert.False(wheel.gameObject.activeSelf);
+
+                    StandInStore.Pays = true;
+                    wheel.Open(40000);
+                    Game.Touch("BigWinWheelBuyButton");
+                    Assert.True(Game.WaitFor(() => !wheel.WinChipText.text.EndsWith("?"), 60f));
+                    JToken result = JObject.Parse(replies.Single().Substring("Server returned data:".Length))["result"];
+                    float offset = ((wheel.LuckyWheelRoll.transform.localEulerAngles.z + 36 * ((int)result["slice"]["id"] - 1)) % 360 + 540) % 360 - 180;
+                    Assert.InRange(offset, -0.5f, 0.5f);
+                    Assert.Equal("40,000 x " + result["slice"]["multiplier"], wheel.WinChipText.text);
+                    long total = chips + 40000 * (int)result["slice"]["multiplier"];
+                    Assert.Equal(total, UserController.Instance.User.player.chips);
+                    Game.Wait(5.5f);
+                    Assert.Equal(total.ToString("#,##0"), PlayerDataManager.Instance.chipsText.text);
+                    Transaction transaction = JsonHelper.DeserializeObject<Transactions>(PlayerPrefs.GetString("TransactionKey")).transactionList.Single();
+                    Assert.True(transaction.complete);
+                    Assert.Equal("bigWin", transaction.goodType);
                 }
             }
             finally

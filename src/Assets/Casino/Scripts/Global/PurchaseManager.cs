@@ -12,7 +12,8 @@ namespace Assets.Casino.Scripts.Global
     /// <summary>
     /// Buys consumable goods from the store. A paid purchase is kept in Storage until the server
     /// has checked its receipt and credited it, and stays pending in the store until then. The
-    /// lobby's purchase bonus wheel is the buyer: the server's reply spins it.
+    /// lobby's purchase bonus wheel and the big-win wheel are the buyers: the server's reply spins
+    /// the one whose good was bought.
     /// </summary>
     public class PurchaseManager : MonoBehaviour, IStoreListener
     {
@@ -66,15 +67,20 @@ namespace Assets.Casino.Scripts.Global
         {
             Product product = e.purchasedProduct;
             PurchaseReceipt receipt = JsonHelper.DeserializeObject<PurchaseReceipt>(product.receipt);
+            bool bigWin = product.definition.id == EconomyController.Instance.Economy.bigWinWheel.pricing.goodId;
             var transaction = new JsonObject();
             transaction["receiptToken"] = receipt.TransactionID;
-            Storage.Instance.AddTransaction(transaction, "pbw");
+            Storage.Instance.AddTransaction(transaction, bigWin ? "bigWin" : "pbw");
             Storage.Instance.Persist();
 
             var msg = new JsonObject();
             msg["receipt"] = product.receipt;
             msg["goodId"] = product.definition.id;
-            PomeloConnector.Instance.Execute(AppClient.PbwPurchaseRoute, msg, data =>
+            if (bigWin)
+            {
+                msg["winChips"] = PlayerDataManager.Instance.bigWinWheelManager.WinChips;
+            }
+            PomeloConnector.Instance.Execute(bigWin ? AppClient.BigWinWHeelPurchaseRoute : AppClient.PbwPurchaseRoute, msg, data =>
             {
                 if (!Code.IsOK(data))
                 {
@@ -89,7 +95,11 @@ namespace Assets.Casino.Scripts.Global
                 LuckyWheelResult result = JsonHelper.DeserializeObject<LuckyWheelResult>(data["result"]);
                 AnalyticsManager.LogCompletedPurchase(result.chips, product.definition.id, AppClient.StoreType);
                 PbwWheelManager wheel = FindObjectOfType<PbwWheelManager>();
-                if (wheel != null)
+                if (bigWin)
+                {
+                    PlayerDataManager.Instance.bigWinWheelManager.SpinWheel(result);
+                }
+                else if (wheel != null)
                 {
                     wheel.SpinWheel(result);
                 }
