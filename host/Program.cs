@@ -99,6 +99,7 @@ namespace Host
                 }
                 catch (IndexOutOfRangeException) { Console.WriteLine(words[0] + " needs an argument"); }
                 catch (InvalidOperationException e) { Console.WriteLine(words[0] + ": " + e.Message); }
+                catch (FormatException) { Console.WriteLine(words[0] + ": " + words[1] + " is not a number"); }
                 Game.Wait(Engine.FrameLength);
             }
             return 0;
