@@ -125,9 +125,11 @@ namespace GameServer
                     {
                         var frame = new byte[BigEndian(head, 0)];
                         if (!ReadExactly(stream, frame)) break;
-                        int id = BigEndian(frame, 0), routeLen = frame[4];
-                        string route = Encoding.UTF8.GetString(frame, 5, routeLen);
-                        string text = Encoding.UTF8.GetString(frame, 5 + routeLen, frame.Length - 5 - routeLen);
+                        // The frame is UTF-8 text whose first characters carry the header bytes as their codes.
+                        string body = Encoding.UTF8.GetString(frame);
+                        int id = (body[0] << 24) | (body[1] << 16) | (body[2] << 8) | body[3], routeLen = body[4];
+                        string route = body.Substring(5, routeLen);
+                        string text = body.Substring(5 + routeLen);
                         JObject reply;
                         try
                         {

@@ -100,6 +100,19 @@ namespace Casino.Tests
                     Assert.Equal("Lobby", Application.loadedLevelName);
                     Assert.True(WaitForLevel("Login", new List<string>(), 5f));
                     Assert.False(MessageboxManager.Instance.generalErrorManager.gameObject.activeSelf);
+
+                    // Back in, the server goes down and comes straight back: the first try
+                    // reconnects (its token went with the server, so to Login), and a later loss
+                    // is retried again.
+                    server.Restart();
+                    Game.Login();
+                    Assert.True(WaitForLevel("Lobby", new List<string>()));
+                    server.Restart();
+                    Assert.True(WaitForLevel("Login", new List<string>(), 30f));
+                    Assert.False(MessageboxManager.Instance.connectToServerManager.gameObject.activeSelf);
+                    Game.Wait(3f);
+                    server.Stop();
+                    Assert.True(Game.WaitFor(() => MessageboxManager.Instance.connectToServerManager.gameObject.activeSelf, 30f));
                 }
                 finally
                 {

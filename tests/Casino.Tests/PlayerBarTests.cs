@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using Assets.Casino.Scripts.Controller;
 using Host;
 using UnityEngine;
@@ -50,9 +51,19 @@ namespace Casino.Tests
                 Game.Touch("CancelRateButton");
                 Assert.False(prompt.gameObject.activeSelf);
 
-                Game.Boot(server.Gateway);
-                Assert.True(Game.WaitFor(() => Application.loadedLevelName == "Lobby", 30f));
-                Assert.False(CanRateLongAfterTheLastAward());
+                // Also after the device's locale changes, here to one with another calendar.
+                CultureInfo culture = CultureInfo.CurrentCulture;
+                try
+                {
+                    CultureInfo.CurrentCulture = new CultureInfo("th-TH");
+                    Game.Boot(server.Gateway);
+                    Assert.True(Game.WaitFor(() => Application.loadedLevelName == "Lobby", 30f));
+                    Assert.False(CanRateLongAfterTheLastAward());
+                }
+                finally
+                {
+                    CultureInfo.CurrentCulture = culture;
+                }
             }
         }
 

@@ -28,6 +28,7 @@ namespace Casino.Tests
             string encoded = Protocol.encode(258, "a.b", Json("{\"x\":1}"));
             Assert.Equal(new byte[] { 0, 0, 1, 2, 3, (byte)'a', (byte)'.', (byte)'b' }, Encoding.UTF8.GetBytes(encoded.Substring(0, 8)));
             Assert.Equal("{\"x\":1}", encoded.Substring(8));
+            Assert.Equal("\0\0\0\u0080\u00C8", Protocol.encode(128, new string('r', 200), new JsonObject()).Substring(0, 5));
             Assert.Throws<ArgumentException>(() => Protocol.encode(1, new string('r', 256), new JsonObject()));
         }
 
@@ -63,6 +64,27 @@ namespace Casino.Tests
             Assert.True(JsonHelper.GetValue(obj, "a", out inner, null));
             Assert.False(JsonHelper.GetValue(obj, "a.missing.deeper", out text, "none"));
             Assert.Equal("none", text);
+
+            // Server dates are UTC on a device in another time zone too; one that does not parse is now.
+            string zone = Environment.GetEnvironmentVariable("TZ");
+            try
+            {
+                Environment.SetEnvironmentVariable("TZ", "Asia/Tokyo");
+                TimeZoneInfo.ClearCachedData();
+                Assert.Equal(TimeSpan.FromHours(9), TimeZoneInfo.Local.BaseUtcOffset);
+                var noon = new DateTime(2026, 8, 1, 12, 0, 0, DateTimeKind.Utc);
+                DateTime date;
+                Assert.True(JsonHelper.GetValue(Json("{\"t\":\"2026-08-01T12:00:00.000Z\"}"), "t", out date, DateTime.MinValue));
+                Assert.Equal(noon, date);
+                Assert.Equal(noon, JsonHelper.ConvertJsonStringToDateTime("2026-08-01T12:00:00.000Z"));
+                DateTime before = DateTime.UtcNow;
+                Assert.InRange(JsonHelper.ConvertJsonStringToDateTime("1 August 2026"), before, DateTime.UtcNow);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
+            }
         }
 
         private static Storage NewStorage()
@@ -130,6 +152,13 @@ namespace Casino.Tests
             Assert.Equal(new[] { "first" }, order);
             Engine.Step(Engine.FrameLength);
             Assert.Equal(new[] { "first", "queued by first" }, order);
+
+            // An action that throws runs once, and the one queued after it still runs.
+            dispatcher.Invoke(() => { throw new InvalidOperationException("queued action failed"); });
+            dispatcher.Invoke(() => order.Add("after the failed one"));
+            Engine.Step(Engine.FrameLength);
+            Engine.Step(Engine.FrameLength);
+            Assert.Equal(new[] { "first", "queued by first", "after the failed one" }, order);
         }
 
         [Fact]

@@ -62,7 +62,11 @@ namespace Assets.Casino.Scripts.Common
         public static int GetCode(JsonObject jsonObj)
         {
             var code = (int) Code.FatalErrorCode.FAIL;
-            int.TryParse(jsonObj["code"].ToString(), out code);
+            // A missing, null or non-numeric code stays the fatal one.
+            if (!JsonHelper.GetValue(jsonObj, "code", out code, code))
+            {
+                code = (int) Code.FatalErrorCode.FAIL;
+            }
 
             return code;
         }

@@ -131,10 +131,11 @@ namespace Assets.Casino.Scripts.Common
         public static DateTime ConvertJsonStringToDateTime(string dateTimeString)
         {
             DateTime dateValue = DateTime.UtcNow;
-            // Expects yyyy-MM-ddTHH:mm:ss with up to three fraction digits and a trailing Z.
-            // AdjustToUniversal keeps the result in UTC.
-            bool isValid = DateTime.TryParseExact(dateTimeString, "yyyy-MM-dd\\THH:mm:ss.FFF\\Z", CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal, out dateValue);
-            DateTime UTCDateValue = dateValue.ToUniversalTime();
+            // Expects yyyy-MM-ddTHH:mm:ss with up to three fraction digits and a trailing Z, read
+            // as UTC whatever the device's time zone. A string that does not parse gives the
+            // current time.
+            bool isValid = DateTime.TryParseExact(dateTimeString, "yyyy-MM-dd\\THH:mm:ss.FFF\\Z", CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal, out dateValue);
+            DateTime UTCDateValue = isValid ? dateValue.ToUniversalTime() : DateTime.UtcNow;
             return UTCDateValue;
         }
 
@@ -159,7 +160,7 @@ namespace Assets.Casino.Scripts.Common
                 if (typeof (T) == typeof (DateTime))
                 {
                     DateTime dateValue = DateTime.UtcNow;
-                    success = DateTime.TryParseExact(valueObj.ToString(), "yyyy-MM-dd\\THH:mm:ss.FFF\\Z", CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal, out dateValue);
+                    success = DateTime.TryParseExact(valueObj.ToString(), "yyyy-MM-dd\\THH:mm:ss.FFF\\Z", CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal, out dateValue);
                     dateValue = dateValue.ToUniversalTime();
                     value = (T) (object) dateValue;
 

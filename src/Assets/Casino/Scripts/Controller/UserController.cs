@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Globalization;
 using Assets.Casino.Scripts.Common;
 using Assets.Casino.Scripts.Global;
 using Assets.Casino.Scripts.Model;
@@ -117,6 +118,7 @@ namespace Assets.Casino.Scripts.Controller {
       // image's actual size.
       yield return url;
       url.LoadImageIntoTexture(textFb2);
+      url.Dispose();
       facebookUserSprite = Sprite.Create(textFb2, new Rect(0 , 0 , textFb2.width , textFb2.height), Vector2.zero);
     }
 
@@ -126,6 +128,7 @@ namespace Assets.Casino.Scripts.Controller {
       WWW url = new WWW(facebookProfileUri);
       yield return url;
       string returnData = url.text;
+      url.Dispose();
       Debug.Log(returnData);
       var facebookProfile = JsonConvert.DeserializeObject<FacebookProfileObj>(returnData);
       int spaceIndex = facebookProfile.Name.IndexOf(" ");
@@ -233,10 +236,15 @@ namespace Assets.Casino.Scripts.Controller {
       var IsPromptRating = string.IsNullOrEmpty(lastCancelRatingString);
       if (!IsPromptRating){
         
-        DateTime lastCancelRate = Convert.ToDateTime(lastCancelRatingString);
+        DateTime lastCancelRate;
+        // A cancel blocks the prompt for 24 days. The time is stored in the invariant round-trip
+        // form; one saved earlier in the device's culture is read in that culture, and one that
+        // neither reads blocks nothing.
+        if (!DateTime.TryParseExact(lastCancelRatingString, "o", CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out lastCancelRate))
+        {
+          DateTime.TryParse(lastCancelRatingString, out lastCancelRate);
+        }
         Debug.Log("Last cancel rate time:"+lastCancelRate);
-        // A cancel blocks the prompt for 24 days. The time is stored with Convert.ToString and
-        // read back with Convert.ToDateTime, which both use the current culture.
         IsPromptRating = (DateTime.UtcNow - lastCancelRate >= TimeSpan.FromDays(24));
       }
      
@@ -252,7 +260,7 @@ namespace Assets.Casino.Scripts.Controller {
 
     public void CancelRate()
     {
-      Storage.Instance.Save(_lastCancelRating, Convert.ToString(DateTime.UtcNow));
+      Storage.Instance.Save(_lastCancelRating, DateTime.UtcNow.ToString("o", CultureInfo.InvariantCulture));
     }
   }
 }

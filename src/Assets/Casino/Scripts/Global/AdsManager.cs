@@ -608,10 +608,10 @@ namespace Assets.Casino.Scripts.Global
             try
             {
                 Debug.Log("Name location is:" + name);
-                // Chartboost resolves the location by the name passed in. The screen names "Home
-                // Screen", "Game Screen" and "LevelUp3" are passed as they stand, not through
-                // chartboostPlacementMap.
-                CBLocation cbConst = CBLocation.locationFromName(name);
+                // Chartboost resolves the location by the screen's name in chartboostPlacementMap
+                // (LevelUp3 is "Level Complete"). An unknown or null name throws, and the catch
+                // returns false.
+                CBLocation cbConst = CBLocation.locationFromName(chartboostPlacementMap[name]);
                 
                 //Will load we do nto have ads waiting
                 if (Chartboost.hasInterstitial(cbConst) ==false )

@@ -62,7 +62,15 @@ namespace Assets.Casino.Scripts.Global
             foreach (Action a in actions)
             {
                 Debug.Log("Invoke Pending:" + a);
-                a.Invoke();
+                // One that throws is reported and the rest still run; none runs again.
+                try
+                {
+                    a.Invoke();
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
             }
         }
     }

@@ -39,7 +39,7 @@ namespace Assets.Casino.Scripts.Global
         public void ShowNetworkError(string message = "Waiting for network ...")
         {
             generalErrorManager.Close();
-            connectToServerManager.Open(String.Empty);
+            connectToServerManager.Open(message);
         }
 
         /// <summary>
@@ -56,8 +56,9 @@ namespace Assets.Casino.Scripts.Global
         }
 
         /// <summary>
-        /// Tries up to 4 times, 2 seconds apart, until connected. Four failures mean about 6
-        /// seconds of waiting, then the general error, whose timer clears isReconnect again.
+        /// Tries up to 4 times, 2 seconds apart, until connected. Once connected the connecting
+        /// panel closes and isReconnect is cleared; four failures mean about 6 seconds of waiting,
+        /// then the general error, whose timer clears isReconnect again.
         /// </summary>
         private IEnumerator Reconnect()
         {
@@ -77,6 +78,11 @@ namespace Assets.Casino.Scripts.Global
                     break;
                 }
                 yield return new WaitForSeconds(period);
+            }
+            if (count < 4)
+            {
+                connectToServerManager.Close();
+                isReconnect = false;
             }
             yield return null;
         }

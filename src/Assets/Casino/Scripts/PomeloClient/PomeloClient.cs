@@ -11,9 +11,9 @@ namespace Assets.Casino.Scripts.PomeloClient
 {
     /// <summary>
     /// Socket client of the game server. Each message either way is a 4-byte big-endian length and
-    /// that many bytes: a request is the UTF-8 text of Protocol.encode, a reply the 4-byte request
-    /// id followed by the JSON reply. Replies and connection events run on the main thread through
-    /// the Dispatcher.
+    /// that many bytes: a request is the UTF-8 text of Protocol.encode (its header bytes are
+    /// characters of those codes), a reply the 4-byte request id followed by the JSON reply.
+    /// Replies and connection events run on the main thread through the Dispatcher.
     /// </summary>
     public class PomeloClient
     {
@@ -133,9 +133,8 @@ namespace Assets.Casino.Scripts.PomeloClient
             NetworkStream s;
             lock (_lock)
             {
-                // Every byte of the id must stay below 0x80 to come through the UTF-8 text of
-                // Protocol.encode unchanged, so ids run from 1 to 127 and start again.
-                reqId = reqId % 127 + 1;
+                // Ids run from 1 to int.MaxValue and start again.
+                reqId = reqId % int.MaxValue + 1;
                 callbacks[reqId] = cb;
                 body = Encoding.UTF8.GetBytes(Protocol.encode(reqId, route, msg));
                 s = stream;

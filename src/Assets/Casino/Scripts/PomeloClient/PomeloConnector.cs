@@ -136,9 +136,11 @@ namespace Assets.Casino.Scripts.PomeloClient
         public void Reconnect(System.Action action = null)
         {
             MessageboxManager.Instance.connectToServerManager.Open("connecting to server....");
-            // When already connected, the action runs at once and no token login is sent.
+            // When already connected, the box closes, the action runs at once and no token login
+            // is sent.
             if (pclient.IsConnected())
             {
+                MessageboxManager.Instance.connectToServerManager.Close();
                 if (action != null) action();
             }
             else

@@ -13,7 +13,7 @@ namespace Assets.Casino.Scripts.PomeloClient
 		
 		/// <summary>
 		/// Message layout: 4-byte id (big-endian), 1 byte of route length, the route bytes, then
-		/// the JSON text.
+		/// the JSON text; each header byte is one character of the same code.
 		/// </summary>
 		public static string encode (int id, string route, JsonObject jsonObject) 
         {
@@ -44,7 +44,7 @@ namespace Assets.Casino.Scripts.PomeloClient
 			
 			try
 			{
-				returnString = Encoding.UTF8.GetString(byteArray);
+				returnString = Encoding.GetEncoding("ISO-8859-1").GetString(byteArray);
 			}
 			catch(Exception e)
 			{
