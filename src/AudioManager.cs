@@ -62,13 +62,16 @@ public class AudioManager : MonoBehaviour {
 	public void PlayBG (string fileName){
 
 		// Asking for the track already playing does not restart it; StopBG clears the name so the
-		// same track can be started again.
+		// same track can be started again. With sound off the clip is only loaded, for turning
+		// sound back on.
 		if (!fileName.Equals(this.m_CurMusicName)) {
 			m_PlayClip = Resources.Load ("Audio/Source/BGMusic/" + fileName) as AudioClip;
 			m_AudioMgr.clip = m_PlayClip;
-			m_AudioMgr.Play ();
+			if (m_bEnableSoundFX) {
+				m_AudioMgr.Play ();
 
-			this.m_CurMusicName = fileName;
+				this.m_CurMusicName = fileName;
+			}
 		} 
 
 		Debug.Log("AudioManager::Play()");
@@ -79,7 +82,7 @@ public class AudioManager : MonoBehaviour {
 	/// </summary>
 	/// <param name="m_PlayClip">M_ play clip.</param>
 	public void PlayBG (AudioClip m_PlayClip){
-		// Unlike the name overload, this checks EnableSoundFX and leaves m_CurMusicName unchanged.
+		// Unlike the name overload, this leaves m_CurMusicName unchanged.
 		if (m_bEnableSoundFX) {
 			m_AudioMgr.clip = m_PlayClip;
 			m_AudioMgr.Play ();
@@ -171,10 +174,12 @@ public class AudioManager : MonoBehaviour {
 					this.AliveAudio.Add (clip.name, audio );
 			} else {
 				// A loop already tracked under this name is not started again, so each clip loops
-				// at most once.
+				// at most once; the spawned object goes back to the pool.
 				if (!this.AliveAudio.ContainsKey (clip.name)) {
 					audio.PlaySoundLoop (clip);
 					this.AliveAudio.Add (clip.name, audio);
+				} else {
+					GameObjectPoolManager.Destroy (go);
 				}
 			}
 		}

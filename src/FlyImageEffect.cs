@@ -34,6 +34,10 @@ public class FlyImageEffect : MonoBehaviour
     private List<GameObject> FlyObjs = new List<GameObject>();
 
     private GameObject EndPosObj;
+    /// <summary>
+    /// The target of each flight still under way, once per flight.
+    /// </summary>
+    private List<GameObject> FlyingTargets = new List<GameObject>();
 
     public OnEffectEnd OnEffectEndMethod = null;
 
@@ -68,10 +72,11 @@ public class FlyImageEffect : MonoBehaviour
     {
         BeginTrans = beginTrans;
         EndTrans = endTrans;
-        // The target is activated here and hidden again only after the last image lands, so
-        // calling again mid-flight shares the same target.
+        // The target is activated here and hidden again after the last image of the last flight
+        // to it lands; each flight keeps its own target and callback.
         EndPosObj = endTrans.gameObject;
         EndPosObj.SetActive(true);
+        FlyingTargets.Add(EndPosObj);
         OnEffectEndMethod = endMethond;
 
         // Number comes from the inspector, so it fixes how many images every call spawns.
@@ -116,11 +121,14 @@ public class FlyImageEffect : MonoBehaviour
 
     public void GenerateFlyImage(Vector3 beginPos, float delayTime, bool bLastMove)
     {
+        // This flight's target and callback, which a later StartToFly does not change.
+        GameObject endPosObj = EndPosObj;
+        OnEffectEnd endMethod = OnEffectEndMethod;
         GameObject goFly = GameObjectPoolManager.Spawn(FlyObjPreb, Vector3.zero, Quaternion.identity);
         goFly.transform.SetParent(this.transform);
         goFly.transform.position = beginPos;
         goFly.transform.localScale = Vector3.one;
-        // Images are added to FlyObjs and never removed, even after they go back to the pool.
+        // FlyObjs holds the images in flight; each is removed when it goes back to the pool.
         FlyObjs.Add(goFly);
 
         var color = goFly.GetComponent<Image>().color;
@@ -131,31 +139,36 @@ public class FlyImageEffect : MonoBehaviour
         goFly.GetComponent<RectTransform>().DOMove(new Vector3(EndTrans.position.x, EndTrans.position.y, 0), 0.5f).SetEase(Ease.InCubic).SetDelay(delayTime).OnComplete(() =>
         {
             GameObjectPoolManager.Destroy(goFly);
+            FlyObjs.Remove(goFly);
             
             if (bLastMove)
             {
-                // The punch runs to completion before the target is hidden and the callback is
-                // called.
-                EndPosObj.GetComponent<RectTransform>().DOPunchScale(new Vector3(1.2f, 1.2f, 0), 0.1f, 10, 1).OnComplete(() =>
+                // The punch runs to completion before the target is hidden (unless another flight
+                // to it is still under way) and the callback is called.
+                endPosObj.GetComponent<RectTransform>().DOPunchScale(new Vector3(1.2f, 1.2f, 0), 0.1f, 10, 1).OnComplete(() =>
                 {
-                    EndPosObj.SetActive(false);
-                    OnLastMoveEnd();
+                    FlyingTargets.Remove(endPosObj);
+                    if (!FlyingTargets.Contains(endPosObj))
+                    {
+                        endPosObj.SetActive(false);
+                    }
+                    OnLastMoveEnd(endMethod);
                 });
             }
             else
             {
-                EndPosObj.GetComponent<RectTransform>().DOPunchScale(new Vector3(1.2f, 1.2f, 0), 0.1f, 10, 1);
+                endPosObj.GetComponent<RectTransform>().DOPunchScale(new Vector3(1.2f, 1.2f, 0), 0.1f, 10, 1);
             }  
         });
     }
 
-    private void OnLastMoveEnd()
+    private void OnLastMoveEnd(OnEffectEnd endMethod)
     {
         Debug.Log("Move End");
 
-        if (OnEffectEndMethod != null)
+        if (endMethod != null)
         {
-            OnEffectEndMethod();
+            endMethod();
         }
     }
 

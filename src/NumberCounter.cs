@@ -119,11 +119,16 @@ public class NumberCounter : MonoBehaviour
         }
         Debug.Log("Start Num:" + nud.StartNum + "; Target Num:" + nud.TargetNum);
 
-        // Stop has already removed the entry, so this is normally true.
+        // Stop has already removed the entry, so this is normally true. The entry is added before
+        // the coroutine starts, as a count of no duration ends and removes it at once.
         if (!NumUpdateMap.ContainsKey(inNumText))
         {
-            nud.CoroutineHandler = StartCoroutine(CountTo(nud));
             NumUpdateMap.Add(inNumText, nud);
+            nud.CoroutineHandler = StartCoroutine(CountTo(nud));
+            if (NumUpdateMap.ContainsKey(inNumText))
+            {
+                NumUpdateMap[inNumText] = nud;
+            }
         }
     }
 

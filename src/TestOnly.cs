@@ -67,8 +67,9 @@ public class TestOnly : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Runs once per press: after time seconds the looping clip is stopped and the ending clip is
-	/// played once. data is a copy taken before CoroutineHandler was set.
+	/// Runs once per press: after time seconds the looping clip is stopped, the ending clip is
+	/// played once and the clip's entry is dropped. data is a copy taken before CoroutineHandler
+	/// was set.
 	/// </summary>
 	IEnumerator DelayPlaySound(float time, DelaySoundData data) {
 		yield return new WaitForSeconds (time);
@@ -78,6 +79,7 @@ public class TestOnly : MonoBehaviour {
 
 		AudioManager.Instance.StopSoundEffect(data.PlayingSound);
 		AudioManager.Instance.PlaySoundEffect (data.EndSound, false);
+		delayDatas.RemoveAll (d => d.PlayingSound == data.PlayingSound);
 	}
 
 	void StopDelaySound(AudioClip soundClip) {
@@ -91,5 +93,6 @@ public class TestOnly : MonoBehaviour {
 				AudioManager.Instance.PlaySoundEffect (data.EndSound, false);
 			}
 		}
+		delayDatas.RemoveAll (d => d.PlayingSound.name == soundClip.name);
 	}
 }

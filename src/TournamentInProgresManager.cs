@@ -100,7 +100,7 @@ public class TournamentInProgresManager : MonoBehaviour
     public IEnumerator TournamentInprogress() {
         yield return new WaitForSeconds(8);
         // Keeps polling while time remains or the server has not marked completion.
-        while (mSecondsToEndTournament >= 0 || !currentTournament.IsCompleted) {
+        while (mSecondsToEndTournament > 0 || !currentTournament.IsCompleted) {
             CurrentRank (currentTournament.TournamentId);
             yield return new WaitForSeconds(8);
         }
@@ -167,10 +167,10 @@ public class TournamentInProgresManager : MonoBehaviour
             if (result.complete) {
                 DisplayPanel();
                 List<TournamentRank> ranks = result.ranks;
-                // Default placing is ranks.Count if the user is not in the list, but
-                // tournamentRank stays null and the award read below needs it.
+                // Default placing is ranks.Count, with an empty entry (no award), if the user is
+                // not in the list.
                 int rank = ranks.Count;
-                TournamentRank tournamentRank = null;
+                TournamentRank tournamentRank = new TournamentRank();
                 for (int i=0;i<ranks.Count;i++) {
                     if (ranks[i].user_id == result.user_Id) {
                         rank = ranks[i].rank;
@@ -214,8 +214,10 @@ public class TournamentInProgresManager : MonoBehaviour
                 }
                 currentTournament.UserRank = ranks [i].rank;
                 // Three rows centred on the user: top of list shows user plus two below, bottom
-                // shows two above plus user, otherwise one either side. Needs at least three
-                // ranks.
+                // shows two above plus user, otherwise one either side. With fewer than three
+                // ranks the rows past the list's end are hidden.
+                rank2.gameObject.SetActive (ranks.Count > 1);
+                rank3.gameObject.SetActive (ranks.Count > 2);
                 if (i == 0) {
                     int rankIndex = i;
 
@@ -223,13 +225,17 @@ public class TournamentInProgresManager : MonoBehaviour
 
                     rankIndex = rankIndex + 1;
 
-                    rank2.SetRank (ranks [rankIndex].rank, ranks [rankIndex].chips, ranks[rankIndex].user_id, ranks[rankIndex].facebookId, false);
+                    if (rankIndex < ranks.Count) {
+                        rank2.SetRank (ranks [rankIndex].rank, ranks [rankIndex].chips, ranks[rankIndex].user_id, ranks[rankIndex].facebookId, false);
+                    }
 
                     rankIndex = rankIndex + 1;
 
-                    rank3.SetRank (ranks [rankIndex].rank, ranks [rankIndex].chips, ranks[rankIndex].user_id, ranks[rankIndex].facebookId, false);
+                    if (rankIndex < ranks.Count) {
+                        rank3.SetRank (ranks [rankIndex].rank, ranks [rankIndex].chips, ranks[rankIndex].user_id, ranks[rankIndex].facebookId, false);
+                    }
 
-                } else if(i == ranks.Count - 1) {
+                } else if(i == ranks.Count - 1 && i >= 2) {
                     int rankIndex = i - 2;
 
                     rank1.SetRank (ranks [rankIndex].rank, ranks [rankIndex].chips, ranks[rankIndex].user_id, ranks[rankIndex].facebookId, false);
@@ -253,7 +259,9 @@ public class TournamentInProgresManager : MonoBehaviour
 
                     rankIndex = rankIndex + 1;
 
-                    rank3.SetRank (ranks [rankIndex].rank, ranks [rankIndex].chips, ranks[rankIndex].user_id, ranks[rankIndex].facebookId, false);
+                    if (rankIndex < ranks.Count) {
+                        rank3.SetRank (ranks [rankIndex].rank, ranks [rankIndex].chips, ranks[rankIndex].user_id, ranks[rankIndex].facebookId, false);
+                    }
 
                 }
 

@@ -107,19 +107,18 @@ public class TournamentWinManager : MonoBehaviour
             Debug.Log (promote.fbImg);
             Debug.Log (promote.storeUrl);
 
-            // Without an initialized SDK the share is skipped, and this return also skips the
-            // rate-app prompt.
-            if (!FB.IsInitialized) {
-                return;
+            // Without an initialized SDK the share is skipped; the rate-app prompt below still
+            // follows.
+            if (FB.IsInitialized) {
+                string prizeWinText = "I win tournament prize of " + win.ToString("#,##0");
+                FB.ShareLink(
+                    new Uri(promote.fbUrl),
+                    "Come play Slots Red Hot 777- Free Vegas Jackpot Slot Machines!",
+                    prizeWinText,
+                    new Uri(promote.fbImg),
+                    callback: null
+                );
             }
-            string prizeWinText = "I win tournament prize of " + win.ToString("#,##0");
-            FB.ShareLink(
-                new Uri(promote.fbUrl),
-                "Come play Slots Red Hot 777- Free Vegas Jackpot Slot Machines!",
-                prizeWinText,
-                new Uri(promote.fbImg),
-                callback: null
-            );
         }
 
         if(UserController.Instance.CanRateApp())

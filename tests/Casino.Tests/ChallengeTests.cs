@@ -57,6 +57,22 @@ namespace Casino.Tests
                     Assert.True(Game.WaitFor(() => challenge.levelText.text == "2" && challenge.spinCountText.text == "0/50", 10f));
                     Assert.Equal("6K", challenge.goalText.text);
                     Assert.True(Game.WaitFor(() => !challenge.winPanel.activeSelf, 5f));
+
+                    // Two coin flights under way at once: each ends once with its own call, and the
+                    // target shows until the later one lands.
+                    FlyImageEffect fly = FlyImageEffect.Instance;
+                    int first = 0, second = 0;
+                    fly.FlyToTopCoin(challenge.CoinTrans, () => first++);
+                    Game.Wait(0.3f);
+                    fly.FlyToTopCoin(challenge.CoinTrans, () => second++);
+                    Assert.True(Game.WaitFor(() => first == 1, 5f));
+                    Assert.Equal(0, second);
+                    Assert.True(fly.CoinTarget.gameObject.activeSelf);
+                    Assert.True(Game.WaitFor(() => second == 1, 5f));
+                    Game.Wait(1f);
+                    Assert.Equal(1, first);
+                    Assert.Equal(1, second);
+                    Assert.False(fly.CoinTarget.gameObject.activeSelf);
                 }
             }
             finally { Environment.SetEnvironmentVariable("GAMESERVER_CHALLENGE_GOAL", null); }

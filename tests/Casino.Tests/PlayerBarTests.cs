@@ -34,6 +34,13 @@ namespace Casino.Tests
                 Assert.True(Game.WaitFor(() => bar.chipsText.text == UserController.Instance.User.player.chips.ToString("#,##0"), 25f));   // the server's, bonus in
                 Game.Wait(bar.PopupStayTime);
                 Assert.False(bar.levelUpWindow.activeSelf);
+
+                // A count of no duration ends at once, and a later stop on its text does not end it again.
+                int ends = 0;
+                NumberCounter.Instance.SetTextCountTo(bar.levelUpBonusText, 500, 0f, "#,##0", () => ends++);
+                Assert.Equal("500", bar.levelUpBonusText.text);
+                NumberCounter.Instance.Stop(bar.levelUpBonusText);
+                Assert.Equal(1, ends);
             });
         }
 

@@ -78,6 +78,14 @@ namespace Casino.Tests
                     Transaction transaction = JsonHelper.DeserializeObject<Transactions>(PlayerPrefs.GetString("TransactionKey")).transactionList.Single();
                     Assert.True(transaction.complete);
                     Assert.Equal("pbw", transaction.goodType);
+
+                    // Closed while the result still shows, the wheel spins again on the next paid buy.
+                    Game.Touch("PbwCloseButton");
+                    Game.Touch("PbwWheelButton");
+                    Game.Wait(0.5f);
+                    Game.Touch("PbwSpinButton");
+                    Assert.True(Game.WaitFor(() => wheel.purchasePopup.activeSelf, 60f));
+                    Assert.Equal(2, replies.Count);
                 }
             }
             finally

@@ -37,6 +37,14 @@ namespace Casino.Tests
                 Assert.True(Game.WaitFor(() => AudioManager.Instance.IsBGPlaying(), 5f));
                 Assert.Equal("Lobby", Application.loadedLevelName);
                 Assert.False(AudioManager.Instance.IsPlaying(reels));
+
+                // With sound off a track asked for by name stays silent; sound on again in the lobby plays it.
+                AudioManager.Instance.EnableSoundFX = false;
+                AudioManager.Instance.PlayBG("LobbyTrack");
+                Assert.False(AudioManager.Instance.IsBGPlaying());
+                AudioManager.Instance.EnableSoundFX = true;
+                Assert.True(AudioManager.Instance.IsBGPlaying());
+                Assert.Equal("LobbyTrack", AudioManager.Instance.m_AudioMgr.clip.name);
             }
         }
 

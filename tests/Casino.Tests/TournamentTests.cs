@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -227,6 +228,28 @@ namespace Casino.Tests
                 Assert.Equal("", effect(700, 2));
                 Assert.Equal("down", effect(700, 3));
                 Assert.Equal("", effect(0, 1));
+
+                // One or two players: the rows past the list's end are hidden.
+                Action<List<TournamentRank>> show = ranks => update.Invoke(panel, new object[] { new TournamentResult { id = "T1", user_Id = me, tournamentLeftTime = 200, chips = 500, ranks = ranks } });
+                show(new List<TournamentRank> { new TournamentRank { rank = 1, user_id = me, chips = 500 } });
+                Assert.Equal("#1", panel.rank1.RankText.text);
+                Assert.False(panel.rank2.gameObject.activeSelf);
+                Assert.False(panel.rank3.gameObject.activeSelf);
+                show(new List<TournamentRank> { new TournamentRank { rank = 1, user_id = -1, chips = 900 }, new TournamentRank { rank = 2, user_id = me, chips = 500 } });
+                Assert.Equal("#1", panel.rank1.RankText.text);
+                Assert.Equal("#2", panel.rank2.RankText.text);
+                Assert.True(panel.rank2.ProfileImg.gameObject.activeSelf);
+                Assert.True(panel.rank2.gameObject.activeSelf);
+                Assert.False(panel.rank3.gameObject.activeSelf);
+
+                // The period's end with the player not in the list: the result shows, and the panel stops asking.
+                var others = Enumerable.Range(1, 4).Select(r => new TournamentRank { rank = r, user_id = -r, chips = 100 }).ToList();
+                update.Invoke(panel, new object[] { new TournamentResult { id = "T1", user_Id = me, tournamentLeftTime = 0, complete = true, ranks = others } });
+                Assert.True(machine.tournamentManager.ResultManager.gameObject.activeSelf);
+                Assert.Equal("4th", machine.tournamentManager.ResultManager.FinalRankText.text);
+                IEnumerator asking = panel.TournamentInprogress();
+                Assert.True(asking.MoveNext());   // its first 8 seconds
+                Assert.False(asking.MoveNext());
             });
         }
 

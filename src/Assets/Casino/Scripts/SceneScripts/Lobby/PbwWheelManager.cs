@@ -171,6 +171,8 @@ namespace Assets.Casino.Scripts.SceneScripts.Lobby
             Mask.SetActive(false);
             purchasePopup.SetActive(false);
             purchaseText.text = "0";
+            // Deactivating stops HideAllEffect, so the spin flag is cleared here as well.
+            bIsInSpin = false;
             gameObject.SetActive(false);
         }
 
@@ -211,7 +213,7 @@ namespace Assets.Casino.Scripts.SceneScripts.Lobby
                 Debug.Log("Hit Index is:" + hitIndex);
 
                 // Blocks further spins until HideAllEffect clears the flag, 6 s after the result
-                // popup opens.
+                // popup opens, or Close does.
                 bIsInSpin = true;
                 Rotate();
             }
