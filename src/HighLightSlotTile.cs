@@ -15,6 +15,7 @@ public class HighLightSlotTile : MonoBehaviour
     private float _FlashIntervalTime = 0.8f;
 
     private float _CurFlashPassTime;
+    private Coroutine _FlashCoroutine;
 
     // Use this for initialization
     void Start ()
@@ -43,10 +44,15 @@ public class HighLightSlotTile : MonoBehaviour
     public void ShowHighLight(bool bShow)
     {
         HighLight.gameObject.SetActive(bShow);
-        // Unity cannot start a coroutine on an inactive object, so no flash is started then.
-        if(gameObject.activeInHierarchy)
+        // A running flash stops first, so only one flash advances the timer; a hide starts none.
+        if (_FlashCoroutine != null)
         {
-            StartCoroutine(HighlightFlashTile());
+            StopCoroutine(_FlashCoroutine);
+        }
+        // Unity cannot start a coroutine on an inactive object, so no flash is started then.
+        if(bShow && gameObject.activeInHierarchy)
+        {
+            _FlashCoroutine = StartCoroutine(HighlightFlashTile());
         }
 
     }

@@ -156,7 +156,7 @@ public class SlotTile : MonoBehaviour
     #region 获取图片标识信息
     public float GetShapeHeight()
     {
-        return shapeImage.sprite.bounds.size.z;
+        return shapeImage.sprite.bounds.size.y;
     }
 
     public float GetShapeWidth()
@@ -405,9 +405,9 @@ public class SlotTile : MonoBehaviour
     {
         float directionOffset = leftOrRight ? -_halfWidth : _halfWidth;
         float offsetX = transform.position.x + directionOffset;
-        float offsetZ = transform.position.z + _halfHeight - GameDefines.WinLineWidth * (WinLineIndex + .5f) - WinLineIndex * (lineSeperator);
+        float offsetY = transform.position.y + _halfHeight - GameDefines.WinLineWidth * (WinLineIndex + .5f) - WinLineIndex * (lineSeperator);
 
-        return new Vector3(offsetX, transform.position.y, offsetZ);
+        return new Vector3(offsetX, offsetY, transform.position.z);
     }
 
     private Vector3 GetWinLinePosAt(int index, bool leftOrRight)

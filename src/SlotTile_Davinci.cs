@@ -158,8 +158,8 @@ public class SlotTile_Davinci : MonoBehaviour
 
     public float GetShapeHeight()
     {
-        // Takes z from the sprite bounds, which is the depth axis for a flat sprite.
-        return shapeImage.sprite.bounds.size.z;
+        // Takes y from the sprite bounds, the sprite's vertical size.
+        return shapeImage.sprite.bounds.size.y;
     }
 
     public float GetShapeWidth()
@@ -169,9 +169,8 @@ public class SlotTile_Davinci : MonoBehaviour
 
     public void SetToPos(int posIdx)
     {
-        // posIdx is stored as the logical index only. The placement comes from StartPos, so
-        // StartPos should be set before calling this.
-        transform.localPosition = Vector3.down * _StartPos * _SpriteHeight;
+        // Places the tile at row posIdx and makes that its logical index.
+        transform.localPosition = Vector3.down * posIdx * _SpriteHeight;
         idx = posIdx;
     }
 
@@ -400,8 +399,8 @@ public class SlotTile_Davinci : MonoBehaviour
     private void TweenMove(Transform tr, Vector3 pos1, Vector3 pos2, Ease easeType, float fTime, TweenCallback callBack = null)
     {
         tr.localPosition = pos1;
-        // The callback parameter is never used. Completion always goes through OnTweenMoveEnd.
-        tr.DOLocalMove(pos2, fTime, false).SetEase(easeType).OnComplete(OnTweenMoveEnd);
+        // Completion always goes through OnTweenMoveEnd, then the callback if one is given.
+        tr.DOLocalMove(pos2, fTime, false).SetEase(easeType).OnComplete(() => { OnTweenMoveEnd(); if (callBack != null) callBack(); });
     }
 
     private IEnumerator DelayAction(float dTime, Action callback)
@@ -423,11 +422,11 @@ public class SlotTile_Davinci : MonoBehaviour
         float xOffset = leftOrRight ? -_halfWidth : _halfWidth;
         float x = transform.position.x + xOffset;
 
-        // Treats world z as the vertical axis. GetWinLinePosAt uses y instead.
-        float y = transform.position.z + _halfHeight - GameDefines.WinLineWidth * (WinLineIndex + 0.5f) -
+        // Measures down from the top edge on world y, as GetWinLinePosAt does.
+        float y = transform.position.y + _halfHeight - GameDefines.WinLineWidth * (WinLineIndex + 0.5f) -
                   WinLineIndex * lineSeperator;
 
-        return new Vector3(x, transform.position.y, y);
+        return new Vector3(x, y, transform.position.z);
     }
 
     private Vector3 GetWinLinePosAt(int index, bool leftOrRight)

@@ -58,8 +58,8 @@ public class SlotTile_FiveXSliding : SlotTileBase
 
     public float GetShapeHeight()
     {
-        // Uses the sprite bounds' z extent as the height, so this returns 0 for a flat sprite.
-        return ShapeImage.sprite.bounds.size.z;
+        // Uses the sprite bounds' y extent as the height.
+        return ShapeImage.sprite.bounds.size.y;
     }
 
     public float GetShapeWidth()

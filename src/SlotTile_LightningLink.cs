@@ -56,12 +56,14 @@ public class SlotTile_LightningLink : SlotTileBase
     public bool isMove;
 
     /// <summary>
-    /// Hides the base Awake, which is called explicitly first. The highlight's inspector colour is
-    /// captured before any flash changes it, so flashes can always go back to it.
+    /// Hides the base Awake, which is called explicitly first; the win-line slots are then spread
+    /// over the height it set. The highlight's inspector colour is captured before any flash
+    /// changes it, so flashes can always go back to it.
     /// </summary>
     private void Awake()
     {
         base.Awake();
+        InitWinLinePos();
         OriWinHighlightColor = HighLight.color;
 
         // Hooks the inner reel's finish so that its landed symbol gets copied onto this tile.
@@ -91,8 +93,8 @@ public class SlotTile_LightningLink : SlotTileBase
 
     public float GetShapeHeight()
     {
-        // The height is read from the sprite's z extent, not its y extent.
-        return ShapeImage.sprite.bounds.size.z;
+        // The height is read from the sprite's y extent.
+        return ShapeImage.sprite.bounds.size.y;
     }
 
     public float GetShapeWidth()
@@ -253,9 +255,9 @@ public class SlotTile_LightningLink : SlotTileBase
     {
         float halfwidth = leftOrRight ? -_halfWidth : _halfWidth;
         float x = transform.position.x + halfwidth;
-        // The offset goes along world z, not y, whereas GetWinLinePosAt below offsets along y.
-        float z = transform.position.z + _halfHeight - GameDefines.WinLineWidth * (WinLineIndex + 0.5f) - WinLineIndex * lineSeperator;
-        return new Vector3(x, transform.position.y, z);
+        // The offset goes along world y, as GetWinLinePosAt below does.
+        float y = transform.position.y + _halfHeight - GameDefines.WinLineWidth * (WinLineIndex + 0.5f) - WinLineIndex * lineSeperator;
+        return new Vector3(x, y, transform.position.z);
     }
 
     private Vector3 GetWinLinePosAt(int index, bool leftOrRight)

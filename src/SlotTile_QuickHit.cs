@@ -43,7 +43,7 @@ public class SlotTile_QuickHit : SlotTileBase
 
     public float GetShapeHeight()
     {
-        return ShapeImage.sprite.bounds.size.z;
+        return ShapeImage.sprite.bounds.size.y;
     }
     public float GetShapeWidth()
     {

@@ -127,7 +127,7 @@ public class SlotTile_Respin : MonoBehaviour {
 	}
 
     public float GetShapeHeight() {
-        return shapeImage.sprite.bounds.size.z;
+        return shapeImage.sprite.bounds.size.y;
     }
 
     public float GetShapeWidth() {
@@ -185,12 +185,12 @@ public class SlotTile_Respin : MonoBehaviour {
     }
 
     /// <summary>
-    /// The coroutine field is not cleared here, so a later ShowExpectWinEffect will not restart the
-    /// flash.
+    /// The coroutine field is cleared here, so a later ShowExpectWinEffect starts the flash again.
     /// </summary>
     public void StopExpectWinEffect() {
         if (_ExpectWinHighlightCoroutine != null) {
             StopCoroutine(_ExpectWinHighlightCoroutine);
+            _ExpectWinHighlightCoroutine = null;
         }
 
         if (ExpectWinHighlight) ExpectWinHighlight.gameObject.SetActive(false);
@@ -319,10 +319,9 @@ public class SlotTile_Respin : MonoBehaviour {
     {
         float pos_x = leftOrRight ? -_halfWidth : _halfWidth;
         pos_x = transform.position.x + pos_x;
-        // Slot WinLineIndex is measured down from the top edge on z, while GetWinLinePosAt
-        // measures it on y.
-        float pos_z = transform.position.z + _halfHeight - GameDefines.WinLineWidth * (WinLineIndex + 0.5f) - WinLineIndex * lineSeperator;
-        return new Vector3(pos_x, transform.position.y, pos_z);
+        // Slot WinLineIndex is measured down from the top edge on y, as GetWinLinePosAt does.
+        float pos_y = transform.position.y + _halfHeight - GameDefines.WinLineWidth * (WinLineIndex + 0.5f) - WinLineIndex * lineSeperator;
+        return new Vector3(pos_x, pos_y, transform.position.z);
     }
 
     private Vector3 GetWinLinePosAt(int index, bool leftOrRight)

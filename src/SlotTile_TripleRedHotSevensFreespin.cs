@@ -51,7 +51,7 @@ public class SlotTile_TripleRedHotSevensFreespin : SlotTileBase
     }
 
     public float GetShapeHeight () {
-        return ShapeImage.sprite.bounds.size.z;
+        return ShapeImage.sprite.bounds.size.y;
     }
 
     public float GetShapeWidth () {
@@ -102,11 +102,12 @@ public class SlotTile_TripleRedHotSevensFreespin : SlotTileBase
     }
 
     /// <summary>
-    /// The field is not cleared, so a later show call after a stop will not restart the flash.
+    /// The field is cleared, so a later show call after a stop starts the flash again.
     /// </summary>
     public void StopExpectWinEffect () {
         if (_ExpectWinHighlightCoroutine != null) {
             StopCoroutine (_ExpectWinHighlightCoroutine);
+            _ExpectWinHighlightCoroutine = null;
         }
         if (ExpectWinHighlight) ExpectWinHighlight.gameObject.SetActive (false);
     }

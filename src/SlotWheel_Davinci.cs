@@ -138,8 +138,13 @@ public class SlotWheel_Davinci : MonoBehaviour
     {
         StartCoroutine(DelayMoveCancelItems(cancelEffectTime, dropItemTypes, speed));
 
-        // dropTime is still the value from the previous drop here, because the new one is computed
-        // after the delay.
+        // The drop starts after the delay, but its time is known now from the rows CancelItems set:
+        // the longest fall, as DropAllCells will time it.
+        dropTime = 0;
+        foreach (SlotTile_Davinci t in items)
+        {
+            dropTime = Math.Max(dropTime, t.MoveDistance() * speed);
+        }
         return dropTime + cancelEffectTime + 0.5f;
     }
 

@@ -240,7 +240,7 @@ public class SlotWheel_FiveXSliding : SlotWheelBase
                 Items[i].transform.SetAsFirstSibling();
                
             }
-            Items[0].SetTileType(Globals.Instance.SlidingResultMatrix[Index, count - 1]);
+            listTileBase[0].SetTileType(Globals.Instance.SlidingResultMatrix[Index, count - 1]);
 
             for (int i = 0; i < GameDefines.MaxCellsPerLine - 1; i++)
             {

@@ -116,6 +116,16 @@ namespace Casino.Tests
                 Assert.NotEqual(landed, final);
                 Assert.Contains(final, s => s.StartsWith("nudge"));
                 Assert.Equal(final, MiddleLine(machine));
+
+                // the T key slides reel 0 down two cells: each tile wrapped to the top takes the
+                // slide's symbol (rows 1, then 0), and the others move down two rows
+                SlotWheelBase reel = Reels(machine)[0];
+                int[] before = Enumerable.Range(0, 5).Select(row => reel.GetTileByIndex(row).GetTileType()).ToArray();
+                Program.Actions["key"](new[] { "key", "T" });
+                Game.Wait(1f);
+                int[] slid = Enumerable.Range(0, 7).Select(row => reel.GetTileByIndex(row).GetTileType()).ToArray();
+                var rows = reply.firstSpin.matrix[0].Select(s => Globals.Instance.GetItemIdByName(s.ToLower()));
+                Assert.Equal(rows.Take(2).Concat(before), slid);
             }
         }
 

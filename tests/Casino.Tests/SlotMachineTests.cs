@@ -158,6 +158,14 @@ namespace Casino.Tests
                 Assert.False(machine.bNeedRespin);
                 AssertReelsShow(machine, respin["matrix"]);
                 AssertCountedUpTo(machine, reply, (long)reply["result"]["chips"] + (long)respin["chips"]);
+
+                // a tile's expect-win glow, stopped when its reel stops, shows again on a later spin
+                SlotTile_Respin tile = machine.GetComponentsInChildren<SlotWheel_Respin>()[0].GetHitTile(0);
+                tile.ShowExpectWinEffect();
+                tile.StopExpectWinEffect();
+                Assert.False(tile.ExpectWinHighlight.gameObject.activeSelf);
+                tile.ShowExpectWinEffect();
+                Assert.True(tile.ExpectWinHighlight.gameObject.activeSelf);
             });
         }
 
