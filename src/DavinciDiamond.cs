@@ -678,8 +678,8 @@ public class DavinciDiamond : SlotMachine
             SetWin(curWinMeter);
             CurSpinResultIndex++;
             // The next step's drops refill the cells removed for the current step's wins. If it
-            // has no drops, this branch starts nothing more, so OnSpinEnd is never reached for
-            // this spin.
+            // has no drops, nothing is removed or falls and the next step is read from the board
+            // as it stands.
             if(firstSpinResults[CurSpinResultIndex].drops.Count > 0)
             {
                 PlayWinSound();
@@ -731,6 +731,10 @@ public class DavinciDiamond : SlotMachine
                         OnFirstSpinResultDropEnd(true);
                     }));
                 }));
+            }
+            else
+            {
+                OnFirstSpinResultDropEnd(true);
             }
         }
         else
@@ -856,7 +860,8 @@ public class DavinciDiamond : SlotMachine
         }
 
         // Once the last cascade of this free spin is done, the code moves on to the next one.
-        // StartFreespin calls OnFreeSpinEnd when the list is used up.
+        // StartFreespin calls OnFreeSpinEnd when the list is used up. A next step with no drops
+        // is read from the board as it stands.
         if (CurFreespinResultIndex + 1 < CurFreeSpinResults.Count)
         {
             curWinMeter += CurFreeSpinResults[CurFreespinResultIndex].chips;
@@ -910,6 +915,10 @@ public class DavinciDiamond : SlotMachine
                     }));
                 }));
             }   
+            else
+            {
+                OnFreespinResultsDropEnd();
+            }
         }
         else
         {
@@ -1000,11 +1009,11 @@ public class DavinciDiamond : SlotMachine
         SetBetUpButtonActive(true);
         PlayerDataManager.Instance.SetHomeButtonActive(true);
         // Only wins above 15x can open the big-win wheel or, failing that, the rating prompt. Both
-        // stop auto-spin first. Range(0,100) with <= means a chance of 0 still opens the wheel
-        // about 1 time in 100.
+        // stop auto-spin first. Range(0,100) with < means a chance of c opens the wheel c times in
+        // 100, and a chance of 0 never.
         if(CurWinType == WinType.WT_15X_20X || CurWinType == WinType.WT_20X_40X || CurWinType == WinType.WT_40X_MORE)
         {
-            if(UnityEngine.Random.Range(0, 100) <= Assets.Casino.Scripts.Controller.EconomyController.Instance.Economy.bigWinWheel.pricing.chance)
+            if(UnityEngine.Random.Range(0, 100) < Assets.Casino.Scripts.Controller.EconomyController.Instance.Economy.bigWinWheel.pricing.chance)
             {
                 StopAutoSpin();
                 PlayerDataManager.Instance.bigWinWheelManager.Open(WinChips);
@@ -1408,7 +1417,7 @@ public class DavinciDiamond : SlotMachine
                     AudioManager.Instance.StopSoundEffect(audio);
                     AudioManager.Instance.PlaySoundEffect(delaySoundData.EndSound, false);
 
-                    DelaySounds.Remove(delaySoundData);
+                    DelaySounds.RemoveAt(i);
                     break;
                 }
             }

@@ -669,12 +669,12 @@ public class DoubleDiamond : SlotMachine
         PlayerDataManager.Instance.SetHomeButtonActive(true);
 
         // Only wins above 15x can open the bonus wheel. Random.Range(0,100) gives 0 to 99, so a
-        // chance of 99 or more always opens it. A chance of 10 gives 11 outcomes out of 100.
+        // chance of 100 or more always opens it. A chance of 10 gives 10 outcomes out of 100.
         if (CurWinType == WinType.WT_15X_20X ||
             CurWinType == WinType.WT_20X_40X ||
             CurWinType == WinType.WT_40X_MORE)
         {
-            if (UnityEngine.Random.Range(0, 100) <= EconomyController.Instance.Economy.bigWinWheel.pricing.chance)
+            if (UnityEngine.Random.Range(0, 100) < EconomyController.Instance.Economy.bigWinWheel.pricing.chance)
             {
                 StopAutoSpin();
                 PlayerDataManager.Instance.bigWinWheelManager.Open(WinChips);
@@ -1008,13 +1008,6 @@ public class DoubleDiamond : SlotMachine
 
     void Update()
     {
-        // GetKey fires on every frame the key is held, in any spin state. The GetKeyDown check
-        // below is limited to idle.
-        if (Input.GetKey(KeyCode.Escape))
-        {
-            SceneManager.Instance.EnterSceneAsync("Lobby");
-        }
-
         // While rolling, the reels stop automatically once more than NormalAutoStopTime (1s) has
         // passed and the result is in. With no result, an error box is raised after more than
         // MaxWaitStopTime (30s). The timer then resets, so the error repeats every 30s while no
@@ -1281,7 +1274,7 @@ public class DoubleDiamond : SlotMachine
                 }
                 AudioManager.Instance.StopSoundEffect(audio);
                 AudioManager.Instance.PlaySoundEffect(delaySound.EndSound, false);
-                DelaySounds.Remove(delaySound);
+                DelaySounds.RemoveAt(i);
                 break;
             }
         }

@@ -1177,11 +1177,11 @@ public class LightningLink : SlotMachine
 
         
 
-        // Random.Range(0, 100) gives 0 to 99. Compared with <=, a chance of 10 passes on 11 of 100
+        // Random.Range(0, 100) gives 0 to 99. Compared with <, a chance of 10 passes on 10 of 100
         // draws.
         if (CurWinType == LightningLink.WinType.WT_15X_MORE)
         {
-            if (UnityEngine.Random.Range(0, 100) <= EconomyController.Instance.Economy.bigWinWheel.pricing.chance)
+            if (UnityEngine.Random.Range(0, 100) < EconomyController.Instance.Economy.bigWinWheel.pricing.chance)
             {
                 StopAutoSpin();
                 PlayerDataManager.Instance.bigWinWheelManager.Open(WinChips);
@@ -1973,7 +1973,7 @@ public class LightningLink : SlotMachine
 
                     AudioManager.Instance.StopSoundEffect(audio);
                     AudioManager.Instance.PlaySoundEffect(data.EndSound, false);
-                    DelaySounds.Remove(data);
+                    DelaySounds.RemoveAt(i);
                     break;
                 }
             }
@@ -2018,11 +2018,6 @@ public class LightningLink : SlotMachine
 
     void Update()
     {
-        if (Input.GetKey(KeyCode.Escape))
-        {
-            SceneManager.Instance.EnterSceneAsync("Lobby");
-        }
-
         if (CurSpinState == SpinStateType.SST_ROLLING)
         {
             fCurRollTime += Time.deltaTime;

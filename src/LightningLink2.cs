@@ -1129,7 +1129,7 @@ public class LightningLink2 : SlotMachine
         if (CurWinType == WinType.WT_15X_MORE)
         {
             // Range(0, 100) gives 0 to 99, so a chance of 100 or more always opens the wheel.
-            if (UnityEngine.Random.Range(0, 100) <= EconomyController.Instance.Economy.bigWinWheel.pricing.chance)
+            if (UnityEngine.Random.Range(0, 100) < EconomyController.Instance.Economy.bigWinWheel.pricing.chance)
             {
                 StopAutoSpin();
                 PlayerDataManager.Instance.bigWinWheelManager.Open(WinChips);
@@ -2014,7 +2014,7 @@ public class LightningLink2 : SlotMachine
 					AudioManager.Instance.StopSoundEffect(audio);
 					AudioManager.Instance.PlaySoundEffect(dsd.EndSound, false);
 					// 删除
-					DelaySounds.Remove(dsd);
+					DelaySounds.RemoveAt(i);
             }
         }
     }
@@ -2059,11 +2059,6 @@ public class LightningLink2 : SlotMachine
     void Update()
     {
 
-        if (Input.GetKey(KeyCode.Escape))
-        {
-            SceneManager.Instance.EnterSceneAsync("Lobby");
-        }
-
         //发送网络请求获取结果的极端情况处理
         if (CurSpinState == SpinStateType.SST_ROLLING)
         {
@@ -2088,7 +2083,7 @@ public class LightningLink2 : SlotMachine
 
         GetCurState().Update(Time.deltaTime);
 
-        // Idle escape; the check above leaves on escape in any state.
+        // Escape goes back to the lobby only when idle.
         if (Input.GetKeyDown(KeyCode.Escape) && CurSpinState == SpinStateType.SST_IDLE)
         {
             SceneManager.Instance.EnterSceneAsync("Lobby");

@@ -209,7 +209,7 @@ public class QuickHit : SlotMachine
     public GameObject[] RedDotGroupList = new GameObject[6];
     /// <summary>
     /// Six reels by three visible rows. Each RedDotGroupList entry must have at most three
-    /// children.
+    /// children; slots of missing groups or children stay empty and are not hidden.
     /// </summary>
     GameObject[,] RedDotGroups = new GameObject[6, 3];
 
@@ -228,9 +228,9 @@ public class QuickHit : SlotMachine
 
     void HideAllRedDots()
     {
-        for (int i = 0; i < 6; ++i)
+        for (int i = 0; i < RedDotGroupList.Length; ++i)
         {
-            for (int j = 0; j < 3; ++j)
+            for (int j = 0; j < RedDotGroupList[i].transform.childCount; ++j)
             {
                 RedDotGroups[i, j].SetActive(false);
             }
@@ -544,9 +544,9 @@ public class QuickHit : SlotMachine
         // Either one stops auto-spin first.
         if(CurWinType == WinType.WT_15X_20X || CurWinType == WinType.WT_20X_40X || CurWinType == WinType.WT_40X_MORE)
         {
-            // Range(0,100) yields 0 to 99 and the test is <=, so a chance of 0 still passes one
-            // roll in 100.
-            if (Random.Range(0, 100) <= EconomyController.Instance.Economy.bigWinWheel.pricing.chance)
+            // Range(0,100) yields 0 to 99 and the test is <, so a chance of c passes c rolls in 100
+            // and a chance of 0 never passes.
+            if (Random.Range(0, 100) < EconomyController.Instance.Economy.bigWinWheel.pricing.chance)
             {
                 StopAutoSpin();
                 PlayerDataManager.Instance.bigWinWheelManager.Open(WinChips);
@@ -1061,11 +1061,6 @@ public class QuickHit : SlotMachine
 
     void Update()
     {
-        if (Input.GetKey(KeyCode.Escape))
-        {
-            SceneManager.Instance.EnterSceneAsync("Lobby");
-        }
-        
         // Auto-stop: once NormalAutoStopTime has passed, the result stops the reels as soon as it
         // arrives. After MaxWaitStopTime with no reply, an error is shown and the timer restarts,
         // so the message repeats every 30 seconds while still waiting.
@@ -1092,8 +1087,7 @@ public class QuickHit : SlotMachine
         GetCurState().Update(Time.deltaTime);
 
 
-        // Lobby exit on key press, allowed only when idle. The GetKey check above already leaves
-        // on any frame the key is held, whatever the state.
+        // Lobby exit on key press, allowed only when idle.
         if(Input.GetKeyDown(KeyCode.Escape) && CurSpinState == SpinStateType.SST_IDLE)
         {
             SceneManager.Instance.EnterSceneAsync("Lobby");
@@ -1190,7 +1184,7 @@ public class QuickHit : SlotMachine
                 }
                 AudioManager.Instance.StopSoundEffect(audio);
                 AudioManager.Instance.PlaySoundEffect(soundData.EndSound);
-                DelaySounds.Remove(soundData);
+                DelaySounds.RemoveAt(i);
                 break;
             }
         }

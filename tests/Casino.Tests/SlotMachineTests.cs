@@ -187,6 +187,35 @@ namespace Casino.Tests
                 Program.Actions["escape"](new[] { "escape" });
                 Assert.True(Game.WaitFor(() => Application.loadedLevelName == "Lobby", 60f));
                 Assert.Null(Program.Machine());
+
+                // in the other machines an escape while the reels roll keeps the machine, and one in idle enters the lobby once
+                var lobbyEntries = new List<string>();
+                Action<string> take = line => { if (line == "Enter scene:Lobby") lobbyEntries.Add(line); };
+                Debug.Logged += take;
+                try
+                {
+                    foreach (string level in new[] { "DoubleDiamond", "QuickHit", "LightningLink", "LightningLink2" })
+                    {
+                        Program.Enter(level);
+                        Assert.True(Game.WaitFor(() => Application.loadedLevelName == level && Program.Machine() != null && Program.Machine().IsInState("Idle"), 60f));
+                        SlotMachine other = Program.Machine();
+                        lobbyEntries.Clear();
+                        Program.Hold(Engine.FrameLength);
+                        Game.Wait(0.3f);
+                        Program.Actions["escape"](new[] { "escape" });
+                        Game.Wait(0.5f);
+                        Assert.Empty(lobbyEntries);
+                        Assert.Same(other, Program.Machine());
+                        Assert.True(Game.WaitFor(() => other.IsInState("Idle"), 300f));
+                        Program.Actions["escape"](new[] { "escape" });
+                        Assert.True(Game.WaitFor(() => Application.loadedLevelName == "Lobby", 60f));
+                        Assert.Single(lobbyEntries);
+                    }
+                }
+                finally
+                {
+                    Debug.Logged -= take;
+                }
             });
         }
 
