@@ -622,11 +622,11 @@ public class ExpectWinStrategy_TripleDiamond : ExpectWinStrategy
                 gameSlot.bNeedPlayBonus2 = true;
             }
         }
-        else if (Globals.Instance.ResultMatrix[0, GameDefines.WheelMiddleLineIndex - 1] != Globals.Instance.GetItemIdByEnumType(TripleDiamondItemType.TDIT_BLANK)
-            || Globals.Instance.ResultMatrix[0, GameDefines.WheelMiddleLineIndex] != Globals.Instance.GetItemIdByEnumType(TripleDiamondItemType.TDIT_BLANK)
-            || Globals.Instance.ResultMatrix[0, GameDefines.WheelMiddleLineIndex + 1] != Globals.Instance.GetItemIdByEnumType(TripleDiamondItemType.TDIT_BLANK))
+        else if (Globals.Instance.ResultMatrix[0, GameDefines.WheelMiddleLineIndex - 1] != nBlankType
+            || Globals.Instance.ResultMatrix[0, GameDefines.WheelMiddleLineIndex] != nBlankType
+            || Globals.Instance.ResultMatrix[0, GameDefines.WheelMiddleLineIndex + 1] != nBlankType)
         {
-            // Second case: wheel 1 has a non-blank cell, tested against the TripleDiamond blank,
+            // Second case: wheel 1 has a non-blank cell, tested against the machine's blank,
             // and no win symbol. Wheel 2 must now show the win symbol, and both cells of each
             // matching pair are recorded.
             bool bExpect = false;

@@ -813,10 +813,9 @@ public class FiveXSliding : SlotMachine
         
         if (CurWinType == WinType.WT_15X_MORE)
         {
-            // Range(0, 100) gives 0 to 99. With <=, a chance of 0 still hits about 1 time in 100,
-            // and a chance of 99 or more always hits. The rating prompt is shown only when the
-            // wheel is not.
-            if (UnityEngine.Random.Range(0, 100) <= EconomyController.Instance.Economy.bigWinWheel.pricing.chance)
+            // Range(0, 100) gives 0 to 99, so the wheel opens chance times in 100: never at 0,
+            // always at 100. The rating prompt is shown only when the wheel is not.
+            if (UnityEngine.Random.Range(0, 100) < EconomyController.Instance.Economy.bigWinWheel.pricing.chance)
             {
                 StopAutoSpin();
                 PlayerDataManager.Instance.bigWinWheelManager.Open(CurWinNumber);

@@ -50,10 +50,11 @@ public class RHRSlotMachineIdle : SlotMachineStateBase<RedHotRespin>
         IsSpinButtonPressed = true;
     }
     /// <summary>
-    /// Release spins once only if the press was seen in this state.
+    /// Release ends the hold's timing and spins once only if the press was seen in this state.
     /// </summary>
     public override void OnSpinButtonReleased()
     {
+        fCurHoldSpinButtonTime = 0;
         if (IsSpinButtonPressed)
         {
             CurSlotMachine.GoToState("SpinOnce");

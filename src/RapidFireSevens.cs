@@ -776,9 +776,9 @@ public class RapidFireSevens : SlotMachine
         //big win 
         if (CurWinType == WinType.WT_15X_MORE)
         {
-            // Range(0, 100) with ints gives 0 to 99, and <= chance means a chance of 0 still fires
-            // 1 time in 100.
-            if (UnityEngine.Random.Range(0, 100) <= EconomyController.Instance.Economy.bigWinWheel.pricing.chance)
+            // Range(0, 100) with ints gives 0 to 99, and < chance means the wheel opens chance
+            // times in 100, never at a chance of 0.
+            if (UnityEngine.Random.Range(0, 100) < EconomyController.Instance.Economy.bigWinWheel.pricing.chance)
             {
                 StopAutoSpin();
                 PlayerDataManager.Instance.bigWinWheelManager.Open(CurWinNumber);

@@ -743,8 +743,8 @@ public class RedHotRespin : SlotMachine
 		{
 			int random = Random.Range(0, 100);
 			// Random.Range with int bounds returns 0..99, so a chance value of c opens the wheel
-			// with probability (c+1)/100, and a chance of 99 or more always opens it.
-			if (random <= Assets.Casino.Scripts.Controller.EconomyController.Instance.Economy.bigWinWheel.pricing.chance)
+			// with probability c/100, and a chance of 100 or more always opens it.
+			if (random < Assets.Casino.Scripts.Controller.EconomyController.Instance.Economy.bigWinWheel.pricing.chance)
 			{
 				StopAutoSpin();
 				PlayerDataManager.Instance.bigWinWheelManager.Open(WinChips);
@@ -1296,7 +1296,7 @@ public class RedHotRespin : SlotMachine
 				AudioManager.Instance.PlaySoundEffect(nextData.EndSound, false);
 				// Only the first match is removed; then the loop exits, so removing while
 				// iterating does not skip items.
-				DelaySounds.Remove(nextData);
+				DelaySounds.RemoveAt(i);
 				break;
 			}
 		}
@@ -1340,13 +1340,6 @@ public class RedHotRespin : SlotMachine
 	
 	void Update()
 	{
-        // GetKey fires on every frame the key is held, so a held Escape leaves for the lobby in
-        // any spin phase.
-        if (Input.GetKey(KeyCode.Escape))
-        {
-            SceneManager.Instance.EnterSceneAsync("Lobby");
-        }
-
 		// Counts only while the reels spin freely; once a result has arrived and at least
 		// NormalAutoStopTime (1 s) has passed, stopping is requested automatically, so a spin
 		// always lasts at least one second.

@@ -845,7 +845,7 @@ public class TripleRedHotSevensFreespin : SlotMachine
         // setting, or else a rating prompt; both stop auto spin.
         if (CurWinType == WinType.WT_15X_MORE)
         {
-            if(UnityEngine.Random.Range(0, 100) <= EconomyController.Instance.Economy.bigWinWheel.pricing.chance)
+            if(UnityEngine.Random.Range(0, 100) < EconomyController.Instance.Economy.bigWinWheel.pricing.chance)
             {
                 StopAutoSpin();
                 PlayerDataManager.Instance.bigWinWheelManager.Open(WinChips);
@@ -1557,7 +1557,7 @@ public class TripleRedHotSevensFreespin : SlotMachine
                 AudioManager.Instance.StopSoundEffect(audio);
                 AudioManager.Instance.PlaySoundEffect(delayAudio.EndSound, false);
 
-                DelaySounds.Remove(delayAudio);
+                DelaySounds.RemoveAt(i);
 
                 break;
             }
@@ -1607,11 +1607,6 @@ public class TripleRedHotSevensFreespin : SlotMachine
     /// </summary>
     void Update()
     {
-        if (Input.GetKey(KeyCode.Escape))
-        {
-            SceneManager.Instance.EnterSceneAsync("Lobby");
-        }
-
         // Once the reels have rolled for NormalAutoStopTime and a result is in, they are stopped
         // automatically.
         if (CurSpinState == SpinStateType.SST_ROLLING)
@@ -1635,8 +1630,7 @@ public class TripleRedHotSevensFreespin : SlotMachine
 
         GetCurState().Update(Time.deltaTime);
 
-        // Escape while the reels are idle leaves for the lobby; the held-key check at the top acts
-        // in any state.
+        // Escape while the reels are idle leaves for the lobby.
         if (Input.GetKeyDown(KeyCode.Escape) && CurSpinState == SpinStateType.SST_IDLE)
         {
             SceneManager.Instance.EnterSceneAsync("Lobby");

@@ -239,7 +239,7 @@ public class WolfRun : SlotMachine
 			float posx = PanelLeftTop.position.x+l * (cellSize.x+LineSepratorSpace) + halfCellSizeX;
 			// The reel origin is placed so that the highest tile, stacked up along Z, is centred
 			// half a cell below the panel top.
-			float posz = PanelLeftTop.localPosition.z - (totalCell-1)*(cellSize.y) - halfCellSizeY;
+			float posz = PanelLeftTop.position.z - (totalCell-1)*(cellSize.y) - halfCellSizeY;
 			t.position = new Vector3 (posx, 0f, posz);
 			t.localScale = Vector3.one;
 			line.name = "Line" + (l + 1).ToString("000");
@@ -808,7 +808,7 @@ public class WolfRun : SlotMachine
 			foreach (object wins in (List<object>) matrix) {
 				WinLineData wld = new WinLineData ();
 				// Uses & rather than && so all three fields are read even when one is missing.
-				hasValue = hasValue & JsonHelper.GetValue ((JsonObject)wins, "sym", out wld.HitTypeName, wld.HitTypeName);
+				hasValue = JsonHelper.GetValue ((JsonObject)wins, "sym", out wld.HitTypeName, wld.HitTypeName);
 				hasValue = hasValue & JsonHelper.GetValue ((JsonObject)wins, "max", out wld.WinMoney, wld.WinMoney);
 				hasValue = hasValue & JsonHelper.GetValue ((JsonObject)wins, "line", out tmp, tmp);
 				if (hasValue) {

@@ -150,6 +150,14 @@ namespace Casino.Tests
         {
             Play<RedHotRespin>("RedHotRespin", (machine, replies) =>
             {
+                // An escape while the reels roll leaves the player in the machine; the spin ends.
+                Program.Hold(Engine.FrameLength);
+                Game.Wait(0.5f);
+                Program.Actions["escape"](new[] { "escape" });
+                Game.Wait(1f);
+                Assert.Equal("RedHotRespin", Application.loadedLevelName);
+                Assert.True(Game.WaitFor(() => machine.IsInState("Idle"), 120f));
+
                 for (int i = 0; i < 40 && (replies.Last == null || replies.Last["result"]["respin"] == null); i++) SpinOnce(machine);
                 JObject reply = replies.Last;
                 JToken respin = reply["result"]["respin"];
@@ -158,6 +166,18 @@ namespace Casino.Tests
                 Assert.False(machine.bNeedRespin);
                 AssertReelsShow(machine, respin["matrix"]);
                 AssertCountedUpTo(machine, reply, (long)reply["result"]["chips"] + (long)respin["chips"]);
+
+                // Spin pressed during an auto spin that brings a respin: the respin plays, then auto spin stops.
+                int spins = replies.All.Count;
+                Program.Hold(machine.HoldToAutoSpinTime + 0.5f);
+                Assert.True(Game.WaitFor(() => replies.All.Count > spins && replies.Last["result"]["respin"] != null, 400f));
+                Assert.True(machine.IsInState("AutoSpin"));
+                spins = replies.All.Count;
+                Program.Hold(Engine.FrameLength);
+                Assert.True(Game.WaitFor(() => machine.IsInState("Idle"), 120f));
+                Game.Wait(10f);
+                Assert.Equal(spins, replies.All.Count);
+                Assert.True(machine.IsInState("Idle"));
             });
         }
 

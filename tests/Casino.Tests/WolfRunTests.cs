@@ -90,6 +90,27 @@ namespace Casino.Tests
         }
 
         [Fact]
+        public void TheReelsFillThePanelWhenItsCornersLieUnderAMovedParent()
+        {
+            Device.New();
+            Engine.Reset();
+            Engine.RegisterLevel("WolfRun", () => Ui.Root("Canvas", canvas =>
+            {
+                Game.Machines["WolfRun"](canvas);
+                canvas.position = new Vector3(0f, 0f, 3f);
+            }));
+            Engine.StartLevel("WolfRun");
+            Game.Wait(0.1f);
+            WolfRun machine = Machine();
+            float top = machine.PanelLeftTop.position.z, bottom = machine.PanelRightBottom.position.z, half = (top - bottom) / 8f;
+            foreach (Line reel in Reels())
+            {
+                Assert.Equal(top - half, reel.items[6].transform.position.z, 3);
+                Assert.Equal(bottom + half, reel.items[3].transform.position.z, 3);
+            }
+        }
+
+        [Fact]
         public void ThePayTableHasARowPerSymbolAndOpensAndCloses()
         {
             EnterDirectly();
