@@ -166,6 +166,18 @@ namespace Casino.Tests
                 Assert.False(tile.ExpectWinHighlight.gameObject.activeSelf);
                 tile.ShowExpectWinEffect();
                 Assert.True(tile.ExpectWinHighlight.gameObject.activeSelf);
+
+                // Spin pressed during an auto spin that brings a respin: the respin plays, then auto spin stops.
+                int spins = replies.All.Count;
+                Program.Hold(machine.HoldToAutoSpinTime + 0.5f);
+                Assert.True(Game.WaitFor(() => replies.All.Count > spins && replies.Last["result"]["respin"] != null, 400f));
+                Assert.True(machine.IsInState("AutoSpin"));
+                spins = replies.All.Count;
+                Program.Hold(Engine.FrameLength);
+                Assert.True(Game.WaitFor(() => machine.IsInState("Idle"), 120f));
+                Game.Wait(10f);
+                Assert.Equal(spins, replies.All.Count);
+                Assert.True(machine.IsInState("Idle"));
             });
         }
 
@@ -196,13 +208,13 @@ namespace Casino.Tests
                 Assert.True(Game.WaitFor(() => Application.loadedLevelName == "Lobby", 60f));
                 Assert.Null(Program.Machine());
 
-                // in the other machines an escape while the reels roll keeps the machine, and one in idle enters the lobby once
+                // an escape while the reels roll keeps the machine, and one in idle enters the lobby once
                 var lobbyEntries = new List<string>();
                 Action<string> take = line => { if (line == "Enter scene:Lobby") lobbyEntries.Add(line); };
                 Debug.Logged += take;
                 try
                 {
-                    foreach (string level in new[] { "DoubleDiamond", "QuickHit", "LightningLink", "LightningLink2" })
+                    foreach (string level in new[] { "RedHotRespin", "DoubleDiamond", "QuickHit", "LightningLink", "LightningLink2" })
                     {
                         Program.Enter(level);
                         Assert.True(Game.WaitFor(() => Application.loadedLevelName == level && Program.Machine() != null && Program.Machine().IsInState("Idle"), 60f));
