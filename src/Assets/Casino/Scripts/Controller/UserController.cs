@@ -112,23 +112,23 @@ namespace Assets.Casino.Scripts.Controller {
     private IEnumerator LoadFacebookProfilePic(){
       Debug.Log("Start getting profile pic");
       string facebookProfileImageUri = string.Format(AppClient.FacebookProfilePicApi, Instance.FacebookId);
-      WWW url = new WWW(facebookProfileImageUri);
-      Texture2D textFb2 = new Texture2D(128 , 128, TextureFormat.RGB24, false);
+      WWW request = new WWW(facebookProfileImageUri);
+      Texture2D profileTexture = new Texture2D(128 , 128, TextureFormat.RGB24, false);
       // The texture is created before the download, and LoadImageIntoTexture resizes it to the
       // image's actual size.
-      yield return url;
-      url.LoadImageIntoTexture(textFb2);
-      url.Dispose();
-      facebookUserSprite = Sprite.Create(textFb2, new Rect(0 , 0 , textFb2.width , textFb2.height), Vector2.zero);
+      yield return request;
+      request.LoadImageIntoTexture(profileTexture);
+      request.Dispose();
+      facebookUserSprite = Sprite.Create(profileTexture, new Rect(0 , 0 , profileTexture.width , profileTexture.height), Vector2.zero);
     }
 
     private IEnumerator LoadFacebookProfile()
     {
       string facebookProfileUri = string.Format(AppClient.FacebookProfileApi, Instance.FacebookId, Instance.FacebookAccessToken);
-      WWW url = new WWW(facebookProfileUri);
-      yield return url;
-      string returnData = url.text;
-      url.Dispose();
+      WWW request = new WWW(facebookProfileUri);
+      yield return request;
+      string returnData = request.text;
+      request.Dispose();
       Debug.Log(returnData);
       var facebookProfile = JsonConvert.DeserializeObject<FacebookProfileObj>(returnData);
       int spaceIndex = facebookProfile.Name.IndexOf(" ");
@@ -226,8 +226,8 @@ namespace Assets.Casino.Scripts.Controller {
     public bool CanRateApp()
     {
       Debug.Log("************************************I am evaluated***************************");
-      DateTime lastDailyTimeStamp = JsonHelper.ConvertJsonStringToDateTime(User.awardTimeStamps.lastRatingAwardTimeStamp);
-      Debug.Log("Last rating is:"+lastDailyTimeStamp);
+      DateTime lastRatingTimeStamp = JsonHelper.ConvertJsonStringToDateTime(User.awardTimeStamps.lastRatingAwardTimeStamp);
+      Debug.Log("Last rating is:"+lastRatingTimeStamp);
       Debug.Log("Utc Now is:" + DateTime.UtcNow);
       string storedBuild = Storage.Instance.Get(_buildVersionString);
       Debug.Log("Stored Build Version:" + storedBuild + ".");
@@ -250,7 +250,7 @@ namespace Assets.Casino.Scripts.Controller {
      
       // All three must hold: at least 24 hours since the last rating award, a build version
       // different from the one saved when rating was completed, and no recent cancel.
-      return (DateTime.UtcNow - lastDailyTimeStamp >= TimeSpan.FromHours(24)&&(!Application.version.Equals(storedBuild) && IsPromptRating));
+      return (DateTime.UtcNow - lastRatingTimeStamp >= TimeSpan.FromHours(24)&&(!Application.version.Equals(storedBuild) && IsPromptRating));
     }
 
     public void RateAppComplete()
