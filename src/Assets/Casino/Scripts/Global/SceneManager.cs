@@ -255,10 +255,9 @@ namespace Assets.Casino.Scripts.Global {
         public void StopAutoSpin() {
             // The spin is stopped only when exactly one DoubleDiamond exists. If there are none or
             // several, nothing happens.
-            DoubleDiamond[] topContrller = FindObjectsOfType(typeof(DoubleDiamond)) as DoubleDiamond[];
-            if (topContrller.Length == 1) {
-                var test = topContrller[0];
-                test.StopAutoSpin();
+            DoubleDiamond[] doubleDiamonds = FindObjectsOfType(typeof(DoubleDiamond)) as DoubleDiamond[];
+            if (doubleDiamonds.Length == 1) {
+                doubleDiamonds[0].StopAutoSpin();
             }
         }
 
