@@ -116,9 +116,9 @@ namespace Assets.Casino.Scripts.PomeloClient
                     Debug.Log("Facebook id:" + facebookId);
                     Debug.Log("Device Id:" + deviceId);
 
-                    ExecuteConnect(AppClient.ConnectorLoginRoute, msg, (data2) =>
+                    ExecuteConnect(AppClient.ConnectorLoginRoute, msg, (data) =>
                     {
-                        UserController.Instance.RegisterUser(data2);
+                        UserController.Instance.RegisterUser(data);
                         // Passes true when the registered user has a FacebookId.
                         AnalyticsManager.LogLogin(UserController.Instance.FacebookId != string.Empty);
                         SceneManager.Instance.EnterLobbyScene();
@@ -165,7 +165,7 @@ namespace Assets.Casino.Scripts.PomeloClient
                             {
                                 // Code 1001 and every other non-OK reply are handled the same way:
                                 // the user is cleared and the player goes to Login.
-                                if (Code.GetCode(data) == 1001)
+                                if (Code.GetCode(data) == (int)Code.LogicErrorCode.FA_TOKEN_INVALID)
                                 {
                                     UserController.Instance.ClearUser();
                                     SceneManager.Instance.EnterScene("Login");
