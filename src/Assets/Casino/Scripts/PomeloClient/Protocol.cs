@@ -32,8 +32,8 @@ namespace Assets.Casino.Scripts.PomeloClient
             byteArray[index++] = Convert.ToByte(route.Length & 0xFF);	
 			
 			char[] routeChars = route.ToCharArray();
-			int routeLenth = routeChars.Length;
-			for(int i = 0; i < routeLenth; i++)
+			int routeLength = routeChars.Length;
+			for(int i = 0; i < routeLength; i++)
 			{
 				// Convert.ToByte throws for any char above 255, so routes must use single-byte
 				// characters.
