@@ -30,21 +30,21 @@ namespace Assets.Casino.Scripts.Common
             prefix = string.Empty;
             key = string.Empty;
 
-            var strArray = route.Split('.');
-            var count = strArray.Count();
+            var segments = route.Split('.');
+            var count = segments.Count();
             for (var i = 0; i < count - 1; i++ )
             {
                 if (i == 0)
                 {
-                    prefix += strArray[i];
+                    prefix += segments[i];
                 }
                 else
                 {
-                    prefix = prefix + "." + strArray[i];
+                    prefix = prefix + "." + segments[i];
                 }
             }
 
-            key = strArray[count - 1];
+            key = segments[count - 1];
         }
 
         /// <summary>
@@ -99,21 +99,21 @@ namespace Assets.Casino.Scripts.Common
                 return false;
             }
                 
-            var strArray = route.Split('.');
-            var count = strArray.Count();
+            var segments = route.Split('.');
+            var count = segments.Count();
             try
             {
                 var currentObj = jsonObj;
                 for (var i = 0; i < count; i++ )
                 {
-                    object obj;
-                    var isExist = currentObj.TryGetValue(strArray[i], out obj);
+                    object child;
+                    var isExist = currentObj.TryGetValue(segments[i], out child);
                     if (!isExist)
                     {
                         return false;
                     }
 
-                    currentObj = (JsonObject) obj;
+                    currentObj = (JsonObject) child;
                 }
 
                 value = currentObj;
@@ -135,8 +135,7 @@ namespace Assets.Casino.Scripts.Common
             // as UTC whatever the device's time zone. A string that does not parse gives the
             // current time.
             bool isValid = DateTime.TryParseExact(dateTimeString, "yyyy-MM-dd\\THH:mm:ss.FFF\\Z", CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal, out dateValue);
-            DateTime UTCDateValue = isValid ? dateValue.ToUniversalTime() : DateTime.UtcNow;
-            return UTCDateValue;
+            return isValid ? dateValue.ToUniversalTime() : DateTime.UtcNow;
         }
 
         public static bool GetValue<T>(JsonObject jsonObj, string route, out T value, T defaultValue)
@@ -254,8 +253,7 @@ namespace Assets.Casino.Scripts.Common
         {
             try
             {
-                var jsonString = JsonConvert.SerializeObject(obj);
-                return jsonString;
+                return JsonConvert.SerializeObject(obj);
             }
             catch (Exception e)
             {
@@ -271,8 +269,7 @@ namespace Assets.Casino.Scripts.Common
             {
                 // Any failure is swallowed and returns default(T), which is null for reference
                 // types.
-                var instance = JsonConvert.DeserializeObject<T>(serialized);
-                return instance;
+                return JsonConvert.DeserializeObject<T>(serialized);
             }
             catch (Exception)
             {
@@ -293,8 +290,7 @@ namespace Assets.Casino.Scripts.Common
                 var jsonString = SimpleJson.SimpleJson.SerializeObject(jsonObj);
                 Debug.Log(jsonString);
 
-                var instance = DeserializeObject<T>(jsonString);
-                return instance;
+                return DeserializeObject<T>(jsonString);
             }
             catch (Exception e)
             {
