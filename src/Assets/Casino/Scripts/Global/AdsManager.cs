@@ -134,10 +134,7 @@ namespace Assets.Casino.Scripts.Global
         public void InitializeVungle()
         {
          
-                var appID = string.Empty;
-                string key = "android_app_id";
-                string value = "VUNGLE_APP_ID";
-                appID = value;
+                var appID = "VUNGLE_APP_ID";
 
                 // All placements start as false, and the keys become the array passed to
                 // Vungle.init. Dictionary key order is not guaranteed, so the array order can
@@ -149,15 +146,15 @@ namespace Assets.Casino.Scripts.Global
                     { vunglePlacementMap[AdsManager.LevelUp3], false },
                 };
 
-                string[] placemetIDs = new string[placements.Keys.Count];
-            placements.Keys.CopyTo(placemetIDs, 0);
+                string[] placementIDs = new string[placements.Keys.Count];
+            placements.Keys.CopyTo(placementIDs, 0);
 
                 //Event
                 initializeEventHandlers();
 
              Debug.Log("Android ID:" + appID + " start!");
 
-            Vungle.init(appID, placemetIDs);
+            Vungle.init(appID, placementIDs);
 
         }
 
@@ -218,16 +215,12 @@ namespace Assets.Casino.Scripts.Global
 
         public string GetAdmobAdUnitId()
         {
-            string returnvalue = string.Empty;
-            returnvalue= "ADMOB_INTERSTITIAL_AD_UNIT_ID";
-            return returnvalue;
+            return "ADMOB_INTERSTITIAL_AD_UNIT_ID";
         }
 
         public string GetAdmobRewardedAdUnitId()
         {
-            string returnvalue = string.Empty;
-            returnvalue = "ADMOB_REWARDED_AD_UNIT_ID";
-            return returnvalue;
+            return "ADMOB_REWARDED_AD_UNIT_ID";
         }
 
         public void InitializeAdmob()
@@ -352,12 +345,12 @@ namespace Assets.Casino.Scripts.Global
                 if (AppClient.StoreType != AppClient.amazon)
                 {
                     //If One has a rewarded video then it will return true
-                    return adMobRewardBasedVideoAd.IsLoaded() || AppLovin.IsIncentInterstitialReady((string)null) || Chartboost.hasRewardedVideo(CBLocation.Default);
+                    return adMobRewardBasedVideoAd.IsLoaded() || AppLovin.IsIncentInterstitialReady(null) || Chartboost.hasRewardedVideo(CBLocation.Default);
                     
                 } else
                 {
                     //If One has a rewarded video then it will return true
-                    return AppLovin.IsIncentInterstitialReady((string)null) || Chartboost.hasRewardedVideo(CBLocation.Default);
+                    return AppLovin.IsIncentInterstitialReady(null) || Chartboost.hasRewardedVideo(CBLocation.Default);
                 }
             }
             catch
@@ -550,14 +543,14 @@ namespace Assets.Casino.Scripts.Global
 
         public void PreloadApplovinRewardedAds()
         {
-            if (AppLovin.IsIncentInterstitialReady((string)null))
+            if (AppLovin.IsIncentInterstitialReady(null))
             {
                 Debug.Log("Reward ads is ready");
             }
             else
             {
                 Debug.Log("Reward ads is not ready");
-                AppLovin.LoadRewardedInterstitial((string)null);
+                AppLovin.LoadRewardedInterstitial(null);
             }
         }
 
@@ -565,7 +558,7 @@ namespace Assets.Casino.Scripts.Global
         {
             try
             {
-                if (AppLovin.IsIncentInterstitialReady((string)null))
+                if (AppLovin.IsIncentInterstitialReady(null))
                 {
                     Debug.Log("Applovin Reward ads is ready");
                     AnalyticsManager.LogAds(AdsManager.RewardedAdViewEvent, applovinName);
@@ -575,7 +568,7 @@ namespace Assets.Casino.Scripts.Global
                 else
                 {
                     Debug.Log("Applovin Reward ads is not ready");
-                    AppLovin.LoadRewardedInterstitial((string)null);
+                    AppLovin.LoadRewardedInterstitial(null);
                     return false;
                 }
             }
@@ -703,7 +696,7 @@ namespace Assets.Casino.Scripts.Global
             {
                 // After a hidden interstitial, AppLovin reloads with a null zone, not the zone IDs
                 // from applovinPlacementMap.
-                AppLovin.PreloadInterstitial((string)null);
+                AppLovin.PreloadInterstitial(null);
             }
             else if (ev.Contains("LOADEDINTER"))
             {
@@ -736,7 +729,7 @@ namespace Assets.Casino.Scripts.Global
             }
             else if (ev.Contains("HIDDENREWARDED"))
             {
-                AppLovin.LoadRewardedInterstitial((string)null);
+                AppLovin.LoadRewardedInterstitial(null);
             }
         }
 
