@@ -116,9 +116,9 @@ namespace Assets.Casino.Scripts.Controller {
       var slotEconomy = Instance.GetSlotEconomy(codeName);
       // Expects groups sorted by ascending bet. The first group whose bet is at least the given
       // bet is chosen, and larger bets fall into the last group.
-      foreach (var tr in slotEconomy.tournamentGroups) {
-        if (bet <= tr.bet) {
-          return tr;
+      foreach (var group in slotEconomy.tournamentGroups) {
+        if (bet <= group.bet) {
+          return group;
         }
       }
       return slotEconomy.tournamentGroups[slotEconomy.tournamentGroups.Count - 1];
