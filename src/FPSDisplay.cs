@@ -29,9 +29,9 @@ public class FPSDisplay : MonoBehaviour
         style.fontSize = h * 2 / 50;
         style.normal.textColor = new Color(1.0f, 1.0f, 1.0f, 1.0f);
         // At a steady 60 fps the average nears 0.0167, shown as 16.7 ms and 60 fps.
-        float fps = deltaTime * 1000.0f;
-        float msec = 1.0f / deltaTime;
-        string text = string.Format("{0:0.0} ms ({1:0.} fps)", fps, msec);
+        float msec = deltaTime * 1000.0f;
+        float fps = 1.0f / deltaTime;
+        string text = string.Format("{0:0.0} ms ({1:0.} fps)", msec, fps);
         GUI.Label(rect, text, style);
     }
 }
