@@ -22,7 +22,7 @@ public static class GameObjectPoolManager {
 			go = (GameObject)pool.Available.Pop ();
 		}
 		if (go == null) {
-			go = (GameObject)Object.Instantiate (prefab, pos, rot);
+			go = Object.Instantiate (prefab, pos, rot);
 			pool.All.Add (go);
 			owners[go] = pool;
 		} else {
