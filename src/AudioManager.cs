@@ -80,11 +80,11 @@ public class AudioManager : MonoBehaviour {
 	/// <summary>
 	/// Play background music
 	/// </summary>
-	/// <param name="m_PlayClip">M_ play clip.</param>
-	public void PlayBG (AudioClip m_PlayClip){
+	/// <param name="clip">Clip.</param>
+	public void PlayBG (AudioClip clip){
 		// Unlike the name overload, this leaves m_CurMusicName unchanged.
 		if (m_bEnableSoundFX) {
-			m_AudioMgr.clip = m_PlayClip;
+			m_AudioMgr.clip = clip;
 			m_AudioMgr.Play ();
 		}
 	}
