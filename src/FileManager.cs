@@ -13,9 +13,7 @@ public static class FileManager  {
 		string path = Application.persistentDataPath + "/" + fileName;
 		
 		// CreateText replaces an existing file; the caller must dispose the writer.
-		StreamWriter  writer = File.CreateText(path );
-		
-		return writer;
+		return File.CreateText(path );
 	}
 
 	public static StreamReader OpenReadFile( string fileName )
@@ -26,8 +24,7 @@ public static class FileManager  {
 		// reader.
 		if ( File.Exists( path ) )
 		{
-			StreamReader reader = new StreamReader(path); 
-			return reader;
+			return new StreamReader(path); 
 		}
 		else
 		{
@@ -49,8 +46,7 @@ public static class FileManager  {
 		
 		if ( File.Exists( path ) )
 		{
-			StreamReader reader = new StreamReader(path); 
-			return reader;
+			return new StreamReader(path); 
 		}
 		else
 		{
