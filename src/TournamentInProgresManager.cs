@@ -160,7 +160,7 @@ public class TournamentInProgresManager : MonoBehaviour
         BetRangeText.text = currentTournament.TournamentGroup.description; 
         PricePoolText.text = currentTournament.totalPrize.ToString ("#,##0"); 
         // Negative left time is clamped to 0 so it reads as ended.
-        mSecondsToEndTournament = currentTournament.tournamentLeftTime <= 0 ? 0 : (float)currentTournament.tournamentLeftTime;
+        mSecondsToEndTournament = currentTournament.tournamentLeftTime <= 0 ? 0 : currentTournament.tournamentLeftTime;
         Debug.Log ("EndTime Utc:" + currentTournament.EndTime + "; Current Utc:" + DateTime.UtcNow);
         UpdateRankingPanel (result);
         if (mSecondsToEndTournament <= 0) {
@@ -282,8 +282,8 @@ public class TournamentInProgresManager : MonoBehaviour
         
         PomeloConnector.Instance.Execute(AppClient.TournamentCurrentRankByIdRoute, jsonObject, data =>
         {
-            // Error code 10004 is logged and the panel left unchanged.
-            if (Code.GetCode(data) == 10004)
+            // A current rank not found is logged and the panel left unchanged.
+            if (Code.GetCode(data) == (int)Code.LogicErrorCode.T_CURRENT_RANK_NOT_FOUND)
             {
                 Debug.Log ("This is an error when fetching current rank!");
                 return;
