@@ -38,14 +38,12 @@ public class TournamentRankItem : MonoBehaviour
             if (UserController.Instance.facebookUserSprite != null) {
                 FacebookImg.sprite = UserController.Instance.facebookUserSprite;
             } else {
-                Sprite sprite = Resources.Load<Sprite> ("defaultUser");
-                FacebookImg.sprite = sprite;
+                FacebookImg.sprite = Resources.Load<Sprite> ("defaultUser");
             }
         } else {
             // Other players' pictures load from Resources by facebookId; an unknown id gives a
             // null sprite.
-            Sprite sprite = Resources.Load<Sprite>("fbIcons/" + facebookId);
-            FacebookImg.sprite = sprite;
+            FacebookImg.sprite = Resources.Load<Sprite>("fbIcons/" + facebookId);
         }
 
 

@@ -77,8 +77,7 @@ public class TournamentWinManager : MonoBehaviour
         Debug.Log("Dict:" + this.dict);
         Debug.Log("Rank:" + rank);
         // rank must be 1, 2 or 3; any other key throws.
-        Sprite prizeSprite = Resources.Load<Sprite>(dict[rank]);
-        prizeImage.sprite = prizeSprite;
+        prizeImage.sprite = Resources.Load<Sprite>(dict[rank]);
         prizeText.text = win.ToString("#,##0");
         this.win = win;
         winPanel.localPosition = Vector3.zero;
@@ -134,11 +133,9 @@ public class TournamentWinManager : MonoBehaviour
 
     private void UpdateCheckBox() {
         if (shareToFacebook) {
-            Sprite sprite = Resources.Load<Sprite> (dict [5]);
-            checkBox.sprite = sprite;
+            checkBox.sprite = Resources.Load<Sprite> (dict [5]);
         } else {
-            Sprite sprite = Resources.Load<Sprite> (dict [4]);
-            checkBox.sprite = sprite;
+            checkBox.sprite = Resources.Load<Sprite> (dict [4]);
         }
     }
 }
