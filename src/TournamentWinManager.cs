@@ -34,7 +34,7 @@ public class TournamentWinManager : MonoBehaviour
     private long win;
 
 
-    private Dictionary<int, string> dict;
+    private Dictionary<int, string> spriteNames;
 
     private bool bInited = false;
 
@@ -53,13 +53,13 @@ public class TournamentWinManager : MonoBehaviour
         winPanel.localPosition = Vector3.zero;
         winPanel.gameObject.SetActive(true);
         shareToFacebook = false;
-        this.dict = new Dictionary<int, string>();
+        this.spriteNames = new Dictionary<int, string>();
         // Keys 1-3 are prize sprites by placing, 4 and 5 the unticked and ticked checkbox sprites.
-        this.dict[1] = "TournamentResult-first";
-        this.dict[2] = "TournamentResult-second";
-        this.dict[3] = "TournamentResult-third";
-        this.dict[4] = "tick-box";
-        this.dict[5] = "tick-mark";
+        this.spriteNames[1] = "TournamentResult-first";
+        this.spriteNames[2] = "TournamentResult-second";
+        this.spriteNames[3] = "TournamentResult-third";
+        this.spriteNames[4] = "tick-box";
+        this.spriteNames[5] = "tick-mark";
         UpdateCheckBox();
 
         bInited = true;
@@ -74,10 +74,10 @@ public class TournamentWinManager : MonoBehaviour
             InitPanel();
 
         TournamentWinSound.Play ();
-        Debug.Log("Dict:" + this.dict);
+        Debug.Log("Dict:" + this.spriteNames);
         Debug.Log("Rank:" + rank);
         // rank must be 1, 2 or 3; any other key throws.
-        prizeImage.sprite = Resources.Load<Sprite>(dict[rank]);
+        prizeImage.sprite = Resources.Load<Sprite>(spriteNames[rank]);
         prizeText.text = win.ToString("#,##0");
         this.win = win;
         winPanel.localPosition = Vector3.zero;
@@ -133,9 +133,9 @@ public class TournamentWinManager : MonoBehaviour
 
     private void UpdateCheckBox() {
         if (shareToFacebook) {
-            checkBox.sprite = Resources.Load<Sprite> (dict [5]);
+            checkBox.sprite = Resources.Load<Sprite> (spriteNames [5]);
         } else {
-            checkBox.sprite = Resources.Load<Sprite> (dict [4]);
+            checkBox.sprite = Resources.Load<Sprite> (spriteNames [4]);
         }
     }
 }
