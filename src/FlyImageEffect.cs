@@ -68,7 +68,7 @@ public class FlyImageEffect : MonoBehaviour
     /// <summary>
     /// time is not used; each image always takes 0.5 seconds plus its stagger delay.
     /// </summary>
-    public void StartToFly(RectTransform beginTrans, RectTransform endTrans, OnEffectEnd endMethond, float time = 2.0f)
+    public void StartToFly(RectTransform beginTrans, RectTransform endTrans, OnEffectEnd endMethod, float time = 2.0f)
     {
         BeginTrans = beginTrans;
         EndTrans = endTrans;
@@ -77,7 +77,7 @@ public class FlyImageEffect : MonoBehaviour
         EndPosObj = endTrans.gameObject;
         EndPosObj.SetActive(true);
         FlyingTargets.Add(EndPosObj);
-        OnEffectEndMethod = endMethond;
+        OnEffectEndMethod = endMethod;
 
         // Number comes from the inspector, so it fixes how many images every call spawns.
         GenerateFlyImages(beginTrans, Number);
@@ -91,11 +91,11 @@ public class FlyImageEffect : MonoBehaviour
     {
         float beginX = beginTrans.position.x;
         float beginY = beginTrans.position.y;
-        int spiltNum = number - 1;
+        int gapCount = number - 1;
         int numMinus2 = number - 2;
         // Centres a row of images around beginX, for example with 5 images of width 100 and
-        // spacing 5, beginPosX is beginX - 270.
-        float beginPosX = -(ImageWidth * numMinus2 + spiltNum * SpiltSpace) / 2 - ImageWidth / 2 + beginX;
+        // spacing 5, beginPosX is beginX - 210.
+        float beginPosX = -(ImageWidth * numMinus2 + gapCount * SpiltSpace) / 2 - ImageWidth / 2 + beginX;
         float posX = 0;
 
         for (int i = 0; i < number; i = i + 1)
