@@ -41,11 +41,11 @@ public class TournamentManager : MonoBehaviour
         InProgressManager.UpdateBet (bet);
     }
 
-    public void PopupTournamentComplete(TournamentResult result, TournamentRank rank, int index) {
+    public void PopupTournamentComplete(TournamentResult result, TournamentRank rank, int placing) {
         InProgressManager.gameObject.SetActive (false);
         ResultManager.gameObject.SetActive (true);
-        // rank.award needs a non-null rank; index is the placing shown as 1st, 2nd and so on.
-        ResultManager.ShowResult (result, index, rank.award);
+        // rank.award needs a non-null rank; placing is shown as 1st, 2nd and so on.
+        ResultManager.ShowResult (result, placing, rank.award);
     }
 
     public void SetTournamentBet(long bet) {
