@@ -296,8 +296,8 @@ public class ExpectWinStrategy_DoubleDiamond : ExpectWinStrategy
         if (nFirstWheelHit == Globals.Instance.GetItemIdByEnumType(DoubleDiamondItemType.DDIT_DOUBLEDIAMOND))
         {//第一轮中双钻
             wheelCount[1] = baseCount + 75;
-            wheelCount[2] = baseCount + 49;
-            repeatMoveTime[1] = GameDefines.RepeatTime / 3f;
+            wheelCount[2] = baseCount + Expect_Second_NoThird_Count;
+            repeatMoveTime[1] = Expect_SpeedTime;
             gameSlot.bNeedWheelTwoExpectWin = true;
 
             //先一定要播,否则无法通过3个滚轮的中间线算出Expect赢的滚轮是哪个,因为接下来第2个会输,第3个算完发现到中间线没XXX,这样子就不知道Expect赢的滚轮是哪个
@@ -306,7 +306,7 @@ public class ExpectWinStrategy_DoubleDiamond : ExpectWinStrategy
             if (nSecondWheelHit != Globals.Instance.GetItemIdByEnumType(DoubleDiamondItemType.DDIT_CHEERY) && nSecondWheelHit != Globals.Instance.GetItemIdByEnumType(DoubleDiamondItemType.DDIT_BLANK))
             {//第2轮中双钻或双黄花
                 wheelCount[2] = baseCount + 150;
-                repeatMoveTime[2] = GameDefines.RepeatTime / 3f;
+                repeatMoveTime[2] = Expect_SpeedTime;
                 gameSlot.bNeedWheelThreeExpectWin = true;
                 gameSlot.bNeedPlayBonus2 = true;
                 // Wheel 2's middle cell is recorded only when the near win carries on to wheel 3.
@@ -325,7 +325,7 @@ public class ExpectWinStrategy_DoubleDiamond : ExpectWinStrategy
             {//第1轮中单黄花，第2轮中双钻
                 // This branch adds no cells to ExpectWinArray.
                 wheelCount[2] = baseCount + 87;
-                repeatMoveTime[2] = GameDefines.RepeatTime / 3f;
+                repeatMoveTime[2] = Expect_SpeedTime;
                 gameSlot.bNeedWheelThreeExpectWin = true;
                 gameSlot.bNeedPlayBonus2 = true;
                 if (nThirdWheelHit == nSecondWheelHit)
@@ -381,8 +381,8 @@ public class ExpectWinStrategy_DoubleGold : ExpectWinStrategy
 
         if (nFirstWheelHit == Globals.Instance.GetItemIdByEnumType(DoubleGoldItemType.IT_MB))
         {//第一轮中双MB
-            wheelCount[1] = baseCount + 80;
-            wheelCount[2] = baseCount + 49;
+            wheelCount[1] = baseCount + Expect_Second_Count;
+            wheelCount[2] = baseCount + Expect_Second_NoThird_Count;
             repeatMoveTime[1] = Expect_SpeedTime;
             gameSlot.bNeedWheelTwoExpectWin = true;
 
@@ -558,8 +558,8 @@ public class ExpectWinStrategy_TripleDiamond : ExpectWinStrategy
             || Globals.Instance.ResultMatrix[0, GameDefines.WheelMiddleLineIndex] == nWinType
             || Globals.Instance.ResultMatrix[0, GameDefines.WheelMiddleLineIndex + 1] == nWinType)
         {
-            wheelCount[1] = baseCount + 80;
-            wheelCount[2] = baseCount + 49;
+            wheelCount[1] = baseCount + Expect_Second_Count;
+            wheelCount[2] = baseCount + Expect_Second_NoThird_Count;
             repeatMoveTime[1] = Expect_SpeedTime;
             gameSlot.bNeedWheelTwoExpectWin = true;
 
