@@ -564,18 +564,18 @@ public class ExpectWinStrategy_TripleDiamond : ExpectWinStrategy
             gameSlot.bNeedWheelTwoExpectWin = true;
 
             //先一定要播,否则无法通过3个滚轮的中间线算出Expect赢的滚轮是哪个,因为接下来第2个会输,第3个算完发现到中间线没XXX,这样子就不知道Expect赢的滚轮是哪个
-            int i_index = 0;
-            int nIndex = -1;
+            int checkedRows = 0;
+            int rowOffset = -1;
             // Walks rows middle-1, middle and middle+1 and records each wheel-1 cell that holds
             // the win symbol. For example, hits on top and bottom add two cells.
-            while (i_index < 3)
+            while (checkedRows < 3)
             {
-                if (Globals.Instance.ResultMatrix[0,GameDefines.WheelMiddleLineIndex + nIndex] == nWinType)
+                if (Globals.Instance.ResultMatrix[0,GameDefines.WheelMiddleLineIndex + rowOffset] == nWinType)
                 {
-                    Globals.Instance.AddExpectWinData(0,GameDefines.WheelMiddleLineIndex + nIndex);
+                    Globals.Instance.AddExpectWinData(0,GameDefines.WheelMiddleLineIndex + rowOffset);
                 }
-                ++i_index;
-                ++nIndex;
+                ++checkedRows;
+                ++rowOffset;
             }
 
             bool bExpect = false;
