@@ -38,8 +38,7 @@ public class ExpectWinStrategy_FiveTimeRespin : RespinExpectWinStrategy
             for (int y = 0; y < row.Count; ++y)
             {
                 // Symbols are lowercased before being stored in the result matrix.
-                var str = row[y].ToLower();
-                resArray[i, y] = str;
+                resArray[i, y] = row[y].ToLower();
             }
         }
 
@@ -153,8 +152,7 @@ public class ExpectWinStrategy_FiveTimeRespin : RespinExpectWinStrategy
                 var row = result.respin[RespinCount].matrix[i];
                 for (int y = 0; y < row.Count; ++y)
                 {
-                    var str = row[y].ToLower();
-                    resArray[i, y] = str;
+                    resArray[i, y] = row[y].ToLower();
                 }
             }
 

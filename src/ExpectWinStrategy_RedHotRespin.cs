@@ -36,8 +36,7 @@ public class ExpectWinStrategy_RedHotRespin : RespinExpectWinStrategy
             var row = result.matrix[i];
             for (int y = 0; y < row.Count; ++y)
             {
-                var str = row[y].ToLower();
-                resArray[i, y] = str;
+                resArray[i, y] = row[y].ToLower();
             }
         }
 
@@ -168,8 +167,7 @@ public class ExpectWinStrategy_RedHotRespin : RespinExpectWinStrategy
             var row = result.respin.matrix[i];
             for (int y = 0; y < row.Count; ++y)
             {
-                var str = row[y].ToLower();
-                resArray[i, y] = str;
+                resArray[i, y] = row[y].ToLower();
             }
         }
 
