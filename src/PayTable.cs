@@ -20,7 +20,7 @@ public class PayTable : MonoBehaviour
         float rowHeight = payItemPrefab.GetComponent<RectTransform>().rect.height;
         for (int i = 0; i < sprites.Length; i++)
         {
-            GameObject row = (GameObject)Instantiate(payItemPrefab);
+            GameObject row = Instantiate(payItemPrefab);
             row.name = "PayItem" + (i + 1).ToString("000");
             row.transform.SetParent(transform);
             row.transform.localScale = Vector3.one;
