@@ -36,10 +36,10 @@ public class SlotMachineStateManager : MonoBehaviour
         {
             CurActiveState.Exit();
         }
-        SlotMachineState tmpState = GetStateByName(stateName);
-        if (null != tmpState)
+        SlotMachineState nextState = GetStateByName(stateName);
+        if (null != nextState)
         {
-            CurActiveState = tmpState;
+            CurActiveState = nextState;
             CurActiveState.Init();
         }
     }
