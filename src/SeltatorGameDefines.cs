@@ -125,7 +125,7 @@ public static class GameDefines
 		InitWildRedSevensData();
 		InitDoubleGodData();
 		InitWolfRunData();
-		InitTripleRedHostSevensData();
+		InitTripleRedHotSevensData();
 		InitRedWhiteBlueData();
 		InitRedHotRespinData();
 		InitFiveTimeMadnessData();
@@ -137,7 +137,7 @@ public static class GameDefines
         // This fills the GT_TRIPLERED entries despite the method name. GT_TRIPLEREDFREESPIN is set
         // by its own method.
         InitLightningLinkBigWheelData();
-		InitTripleRedHostSevensFreespinData();
+		InitTripleRedHotSevensFreespinData();
 		InitFiveXSlidingData();
 		InitRapidFireSevensData();
 	}
@@ -176,7 +176,7 @@ public static class GameDefines
         WheelMiddleLineIndexArray[(int)GameType.GT_TRIPLEDIAMOND] = 2;
 	}
 
-	private static void InitTripleRedHostSevensFreespinData()
+	private static void InitTripleRedHotSevensFreespinData()
 	{
 		MaxLineNumArray[(int)GameType.GT_TRIPLEREDFREESPIN] = 3;
 		MaxCellsPerLineArray[(int)GameType.GT_TRIPLEREDFREESPIN] = 7;
@@ -227,7 +227,7 @@ public static class GameDefines
         WheelMiddleLineIndexArray[(int)GameType.GT_WILDREDSEVENS] = 2;
 	}
 
-	private static void InitTripleRedHostSevensData()
+	private static void InitTripleRedHotSevensData()
 	{
 		MaxLineNumArray[(int)GameType.GT_TRIPLEREDHOTSEVENS] = 3;
 		MaxCellsPerLineArray[(int)GameType.GT_TRIPLEREDHOTSEVENS] = 7;
