@@ -425,17 +425,17 @@ public class LightningLink : SlotMachine
         totalCell = GameDefines.MaxCellsPerLine;
         lineList = new SlotWheel_LightningLink[totalLine];
 
-        float totalWidth = cellItemPrefab.GetComponent<SlotTile_LightningLink>().ShapeWidth;
-        float totalHeight = cellItemPrefab.GetComponent<SlotTile_LightningLink>().ShapeHeight;
+        float shapeWidth = cellItemPrefab.GetComponent<SlotTile_LightningLink>().ShapeWidth;
+        float shapeHeight = cellItemPrefab.GetComponent<SlotTile_LightningLink>().ShapeHeight;
 
-        float vel = totalHeight / 2;
+        float halfShapeHeight = shapeHeight / 2;
 
         Debug.Log("LeftTopLocPos:"+LeftTopLocPos.localPosition);
         Debug.Log("BottomRightLocPos:" + BottomRightLocPos.localPosition);
 
         // The gap between reels is the space left after the reel widths, split evenly. For
         // example, with a 1,000 unit frame and 5 reels of 180, the gap is (1000 - 900) / 5 = 20.
-        LineSepratorSpace = (BottomRightLocPos.localPosition.x - LeftTopLocPos.localPosition.x - totalLine * totalWidth) / totalLine;
+        LineSepratorSpace = (BottomRightLocPos.localPosition.x - LeftTopLocPos.localPosition.x - totalLine * shapeWidth) / totalLine;
 
         for (int i = 0; i < totalLine; i++) 
         {
@@ -458,8 +458,8 @@ public class LightningLink : SlotMachine
 
             // Reel centre = left edge + i × (width + gap) + half a width + half a gap. With left
             // -500, width 180 and gap 20, reel 0 sits at -400 and reel 1 at -200.
-            float x = LeftTopLocPos.localPosition.x + i * (totalWidth + LineSepratorSpace) + totalWidth / 2 + LineSepratorSpace / 2;
-            float y = vel;
+            float x = LeftTopLocPos.localPosition.x + i * (shapeWidth + LineSepratorSpace) + shapeWidth / 2 + LineSepratorSpace / 2;
+            float y = halfShapeHeight;
 
             lineTrans.localPosition = new Vector3(x, y, 0f);
             lineTrans.localScale = Vector3.one;
@@ -479,7 +479,7 @@ public class LightningLink : SlotMachine
                 item.SetParent(lineTrans);
                 // Tiles stack downward from half a tile above the reel centre. Tile 0 is at +h/2
                 // and tile 1 at -h/2, so a larger index means a lower row.
-                item.localPosition = Vector3.down * (j * totalHeight - vel);
+                item.localPosition = Vector3.down * (j * shapeHeight - halfShapeHeight);
                 item.localScale = Vector3.one;
                 item.localRotation = Quaternion.identity;
                 // Every tile reports back to this screen when its sub-wheel stops and when its
@@ -977,7 +977,7 @@ public class LightningLink : SlotMachine
     void RespinOnce()
     {
         float time = 0;
-        float tempTime = 0;
+        float tileStopTime = 0;
         if (CurRespinIndex < CurRespins.Count)
         {
             AudioManager.Instance.PlaySoundEffect(RespinStartSC, false);
@@ -1000,10 +1000,10 @@ public class LightningLink : SlotMachine
                         SlotWheel_LightningLink wheel = lineList[i];
                         // Each dropped ball starts 10 steps later than the one before (20, 30,
                         // 40…). The longest returned time sets when the next step runs.
-                        tempTime = wheel.RespinTile(j, Globals.Instance.GetItemIdByName(dropLine[j].ToLower()), matrixLine[j], 20+tileIndex*10);
-                        if (tempTime>time)
+                        tileStopTime = wheel.RespinTile(j, Globals.Instance.GetItemIdByName(dropLine[j].ToLower()), matrixLine[j], 20+tileIndex*10);
+                        if (tileStopTime>time)
                         {
-                            time = tempTime;
+                            time = tileStopTime;
                         }
                         tileIndex++;
                     }
@@ -1137,23 +1137,23 @@ public class LightningLink : SlotMachine
     /// </summary>
     void OnSpinEnd()
     {
-        float delayAction = 0f;
+        float showEffectTime = 0f;
         float totalDelayTime = 0f;
 
         if (bWinGame)
-            delayAction = 0.5f; 
+            showEffectTime = 0.5f; 
         
 
         if (IsInState("AutoSpin")) // auto spin
         {
-            totalDelayTime = delayAction + 0.5f;
+            totalDelayTime = showEffectTime + 0.5f;
         }
         else
         {
-            totalDelayTime = delayAction;
+            totalDelayTime = showEffectTime;
         }
         StopSpinSound();
-        ShowSpinResult(delayAction);
+        ShowSpinResult(showEffectTime);
         Debug.Log("End of ShowSpin Result");
         SetCurSpinState(SpinStateType.SST_BEGINSHOWEFFECT);
         DelayShowEffectCoroutine = StartCoroutine(DelayAction(totalDelayTime, () =>
@@ -1261,7 +1261,7 @@ public class LightningLink : SlotMachine
             wld.HasSetColor = true;
         }
         SlotTile_LightningLink curSTL = null;
-        SlotTile_LightningLink nextSTL = null;
+        SlotTile_LightningLink prevSTL = null;
 
         for (int i = 0; i < GameDefines.MaxLineNum; i++)
         {
@@ -1269,42 +1269,41 @@ public class LightningLink : SlotMachine
             curSTL = lineList[i].GetTileByIdx(curIdx);
             if (i > 0)
             {
-                // Despite its name, nextIdx is the row on the previous reel.
-                int nextIdx = wld.IndexDatas[i - 1];
+                int prevIdx = wld.IndexDatas[i - 1];
 
                 // A smaller row index is higher on screen. So here the line runs level or upward,
                 // and it leaves a framed tile through its top edge, or through the right edge if
                 // the top is missed.
-                if (curIdx <= nextIdx)
+                if (curIdx <= prevIdx)
                 {
                     if (wld.FrameDatas[i - 1])
                     {
                         Vector3 output;
 
-                        if (UtilityFunctions.LineIntersectionPoint3D(nextSTL.GetAnchorPos(SlotTileBase.TileAnchorType.TopLeft, 0, 0), nextSTL.GetAnchorPos(SlotTileBase.TileAnchorType.TopRight, 0, 0),
-                                                                                     nextSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), curSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), out output))
+                        if (UtilityFunctions.LineIntersectionPoint3D(prevSTL.GetAnchorPos(SlotTileBase.TileAnchorType.TopLeft, 0, 0), prevSTL.GetAnchorPos(SlotTileBase.TileAnchorType.TopRight, 0, 0),
+                                                                                     prevSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), curSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), out output))
                         {
                             list.Add(output);
                         }
-                        else if (UtilityFunctions.LineIntersectionPoint3D(nextSTL.GetAnchorPos(SlotTileBase.TileAnchorType.TopRight, 0, 0), nextSTL.GetAnchorPos(SlotTileBase.TileAnchorType.BottomRight, 0, 0),
-                                                                                     nextSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), curSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), out output))
+                        else if (UtilityFunctions.LineIntersectionPoint3D(prevSTL.GetAnchorPos(SlotTileBase.TileAnchorType.TopRight, 0, 0), prevSTL.GetAnchorPos(SlotTileBase.TileAnchorType.BottomRight, 0, 0),
+                                                                                     prevSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), curSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), out output))
                         {
                             list.Add(output);
                         }
                     }else
                     {
-                        list.Add(nextSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0));
+                        list.Add(prevSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0));
                     }
                     if (wld.FrameDatas[i])
                     {
                         Vector3 output;
                         if (UtilityFunctions.LineIntersectionPoint3D(curSTL.GetAnchorPos(SlotTileBase.TileAnchorType.BottomLeft, 0, 0), curSTL.GetAnchorPos(SlotTileBase.TileAnchorType.BottomRight, 0, 0),
-                                                                                     nextSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), curSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), out output))
+                                                                                     prevSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), curSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), out output))
                         {
                             list.Add(output);
                         }
                         else if (UtilityFunctions.LineIntersectionPoint3D(curSTL.GetAnchorPos(SlotTileBase.TileAnchorType.TopLeft, 0, 0), curSTL.GetAnchorPos(SlotTileBase.TileAnchorType.BottomLeft, 0, 0),
-                                                                                     nextSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), curSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), out output))
+                                                                                     prevSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), curSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), out output))
                         {
                             list.Add(output);
                         }
@@ -1328,30 +1327,30 @@ public class LightningLink : SlotMachine
                     {
                         Vector3 output;
 
-                        if (UtilityFunctions.LineIntersectionPoint3D(nextSTL.GetAnchorPos(SlotTileBase.TileAnchorType.BottomLeft, 0, 0), nextSTL.GetAnchorPos(SlotTileBase.TileAnchorType.BottomRight, 0, 0),
-                                                                                     nextSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), curSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), out output))
+                        if (UtilityFunctions.LineIntersectionPoint3D(prevSTL.GetAnchorPos(SlotTileBase.TileAnchorType.BottomLeft, 0, 0), prevSTL.GetAnchorPos(SlotTileBase.TileAnchorType.BottomRight, 0, 0),
+                                                                                     prevSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), curSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), out output))
                         {
                             list.Add(output);
                         }
-                        else if (UtilityFunctions.LineIntersectionPoint3D(nextSTL.GetAnchorPos(SlotTileBase.TileAnchorType.TopRight, 0, 0), nextSTL.GetAnchorPos(SlotTileBase.TileAnchorType.BottomRight, 0, 0),
-                                                                                     nextSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), curSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), out output))
+                        else if (UtilityFunctions.LineIntersectionPoint3D(prevSTL.GetAnchorPos(SlotTileBase.TileAnchorType.TopRight, 0, 0), prevSTL.GetAnchorPos(SlotTileBase.TileAnchorType.BottomRight, 0, 0),
+                                                                                     prevSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), curSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), out output))
                         {
                             list.Add(output);
                         }
                     }else
                     {
-                        list.Add(nextSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0));
+                        list.Add(prevSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0));
                     }
                     if (wld.FrameDatas[i])
                     {
                         Vector3 output;
                         if (UtilityFunctions.LineIntersectionPoint3D(curSTL.GetAnchorPos(SlotTileBase.TileAnchorType.TopLeft, 0, 0), curSTL.GetAnchorPos(SlotTileBase.TileAnchorType.TopRight, 0, 0),
-                                                                                     nextSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), curSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), out output))
+                                                                                     prevSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), curSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), out output))
                         {
                             list.Add(output);
                         }
                         else if (UtilityFunctions.LineIntersectionPoint3D(curSTL.GetAnchorPos(SlotTileBase.TileAnchorType.TopLeft, 0, 0), curSTL.GetAnchorPos(SlotTileBase.TileAnchorType.BottomLeft, 0, 0),
-                                                                                     nextSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), curSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), out output))
+                                                                                     prevSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), curSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), out output))
                         {
                             list.Add(output);
                         }
@@ -1373,7 +1372,7 @@ public class LightningLink : SlotMachine
                 list.AddRange(curSTL.GetFrameVectors(lineWidth));
             }
 
-            nextSTL = curSTL;
+            prevSTL = curSTL;
         }
 
 
@@ -1589,8 +1588,8 @@ public class LightningLink : SlotMachine
         float winTimes = (float)winNum / CurCost;
         WinType newWinType = GetWinTypeBy(winTimes);
 
-        int soundSpinVIndex = 0;
-        int soundSpinHIndex = 0;
+        int winSoundIdx = 0;
+        int winStopSoundIdx = 0;
         float showNumTime = WinSoundPlayTime[(int)newWinType];
 
         switch (newWinType)
@@ -1598,53 +1597,53 @@ public class LightningLink : SlotMachine
             case WinType.WT_NOWIN:
                 break;
             case WinType.WT_LE_1X:
-                soundSpinVIndex = 0;
-                soundSpinHIndex = 1;
+                winSoundIdx = 0;
+                winStopSoundIdx = 1;
                 break;
             case WinType.WT_1X_2X:
-                soundSpinVIndex = 0;
-                soundSpinHIndex = 1;
+                winSoundIdx = 0;
+                winStopSoundIdx = 1;
                 break;
             case WinType.WT_2X_4X:
-                soundSpinVIndex = 0;
-                soundSpinHIndex = 1;
+                winSoundIdx = 0;
+                winStopSoundIdx = 1;
                 break;
             case WinType.WT_4X_5X:
-                soundSpinVIndex = 0;
-                soundSpinHIndex = 1;
+                winSoundIdx = 0;
+                winStopSoundIdx = 1;
                 break;
             case WinType.WT_5X_6X:
-                soundSpinVIndex = 2;
-                soundSpinHIndex = 3;
+                winSoundIdx = 2;
+                winStopSoundIdx = 3;
                 // Tiers of 5x and above also show the popup and falling coins.
                 winPopupbox.SetActive(true);
                 NumberCounter.Instance.SetTextCountTo(winPopupLabel, winNum, showNumTime);
                 FallDownCoinEffect.StartToFall();
                 break;
             case WinType.WT_6X_9X:
-                soundSpinVIndex = 2;
-                soundSpinHIndex = 3;
+                winSoundIdx = 2;
+                winStopSoundIdx = 3;
                 winPopupbox.SetActive(true);
                 NumberCounter.Instance.SetTextCountTo(winPopupLabel, winNum, showNumTime);
                 FallDownCoinEffect.StartToFall();
                 break;
             case WinType.WT_9X_12X:
-                soundSpinVIndex = 2;
-                soundSpinHIndex = 3;
+                winSoundIdx = 2;
+                winStopSoundIdx = 3;
                 winPopupbox.SetActive(true);
                 NumberCounter.Instance.SetTextCountTo(winPopupLabel, winNum, showNumTime);
                 FallDownCoinEffect.StartToFall();
                 break;
             case WinType.WT_12X_15X:
-                soundSpinVIndex = 2;
-                soundSpinHIndex = 3;
+                winSoundIdx = 2;
+                winStopSoundIdx = 3;
                 winPopupbox.SetActive(true);
                 NumberCounter.Instance.SetTextCountTo(winPopupLabel, winNum, showNumTime);
                 FallDownCoinEffect.StartToFall();
                 break;
             case WinType.WT_15X_MORE:
-                soundSpinVIndex = 2;
-                soundSpinHIndex = 3;
+                winSoundIdx = 2;
+                winStopSoundIdx = 3;
                 winPopupbox.SetActive(true);
                 NumberCounter.Instance.SetTextCountTo(winPopupLabel, winNum, showNumTime);
                 FallDownCoinEffect.StartToFall();
@@ -1654,7 +1653,7 @@ public class LightningLink : SlotMachine
                 break;
         }
         SetWin(CurWinNumber, showNumTime);
-        PlaySoundWhileTime(RollingSoundClipArray[soundSpinVIndex], showNumTime, RollingSoundClipArray[soundSpinHIndex]);
+        PlaySoundWhileTime(RollingSoundClipArray[winSoundIdx], showNumTime, RollingSoundClipArray[winStopSoundIdx]);
         CurSpinState = SpinStateType.SST_BEGINSHOWEFFECT;
 
         // A progressive win hides the normal popup and lets the jackpot manager show the
