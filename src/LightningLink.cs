@@ -314,7 +314,7 @@ public class LightningLink : SlotMachine
 
     void InitSlotType()
     {
-        GameDefines.CurGameType = (GameType)Globals.Instance.GetGameTypeBySlotID(SlotID);
+        GameDefines.CurGameType = Globals.Instance.GetGameTypeBySlotID(SlotID);
         Globals.Instance.InitGlobalsByGameType(GameDefines.CurGameType);
 
         Debug.Log("Slot ID:" + SlotID + " Jackpot manager is:"+ jackpotManager);
@@ -467,7 +467,7 @@ public class LightningLink : SlotMachine
             wheel.items = new SlotTile_LightningLink[totalCell];
             for (int j = 0; j < totalCell; j++)
             {
-                GameObject cell = (GameObject)GameObject.Instantiate(cellItemPrefab);
+                GameObject cell = GameObject.Instantiate(cellItemPrefab);
                 cell.name = "Tile" + (j + 1).ToString("000");
                 Transform item = cell.transform;
                 SlotTile_LightningLink slot = cell.GetComponent<SlotTile_LightningLink>();
@@ -571,9 +571,7 @@ public class LightningLink : SlotMachine
             List<string> line = inMatrix[i];
             for (int j = 0; j < line.Count; j++)
             {
-                string lowerStr = line[j].ToLower();
-
-                m[i, j] = lowerStr;
+                m[i, j] = line[j].ToLower();
             }
 
         }
@@ -589,9 +587,7 @@ public class LightningLink : SlotMachine
             for (int j = 0; j < line.Count; j++)
             {
 
-                string number = line[j];
-
-                Globals.Instance.NumberResultMatrix[i, j] = number;
+                Globals.Instance.NumberResultMatrix[i, j] = line[j];
             }
 
         }
@@ -1256,8 +1252,7 @@ public class LightningLink : SlotMachine
 
         if (!wld.HasSetColor)
         {
-            Color c = GetLineRandomColor();
-            wld.LineColor = c;
+            wld.LineColor = GetLineRandomColor();
             wld.HasSetColor = true;
         }
         SlotTile_LightningLink curSTL = null;
@@ -1462,7 +1457,6 @@ public class LightningLink : SlotMachine
     float ShowRespinLightingEffect(float intervalTime)
     {
         int orderCount = 0;
-        float time = 0f;
         float showWinNumTime = 0.5f;
         float delayTime = 0f;
         float tempDelayTime = 0f;
@@ -1492,8 +1486,7 @@ public class LightningLink : SlotMachine
                 }
             }
         }
-        time = delayTime + intervalTime;
-        return time;
+        return delayTime + intervalTime;
     }
 
     /// <summary>
