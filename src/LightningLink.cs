@@ -169,7 +169,7 @@ public class LightningLink : SlotMachine
     /// Seconds of count-up and looping sound for each WinType, indexed by its int value. Filled in
     /// Start.
     /// </summary>
-    private float[] WinSoundPlayTime = new float[10];
+    private float[] WinSoundPlayTime = new float[(int)WinType.WT_MAXNUM];
 
     ImageAnimator RespinEffect;
     Text RespinNumText;
@@ -223,12 +223,12 @@ public class LightningLink : SlotMachine
 
     Timer _showWinEffectTimer;
 
-    /// <summary>
-    /// Reading these two limits: reels keep rolling at least NormalAutoStopTime seconds. After
-    /// MaxWaitStopTime seconds with no result, an error is shown.
-    /// </summary>
     int wildIndex = (int) TileType.Wild;
 
+    /// <summary>
+    /// The two roll limits: reels keep rolling at least NormalAutoStopTime seconds. After
+    /// MaxWaitStopTime seconds with no result, an error is shown.
+    /// </summary>
     float NormalAutoStopTime = 1f;
     float MaxWaitStopTime = 30;
 
@@ -1568,7 +1568,7 @@ public class LightningLink : SlotMachine
 
     void ShowRespinWinEffect(float time)
     {
-        PlaySoundWhileTime(RollingSoundClipArray[2], time, RollingSoundClipArray[3]);
+        PlaySoundWhileTime(RollingSoundClipArray[(int)RollingSoundType.RST_ROLLING2], time, RollingSoundClipArray[(int)RollingSoundType.RST_ROLLING2TERMINATOR]);
         FallDownCoinEffect.StartToFall();
     }
 
