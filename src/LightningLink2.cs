@@ -385,16 +385,16 @@ public class LightningLink2 : SlotMachine
             SlotWheel_LightningLink2 wheel = goItem.AddComponent<SlotWheel_LightningLink2>();
             wheel.Index = i;
 
-            Transform t = goItem.transform;
-            t.SetParent(goBase.transform);
+            Transform lineTrans = goItem.transform;
+            lineTrans.SetParent(goBase.transform);
 
             rtBase.localPosition = new Vector3(0, 0, 0);
             // Each wheel is centred in its slot of width shapeWidth plus the gap.
             float posX = LeftTopLocPos.localPosition.x + i* (shapeWidth+LineSepratorSpace) + shapeWidth/2 + LineSepratorSpace/2;
             float posY = halfShapeHeight;
-            t.localPosition = new Vector3(posX, posY, 0);
+            lineTrans.localPosition = new Vector3(posX, posY, 0);
 
-            t.localScale = Vector3.one;
+            lineTrans.localScale = Vector3.one;
 
 
             goItem.name = "Line" + (i + 1).ToString("000");
@@ -408,26 +408,26 @@ public class LightningLink2 : SlotMachine
 
                 goSlotTile.name = "Tile" + (j + 1).ToString("000");
 
-                Transform t1 = goSlotTile.transform;
+                Transform tileTrans = goSlotTile.transform;
                 
-                SlotTile_LightningLink2 lax = goSlotTile.GetComponent<SlotTile_LightningLink2>();
+                SlotTile_LightningLink2 tile = goSlotTile.GetComponent<SlotTile_LightningLink2>();
                 
 
-                lax.slotMachine = this;
-                lax.LineIdx = i;
-                lax.SetTileType(UnityEngine.Random.Range(0, GameDefines.MaxCellTypeNum) % GameDefines.MaxCellTypeNum);
+                tile.slotMachine = this;
+                tile.LineIdx = i;
+                tile.SetTileType(UnityEngine.Random.Range(0, GameDefines.MaxCellTypeNum) % GameDefines.MaxCellTypeNum);
 
-                wheel.Items[j] = lax;
-                lax.idx = j;
+                wheel.Items[j] = tile;
+                tile.idx = j;
 
-                t1.SetParent(t);
+                tileTrans.SetParent(lineTrans);
                 // Tiles stack downward from half a tile above the wheel origin.
-                t1.localPosition = Vector3.down * (j * shapeHeight - halfShapeHeight);
-                t1.localScale = Vector3.one;
-                t1.localRotation = Quaternion.identity;
-                lax.OnSubWheelMoveEnd = new SlotTile_LightningLink.OnSubWheelMoveEndMethod(OnSubWheelEnd);
-                lax.OnSubWheelMoveTimesLeft = new SlotTile_LightningLink.OnSubWheelMoveTimesLeftMethod(OnSubWheelMoveTimesLeft);
-                lax.OnTileMoveEnd = new SlotTileBase.TileMoveEnd(wheel.OnLastTileMoveEnd);
+                tileTrans.localPosition = Vector3.down * (j * shapeHeight - halfShapeHeight);
+                tileTrans.localScale = Vector3.one;
+                tileTrans.localRotation = Quaternion.identity;
+                tile.OnSubWheelMoveEnd = new SlotTile_LightningLink.OnSubWheelMoveEndMethod(OnSubWheelEnd);
+                tile.OnSubWheelMoveTimesLeft = new SlotTile_LightningLink.OnSubWheelMoveTimesLeftMethod(OnSubWheelMoveTimesLeft);
+                tile.OnTileMoveEnd = new SlotTileBase.TileMoveEnd(wheel.OnLastTileMoveEnd);
             }
 
             wheel.OnWheelMoveEnd = new SlotWheelBase.WheelMoveEndMethod(OnWheelEnd);
@@ -755,9 +755,9 @@ public class LightningLink2 : SlotMachine
         if (bShow)
         {
             FreespinBG.gameObject.SetActive(true);
-            var co = FreespinBG.color;
-            co.a = 0;
-            FreespinBG.color = co;
+            var curColor = FreespinBG.color;
+            curColor.a = 0;
+            FreespinBG.color = curColor;
             FreespinBG.DOFade(1, time);
         }
         else
@@ -800,9 +800,9 @@ public class LightningLink2 : SlotMachine
 
                 CurFreespinTotalCount += CurSpin.freeSpinCount;
 
-                long bwChips = CurSpin.firstSpinResult.freespin.chips;
-                CurWinNumber += bwChips;
-                showWinEffectTime = ShowWinEffectsByWinNumber(bwChips);
+                long bonusWinNum = CurSpin.firstSpinResult.freespin.chips;
+                CurWinNumber += bonusWinNum;
+                showWinEffectTime = ShowWinEffectsByWinNumber(bonusWinNum);
                 AudioManager.Instance.PlaySoundEffect(FeatureBellSoundClip, false);
 
                 _showWinEffectTimer = StarUtil.Timer.Register(showWinEffectTime, () =>
@@ -876,23 +876,23 @@ public class LightningLink2 : SlotMachine
 
         RespinLineGroup.SetActive(true);
         AudioManager.Instance.PlaySoundEffect(FeatureBellSoundClip, false);
-        float t = 0;
+        float time = 0;
         StartCoroutine(DelayAction(1.5f, ()=> 
         {
             AudioManager.Instance.StopSoundEffect(FeatureBellSoundClip);
         }));
 
         // trigger respin
-        t += 1;
-        StartCoroutine(DelayAction(t, () => 
+        time += 1;
+        StartCoroutine(DelayAction(time, () => 
         {
             AudioManager.Instance.PlaySoundEffect(LightningTransitionSC, false);
             LightningTransAnimGroup[0].SetFrameTime(1.5f);
             LightningTransAnimGroup[0].gameObject.SetActive(true);
             LightningTransAnimGroup[0].Play();
         }));
-        t += 2;
-        StartCoroutine(DelayAction(t, () =>
+        time += 2;
+        StartCoroutine(DelayAction(time, () =>
         {
             LightningTransAnimGroup[1].SetFrameTime(1.5f);
             LightningTransAnimGroup[1].gameObject.SetActive(true);
@@ -900,15 +900,15 @@ public class LightningLink2 : SlotMachine
         }));
 
         // trigger respin
-        t += 2;
-        StartCoroutine(DelayAction(t, () =>
+        time += 2;
+        StartCoroutine(DelayAction(time, () =>
         {
             string txt = "LIGHTNING RESPIN TRIGGERED!";
             ShowFreespinMsg(txt, 2f);
         }));
 
-        t += 2;
-        StartCoroutine(DelayAction(t, () => 
+        time += 2;
+        StartCoroutine(DelayAction(time, () => 
         {
             // A respin round starts with 3 spins left; RespinOnce takes one before each drop.
             CurRespinCount = 3;
@@ -917,8 +917,8 @@ public class LightningLink2 : SlotMachine
         }));
         // StartRespin runs in steps: bell, two lightning transitions, the message, the counter,
         // then the first respin, at 1, 3, 5, 7 and 8 seconds.
-        t += 1;
-        StartCoroutine(DelayAction(t, () => 
+        time += 1;
+        StartCoroutine(DelayAction(time, () => 
         {
             AudioManager.Instance.StopSoundEffect(LightningTransitionSC);
             RespinOnce();
@@ -1012,9 +1012,9 @@ public class LightningLink2 : SlotMachine
             // 计算共赢取的钱数
             CurWinNumber += RespinWinNumber;
 
-            float wineOnceEffet = ShowWinEffectsByWinNumber(RespinWinNumber);
+            float winTime = ShowWinEffectsByWinNumber(RespinWinNumber);
 
-            _showWinEffectTimer = StarUtil.Timer.Register(wineOnceEffet, () =>
+            _showWinEffectTimer = StarUtil.Timer.Register(winTime, () =>
             {
                 StopWinEffects();
                 if (isInFreespin)
@@ -1479,28 +1479,28 @@ public class LightningLink2 : SlotMachine
 
     void LightningTo(int wheelIdx, int rowIdx, float time)
     {
-        Vector3 ps =  LightingObj.GetComponent<RectTransform>().position;
-        lightningStartPos = ps;
+        Vector3 lightStartPos =  LightingObj.GetComponent<RectTransform>().position;
+        lightningStartPos = lightStartPos;
 
         // The scale of the lightning is measured against the distance to the centre tile of the
         // middle wheel, so a bolt to that tile is drawn at scale 1.
-        SlotTile_LightningLink2 tl = lineList[2].GetTileByIndex(2) as SlotTile_LightningLink2;
-        Vector3 pw = tl.GetComponent<RectTransform>().position;
-        float lightngStartWidth = Vector3.Distance(ps, pw);
+        SlotTile_LightningLink2 curTile = lineList[2].GetTileByIndex(2) as SlotTile_LightningLink2;
+        Vector3 middlePos = curTile.GetComponent<RectTransform>().position;
+        float standDis = Vector3.Distance(lightStartPos, middlePos);
 
-        tl = lineList[wheelIdx].GetTileByIndex(rowIdx) as SlotTile_LightningLink2;
-        Vector3 pd = tl.GetComponent<RectTransform>().position;
+        curTile = lineList[wheelIdx].GetTileByIndex(rowIdx) as SlotTile_LightningLink2;
+        Vector3 endPos = curTile.GetComponent<RectTransform>().position;
         // The end point takes the start's z so the distance and direction stay in the screen
         // plane.
-        pd.z = ps.z;
-        lightningEndPos = pd;
+        endPos.z = lightStartPos.z;
+        lightningEndPos = endPos;
 
-        float lightngEnd = Vector3.Distance(ps, pd);
+        float curDis = Vector3.Distance(lightStartPos, endPos);
 
-        Vector3 dir = (pd - ps).normalized;
+        Vector3 dir = (endPos - lightStartPos).normalized;
         // The lightning art points down, so it is rotated from Vector3.down toward the target.
         Quaternion rotation = Quaternion.FromToRotation(Vector3.down, dir);
-        float scale = lightngEnd / lightngStartWidth;
+        float scale = curDis / standDis;
 
         LightingObj.transform.rotation = rotation;
         LightingObj.transform.localScale = Vector3.one * scale;
@@ -1514,9 +1514,9 @@ public class LightningLink2 : SlotMachine
     {
         int LightingNum = 0;
         float totalTime = 0;
-        float startTime = 0.5f;
+        float showWinNumTime = 0.5f;
         float stayTime = 0;
-        float lightningEnd = 0;
+        float lightningDelay = 0;
         float respinShowResultTime = 0;
         RespinWinNumber = 0;
 
@@ -1544,15 +1544,15 @@ public class LightningLink2 : SlotMachine
                 {
                     // Each lightning bolt starts (interval + 0.5) seconds after the previous one,
                     // e.g. with interval 0.5 the bolts fire at 0, 1, 2 seconds.
-                    lightningEnd = (intervalTime + (startTime)) * LightingNum;
-                    StartCoroutine(DelayAction(lightningEnd, () =>
+                    lightningDelay = (intervalTime + (showWinNumTime)) * LightingNum;
+                    StartCoroutine(DelayAction(lightningDelay, () =>
                     {
                         LightningTo(curWheelIdx, curRowIdx, intervalTime);
                     }));
 
                     // The win for a tile is added once its bolt has played for one interval; the
                     // last value becomes the total effect length.
-                    respinShowResultTime = intervalTime + lightningEnd;
+                    respinShowResultTime = intervalTime + lightningDelay;
 
                     StartCoroutine(DelayShowLightningEffect(respinShowResultTime, map[curWheelIdx][curRowIdx], tile, LightingNum));
 
@@ -1609,28 +1609,28 @@ public class LightningLink2 : SlotMachine
     }
     void HighlightJackpot(JackpotType jackpotType)
     {
-        Transform ts = null;
+        Transform curTrans = null;
         switch (jackpotType)
         {
             case JackpotType.JT_MINI:
-                ts = MiniNumberText.transform.parent;
+                curTrans = MiniNumberText.transform.parent;
                 break;
             case JackpotType.JT_MINOR:
-                ts = MinorNumberText.transform.parent;
+                curTrans = MinorNumberText.transform.parent;
                 break;
             case JackpotType.JT_MAJOR:
-                ts = MajorNumberText.transform.parent;
+                curTrans = MajorNumberText.transform.parent;
                 break;
             case JackpotType.JT_GRAND:
-                ts = MegaNumberText.transform.parent;
+                curTrans = MegaNumberText.transform.parent;
                 break;
             default:
                 break;
         }
 
-        if (ts != null)
+        if (curTrans != null)
         {
-            ts.DOPunchScale(new Vector3(0.5f, 0.5f, 0.5f), 0.5f, 6, 10f);
+            curTrans.DOPunchScale(new Vector3(0.5f, 0.5f, 0.5f), 0.5f, 6, 10f);
         }
     }
 
