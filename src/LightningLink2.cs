@@ -519,8 +519,7 @@ public class LightningLink2 : SlotMachine
             var curColRes = inMatrix[i];
             for (int j=0; j<curColRes.Count; j++)
             {
-                string curItemRes = curColRes[j].ToLower();
-                matrix[i, j] = curItemRes;
+                matrix[i, j] = curColRes[j].ToLower();
             }
         }
         Globals.Instance.SetResultMatrix(matrix);
@@ -533,8 +532,7 @@ public class LightningLink2 : SlotMachine
             var curColRes = inMatrix[i];
             for (int j = 0; j < curColRes.Count; j++)
             {
-                string curItemRes = curColRes[j];
-                Globals.Instance.NumberResultMatrix[i, j] = curItemRes;
+                Globals.Instance.NumberResultMatrix[i, j] = curColRes[j];
             }
         }
     }
@@ -1103,7 +1101,7 @@ public class LightningLink2 : SlotMachine
         }
         else
         {
-            spinShowResultTime = showEffectTime + 0f;
+            spinShowResultTime = showEffectTime;
         }
 
         StopSpinSound();
@@ -1265,8 +1263,7 @@ public class LightningLink2 : SlotMachine
         //for cur Line init color
         if(!wld.HasSetColor)
         {
-            var curLineColor = GetLineRandomColor();
-            wld.LineColor = curLineColor;
+            wld.LineColor = GetLineRandomColor();
             wld.HasSetColor = true;
         }
 
@@ -1433,8 +1430,7 @@ public class LightningLink2 : SlotMachine
         }
 
         //init vector
-        LineType lt = LineType.Discrete;
-        VectorLine result = new VectorLine("winLine", linePntList, null, lineWidth, (LineType)lt);
+        VectorLine result = new VectorLine("winLine", linePntList, null, lineWidth, LineType.Discrete);
         result.SetColor(wld.LineColor);
         result.Draw();
         winLines.Add(result);
@@ -1513,9 +1509,7 @@ public class LightningLink2 : SlotMachine
     float ShowRespinLightingEffect(float intervalTime)
     {
         int LightingNum = 0;
-        float totalTime = 0;
         float showWinNumTime = 0.5f;
-        float stayTime = 0;
         float lightningDelay = 0;
         float respinShowResultTime = 0;
         RespinWinNumber = 0;
@@ -1561,10 +1555,7 @@ public class LightningLink2 : SlotMachine
             }
         }
 
-        stayTime = respinShowResultTime + intervalTime;
-        totalTime = stayTime;
-
-        return totalTime;
+        return respinShowResultTime + intervalTime;
     }
 
     IEnumerator DelayShowLightningEffect(float delayTime, long winNum, SlotTile_LightningLink2 stll, int orderIndex)
@@ -1690,7 +1681,7 @@ public class LightningLink2 : SlotMachine
 
         SetWin(CurWinNumber, time);
         AudioManager.Instance.SetSoundVolume(FreespinBGSound, 0.1f);
-        PlaySoundWhileTime(RollingSoundClipArray[(int)winSoundIdx], time, RollingSoundClipArray[winStopSoundIdx]);
+        PlaySoundWhileTime(RollingSoundClipArray[winSoundIdx], time, RollingSoundClipArray[winStopSoundIdx]);
 
         // Setting the state here lets a spin press during the effect finish the running win timer
         // early.
