@@ -192,7 +192,7 @@ public class LightningLink2 : SlotMachine
     private float showPerItemTime = 0.3f;
     private float NormalAutoStopTime = 1f;
     private float MaxWaitStopTime = 30f;
-    private float[] WinSoundPlayTime = new float[10];
+    private float[] WinSoundPlayTime = new float[(int)WinType.WT_MAXNUM];
 
     protected override void InitBotData()
     {
@@ -233,16 +233,16 @@ public class LightningLink2 : SlotMachine
         
         InitLabels();
         InitArena();
-        WinSoundPlayTime[0] = 0.0f;
-        WinSoundPlayTime[1] = 1.0f;
-        WinSoundPlayTime[2] = 1.0f;
-        WinSoundPlayTime[3] = 4.0f;
-        WinSoundPlayTime[4] = 5.0f;
-        WinSoundPlayTime[5] = 8.0f;
-        WinSoundPlayTime[6] = 10.0f;
-        WinSoundPlayTime[7] = 12.0f;
-        WinSoundPlayTime[8] = 15.0f;
-        WinSoundPlayTime[9] = 21.0f;
+        WinSoundPlayTime[(int)WinType.WT_NOWIN] = 0.0f;
+        WinSoundPlayTime[(int)WinType.WT_LE_1X] = 1.0f;
+        WinSoundPlayTime[(int)WinType.WT_1X_2X] = 1.0f;
+        WinSoundPlayTime[(int)WinType.WT_2X_4X] = 4.0f;
+        WinSoundPlayTime[(int)WinType.WT_4X_5X] = 5.0f;
+        WinSoundPlayTime[(int)WinType.WT_5X_6X] = 8.0f;
+        WinSoundPlayTime[(int)WinType.WT_6X_9X] = 10.0f;
+        WinSoundPlayTime[(int)WinType.WT_9X_12X] = 12.0f;
+        WinSoundPlayTime[(int)WinType.WT_12X_15X] = 15.0f;
+        WinSoundPlayTime[(int)WinType.WT_15X_MORE] = 21.0f;
 
         //challenge
         if (EconomyController.Instance.GetSlotEconomy(SlotID).enableChallenge)
