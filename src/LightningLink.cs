@@ -564,19 +564,19 @@ public class LightningLink : SlotMachine
 
     void SetResultMatrix(List<List<string>> inMatrix)
     {
-        string[,] m = new string[GameDefines.MaxLineNum, GameDefines.ResultCellNumPerLine];
+        string[,] matrix = new string[GameDefines.MaxLineNum, GameDefines.ResultCellNumPerLine];
 
         for (int i = 0; i < inMatrix.Count; i++)
         {
             List<string> line = inMatrix[i];
             for (int j = 0; j < line.Count; j++)
             {
-                m[i, j] = line[j].ToLower();
+                matrix[i, j] = line[j].ToLower();
             }
 
         }
 
-        Globals.Instance.SetResultMatrix(m);
+        Globals.Instance.SetResultMatrix(matrix);
     }
 
     void SetNumberResultMatrix(List<List<string>> inMatrix)
@@ -1229,8 +1229,8 @@ public class LightningLink : SlotMachine
     {
         for (int i = 0; i < winLines.Count; i++)
         {
-            VectorLine linetmp = winLines[i];
-            VectorLine.Destroy(ref linetmp);
+            VectorLine curLine = winLines[i];
+            VectorLine.Destroy(ref curLine);
         }
         winLines.Clear();
     }
@@ -1470,18 +1470,18 @@ public class LightningLink : SlotMachine
             for (int j = 0; j < GameDefines.MaxShowCellsPerLine; j++)
             {
                 // The indexes are copied so each closure keeps its own pair.
-                int tempI = i;
-                int tempJ = j;
+                int curWheelIdx = i;
+                int curRowIdx = j;
                 SlotTile_LightningLink curTile = lineList[i].GetTileByIdx(j);
                 if (curTile.GetTileType() == (int)TileType.Respin)
                 {
                     tempDelayTime = (intervalTime + showWinNumTime) * orderCount;
                     StartCoroutine(DelayAction(tempDelayTime, () =>
                     {
-                        LightningTo(tempI, tempJ, intervalTime);
+                        LightningTo(curWheelIdx, curRowIdx, intervalTime);
                     }));
                     delayTime = intervalTime + tempDelayTime;
-                    StartCoroutine(DelayShowLightningEffect(delayTime, winMaps[tempI][tempJ], curTile, orderCount));
+                    StartCoroutine(DelayShowLightningEffect(delayTime, winMaps[curWheelIdx][curRowIdx], curTile, orderCount));
                     orderCount++;
                 }
             }
@@ -1493,13 +1493,13 @@ public class LightningLink : SlotMachine
     /// Adds this ball's value to the shared respin total when it fires. If its label names a
     /// jackpot tier, that jackpot panel pulses.
     /// </summary>
-    IEnumerator DelayShowLightningEffect(float delayTime, long winNum, SlotTile_LightningLink stll, int orderIndex)
+    IEnumerator DelayShowLightningEffect(float delayTime, long winNum, SlotTile_LightningLink tile, int orderIndex)
     {
         yield return new WaitForSeconds(delayTime);
         RespinWinNumber += winNum;
         SetRespinWinNumber(RespinWinNumber);
 
-        JackpotType jt = GetJackpotTypeByNumberStr(stll.RespinTargetNumStr);
+        JackpotType jt = GetJackpotTypeByNumberStr(tile.RespinTargetNumStr);
         if (jt != JackpotType.JT_NONE)
         {
             HighlightJackpot(jt);
@@ -1669,11 +1669,11 @@ public class LightningLink : SlotMachine
 
     void ShowLightEffect(ImageAnimator[] lightEffectArray, bool bEnable)
     {
-        foreach (ImageAnimator lightTrans in lightEffectArray)
+        foreach (ImageAnimator item in lightEffectArray)
         {
-            lightTrans.gameObject.SetActive(bEnable);
+            item.gameObject.SetActive(bEnable);
             if (bEnable)
-                lightTrans.Play();
+                item.Play();
         }
     }
 
@@ -1760,7 +1760,7 @@ public class LightningLink : SlotMachine
         }
         AnalyticsManager.LogSlotSpin(SlotID, mTotalBetAmount);
 
-        string[,] m = new string[GameDefines.MaxLineNum, GameDefines.ResultCellNumPerLine];
+        string[,] matrix = new string[GameDefines.MaxLineNum, GameDefines.ResultCellNumPerLine];
         for (int i = 0; i < GameDefines.MaxLineNum; i++)
         {
             ResultHaveBlank[i] = false;
