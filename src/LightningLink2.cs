@@ -1508,7 +1508,7 @@ public class LightningLink2 : SlotMachine
 
     float ShowRespinLightingEffect(float intervalTime)
     {
-        int LightingNum = 0;
+        int orderCount = 0;
         float showWinNumTime = 0.5f;
         float lightningDelay = 0;
         float respinShowResultTime = 0;
@@ -1538,7 +1538,7 @@ public class LightningLink2 : SlotMachine
                 {
                     // Each lightning bolt starts (interval + 0.5) seconds after the previous one,
                     // e.g. with interval 0.5 the bolts fire at 0, 1, 2 seconds.
-                    lightningDelay = (intervalTime + (showWinNumTime)) * LightingNum;
+                    lightningDelay = (intervalTime + (showWinNumTime)) * orderCount;
                     StartCoroutine(DelayAction(lightningDelay, () =>
                     {
                         LightningTo(curWheelIdx, curRowIdx, intervalTime);
@@ -1548,9 +1548,9 @@ public class LightningLink2 : SlotMachine
                     // last value becomes the total effect length.
                     respinShowResultTime = intervalTime + lightningDelay;
 
-                    StartCoroutine(DelayShowLightningEffect(respinShowResultTime, map[curWheelIdx][curRowIdx], tile, LightingNum));
+                    StartCoroutine(DelayShowLightningEffect(respinShowResultTime, map[curWheelIdx][curRowIdx], tile, orderCount));
 
-                    LightingNum++;
+                    orderCount++;
                 }
             }
         }
@@ -1558,13 +1558,13 @@ public class LightningLink2 : SlotMachine
         return respinShowResultTime + intervalTime;
     }
 
-    IEnumerator DelayShowLightningEffect(float delayTime, long winNum, SlotTile_LightningLink2 stll, int orderIndex)
+    IEnumerator DelayShowLightningEffect(float delayTime, long winNum, SlotTile_LightningLink2 tile, int orderIndex)
     {
         yield return new WaitForSeconds(delayTime);
 
         RespinWinNumber += winNum;
         SetRespinWinNumber(RespinWinNumber);
-        var jt = GetJackpotTypeByNumberStr(stll.RespinTargetNumStr);
+        var jt = GetJackpotTypeByNumberStr(tile.RespinTargetNumStr);
         if (jt != JackpotType.JT_NONE)
         {
             HighlightJackpot(jt);
