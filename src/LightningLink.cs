@@ -169,7 +169,7 @@ public class LightningLink : SlotMachine
     /// Seconds of count-up and looping sound for each WinType, indexed by its int value. Filled in
     /// Start.
     /// </summary>
-    private float[] WinSoundPlayTime = new float[10];
+    private float[] WinSoundPlayTime = new float[(int)WinType.WT_MAXNUM];
 
     ImageAnimator RespinEffect;
     Text RespinNumText;
@@ -223,12 +223,12 @@ public class LightningLink : SlotMachine
 
     Timer _showWinEffectTimer;
 
-    /// <summary>
-    /// Reading these two limits: reels keep rolling at least NormalAutoStopTime seconds. After
-    /// MaxWaitStopTime seconds with no result, an error is shown.
-    /// </summary>
     int wildIndex = (int) TileType.Wild;
 
+    /// <summary>
+    /// The two roll limits: reels keep rolling at least NormalAutoStopTime seconds. After
+    /// MaxWaitStopTime seconds with no result, an error is shown.
+    /// </summary>
     float NormalAutoStopTime = 1f;
     float MaxWaitStopTime = 30;
 
@@ -314,7 +314,7 @@ public class LightningLink : SlotMachine
 
     void InitSlotType()
     {
-        GameDefines.CurGameType = (GameType)Globals.Instance.GetGameTypeBySlotID(SlotID);
+        GameDefines.CurGameType = Globals.Instance.GetGameTypeBySlotID(SlotID);
         Globals.Instance.InitGlobalsByGameType(GameDefines.CurGameType);
 
         Debug.Log("Slot ID:" + SlotID + " Jackpot manager is:"+ jackpotManager);
@@ -425,17 +425,17 @@ public class LightningLink : SlotMachine
         totalCell = GameDefines.MaxCellsPerLine;
         lineList = new SlotWheel_LightningLink[totalLine];
 
-        float totalWidth = cellItemPrefab.GetComponent<SlotTile_LightningLink>().ShapeWidth;
-        float totalHeight = cellItemPrefab.GetComponent<SlotTile_LightningLink>().ShapeHeight;
+        float shapeWidth = cellItemPrefab.GetComponent<SlotTile_LightningLink>().ShapeWidth;
+        float shapeHeight = cellItemPrefab.GetComponent<SlotTile_LightningLink>().ShapeHeight;
 
-        float vel = totalHeight / 2;
+        float halfShapeHeight = shapeHeight / 2;
 
         Debug.Log("LeftTopLocPos:"+LeftTopLocPos.localPosition);
         Debug.Log("BottomRightLocPos:" + BottomRightLocPos.localPosition);
 
         // The gap between reels is the space left after the reel widths, split evenly. For
         // example, with a 1,000 unit frame and 5 reels of 180, the gap is (1000 - 900) / 5 = 20.
-        LineSepratorSpace = (BottomRightLocPos.localPosition.x - LeftTopLocPos.localPosition.x - totalLine * totalWidth) / totalLine;
+        LineSepratorSpace = (BottomRightLocPos.localPosition.x - LeftTopLocPos.localPosition.x - totalLine * shapeWidth) / totalLine;
 
         for (int i = 0; i < totalLine; i++) 
         {
@@ -458,8 +458,8 @@ public class LightningLink : SlotMachine
 
             // Reel centre = left edge + i × (width + gap) + half a width + half a gap. With left
             // -500, width 180 and gap 20, reel 0 sits at -400 and reel 1 at -200.
-            float x = LeftTopLocPos.localPosition.x + i * (totalWidth + LineSepratorSpace) + totalWidth / 2 + LineSepratorSpace / 2;
-            float y = vel;
+            float x = LeftTopLocPos.localPosition.x + i * (shapeWidth + LineSepratorSpace) + shapeWidth / 2 + LineSepratorSpace / 2;
+            float y = halfShapeHeight;
 
             lineTrans.localPosition = new Vector3(x, y, 0f);
             lineTrans.localScale = Vector3.one;
@@ -467,7 +467,7 @@ public class LightningLink : SlotMachine
             wheel.items = new SlotTile_LightningLink[totalCell];
             for (int j = 0; j < totalCell; j++)
             {
-                GameObject cell = (GameObject)GameObject.Instantiate(cellItemPrefab);
+                GameObject cell = GameObject.Instantiate(cellItemPrefab);
                 cell.name = "Tile" + (j + 1).ToString("000");
                 Transform item = cell.transform;
                 SlotTile_LightningLink slot = cell.GetComponent<SlotTile_LightningLink>();
@@ -479,7 +479,7 @@ public class LightningLink : SlotMachine
                 item.SetParent(lineTrans);
                 // Tiles stack downward from half a tile above the reel centre. Tile 0 is at +h/2
                 // and tile 1 at -h/2, so a larger index means a lower row.
-                item.localPosition = Vector3.down * (j * totalHeight - vel);
+                item.localPosition = Vector3.down * (j * shapeHeight - halfShapeHeight);
                 item.localScale = Vector3.one;
                 item.localRotation = Quaternion.identity;
                 // Every tile reports back to this screen when its sub-wheel stops and when its
@@ -564,21 +564,19 @@ public class LightningLink : SlotMachine
 
     void SetResultMatrix(List<List<string>> inMatrix)
     {
-        string[,] m = new string[GameDefines.MaxLineNum, GameDefines.ResultCellNumPerLine];
+        string[,] matrix = new string[GameDefines.MaxLineNum, GameDefines.ResultCellNumPerLine];
 
         for (int i = 0; i < inMatrix.Count; i++)
         {
             List<string> line = inMatrix[i];
             for (int j = 0; j < line.Count; j++)
             {
-                string lowerStr = line[j].ToLower();
-
-                m[i, j] = lowerStr;
+                matrix[i, j] = line[j].ToLower();
             }
 
         }
 
-        Globals.Instance.SetResultMatrix(m);
+        Globals.Instance.SetResultMatrix(matrix);
     }
 
     void SetNumberResultMatrix(List<List<string>> inMatrix)
@@ -589,9 +587,7 @@ public class LightningLink : SlotMachine
             for (int j = 0; j < line.Count; j++)
             {
 
-                string number = line[j];
-
-                Globals.Instance.NumberResultMatrix[i, j] = number;
+                Globals.Instance.NumberResultMatrix[i, j] = line[j];
             }
 
         }
@@ -977,7 +973,7 @@ public class LightningLink : SlotMachine
     void RespinOnce()
     {
         float time = 0;
-        float tempTime = 0;
+        float tileStopTime = 0;
         if (CurRespinIndex < CurRespins.Count)
         {
             AudioManager.Instance.PlaySoundEffect(RespinStartSC, false);
@@ -1000,10 +996,10 @@ public class LightningLink : SlotMachine
                         SlotWheel_LightningLink wheel = lineList[i];
                         // Each dropped ball starts 10 steps later than the one before (20, 30,
                         // 40…). The longest returned time sets when the next step runs.
-                        tempTime = wheel.RespinTile(j, Globals.Instance.GetItemIdByName(dropLine[j].ToLower()), matrixLine[j], 20+tileIndex*10);
-                        if (tempTime>time)
+                        tileStopTime = wheel.RespinTile(j, Globals.Instance.GetItemIdByName(dropLine[j].ToLower()), matrixLine[j], 20+tileIndex*10);
+                        if (tileStopTime>time)
                         {
-                            time = tempTime;
+                            time = tileStopTime;
                         }
                         tileIndex++;
                     }
@@ -1137,23 +1133,23 @@ public class LightningLink : SlotMachine
     /// </summary>
     void OnSpinEnd()
     {
-        float delayAction = 0f;
+        float showEffectTime = 0f;
         float totalDelayTime = 0f;
 
         if (bWinGame)
-            delayAction = 0.5f; 
+            showEffectTime = 0.5f; 
         
 
         if (IsInState("AutoSpin")) // auto spin
         {
-            totalDelayTime = delayAction + 0.5f;
+            totalDelayTime = showEffectTime + 0.5f;
         }
         else
         {
-            totalDelayTime = delayAction;
+            totalDelayTime = showEffectTime;
         }
         StopSpinSound();
-        ShowSpinResult(delayAction);
+        ShowSpinResult(showEffectTime);
         Debug.Log("End of ShowSpin Result");
         SetCurSpinState(SpinStateType.SST_BEGINSHOWEFFECT);
         DelayShowEffectCoroutine = StartCoroutine(DelayAction(totalDelayTime, () =>
@@ -1233,8 +1229,8 @@ public class LightningLink : SlotMachine
     {
         for (int i = 0; i < winLines.Count; i++)
         {
-            VectorLine linetmp = winLines[i];
-            VectorLine.Destroy(ref linetmp);
+            VectorLine curLine = winLines[i];
+            VectorLine.Destroy(ref curLine);
         }
         winLines.Clear();
     }
@@ -1256,12 +1252,11 @@ public class LightningLink : SlotMachine
 
         if (!wld.HasSetColor)
         {
-            Color c = GetLineRandomColor();
-            wld.LineColor = c;
+            wld.LineColor = GetLineRandomColor();
             wld.HasSetColor = true;
         }
         SlotTile_LightningLink curSTL = null;
-        SlotTile_LightningLink nextSTL = null;
+        SlotTile_LightningLink prevSTL = null;
 
         for (int i = 0; i < GameDefines.MaxLineNum; i++)
         {
@@ -1269,42 +1264,41 @@ public class LightningLink : SlotMachine
             curSTL = lineList[i].GetTileByIdx(curIdx);
             if (i > 0)
             {
-                // Despite its name, nextIdx is the row on the previous reel.
-                int nextIdx = wld.IndexDatas[i - 1];
+                int prevIdx = wld.IndexDatas[i - 1];
 
                 // A smaller row index is higher on screen. So here the line runs level or upward,
                 // and it leaves a framed tile through its top edge, or through the right edge if
                 // the top is missed.
-                if (curIdx <= nextIdx)
+                if (curIdx <= prevIdx)
                 {
                     if (wld.FrameDatas[i - 1])
                     {
                         Vector3 output;
 
-                        if (UtilityFunctions.LineIntersectionPoint3D(nextSTL.GetAnchorPos(SlotTileBase.TileAnchorType.TopLeft, 0, 0), nextSTL.GetAnchorPos(SlotTileBase.TileAnchorType.TopRight, 0, 0),
-                                                                                     nextSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), curSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), out output))
+                        if (UtilityFunctions.LineIntersectionPoint3D(prevSTL.GetAnchorPos(SlotTileBase.TileAnchorType.TopLeft, 0, 0), prevSTL.GetAnchorPos(SlotTileBase.TileAnchorType.TopRight, 0, 0),
+                                                                                     prevSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), curSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), out output))
                         {
                             list.Add(output);
                         }
-                        else if (UtilityFunctions.LineIntersectionPoint3D(nextSTL.GetAnchorPos(SlotTileBase.TileAnchorType.TopRight, 0, 0), nextSTL.GetAnchorPos(SlotTileBase.TileAnchorType.BottomRight, 0, 0),
-                                                                                     nextSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), curSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), out output))
+                        else if (UtilityFunctions.LineIntersectionPoint3D(prevSTL.GetAnchorPos(SlotTileBase.TileAnchorType.TopRight, 0, 0), prevSTL.GetAnchorPos(SlotTileBase.TileAnchorType.BottomRight, 0, 0),
+                                                                                     prevSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), curSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), out output))
                         {
                             list.Add(output);
                         }
                     }else
                     {
-                        list.Add(nextSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0));
+                        list.Add(prevSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0));
                     }
                     if (wld.FrameDatas[i])
                     {
                         Vector3 output;
                         if (UtilityFunctions.LineIntersectionPoint3D(curSTL.GetAnchorPos(SlotTileBase.TileAnchorType.BottomLeft, 0, 0), curSTL.GetAnchorPos(SlotTileBase.TileAnchorType.BottomRight, 0, 0),
-                                                                                     nextSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), curSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), out output))
+                                                                                     prevSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), curSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), out output))
                         {
                             list.Add(output);
                         }
                         else if (UtilityFunctions.LineIntersectionPoint3D(curSTL.GetAnchorPos(SlotTileBase.TileAnchorType.TopLeft, 0, 0), curSTL.GetAnchorPos(SlotTileBase.TileAnchorType.BottomLeft, 0, 0),
-                                                                                     nextSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), curSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), out output))
+                                                                                     prevSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), curSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), out output))
                         {
                             list.Add(output);
                         }
@@ -1328,30 +1322,30 @@ public class LightningLink : SlotMachine
                     {
                         Vector3 output;
 
-                        if (UtilityFunctions.LineIntersectionPoint3D(nextSTL.GetAnchorPos(SlotTileBase.TileAnchorType.BottomLeft, 0, 0), nextSTL.GetAnchorPos(SlotTileBase.TileAnchorType.BottomRight, 0, 0),
-                                                                                     nextSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), curSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), out output))
+                        if (UtilityFunctions.LineIntersectionPoint3D(prevSTL.GetAnchorPos(SlotTileBase.TileAnchorType.BottomLeft, 0, 0), prevSTL.GetAnchorPos(SlotTileBase.TileAnchorType.BottomRight, 0, 0),
+                                                                                     prevSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), curSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), out output))
                         {
                             list.Add(output);
                         }
-                        else if (UtilityFunctions.LineIntersectionPoint3D(nextSTL.GetAnchorPos(SlotTileBase.TileAnchorType.TopRight, 0, 0), nextSTL.GetAnchorPos(SlotTileBase.TileAnchorType.BottomRight, 0, 0),
-                                                                                     nextSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), curSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), out output))
+                        else if (UtilityFunctions.LineIntersectionPoint3D(prevSTL.GetAnchorPos(SlotTileBase.TileAnchorType.TopRight, 0, 0), prevSTL.GetAnchorPos(SlotTileBase.TileAnchorType.BottomRight, 0, 0),
+                                                                                     prevSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), curSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), out output))
                         {
                             list.Add(output);
                         }
                     }else
                     {
-                        list.Add(nextSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0));
+                        list.Add(prevSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0));
                     }
                     if (wld.FrameDatas[i])
                     {
                         Vector3 output;
                         if (UtilityFunctions.LineIntersectionPoint3D(curSTL.GetAnchorPos(SlotTileBase.TileAnchorType.TopLeft, 0, 0), curSTL.GetAnchorPos(SlotTileBase.TileAnchorType.TopRight, 0, 0),
-                                                                                     nextSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), curSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), out output))
+                                                                                     prevSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), curSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), out output))
                         {
                             list.Add(output);
                         }
                         else if (UtilityFunctions.LineIntersectionPoint3D(curSTL.GetAnchorPos(SlotTileBase.TileAnchorType.TopLeft, 0, 0), curSTL.GetAnchorPos(SlotTileBase.TileAnchorType.BottomLeft, 0, 0),
-                                                                                     nextSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), curSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), out output))
+                                                                                     prevSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), curSTL.GetAnchorPos(SlotTileBase.TileAnchorType.Middle, 0, 0), out output))
                         {
                             list.Add(output);
                         }
@@ -1373,7 +1367,7 @@ public class LightningLink : SlotMachine
                 list.AddRange(curSTL.GetFrameVectors(lineWidth));
             }
 
-            nextSTL = curSTL;
+            prevSTL = curSTL;
         }
 
 
@@ -1463,7 +1457,6 @@ public class LightningLink : SlotMachine
     float ShowRespinLightingEffect(float intervalTime)
     {
         int orderCount = 0;
-        float time = 0f;
         float showWinNumTime = 0.5f;
         float delayTime = 0f;
         float tempDelayTime = 0f;
@@ -1477,37 +1470,36 @@ public class LightningLink : SlotMachine
             for (int j = 0; j < GameDefines.MaxShowCellsPerLine; j++)
             {
                 // The indexes are copied so each closure keeps its own pair.
-                int tempI = i;
-                int tempJ = j;
+                int curWheelIdx = i;
+                int curRowIdx = j;
                 SlotTile_LightningLink curTile = lineList[i].GetTileByIdx(j);
                 if (curTile.GetTileType() == (int)TileType.Respin)
                 {
                     tempDelayTime = (intervalTime + showWinNumTime) * orderCount;
                     StartCoroutine(DelayAction(tempDelayTime, () =>
                     {
-                        LightningTo(tempI, tempJ, intervalTime);
+                        LightningTo(curWheelIdx, curRowIdx, intervalTime);
                     }));
                     delayTime = intervalTime + tempDelayTime;
-                    StartCoroutine(DelayShowLightningEffect(delayTime, winMaps[tempI][tempJ], curTile, orderCount));
+                    StartCoroutine(DelayShowLightningEffect(delayTime, winMaps[curWheelIdx][curRowIdx], curTile, orderCount));
                     orderCount++;
                 }
             }
         }
-        time = delayTime + intervalTime;
-        return time;
+        return delayTime + intervalTime;
     }
 
     /// <summary>
     /// Adds this ball's value to the shared respin total when it fires. If its label names a
     /// jackpot tier, that jackpot panel pulses.
     /// </summary>
-    IEnumerator DelayShowLightningEffect(float delayTime, long winNum, SlotTile_LightningLink stll, int orderIndex)
+    IEnumerator DelayShowLightningEffect(float delayTime, long winNum, SlotTile_LightningLink tile, int orderIndex)
     {
         yield return new WaitForSeconds(delayTime);
         RespinWinNumber += winNum;
         SetRespinWinNumber(RespinWinNumber);
 
-        JackpotType jt = GetJackpotTypeByNumberStr(stll.RespinTargetNumStr);
+        JackpotType jt = GetJackpotTypeByNumberStr(tile.RespinTargetNumStr);
         if (jt != JackpotType.JT_NONE)
         {
             HighlightJackpot(jt);
@@ -1576,7 +1568,7 @@ public class LightningLink : SlotMachine
 
     void ShowRespinWinEffect(float time)
     {
-        PlaySoundWhileTime(RollingSoundClipArray[2], time, RollingSoundClipArray[3]);
+        PlaySoundWhileTime(RollingSoundClipArray[(int)RollingSoundType.RST_ROLLING2], time, RollingSoundClipArray[(int)RollingSoundType.RST_ROLLING2TERMINATOR]);
         FallDownCoinEffect.StartToFall();
     }
 
@@ -1589,8 +1581,8 @@ public class LightningLink : SlotMachine
         float winTimes = (float)winNum / CurCost;
         WinType newWinType = GetWinTypeBy(winTimes);
 
-        int soundSpinVIndex = 0;
-        int soundSpinHIndex = 0;
+        int winSoundIdx = 0;
+        int winStopSoundIdx = 0;
         float showNumTime = WinSoundPlayTime[(int)newWinType];
 
         switch (newWinType)
@@ -1598,53 +1590,53 @@ public class LightningLink : SlotMachine
             case WinType.WT_NOWIN:
                 break;
             case WinType.WT_LE_1X:
-                soundSpinVIndex = 0;
-                soundSpinHIndex = 1;
+                winSoundIdx = 0;
+                winStopSoundIdx = 1;
                 break;
             case WinType.WT_1X_2X:
-                soundSpinVIndex = 0;
-                soundSpinHIndex = 1;
+                winSoundIdx = 0;
+                winStopSoundIdx = 1;
                 break;
             case WinType.WT_2X_4X:
-                soundSpinVIndex = 0;
-                soundSpinHIndex = 1;
+                winSoundIdx = 0;
+                winStopSoundIdx = 1;
                 break;
             case WinType.WT_4X_5X:
-                soundSpinVIndex = 0;
-                soundSpinHIndex = 1;
+                winSoundIdx = 0;
+                winStopSoundIdx = 1;
                 break;
             case WinType.WT_5X_6X:
-                soundSpinVIndex = 2;
-                soundSpinHIndex = 3;
+                winSoundIdx = 2;
+                winStopSoundIdx = 3;
                 // Tiers of 5x and above also show the popup and falling coins.
                 winPopupbox.SetActive(true);
                 NumberCounter.Instance.SetTextCountTo(winPopupLabel, winNum, showNumTime);
                 FallDownCoinEffect.StartToFall();
                 break;
             case WinType.WT_6X_9X:
-                soundSpinVIndex = 2;
-                soundSpinHIndex = 3;
+                winSoundIdx = 2;
+                winStopSoundIdx = 3;
                 winPopupbox.SetActive(true);
                 NumberCounter.Instance.SetTextCountTo(winPopupLabel, winNum, showNumTime);
                 FallDownCoinEffect.StartToFall();
                 break;
             case WinType.WT_9X_12X:
-                soundSpinVIndex = 2;
-                soundSpinHIndex = 3;
+                winSoundIdx = 2;
+                winStopSoundIdx = 3;
                 winPopupbox.SetActive(true);
                 NumberCounter.Instance.SetTextCountTo(winPopupLabel, winNum, showNumTime);
                 FallDownCoinEffect.StartToFall();
                 break;
             case WinType.WT_12X_15X:
-                soundSpinVIndex = 2;
-                soundSpinHIndex = 3;
+                winSoundIdx = 2;
+                winStopSoundIdx = 3;
                 winPopupbox.SetActive(true);
                 NumberCounter.Instance.SetTextCountTo(winPopupLabel, winNum, showNumTime);
                 FallDownCoinEffect.StartToFall();
                 break;
             case WinType.WT_15X_MORE:
-                soundSpinVIndex = 2;
-                soundSpinHIndex = 3;
+                winSoundIdx = 2;
+                winStopSoundIdx = 3;
                 winPopupbox.SetActive(true);
                 NumberCounter.Instance.SetTextCountTo(winPopupLabel, winNum, showNumTime);
                 FallDownCoinEffect.StartToFall();
@@ -1654,7 +1646,7 @@ public class LightningLink : SlotMachine
                 break;
         }
         SetWin(CurWinNumber, showNumTime);
-        PlaySoundWhileTime(RollingSoundClipArray[soundSpinVIndex], showNumTime, RollingSoundClipArray[soundSpinHIndex]);
+        PlaySoundWhileTime(RollingSoundClipArray[winSoundIdx], showNumTime, RollingSoundClipArray[winStopSoundIdx]);
         CurSpinState = SpinStateType.SST_BEGINSHOWEFFECT;
 
         // A progressive win hides the normal popup and lets the jackpot manager show the
@@ -1677,11 +1669,11 @@ public class LightningLink : SlotMachine
 
     void ShowLightEffect(ImageAnimator[] lightEffectArray, bool bEnable)
     {
-        foreach (ImageAnimator lightTrans in lightEffectArray)
+        foreach (ImageAnimator item in lightEffectArray)
         {
-            lightTrans.gameObject.SetActive(bEnable);
+            item.gameObject.SetActive(bEnable);
             if (bEnable)
-                lightTrans.Play();
+                item.Play();
         }
     }
 
@@ -1768,7 +1760,7 @@ public class LightningLink : SlotMachine
         }
         AnalyticsManager.LogSlotSpin(SlotID, mTotalBetAmount);
 
-        string[,] m = new string[GameDefines.MaxLineNum, GameDefines.ResultCellNumPerLine];
+        string[,] matrix = new string[GameDefines.MaxLineNum, GameDefines.ResultCellNumPerLine];
         for (int i = 0; i < GameDefines.MaxLineNum; i++)
         {
             ResultHaveBlank[i] = false;
