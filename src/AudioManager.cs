@@ -107,7 +107,7 @@ public class AudioManager : MonoBehaviour {
 	public void StopBG (){
 		m_AudioMgr.Stop ();
 		m_CurMusicName = string.Empty;
-		Debug.Log("Stop bm_PlayClipkground music");
+		Debug.Log("Stop background music");
 	}
 
 	public AudioSource Play(AudioClip clip, Transform emitter, float volume, float pitch,bool loop ){
