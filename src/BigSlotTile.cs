@@ -21,7 +21,7 @@ public class BigSlotTile : SlotTileBase
     public void SetIndex(int index)
     {
         idx = index;
-        transform.localPosition = Vector3.down * (float)index * _height;
+        transform.localPosition = Vector3.down * index * _height;
     }
 
     public void ShowNumberText(string text)

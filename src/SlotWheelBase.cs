@@ -40,7 +40,7 @@ public class SlotWheelBase : MonoBehaviour
         {
             // Tiles are created once at Awake; idx is left at 0 here, so GetTileByIndex relies on
             // subclasses assigning it.
-            SlotTileBase tmpTile = Object.Instantiate(SlotTilePrfb, Vector3.zero, Quaternion.identity) as SlotTileBase;
+            SlotTileBase tmpTile = Object.Instantiate(SlotTilePrfb, Vector3.zero, Quaternion.identity);
             tmpTile.transform.SetParent(this.transform);
             tmpTile.transform.localScale = Vector3.one;
 

@@ -43,7 +43,7 @@ public class SlotWheel_QuickHit : SlotWheelBase
             }
             else
             {
-                Items[i].SetTileType((int)(Random.Range(0, GameDefines.MaxCellTypeNum) % (GameDefines.MaxCellTypeNum)));
+                Items[i].SetTileType(Random.Range(0, GameDefines.MaxCellTypeNum) % GameDefines.MaxCellTypeNum);
             }
         }
 
@@ -85,7 +85,7 @@ public class SlotWheel_QuickHit : SlotWheelBase
             Items[i].idx = cntram++;
             Items[i].MoveToTop();
             Items[i].transform.SetAsFirstSibling();
-            Items[i].SetTileType((int)(Random.Range(0, GameDefines.MaxCellTypeNum) % (GameDefines.MaxCellTypeNum)));
+            Items[i].SetTileType(Random.Range(0, GameDefines.MaxCellTypeNum) % GameDefines.MaxCellTypeNum);
         }
 
         for (int i = 0; i < GameDefines.MaxCellsPerLine - 1; i++)

@@ -50,7 +50,7 @@ public class SlotWheel_TripleRedHotSevensFreespin : SlotWheelBase
             } else {
                 // Filler alternates blank and random symbols based on the top tile.
                 if (Items[0].GetTileType () == Globals.Instance.GetCurBlankItemId ()) {
-                    Items[i].SetTileType ((int) (Random.Range (0, GameDefines.MaxCellTypeNum)) % GameDefines.MaxCellTypeNum);
+                    Items[i].SetTileType (Random.Range (0, GameDefines.MaxCellTypeNum) % GameDefines.MaxCellTypeNum);
                 } else {
                     Items[i].SetTileType (Globals.Instance.GetCurBlankItemId ());
                 }
@@ -92,7 +92,7 @@ public class SlotWheel_TripleRedHotSevensFreespin : SlotWheelBase
             Items[i].transform.SetAsFirstSibling ();
 
             if (Items[0].GetTileType () == Globals.Instance.GetCurBlankItemId ()) {
-                Items[i].SetTileType ((int) (Random.Range (0, GameDefines.MaxCellTypeNum)) % GameDefines.MaxCellTypeNum);
+                Items[i].SetTileType (Random.Range (0, GameDefines.MaxCellTypeNum) % GameDefines.MaxCellTypeNum);
             } else {
                 Items[i].SetTileType (Globals.Instance.GetCurBlankItemId ());
             }

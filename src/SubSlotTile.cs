@@ -16,6 +16,6 @@ public class SubSlotTile : SlotTileBase
     public void SetIndex(int index)
     {
         idx = index;
-        transform.localPosition = Vector3.down * (float)index * _height;
+        transform.localPosition = Vector3.down * index * _height;
     }
 }
