@@ -25,12 +25,8 @@ public class SlotWheel : MonoBehaviour
     {
         List<SlotTile> cells = new List<SlotTile>();
         int idx1 = 0;
-        int seq = GameDefines.MaxCellsPerLine;
 
-        bool bRandom = false;
         bool isFinalMove = false;
-        float revealRandomTileTime = 0;
-        float curPassTime = 0;
 
         if(count == 1)
         {
@@ -93,7 +89,6 @@ public class SlotWheel : MonoBehaviour
         List<SlotTile> cells = new List<SlotTile>();
 
         int idx1 = 0;
-        int seq = GameDefines.MaxCellsPerLine;
 
         for (int i = GameDefines.MaxCellsPerLine - 1; i < GameDefines.MaxCellsPerLine; ++i)
         {

@@ -48,7 +48,6 @@ public class SlotWheel_FiveXSliding : SlotWheelBase
         SetMoveSpeedData(fRepeatMoveTime, fLastMoveTime);
         List<SlotTileBase> a = new List<SlotTileBase>();
         int k = 0;
-        int num = GameDefines.MaxCellsPerLine;
         bool bIsLastTileMove = false;
         if (count == 1)
         {
@@ -147,7 +146,6 @@ public class SlotWheel_FiveXSliding : SlotWheelBase
     {
         List<SlotTileBase> a = new List<SlotTileBase>();
         int k = 0;
-        int num = GameDefines.MaxCellsPerLine;
         for (int i = GameDefines.MaxCellsPerLine - 1; i < GameDefines.MaxCellsPerLine; i++)
         {
             a.Add(Items[i]);
@@ -231,7 +229,6 @@ public class SlotWheel_FiveXSliding : SlotWheelBase
         } else
         {
             int k = 0;
-            int num = GameDefines.MaxCellsPerLine;
             for (int i = GameDefines.MaxCellsPerLine - 1; i < GameDefines.MaxCellsPerLine; i++)
             {
                 listTileBase.Add(Items[i]);

@@ -31,11 +31,7 @@ public class SlotWheel_RapidFireSevens : SlotWheelBase
     {
         List<SlotTileBase> items = new List<SlotTileBase>();
         int i = 0;
-        int seq = GameDefines.MaxCellsPerLine;
-        bool bRepeat = false;
         bool bLast = false;
-        float moveTime = 0;
-        float duration = 0;
         if (count == 1)
         {
             bLast = true;
@@ -98,7 +94,6 @@ public class SlotWheel_RapidFireSevens : SlotWheelBase
     {
         List<SlotTileBase> items = new List<SlotTileBase>();
         int i = 0;
-        int seq = GameDefines.MaxCellsPerLine;
         for (int m = GameDefines.MaxCellsPerLine - 1; m < GameDefines.MaxCellsPerLine; ++m)
         {
             items.Add(Items[m]);

@@ -38,7 +38,6 @@ public class SlotWheel_Respin : MonoBehaviour
         List<SlotTile_Respin> tmpItems = new List<SlotTile_Respin> ();
         
         int newIndex = 0;
-        int cnt = GameDefines.MaxCellsPerLine;
 
         bool icFirstCell = false;
         if (count == 1) {
@@ -111,7 +110,6 @@ public class SlotWheel_Respin : MonoBehaviour
         List<SlotTile_Respin> tmpItems = new List<SlotTile_Respin> ();
         
         int newIndex = 0;
-        int cnt = GameDefines.MaxCellsPerLine;
         for (int i = GameDefines.MaxCellsPerLine - 1; i < GameDefines.MaxCellsPerLine; i++) {
             tmpItems.Add(items[i]);
             items[i].idx = newIndex++;

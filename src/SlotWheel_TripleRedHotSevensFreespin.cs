@@ -24,13 +24,8 @@ public class SlotWheel_TripleRedHotSevensFreespin : SlotWheelBase
         List<SlotTileBase> tmpItems = new List<SlotTileBase> ();
 
         int newIndex = 0;
-        int cnt = GameDefines.MaxCellsPerLine;
 
         bool icFirstCell = false;
-        bool bIsLastTile = false;
-
-        float timeCheck = 0;
-        float realTime = 0;
 
         if (count == 1) {
             icFirstCell = true;
@@ -82,7 +77,6 @@ public class SlotWheel_TripleRedHotSevensFreespin : SlotWheelBase
         List<SlotTileBase> tmpItems = new List<SlotTileBase> ();
 
         int newIndex = 0;
-        int cnt = GameDefines.MaxCellsPerLine;
         for (int i = GameDefines.MaxCellsPerLine - 1; i < GameDefines.MaxCellsPerLine; i++) {
             tmpItems.Add (Items[i]);
             Items[i].idx = newIndex++;
