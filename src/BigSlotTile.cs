@@ -31,9 +31,9 @@ public class BigSlotTile : SlotTileBase
             return;
         }
 
-        int num;
+        int amount;
         string textStr = text;
-        if (int.TryParse(text, out num))
+        if (int.TryParse(text, out amount))
         {
             textStr = "$" + text;
         }

@@ -303,9 +303,9 @@ public class SlotTile_LightningLink : SlotTileBase
             return;
         }
 
-        int num;
+        int amount;
         string textStr = text;
-        if(int.TryParse(text, out num))
+        if(int.TryParse(text, out amount))
         {
             textStr = "$" + text;
         }

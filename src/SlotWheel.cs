@@ -24,7 +24,7 @@ public class SlotWheel : MonoBehaviour
     public void RollCells(int count , float fRepeatMoveTime ,float fLastMoveTime, bool isLinear)
     {
         List<SlotTile> cells = new List<SlotTile>();
-        int idx1 = 0;
+        int newIndex = 0;
 
         bool isFinalMove = false;
 
@@ -36,7 +36,7 @@ public class SlotWheel : MonoBehaviour
         for (int i = GameDefines.MaxCellsPerLine - 1; i < GameDefines.MaxCellsPerLine; ++i)
         {
             cells.Add(items[i]);
-            items[i].idx = idx1++;
+            items[i].idx = newIndex++;
             items[i].MoveToTop(.5f);
             items[i].transform.SetAsFirstSibling();
             if (count <= GameDefines.ResultCellNumPerLine)
@@ -61,7 +61,7 @@ public class SlotWheel : MonoBehaviour
         for (int i = 0; i < GameDefines.MaxCellsPerLine - 1; ++i)
         {
             cells.Add(items[i]);
-            items[i].idx = idx1++;
+            items[i].idx = newIndex++;
         }
         // items is reordered top-to-bottom so index i matches the slot passed to TweenMoveTo.
         items = cells.ToArray();
@@ -88,12 +88,12 @@ public class SlotWheel : MonoBehaviour
     {
         List<SlotTile> cells = new List<SlotTile>();
 
-        int idx1 = 0;
+        int newIndex = 0;
 
         for (int i = GameDefines.MaxCellsPerLine - 1; i < GameDefines.MaxCellsPerLine; ++i)
         {
             cells.Add(items[i]);
-            items[i].idx = idx1++;
+            items[i].idx = newIndex++;
             items[i].MoveToTop(1);
             items[i].transform.SetAsFirstSibling();
 
@@ -110,7 +110,7 @@ public class SlotWheel : MonoBehaviour
         for (int i = 0; i < GameDefines.MaxCellsPerLine - 1; ++i)
         {
             cells.Add(items[i]);
-            items[i].idx = idx1++;
+            items[i].idx = newIndex++;
         }
 
         items = cells.ToArray();

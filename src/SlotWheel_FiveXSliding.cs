@@ -46,8 +46,8 @@ public class SlotWheel_FiveXSliding : SlotWheelBase
     public override void RollCells(int count, float fRepeatMoveTime, float fLastMoveTime)
     {
         SetMoveSpeedData(fRepeatMoveTime, fLastMoveTime);
-        List<SlotTileBase> a = new List<SlotTileBase>();
-        int k = 0;
+        List<SlotTileBase> tiles = new List<SlotTileBase>();
+        int newIndex = 0;
         bool bIsLastTileMove = false;
         if (count == 1)
         {
@@ -56,8 +56,8 @@ public class SlotWheel_FiveXSliding : SlotWheelBase
         // The loop runs once, for the bottom tile only. It is reused as the new top.
         for (int i = GameDefines.MaxCellsPerLine - 1; i < GameDefines.MaxCellsPerLine; i++)
         {
-            a.Add(Items[i]);
-            Items[i].idx = k++;
+            tiles.Add(Items[i]);
+            Items[i].idx = newIndex++;
             Items[i].MoveToTop();
             // Moving it to the first sibling keeps UI draw order matching the new top position.
             Items[i].transform.SetAsFirstSibling();
@@ -119,12 +119,12 @@ public class SlotWheel_FiveXSliding : SlotWheelBase
         }
         for (int i = 0; i < GameDefines.MaxCellsPerLine - 1; i++)
         {
-            a.Add(Items[i]);
-            Items[i].idx = k++;
+            tiles.Add(Items[i]);
+            Items[i].idx = newIndex++;
         }
         // Items is rebuilt as the former bottom tile followed by the rest, so index and idx agree
         // again before tweening.
-        Items = a.ToArray();
+        Items = tiles.ToArray();
         for (int i = 0; i < GameDefines.MaxCellsPerLine; i++)
         {
             if (bIsLastTileMove)
@@ -144,12 +144,12 @@ public class SlotWheel_FiveXSliding : SlotWheelBase
     /// </summary>
     public void StartRollCell()
     {
-        List<SlotTileBase> a = new List<SlotTileBase>();
-        int k = 0;
+        List<SlotTileBase> tiles = new List<SlotTileBase>();
+        int newIndex = 0;
         for (int i = GameDefines.MaxCellsPerLine - 1; i < GameDefines.MaxCellsPerLine; i++)
         {
-            a.Add(Items[i]);
-            Items[i].idx = k++;
+            tiles.Add(Items[i]);
+            Items[i].idx = newIndex++;
             Items[i].MoveToTop();
             Items[i].transform.SetAsFirstSibling();
 
@@ -171,10 +171,10 @@ public class SlotWheel_FiveXSliding : SlotWheelBase
         }
         for (int i = 0; i < GameDefines.MaxCellsPerLine - 1; i++)
         {
-            a.Add(Items[i]);
-            Items[i].idx = k++;
+            tiles.Add(Items[i]);
+            Items[i].idx = newIndex++;
         }
-        Items = a.ToArray();
+        Items = tiles.ToArray();
         for (int i = 0; i < GameDefines.MaxCellsPerLine; i++)
         {
             Items[i].TweenMoveTo(i, Ease.Linear, GameDefines.RepeatTime);
@@ -228,11 +228,11 @@ public class SlotWheel_FiveXSliding : SlotWheelBase
             Items = listTileBase.ToArray();
         } else
         {
-            int k = 0;
+            int newIndex = 0;
             for (int i = GameDefines.MaxCellsPerLine - 1; i < GameDefines.MaxCellsPerLine; i++)
             {
                 listTileBase.Add(Items[i]);
-                Items[i].idx = k++;
+                Items[i].idx = newIndex++;
                 Items[i].MoveToTop();
                 Items[i].transform.SetAsFirstSibling();
                
@@ -242,7 +242,7 @@ public class SlotWheel_FiveXSliding : SlotWheelBase
             for (int i = 0; i < GameDefines.MaxCellsPerLine - 1; i++)
             {
                 listTileBase.Add(Items[i]);
-                Items[i].idx = k++;
+                Items[i].idx = newIndex++;
             }
             Items = listTileBase.ToArray();
         }

@@ -15,7 +15,7 @@ public class SlotWheel_QuickHit : SlotWheelBase
     public override void RollCells(int count, float fRepeatMoveTime, float fLastMoveTime)
     {
         List<SlotTileBase> CellList = new List<SlotTileBase>();
-        int cntram = 0;
+        int newIndex = 0;
 
         bool letLastMove = false;
         if (count == 1)
@@ -30,7 +30,7 @@ public class SlotWheel_QuickHit : SlotWheelBase
             CellList.Add(Items[i]);
             // idx follows the new visual order, with 0 at the top. ShowChoice and the other
             // lookups find a tile by this idx, not by its array position.
-            Items[i].idx = cntram++;
+            Items[i].idx = newIndex++;
             Items[i].MoveToTop();
             Items[i].transform.SetAsFirstSibling();
             // The last ResultCellNumPerLine steps feed in this reel's result column in reverse
@@ -50,7 +50,7 @@ public class SlotWheel_QuickHit : SlotWheelBase
         for (int i = 0; i < GameDefines.MaxCellsPerLine - 1; i++)
         {
             CellList.Add(Items[i]);
-            Items[i].idx = cntram++;
+            Items[i].idx = newIndex++;
         }
 
         Items = CellList.ToArray();
@@ -77,12 +77,12 @@ public class SlotWheel_QuickHit : SlotWheelBase
     public void StartRollCell()
     {
         List<SlotTileBase> CellList = new List<SlotTileBase>();
-        int cntram = 0;
+        int newIndex = 0;
         for (int i = GameDefines.MaxCellsPerLine - 1; i < GameDefines.MaxCellsPerLine; i++)
         {
 
             CellList.Add(Items[i]);
-            Items[i].idx = cntram++;
+            Items[i].idx = newIndex++;
             Items[i].MoveToTop();
             Items[i].transform.SetAsFirstSibling();
             Items[i].SetTileType(Random.Range(0, GameDefines.MaxCellTypeNum) % GameDefines.MaxCellTypeNum);
@@ -91,7 +91,7 @@ public class SlotWheel_QuickHit : SlotWheelBase
         for (int i = 0; i < GameDefines.MaxCellsPerLine - 1; i++)
         {
             CellList.Add(Items[i]);
-            Items[i].idx = cntram++;
+            Items[i].idx = newIndex++;
         }
 
         Items = CellList.ToArray();

@@ -30,7 +30,7 @@ public class SlotWheel_RapidFireSevens : SlotWheelBase
     public override void RollCells(int count, float fRepeatMoveTime, float fLastMoveTime)
     {
         List<SlotTileBase> items = new List<SlotTileBase>();
-        int i = 0;
+        int newIndex = 0;
         bool bLast = false;
         if (count == 1)
         {
@@ -40,7 +40,7 @@ public class SlotWheel_RapidFireSevens : SlotWheelBase
         for (int m = GameDefines.MaxCellsPerLine - 1; m < GameDefines.MaxCellsPerLine; ++m)
         {
             items.Add(Items[m]);
-            Items[m].idx = i++;
+            Items[m].idx = newIndex++;
             Items[m].MoveToTop();
             Items[m].transform.SetAsFirstSibling();
             if (count <= GameDefines.ResultCellNumPerLine)
@@ -68,7 +68,7 @@ public class SlotWheel_RapidFireSevens : SlotWheelBase
         for (int n = 0; n < GameDefines.MaxCellsPerLine - 1; ++n)
         {
             items.Add(Items[n]);
-            Items[n].idx = i++;
+            Items[n].idx = newIndex++;
         }
 
         Items = items.ToArray();
@@ -93,11 +93,11 @@ public class SlotWheel_RapidFireSevens : SlotWheelBase
     public void StartRollCell()
     {
         List<SlotTileBase> items = new List<SlotTileBase>();
-        int i = 0;
+        int newIndex = 0;
         for (int m = GameDefines.MaxCellsPerLine - 1; m < GameDefines.MaxCellsPerLine; ++m)
         {
             items.Add(Items[m]);
-            Items[m].idx = i++;
+            Items[m].idx = newIndex++;
             Items[m].MoveToTop();
             Items[m].transform.SetAsFirstSibling();
             if (Items[0].GetTileType() == Globals.Instance.GetCurBlankItemId())
@@ -120,7 +120,7 @@ public class SlotWheel_RapidFireSevens : SlotWheelBase
         for (int n = 0; n < GameDefines.MaxCellsPerLine - 1; ++n)
         {
             items.Add(Items[n]);
-            Items[n].idx = i++;
+            Items[n].idx = newIndex++;
         }
 
         Items = items.ToArray();

@@ -39,9 +39,9 @@ public class SlotWheel_Respin : MonoBehaviour
         
         int newIndex = 0;
 
-        bool icFirstCell = false;
+        bool isFinalMove = false;
         if (count == 1) {
-            icFirstCell = true;
+            isFinalMove = true;
         }
 
         // The loop runs only once, for the last tile, which wraps to the top with idx 0.
@@ -95,7 +95,7 @@ public class SlotWheel_Respin : MonoBehaviour
         for (int i = 0; i < GameDefines.MaxCellsPerLine; i++) {
             // Only the last tile's tween on the final step reports the wheel stop, so it fires
             // once per spin.
-            if (icFirstCell && i == GameDefines.MaxCellsPerLine - 1) {
+            if (isFinalMove && i == GameDefines.MaxCellsPerLine - 1) {
                 items[i].TweenMoveTo (i, isLinear ? Ease.Linear : Ease.OutElastic, isLinear ? _repeatMoveTime : _lastMoveTime, -1, OnWheelMoveEnd);
             } else {
                 items[i].TweenMoveTo (i, isLinear ? Ease.Linear : Ease.OutElastic, isLinear ? _repeatMoveTime : _lastMoveTime, -1, null);

@@ -25,10 +25,10 @@ public class SlotWheel_TripleRedHotSevensFreespin : SlotWheelBase
 
         int newIndex = 0;
 
-        bool icFirstCell = false;
+        bool isFinalMove = false;
 
         if (count == 1) {
-            icFirstCell = true;
+            isFinalMove = true;
         }
 
         for (int i = GameDefines.MaxCellsPerLine - 1; i < GameDefines.MaxCellsPerLine; i++) {
@@ -61,7 +61,7 @@ public class SlotWheel_TripleRedHotSevensFreespin : SlotWheelBase
         Items = tmpItems.ToArray ();
 
         for (int i = 0; i < GameDefines.MaxCellsPerLine; i++) {
-            if (icFirstCell) {
+            if (isFinalMove) {
                 Items[i].TweenMoveTo (i, Ease.OutElastic, fLastMoveTime, i == GameDefines.MaxCellsPerLine - 1);
             } else {
                 Items[i].TweenMoveTo (i, Ease.Linear, fRepeatMoveTime, false);
