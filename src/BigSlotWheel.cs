@@ -50,9 +50,9 @@ public class BigSlotWheel : SlotWheelBase
             {
                 Items[i].SetTileType(TargetTypeID);
 
-                // 11 is this reel's prize symbol. The prize text is shown as soon as the tile
+                // The ball is this reel's prize symbol. The prize text is shown as soon as the tile
                 // scrolls in.
-                if (TargetTypeID == 11)
+                if (TargetTypeID == (int)GameDefines.Reels.TILE_LIGHTNINGLINK_BALLx2)
                 {
                     (Items[i] as BigSlotTile).ShowNumberText(TargetNumStr);
                 }
@@ -105,7 +105,7 @@ public class BigSlotWheel : SlotWheelBase
             // the type check.
             var tile = GetTileByIndex(i) as BigSlotTile;
 
-            if (tile.GetTileType() == 11)
+            if (tile.GetTileType() == (int)GameDefines.Reels.TILE_LIGHTNINGLINK_BALLx2)
             {
                 tile.ShowLightningEffect(bShow);
             }

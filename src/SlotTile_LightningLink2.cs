@@ -5,6 +5,6 @@ public class SlotTile_LightningLink2 : SlotTile_LightningLink
     /// </summary>
     public override int GetBallTypeID()
     {
-        return 11;
+        return (int)GameDefines.Reels.TILE_LIGHTNINGLINK_BALLx2;
     }
 }
