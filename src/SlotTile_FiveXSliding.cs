@@ -180,7 +180,7 @@ public class SlotTile_FiveXSliding : SlotTileBase
     {
         float curFlashPassTime = 0f;
 
-        Color srcColor = bInverse ? targetColor : oriColor; ;
+        Color srcColor = bInverse ? targetColor : oriColor;
         Color dstColor = bInverse? oriColor: targetColor;
 
         int loopCount = 0;

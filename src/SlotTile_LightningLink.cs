@@ -346,8 +346,7 @@ public class SlotTile_LightningLink : SlotTileBase
 
         StartCoroutine(RollSubWheel(rollTimes, GameDefines.RepeatTime, GameDefines.TheLastMoveTime));
 
-        float rollTime = (rollTimes - 1) * (GameDefines.RepeatTime + 0.01f) + GameDefines.TheLastMoveTime;
-        return rollTime;
+        return (rollTimes - 1) * (GameDefines.RepeatTime + 0.01f) + GameDefines.TheLastMoveTime;
     }
 
     /// <summary>
