@@ -303,9 +303,9 @@ public class SlotTile_LightningLink : SlotTileBase
             return;
         }
 
-        int num;
+        int amount;
         string textStr = text;
-        if(int.TryParse(text, out num))
+        if(int.TryParse(text, out amount))
         {
             textStr = "$" + text;
         }
@@ -346,8 +346,7 @@ public class SlotTile_LightningLink : SlotTileBase
 
         StartCoroutine(RollSubWheel(rollTimes, GameDefines.RepeatTime, GameDefines.TheLastMoveTime));
 
-        float rollTime = (rollTimes - 1) * (GameDefines.RepeatTime + 0.01f) + GameDefines.TheLastMoveTime;
-        return rollTime;
+        return (rollTimes - 1) * (GameDefines.RepeatTime + 0.01f) + GameDefines.TheLastMoveTime;
     }
 
     /// <summary>

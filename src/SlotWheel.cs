@@ -24,13 +24,9 @@ public class SlotWheel : MonoBehaviour
     public void RollCells(int count , float fRepeatMoveTime ,float fLastMoveTime, bool isLinear)
     {
         List<SlotTile> cells = new List<SlotTile>();
-        int idx1 = 0;
-        int seq = GameDefines.MaxCellsPerLine;
+        int newIndex = 0;
 
-        bool bRandom = false;
         bool isFinalMove = false;
-        float revealRandomTileTime = 0;
-        float curPassTime = 0;
 
         if(count == 1)
         {
@@ -40,7 +36,7 @@ public class SlotWheel : MonoBehaviour
         for (int i = GameDefines.MaxCellsPerLine - 1; i < GameDefines.MaxCellsPerLine; ++i)
         {
             cells.Add(items[i]);
-            items[i].idx = idx1++;
+            items[i].idx = newIndex++;
             items[i].MoveToTop(.5f);
             items[i].transform.SetAsFirstSibling();
             if (count <= GameDefines.ResultCellNumPerLine)
@@ -65,7 +61,7 @@ public class SlotWheel : MonoBehaviour
         for (int i = 0; i < GameDefines.MaxCellsPerLine - 1; ++i)
         {
             cells.Add(items[i]);
-            items[i].idx = idx1++;
+            items[i].idx = newIndex++;
         }
         // items is reordered top-to-bottom so index i matches the slot passed to TweenMoveTo.
         items = cells.ToArray();
@@ -92,13 +88,12 @@ public class SlotWheel : MonoBehaviour
     {
         List<SlotTile> cells = new List<SlotTile>();
 
-        int idx1 = 0;
-        int seq = GameDefines.MaxCellsPerLine;
+        int newIndex = 0;
 
         for (int i = GameDefines.MaxCellsPerLine - 1; i < GameDefines.MaxCellsPerLine; ++i)
         {
             cells.Add(items[i]);
-            items[i].idx = idx1++;
+            items[i].idx = newIndex++;
             items[i].MoveToTop(1);
             items[i].transform.SetAsFirstSibling();
 
@@ -115,7 +110,7 @@ public class SlotWheel : MonoBehaviour
         for (int i = 0; i < GameDefines.MaxCellsPerLine - 1; ++i)
         {
             cells.Add(items[i]);
-            items[i].idx = idx1++;
+            items[i].idx = newIndex++;
         }
 
         items = cells.ToArray();

@@ -38,11 +38,10 @@ public class SlotWheel_Respin : MonoBehaviour
         List<SlotTile_Respin> tmpItems = new List<SlotTile_Respin> ();
         
         int newIndex = 0;
-        int cnt = GameDefines.MaxCellsPerLine;
 
-        bool icFirstCell = false;
+        bool isFinalMove = false;
         if (count == 1) {
-            icFirstCell = true;
+            isFinalMove = true;
         }
 
         // The loop runs only once, for the last tile, which wraps to the top with idx 0.
@@ -96,7 +95,7 @@ public class SlotWheel_Respin : MonoBehaviour
         for (int i = 0; i < GameDefines.MaxCellsPerLine; i++) {
             // Only the last tile's tween on the final step reports the wheel stop, so it fires
             // once per spin.
-            if (icFirstCell && i == GameDefines.MaxCellsPerLine - 1) {
+            if (isFinalMove && i == GameDefines.MaxCellsPerLine - 1) {
                 items[i].TweenMoveTo (i, isLinear ? Ease.Linear : Ease.OutElastic, isLinear ? _repeatMoveTime : _lastMoveTime, -1, OnWheelMoveEnd);
             } else {
                 items[i].TweenMoveTo (i, isLinear ? Ease.Linear : Ease.OutElastic, isLinear ? _repeatMoveTime : _lastMoveTime, -1, null);
@@ -111,7 +110,6 @@ public class SlotWheel_Respin : MonoBehaviour
         List<SlotTile_Respin> tmpItems = new List<SlotTile_Respin> ();
         
         int newIndex = 0;
-        int cnt = GameDefines.MaxCellsPerLine;
         for (int i = GameDefines.MaxCellsPerLine - 1; i < GameDefines.MaxCellsPerLine; i++) {
             tmpItems.Add(items[i]);
             items[i].idx = newIndex++;

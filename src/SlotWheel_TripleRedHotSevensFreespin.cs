@@ -24,16 +24,11 @@ public class SlotWheel_TripleRedHotSevensFreespin : SlotWheelBase
         List<SlotTileBase> tmpItems = new List<SlotTileBase> ();
 
         int newIndex = 0;
-        int cnt = GameDefines.MaxCellsPerLine;
 
-        bool icFirstCell = false;
-        bool bIsLastTile = false;
-
-        float timeCheck = 0;
-        float realTime = 0;
+        bool isFinalMove = false;
 
         if (count == 1) {
-            icFirstCell = true;
+            isFinalMove = true;
         }
 
         for (int i = GameDefines.MaxCellsPerLine - 1; i < GameDefines.MaxCellsPerLine; i++) {
@@ -50,7 +45,7 @@ public class SlotWheel_TripleRedHotSevensFreespin : SlotWheelBase
             } else {
                 // Filler alternates blank and random symbols based on the top tile.
                 if (Items[0].GetTileType () == Globals.Instance.GetCurBlankItemId ()) {
-                    Items[i].SetTileType ((int) (Random.Range (0, GameDefines.MaxCellTypeNum)) % GameDefines.MaxCellTypeNum);
+                    Items[i].SetTileType (Random.Range (0, GameDefines.MaxCellTypeNum) % GameDefines.MaxCellTypeNum);
                 } else {
                     Items[i].SetTileType (Globals.Instance.GetCurBlankItemId ());
                 }
@@ -66,7 +61,7 @@ public class SlotWheel_TripleRedHotSevensFreespin : SlotWheelBase
         Items = tmpItems.ToArray ();
 
         for (int i = 0; i < GameDefines.MaxCellsPerLine; i++) {
-            if (icFirstCell) {
+            if (isFinalMove) {
                 Items[i].TweenMoveTo (i, Ease.OutElastic, fLastMoveTime, i == GameDefines.MaxCellsPerLine - 1);
             } else {
                 Items[i].TweenMoveTo (i, Ease.Linear, fRepeatMoveTime, false);
@@ -82,7 +77,6 @@ public class SlotWheel_TripleRedHotSevensFreespin : SlotWheelBase
         List<SlotTileBase> tmpItems = new List<SlotTileBase> ();
 
         int newIndex = 0;
-        int cnt = GameDefines.MaxCellsPerLine;
         for (int i = GameDefines.MaxCellsPerLine - 1; i < GameDefines.MaxCellsPerLine; i++) {
             tmpItems.Add (Items[i]);
             Items[i].idx = newIndex++;
@@ -92,7 +86,7 @@ public class SlotWheel_TripleRedHotSevensFreespin : SlotWheelBase
             Items[i].transform.SetAsFirstSibling ();
 
             if (Items[0].GetTileType () == Globals.Instance.GetCurBlankItemId ()) {
-                Items[i].SetTileType ((int) (Random.Range (0, GameDefines.MaxCellTypeNum)) % GameDefines.MaxCellTypeNum);
+                Items[i].SetTileType (Random.Range (0, GameDefines.MaxCellTypeNum) % GameDefines.MaxCellTypeNum);
             } else {
                 Items[i].SetTileType (Globals.Instance.GetCurBlankItemId ());
             }
