@@ -236,11 +236,11 @@ public class DoubleDiamond : SlotMachine
         Debug.Log("spriteHeight:" + spriteHeight);
         Debug.Log("spriteSizeY:" + spriteSizeY);
         float fScreenHeight = Screen.height;
-        float fScreenHalfHeight = fScreenHeight / 6;
-        Debug.Log("pixelPerUnit:" + fScreenHalfHeight);
-        float tilePixelHeight = fScreenHalfHeight * cellSize.y;
+        float pixelPerUnit = fScreenHeight / 6;
+        Debug.Log("pixelPerUnit:" + pixelPerUnit);
+        float tilePixelHeight = pixelPerUnit * cellSize.y;
         Debug.Log("tilePixelHeight:" + tilePixelHeight);
-        float tilePixelWidth = fScreenHalfHeight * cellSize.x;
+        float tilePixelWidth = pixelPerUnit * cellSize.x;
         cellScale.z = cellSize.y / spriteSizeY;
         cellScale.x = cellSize.x / spriteSizeX;
         float fCellHalfHeight = cellSize.y / 2;
@@ -280,7 +280,7 @@ public class DoubleDiamond : SlotMachine
             
             for (int j = 0; j < this.totalCell; j++)
             {
-                var cellObj = (GameObject)(Instantiate(this.cellItemPrefab));
+                var cellObj = Instantiate(this.cellItemPrefab);
                 cellObj.name = "Tile" + (j + 1).ToString("000");
                 var cell = cellObj.transform;
                 var cellScript = cellObj.GetComponent<SlotTile>();
@@ -306,14 +306,10 @@ public class DoubleDiamond : SlotMachine
                 cell.SetParent(line);
                 // Cells stack downward in half-height steps, starting half a height above the
                 // reel's origin.
-                var cy = Vector3.down * (j * fSpriteHalfHeight - fSpriteHalfHeight);
-                
-                cell.localPosition = cy;
+                cell.localPosition = Vector3.down * (j * fSpriteHalfHeight - fSpriteHalfHeight);
 
-                float cx = 0;
-                x = cx;
-                float cyy = LeftTopLocPos.localPosition.y + j * cellSize.y + fCellHalfHeight;
-                y = cyy;
+                x = 0;
+                y = LeftTopLocPos.localPosition.y + j * cellSize.y + fCellHalfHeight;
                 
                 cell.localScale = Vector3.one;
                 cell.localRotation = Quaternion.identity;
@@ -1099,9 +1095,7 @@ public class DoubleDiamond : SlotMachine
                 var eachWheel = result.matrix[i];
                 for (int j = 0; j < eachWheel.Count; j++)
                 {
-                    var origItem = eachWheel[j];
-                    string item = origItem.ToLower();
-                    resultMatrix[i, j] = item;
+                    resultMatrix[i, j] = eachWheel[j].ToLower();
                 }
             }
 
