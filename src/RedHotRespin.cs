@@ -193,7 +193,6 @@ public class RedHotRespin : SlotMachine
 
 	private List<Win> CurWins;
 
-	[HideInInspector]
 	void Start()
 	{
         PlayerDataManager.Instance.gameObject.SetActive(true);
@@ -212,12 +211,12 @@ public class RedHotRespin : SlotMachine
 
 		// Seconds each win tier's sound and count-up last, indexed by WinType; index 0 (no win)
 		// stays 0.
-		WinSoundPlayTime[1] = 1.0f;
-		WinSoundPlayTime[2] = 3.0f;
-		WinSoundPlayTime[3] = 7.0f;
-		WinSoundPlayTime[4] = 10.0f;
-		WinSoundPlayTime[5] = 15.0f;
-		WinSoundPlayTime[6] = 18.0f;
+		WinSoundPlayTime[(int)WinType.WT_LE_5X] = 1.0f;
+		WinSoundPlayTime[(int)WinType.WT_5X_10X] = 3.0f;
+		WinSoundPlayTime[(int)WinType.WT_10X_15X] = 7.0f;
+		WinSoundPlayTime[(int)WinType.WT_15X_20X] = 10.0f;
+		WinSoundPlayTime[(int)WinType.WT_20X_40X] = 15.0f;
+		WinSoundPlayTime[(int)WinType.WT_40X_MORE] = 18.0f;
 
 		tournamentManager.InitTournament(this.SlotID, this.mTotalBetAmount);
 		tournamentManager.UpdateBet(mTotalBetAmount);
@@ -300,21 +299,21 @@ public class RedHotRespin : SlotMachine
 		Debug.Log("spriteSizeY:" + spriteSizeY);
 
 		float screenHeight = Screen.height;
-		float cellSide = screenHeight / 6;//Hardcode...
-		Debug.Log("pixelPerUnit:" + cellSide);
+		float pixelPerUnit = screenHeight / 6;//Hardcode...
+		Debug.Log("pixelPerUnit:" + pixelPerUnit);
 
-		float tilePixelHeight = cellSide * cellSize.y;
+		float tilePixelHeight = pixelPerUnit * cellSize.y;
 		Debug.Log("tilePixelHeight:" + tilePixelHeight);
 
-		float tilePixelWidth = cellSide * cellSize.x;
+		float tilePixelWidth = pixelPerUnit * cellSize.x;
 
 		cellScale.z = cellSize.y / spriteSizeY;
 		cellScale.x = cellSize.x / spriteSizeX;
 
-		float haflCellSizeY = cellSize.y / 2;
+		float halfCellSizeY = cellSize.y / 2;
 		float halfCellSizeX = cellSize.x / 2;
 
-		Debug.Log("haflCellSizeY:" + haflCellSizeY);
+		Debug.Log("haflCellSizeY:" + halfCellSizeY);
 		Debug.Log("LineSpace:" + LineSepratorSpace);
 
 		Debug.Log("LeftTopLocPos:" + LeftTopLocPos.localPosition);
@@ -350,7 +349,7 @@ public class RedHotRespin : SlotMachine
 
 			for (int j = 0; j < totalCell; j++)
 			{
-				GameObject cellObject = Instantiate(cellItemPrefab) as GameObject;
+				GameObject cellObject = Instantiate(cellItemPrefab);
 				cellObject.name = "Tile" + (j + 1).ToString("000");
 				Transform cellTransform = cellObject.transform;
 
@@ -380,7 +379,7 @@ public class RedHotRespin : SlotMachine
 				// above the column's origin.
 				cellTransform.localPosition = Vector3.down * (j * wheelCenterOffsetY - wheelCenterOffsetY);
 				float localPositionX = 0;
-				float localPositionY = LeftTopLocPos.localPosition.y + j * cellSize.y + haflCellSizeY;
+				float localPositionY = LeftTopLocPos.localPosition.y + j * cellSize.y + halfCellSizeY;
 				cellTransform.localScale = Vector3.one;
 				cellTransform.localRotation = Quaternion.identity;
 			}
@@ -576,9 +575,9 @@ public class RedHotRespin : SlotMachine
 		// Waits for the last wheel to finish. Example with 3 wheels and 3 extra rolls per wheel:
 		// the last wheel rolls ResultCellNumPerLine + 6 steps, each RepeatTime long, plus the
 		// final move time and a 0.2 s margin.
-		float ExtraTime = ((ncurRollCount + (totalLine - 1) * nAddCountPerTime)) * GameDefines.RepeatTime + GameDefines.TheLastMoveTime + 0.2f;
+		float allRollingTime = ((ncurRollCount + (totalLine - 1) * nAddCountPerTime)) * GameDefines.RepeatTime + GameDefines.TheLastMoveTime + 0.2f;
 
-		StartCoroutine(DelayAction(ExtraTime, delegate
+		StartCoroutine(DelayAction(allRollingTime, delegate
 		{
 			float showResultCostTime = 0;
 			if (IsInState("AutoSpin"))
@@ -741,10 +740,9 @@ public class RedHotRespin : SlotMachine
 		// and either one stops auto-spin first.
 		if (CurWinType == WinType.WT_15X_20X || CurWinType == WinType.WT_20X_40X || CurWinType == WinType.WT_40X_MORE)
 		{
-			int random = Random.Range(0, 100);
 			// Random.Range with int bounds returns 0..99, so a chance value of c opens the wheel
 			// with probability c/100, and a chance of 100 or more always opens it.
-			if (random < Assets.Casino.Scripts.Controller.EconomyController.Instance.Economy.bigWinWheel.pricing.chance)
+			if (Random.Range(0, 100) < Assets.Casino.Scripts.Controller.EconomyController.Instance.Economy.bigWinWheel.pricing.chance)
 			{
 				StopAutoSpin();
 				PlayerDataManager.Instance.bigWinWheelManager.Open(WinChips);
@@ -1282,18 +1280,18 @@ public class RedHotRespin : SlotMachine
 	{
 		for (int i = 0; i < DelaySounds.Count; i++)
 		{
-			DelaySoundData nextData = DelaySounds[i];
+			DelaySoundData delaySound = DelaySounds[i];
 			// Sounds are matched by clip name, and only while the clip is still playing, so
 			// entries whose time already ran out are not stopped again.
-			if (nextData.PlayingSound.name == audio.name && AudioManager.Instance.IsPlaying(audio))
+			if (delaySound.PlayingSound.name == audio.name && AudioManager.Instance.IsPlaying(audio))
 			{
-				if (nextData.CoroutineHandler != null)
+				if (delaySound.CoroutineHandler != null)
 				{
-					StopCoroutine(nextData.CoroutineHandler);
-					nextData.CoroutineHandler = null;
+					StopCoroutine(delaySound.CoroutineHandler);
+					delaySound.CoroutineHandler = null;
 				}
 				AudioManager.Instance.StopSoundEffect(audio);
-				AudioManager.Instance.PlaySoundEffect(nextData.EndSound, false);
+				AudioManager.Instance.PlaySoundEffect(delaySound.EndSound, false);
 				// Only the first match is removed; then the loop exits, so removing while
 				// iterating does not skip items.
 				DelaySounds.RemoveAt(i);
