@@ -225,7 +225,6 @@ public class DavinciDiamond : SlotMachine
     {
         Debug.Log("Set Win");
         NumberCounter.Instance.SetTextCountTo(winLabel, val, time, "#,##0", null);
-        return;
     }
 
     private void SetCurSpinState(SpinStateType sst)
@@ -268,11 +267,11 @@ public class DavinciDiamond : SlotMachine
         Debug.Log("spriteHeight:" + spriteHeight);
         Debug.Log("spriteSizeY:" + spriteSizeY);
         float screenHeight = (float)Screen.height;
-        float screenSize = screenHeight / 6.0f;
-        Debug.Log("pixelPerUnit:" + screenSize);
-        float tilePixelHeight = screenSize * cellSize.y;
+        float pixelPerUnit = screenHeight / 6.0f;
+        Debug.Log("pixelPerUnit:" + pixelPerUnit);
+        float tilePixelHeight = pixelPerUnit * cellSize.y;
         Debug.Log("tilePixelHeight:" + tilePixelHeight);
-        float tilePixelWidth = cellSize.x * screenSize;
+        float tilePixelWidth = cellSize.x * pixelPerUnit;
         cellScale.z = (cellSize.y / spriteSizeY);
         cellScale.x = (cellSize.x / spriteSizeX);
         float halfCellSizeY = cellSize.y / 2.0f;
@@ -291,12 +290,12 @@ public class DavinciDiamond : SlotMachine
             baseObj.transform.SetParent(transform);
             baseObj.transform.localScale = Vector3.one;
 
-            var obj = new GameObject();
-            obj.transform.parent = baseObj.transform;
-            var rectTransform = obj.AddComponent<RectTransform>();
-            SlotWheel_Davinci slotWheel = obj.AddComponent<SlotWheel_Davinci>();
+            var lineObj = new GameObject();
+            lineObj.transform.parent = baseObj.transform;
+            var rectTransform = lineObj.AddComponent<RectTransform>();
+            SlotWheel_Davinci slotWheel = lineObj.AddComponent<SlotWheel_Davinci>();
             slotWheel.idx = i;
-            Transform line = obj.transform;
+            Transform line = lineObj.transform;
             lines[i] = line;
             line.SetParent(baseObj.transform);
             baseRectTransform.localPosition = new Vector3(0,0,0);
@@ -306,13 +305,13 @@ public class DavinciDiamond : SlotMachine
             float locPosY = spriteHeight;
             line.localPosition = new Vector3(locPosX, locPosY, 0);
             line.localScale = Vector3.one;
-            obj.name = "Line" + (i + 1).ToString("000");
+            lineObj.name = "Line" + (i + 1).ToString("000");
 
             slotWheel.items = new SlotTile_Davinci[totalCell];
 
             for (var j = 0; j < totalCell; ++j)
             {
-                var go = Instantiate(cellItemPrefab) as GameObject;
+                var go = Instantiate(cellItemPrefab);
                 go.name = "Tile" + (j + 1).ToString("000");
                 var trans = go.transform;
                 SlotTile_Davinci slotTile = go.GetComponent<SlotTile_Davinci>();
@@ -741,13 +740,13 @@ public class DavinciDiamond : SlotMachine
         {
             // On a win the end of the spin is held back 0.5s, the same time SetWin counts up over
             // in ShowSpinResult.
-            float repeatTime = 0;
+            float showResultCostTime = 0;
             if(bWinGame)
             {
-                repeatTime = 0.5f;
+                showResultCostTime = 0.5f;
             }
-            ShowSpinResult(repeatTime);
-            StartCoroutine(DelayAction(repeatTime, delegate ()
+            ShowSpinResult(showResultCostTime);
+            StartCoroutine(DelayAction(showResultCostTime, delegate ()
             {
                 OnSpinEnd();
             }));
@@ -1067,13 +1066,12 @@ public class DavinciDiamond : SlotMachine
 
         if (!wld.HasSetColor)
         {
-            Color curWinColor = GetLineRandomColor();
-            wld.LineColor = curWinColor;
+            wld.LineColor = GetLineRandomColor();
             wld.HasSetColor = true;
         }
 
         SlotTile_Davinci curTile = null;
-        SlotTile_Davinci nextTile = null;
+        SlotTile_Davinci prevTile = null;
         Vector3 v3CrossPoint;
         for (int i = 0; i < GameDefines.MaxLineNum; i++)
         {
@@ -1081,23 +1079,23 @@ public class DavinciDiamond : SlotMachine
             curTile = lineList[i].GetTileByIdx(curIndex);
             if(i > 0)
             {
-                int nextIndex = wld.IndexDatas[i - 1];
+                int prevIndex = wld.IndexDatas[i - 1];
                 // The current row is at or above the previous one, so the line goes up or level.
                 // It leaves the previous frame through its top or right edge and enters the
                 // current frame through its bottom or left edge. The else branch handles lines
                 // going down.
-                if(curIndex <= nextIndex)
+                if(curIndex <= prevIndex)
                 {
                     if (wld.FrameDatas[i - 1])
                     {
-                        if (UtilityFunctions.LineIntersectionPoint3D(nextTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.TopLeft),
-                        nextTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.TopRight), nextTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.Middle),
+                        if (UtilityFunctions.LineIntersectionPoint3D(prevTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.TopLeft),
+                        prevTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.TopRight), prevTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.Middle),
                         curTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.Middle), out v3CrossPoint))
                         {
                             winLineVectors.Add(v3CrossPoint);
                         }
-                        else if (UtilityFunctions.LineIntersectionPoint3D(nextTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.TopRight),
-                            nextTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.BottomRight), nextTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.Middle),
+                        else if (UtilityFunctions.LineIntersectionPoint3D(prevTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.TopRight),
+                            prevTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.BottomRight), prevTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.Middle),
                             curTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.Middle), out v3CrossPoint))
                         {
                             winLineVectors.Add(v3CrossPoint);
@@ -1105,19 +1103,19 @@ public class DavinciDiamond : SlotMachine
                     }
                     else
                     {
-                        winLineVectors.Add(nextTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.Middle));
+                        winLineVectors.Add(prevTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.Middle));
                     }
 
                     if (wld.FrameDatas[i])
                     {
                         if (UtilityFunctions.LineIntersectionPoint3D(curTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.BottomLeft),
-                        curTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.BottomRight), nextTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.Middle),
+                        curTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.BottomRight), prevTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.Middle),
                         curTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.Middle), out v3CrossPoint))
                         {
                             winLineVectors.Add(v3CrossPoint);
                         }
                         else if (UtilityFunctions.LineIntersectionPoint3D(curTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.TopLeft),
-                            curTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.BottomLeft), nextTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.Middle),
+                            curTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.BottomLeft), prevTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.Middle),
                             curTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.Middle), out v3CrossPoint))
                         {
                             winLineVectors.Add(v3CrossPoint);
@@ -1139,14 +1137,14 @@ public class DavinciDiamond : SlotMachine
                 {
                     if (wld.FrameDatas[i - 1])
                     {
-                        if (UtilityFunctions.LineIntersectionPoint3D(nextTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.BottomLeft),
-                        nextTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.BottomRight), nextTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.Middle),
+                        if (UtilityFunctions.LineIntersectionPoint3D(prevTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.BottomLeft),
+                        prevTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.BottomRight), prevTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.Middle),
                         curTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.Middle), out v3CrossPoint))
                         {
                             winLineVectors.Add(v3CrossPoint);
                         }
-                        else if (UtilityFunctions.LineIntersectionPoint3D(nextTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.TopRight),
-                            nextTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.BottomRight), nextTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.Middle),
+                        else if (UtilityFunctions.LineIntersectionPoint3D(prevTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.TopRight),
+                            prevTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.BottomRight), prevTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.Middle),
                             curTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.Middle), out v3CrossPoint))
                         {
                             winLineVectors.Add(v3CrossPoint);
@@ -1154,19 +1152,19 @@ public class DavinciDiamond : SlotMachine
                     }
                     else
                     {
-                        winLineVectors.Add(nextTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.Middle));
+                        winLineVectors.Add(prevTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.Middle));
                     }
 
                     if (wld.FrameDatas[i])
                     {
                         if (UtilityFunctions.LineIntersectionPoint3D(curTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.TopLeft),
-                        curTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.TopRight), nextTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.Middle),
+                        curTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.TopRight), prevTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.Middle),
                         curTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.Middle), out v3CrossPoint))
                         {
                             winLineVectors.Add(v3CrossPoint);
                         }
                         else if (UtilityFunctions.LineIntersectionPoint3D(curTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.TopLeft),
-                            curTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.BottomLeft), nextTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.Middle),
+                            curTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.BottomLeft), prevTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.Middle),
                             curTile.GetAnchorPos(SlotTile_Davinci.TileAnchorType.Middle), out v3CrossPoint))
                         {
                             winLineVectors.Add(v3CrossPoint);
@@ -1187,9 +1185,9 @@ public class DavinciDiamond : SlotMachine
             {
                 winLineVectors.AddRange(curTile.GetFrameVectors(lineWidth));
             }
-            // nextTile holds the previous reel's tile. It is only read when i > 0, after it has
+            // prevTile holds the previous reel's tile. It is only read when i > 0, after it has
             // been set.
-            nextTile = curTile;
+            prevTile = curTile;
         }
 
         VectorLine vectorLine = new VectorLine("winLine", winLineVectors, null, lineWidth, LineType.Discrete);
