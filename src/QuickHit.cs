@@ -264,13 +264,13 @@ public class QuickHit : SlotMachine
         QuickHitRewardMulti.Add(100);
         QuickHitRewardMulti.Add(200);
        
-        var t = EconomyController.Instance.GetBetTier(SlotID, UserController.Instance.User.player.chips);
+        var betTier = EconomyController.Instance.GetBetTier(SlotID, UserController.Instance.User.player.chips);
 
-        mTotalBetAmount = t.Value;
+        mTotalBetAmount = betTier.Value;
         QuickHitRewardMulti.Add(1000);
 
         // The tier key is 1-based while betTierIndex is a 0-based index.
-        betTierIndex = t.Key - 1;
+        betTierIndex = betTier.Key - 1;
         mPerLineBetAmount = mTotalBetAmount / lineCount;
 
         betLabel.text = mTotalBetAmount.ToString("#,##0");
@@ -324,57 +324,57 @@ public class QuickHit : SlotMachine
         float cellWidth = cellItemPrefab.GetComponent<SlotTile_QuickHit>().ShapeWidth;
         float cellHeight = cellItemPrefab.GetComponent<SlotTile_QuickHit>().ShapeHeight;
 
-        float cellHeightTimeD2 = cellHeight*0.5f;
+        float halfCellHeight = cellHeight*0.5f;
         Debug.Log("LeftTopLocPos:" + LeftTopLocPos.localPosition);
         Debug.Log("BottomRightLocPos:" + BottomRightLocPos.localPosition);
         for (int i = 0; i< totalLine; i++)
         {
-            GameObject Base = new GameObject();
-            Base.name = "Base" + (i + 1).ToString("000");
-            RectTransform baseRectTransform = Base.AddComponent<RectTransform>() as RectTransform;
+            GameObject baseObj = new GameObject();
+            baseObj.name = "Base" + (i + 1).ToString("000");
+            RectTransform baseRectTransform = baseObj.AddComponent<RectTransform>();
 
-            Base.transform.SetParent(transform);
-            Base.transform.localScale = Vector3.one;
+            baseObj.transform.SetParent(transform);
+            baseObj.transform.localScale = Vector3.one;
 
-            GameObject l = new GameObject();
-            l.transform.parent = Base.transform;
-            l.AddComponent<RectTransform>();
-            SlotWheel_QuickHit wheel = l.AddComponent<SlotWheel_QuickHit>() as SlotWheel_QuickHit;
-            Transform childTransform = l.transform;
+            GameObject lineObj = new GameObject();
+            lineObj.transform.parent = baseObj.transform;
+            lineObj.AddComponent<RectTransform>();
+            SlotWheel_QuickHit wheel = lineObj.AddComponent<SlotWheel_QuickHit>();
+            Transform childTransform = lineObj.transform;
             lines[i] = childTransform;
-            childTransform.SetParent(Base.transform);
+            childTransform.SetParent(baseObj.transform);
 
             baseRectTransform.localPosition = new Vector3(0.0f, 0.0f, 0.0f);
             // Reel centres start half a tile right of the left anchor and step by tile width plus
             // gap.
             float x = LeftTopLocPos.localPosition.x + i * (cellWidth + LineSepratorSpace) + cellWidth/2;
-            float y = cellHeightTimeD2;
+            float y = halfCellHeight;
 
             childTransform.localPosition = new Vector3(x, y, 0);
             childTransform.localScale = Vector3.one;
-            l.name = "Line" + (i + 1).ToString("000");
+            lineObj.name = "Line" + (i + 1).ToString("000");
 
             wheel.Items = new SlotTile_QuickHit[totalCell];
             for (int a=0; a < GameDefines.MaxCellsPerLine; a++)
             {
 
-                GameObject item = (GameObject)Instantiate(cellItemPrefab);
+                GameObject item = Instantiate(cellItemPrefab);
                 item.name = "Tile" + (a + 1).ToString("000");
                 Transform cellTransform = item.transform;
-                SlotTile_QuickHit ss = item.GetComponent<SlotTile_QuickHit>();
-                ss.Width = cellWidth;
-                ss.Height = cellHeight;
-                ss.SetTileType(Random.Range(0, GameDefines.MaxCellTypeNum) % GameDefines.MaxCellTypeNum);
-                wheel.Items[a] = ss;
-                ss.idx = a;
+                SlotTile_QuickHit slotTile = item.GetComponent<SlotTile_QuickHit>();
+                slotTile.Width = cellWidth;
+                slotTile.Height = cellHeight;
+                slotTile.SetTileType(Random.Range(0, GameDefines.MaxCellTypeNum) % GameDefines.MaxCellTypeNum);
+                wheel.Items[a] = slotTile;
+                slotTile.idx = a;
 
             
                 cellTransform.SetParent(childTransform);
                 // Tiles stack downward from the reel origin, the first one shifted up half a tile.
-                cellTransform.localPosition = Vector3.down * (a * cellHeight - cellHeightTimeD2);
+                cellTransform.localPosition = Vector3.down * (a * cellHeight - halfCellHeight);
                 cellTransform.localScale = Vector3.one;
                 cellTransform.localRotation = Quaternion.identity;
-                ss.OnTileMoveEnd = wheel.OnLastTileMoveEnd;
+                slotTile.OnTileMoveEnd = wheel.OnLastTileMoveEnd;
             }
             wheel.Index = i;
             lineList[i] = wheel;
@@ -451,7 +451,6 @@ public class QuickHit : SlotMachine
     void DoRoll()
     {
         DoExpectWinRoll();
-        return;
     }
 
     /// <summary>
@@ -462,7 +461,7 @@ public class QuickHit : SlotMachine
     void DoExpectWinRoll()
     {
         int ResultCellNum = GameDefines.ResultCellNumPerLine;
-        int RepeatTimeOffset = 8;
+        int cellCountOffset = 8;
         
         // These arrays hold five entries. totalLine (GameDefines.MaxLineNum) must not exceed 5 or
         // the loops index past them.
@@ -472,12 +471,12 @@ public class QuickHit : SlotMachine
 
         if(bIsForceToStop)
         {
-            RepeatTimeOffset = 0;
+            cellCountOffset = 0;
         }
 
         for (int i = 0; i < totalLine; ++i)
         {
-            wheelResultCount[i] = ResultCellNum + i * RepeatTimeOffset;
+            wheelResultCount[i] = ResultCellNum + i * cellCountOffset;
         }
 
         SetCurSpinState(SpinStateType.SST_SHOWRESULTROLLING);
@@ -716,7 +715,7 @@ public class QuickHit : SlotMachine
                 // The entry after the per-reel row indices (index totalLine) carries how many
                 // reels, from the left, belong to the win. Only those reels get ShowChoice, but a
                 // red dot is shown on every reel of the line.
-                int number = perWinLine.line[totalLine];
+                int matchCount = perWinLine.line[totalLine];
                 for (int j = 0; j < perWinLine.line.Count; ++j)
                 {
                     if (j < totalLine)
@@ -725,7 +724,7 @@ public class QuickHit : SlotMachine
                         SlotWheel_QuickHit lineWheel = line.GetComponent<SlotWheel_QuickHit>();
                         // Reels at or past the match count are not highlighted, so a
                         // three-of-a-kind lights only reels 0 to 2.
-                        if (j < number)
+                        if (j < matchCount)
                         {
                             lineWheel.ShowChoice(perWinLine.line[j], showAllLinesTime, 1);
                         }
@@ -742,14 +741,14 @@ public class QuickHit : SlotMachine
             for (int i = 0; i < ddSpinResult.wins.Count; ++i)
             {
                 Win perWinLine = ddSpinResult.wins[i];
-                int number = perWinLine.line[totalLine];
+                int matchCount = perWinLine.line[totalLine];
                 for (int j = 0; j < perWinLine.line.Count; ++j)
                 {
                     if (j < totalLine)
                     {
                         Transform line = lines[j];
                         SlotWheel_QuickHit lineWheel = line.GetComponent<SlotWheel_QuickHit>();
-                        if (j < number)
+                        if (j < matchCount)
                         {
                             lineWheel.ShowChoice(perWinLine.line[j], showPerItemTime, 1);
                         }
@@ -786,23 +785,23 @@ public class QuickHit : SlotMachine
                 }
             case WinType.WT_LE_5X:
                 {
-                    PlaySoundWhileTime(RollingSoundClipArray[0], WinSoundPlayTime[(int)CurWinType], RollingSoundClipArray[1]);
+                    PlaySoundWhileTime(RollingSoundClipArray[(int)RollingSoundType.RST_ROLLING1], WinSoundPlayTime[(int)CurWinType], RollingSoundClipArray[(int)RollingSoundType.RST_ROLLING1TERMINATOR]);
                     break;
                 }
             case WinType.WT_5X_10X:
                 {
-                    PlaySoundWhileTime(RollingSoundClipArray[0], WinSoundPlayTime[(int)CurWinType], RollingSoundClipArray[1]);
+                    PlaySoundWhileTime(RollingSoundClipArray[(int)RollingSoundType.RST_ROLLING1], WinSoundPlayTime[(int)CurWinType], RollingSoundClipArray[(int)RollingSoundType.RST_ROLLING1TERMINATOR]);
                     break;
                 }
             case WinType.WT_10X_15X:
                 {
-                    PlaySoundWhileTime(RollingSoundClipArray[2], WinSoundPlayTime[(int)CurWinType], RollingSoundClipArray[3]);
+                    PlaySoundWhileTime(RollingSoundClipArray[(int)RollingSoundType.RST_ROLLING2], WinSoundPlayTime[(int)CurWinType], RollingSoundClipArray[(int)RollingSoundType.RST_ROLLING2TERMINATOR]);
                     ShowLightEffect(BigWinLightEffectArray, true);
                     break;
                 }
             case WinType.WT_15X_20X:
                 {
-                    PlaySoundWhileTime(RollingSoundClipArray[2], WinSoundPlayTime[(int)CurWinType], RollingSoundClipArray[3]);
+                    PlaySoundWhileTime(RollingSoundClipArray[(int)RollingSoundType.RST_ROLLING2], WinSoundPlayTime[(int)CurWinType], RollingSoundClipArray[(int)RollingSoundType.RST_ROLLING2TERMINATOR]);
                     ShowLightEffect(BigWinLightEffectArray, true);
                     winPopupbox.SetActive(true);
                     NumberCounter.Instance.SetTextCountTo(winPopupLabel, WinChips, WinSoundPlayTime[(int)CurWinType]);
@@ -811,7 +810,7 @@ public class QuickHit : SlotMachine
                 }
             case WinType.WT_20X_40X:
                 {
-                    PlaySoundWhileTime(RollingSoundClipArray[2], WinSoundPlayTime[(int)CurWinType], RollingSoundClipArray[3]);
+                    PlaySoundWhileTime(RollingSoundClipArray[(int)RollingSoundType.RST_ROLLING2], WinSoundPlayTime[(int)CurWinType], RollingSoundClipArray[(int)RollingSoundType.RST_ROLLING2TERMINATOR]);
                     ShowLightEffect(BigWinLightEffectArray, true);
                     winPopupbox.SetActive(true);
                     NumberCounter.Instance.SetTextCountTo(winPopupLabel, WinChips, WinSoundPlayTime[(int)CurWinType]);
@@ -820,7 +819,7 @@ public class QuickHit : SlotMachine
                 }
             case WinType.WT_40X_MORE:
                 {
-                    PlaySoundWhileTime(RollingSoundClipArray[2], WinSoundPlayTime[(int)CurWinType], RollingSoundClipArray[3]);
+                    PlaySoundWhileTime(RollingSoundClipArray[(int)RollingSoundType.RST_ROLLING2], WinSoundPlayTime[(int)CurWinType], RollingSoundClipArray[(int)RollingSoundType.RST_ROLLING2TERMINATOR]);
                     ShowLightEffect(BigWinLightEffectArray, true);
                     winPopupbox.SetActive(true);
                     NumberCounter.Instance.SetTextCountTo(winPopupLabel, WinChips, WinSoundPlayTime[(int)CurWinType]);
@@ -934,12 +933,12 @@ public class QuickHit : SlotMachine
 
     public void RunQuickHit()
     {
-        JsonObject obj = new JsonObject();
-        obj["slotId"] = SlotID;
+        JsonObject request = new JsonObject();
+        request["slotId"] = SlotID;
         // The bet is sent as 30 lines of mTotalBetAmount/30. The integer division drops any remainder, e.g. mTotalBetAmount
         // 100 sends 3 per line.
-        obj["betPerLine"] = mTotalBetAmount / 30;
-        obj["betLines"] = 30;
+        request["betPerLine"] = mTotalBetAmount / 30;
+        request["betLines"] = 30;
 
         AnalyticsManager.LogSlotSpin(SlotID, mTotalBetAmount);
 
@@ -954,7 +953,7 @@ public class QuickHit : SlotMachine
 
         // The callback runs asynchronously. bGetResult, WinChips, CurWinType and quickHitNum are
         // only valid after it fires, which the roll loop and Update wait for through bGetResult.
-        PomeloConnector.Instance.Execute(AppClient.SlotSpinRoute, obj, (data) =>
+        PomeloConnector.Instance.Execute(AppClient.SlotSpinRoute, request, (data) =>
         {
            
             var ddSpinResult = JsonHelper.DeserializeObject<DDSpinResult>((JsonObject)data["result"]);
@@ -967,9 +966,7 @@ public class QuickHit : SlotMachine
                 List<string> resultRow = ddSpinResult.matrix[i];
                 for (int j = 0; j < resultRow.Count; ++j)
                 {
-                    string resultStr = resultRow[j].ToLower();
-
-                    resultMatrix[i, j] = resultStr;
+                    resultMatrix[i, j] = resultRow[j].ToLower();
                 }
             }
 
