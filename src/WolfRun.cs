@@ -233,24 +233,24 @@ public class WolfRun : SlotMachine
 			Line line_script = line.AddComponent<Line>();
 			line_script.idx = l;
 			
-			Transform t = line.transform;
-			lines[l] = t;
-			t.parent = base_line.transform;
+			Transform lineTransform = line.transform;
+			lines[l] = lineTransform;
+			lineTransform.parent = base_line.transform;
 			float posx = PanelLeftTop.position.x+l * (cellSize.x+LineSepratorSpace) + halfCellSizeX;
 			// The reel origin is placed so that the highest tile, stacked up along Z, is centred
 			// half a cell below the panel top.
 			float posz = PanelLeftTop.position.z - (totalCell-1)*(cellSize.y) - halfCellSizeY;
-			t.position = new Vector3 (posx, 0f, posz);
-			t.localScale = Vector3.one;
+			lineTransform.position = new Vector3 (posx, 0f, posz);
+			lineTransform.localScale = Vector3.one;
 			line.name = "Line" + (l + 1).ToString("000");
 			
 			line_script.items = new Tile[totalCell];
 
 			for (int h = 0; h < totalCell; h++) {
-				GameObject tile = (GameObject)Instantiate (cellItemPrefab);
+				GameObject tile = Instantiate (cellItemPrefab);
 				tile.name = "Tile" + (h + 1).ToString ("000");
 				
-				Transform t2 = tile.transform;
+				Transform tileTransform = tile.transform;
 				Tile tile_script = tile.GetComponent<Tile>();
 				tile_script.Width = cellSize.x;
 				tile_script.Height = cellSize.y;
@@ -261,17 +261,17 @@ public class WolfRun : SlotMachine
 				tile_script.lineScript = line_script;
 				line_script.items[h] = tile_script;
 				tile_script.idx = h;
-				t2.parent = t;
-				t2.localPosition = Vector3.forward * ((float)h) * cellSize.y;
-				t2.localScale = cellScale;
-				t2.localRotation = Quaternion.identity;
+				tileTransform.parent = lineTransform;
+				tileTransform.localPosition = Vector3.forward * ((float)h) * cellSize.y;
+				tileTransform.localScale = cellScale;
+				tileTransform.localRotation = Quaternion.identity;
 			}
 
 			line_script.idx = l;
 			lineList[l] = line_script;
 		}
 
-		items = (Tile[])GetComponentsInChildren<Tile>();
+		items = GetComponentsInChildren<Tile>();
 
 		ClearChoice();
 	}
@@ -673,8 +673,7 @@ public class WolfRun : SlotMachine
 		// The colour is picked once per win, so its full line, single line and label match.
 		if (!wld.HasSetColor)
 		{
-			Color rColor = UtilityFunctions.RandomColor();
-			wld.LineColor = rColor;
+			wld.LineColor = UtilityFunctions.RandomColor();
 			
 			wld.HasSetColor = true;
 		}
@@ -790,8 +789,7 @@ public class WolfRun : SlotMachine
 		if (hasValue) {
 			Debug.Log ("parsing succeed");
 			for (int i = 0; i < matrix.Count; i++) {
-				object obj = matrix[i];
-				tmp = (JsonArray)obj;
+				tmp = (JsonArray)matrix[i];
 				Debug.Log (tmp);
 				for (int j = 0; j < tmp.Count; j++) {
 					string str = (string)tmp [j];
