@@ -223,8 +223,8 @@ public class FiveXSliding : SlotMachine
         
         Debug.Log("LeftTopLocPos:" + LeftTopLocPos.localPosition);
         Debug.Log("BottomRightLocPos:" + BottomRightLocPos.localPosition);
-        List<int> diamonds = new List<int>();
-        diamonds.Add(5);
+        List<int> ignoreList = new List<int>();
+        ignoreList.Add(5);
 
         for (int nLoop = 0; nLoop < totalLine; ++nLoop)
         {
@@ -238,7 +238,7 @@ public class FiveXSliding : SlotMachine
             GameObject newLine = new GameObject();
             newLine.transform.parent = baseLine.transform;
             RectTransform newLineRect = newLine.AddComponent<RectTransform>();
-            SlotWheel_FiveXSliding script = newLine.AddComponent<SlotWheel_FiveXSliding>();
+            SlotWheel_FiveXSliding wheel = newLine.AddComponent<SlotWheel_FiveXSliding>();
 
             Transform transLine = newLine.transform;
             lines[nLoop] = transLine;
@@ -255,7 +255,7 @@ public class FiveXSliding : SlotMachine
             transLine.localScale = Vector3.one;
             
             newLine.name = "Line" + (nLoop + 1).ToString("000");
-            script.Items = new SlotTile_FiveXSliding[totalCell];
+            wheel.Items = new SlotTile_FiveXSliding[totalCell];
             for (int j = 0; j < totalCell; ++j)
             {
                 GameObject instObj = (GameObject)Instantiate(cellItemPrefab);
@@ -269,9 +269,9 @@ public class FiveXSliding : SlotMachine
                 {
                     
                     // Reels 0 and 2 draw their starting symbols while leaving out type 5, as
-                    // listed in diamonds. Reel 1 can show any type below MaxCellTypeNum - 1.
+                    // listed in ignoreList. Reel 1 can show any type below MaxCellTypeNum - 1.
                     if (nLoop == 0 || nLoop == 2)
-                        tileScript.SetTileType(Globals.Instance.GetRandomTypeId(GameDefines.MaxCellTypeNum - 1, diamonds));
+                        tileScript.SetTileType(Globals.Instance.GetRandomTypeId(GameDefines.MaxCellTypeNum - 1, ignoreList));
                     else
                         tileScript.SetTileType(UnityEngine.Random.Range(0, GameDefines.MaxCellTypeNum - 1));
                 }
@@ -280,7 +280,7 @@ public class FiveXSliding : SlotMachine
                     tileScript.SetTileType(Globals.Instance.GetCurBlankItemId());
                 }
                 
-                script.Items[j] = tileScript;
+                wheel.Items[j] = tileScript;
                 tileScript.idx = j;
                 itemTransform.SetParent(transLine);
                 // Each tile is half a tile height below the one before. Tile 0 sits half a tile
@@ -289,15 +289,15 @@ public class FiveXSliding : SlotMachine
                 
                 itemTransform.localScale = Vector3.one;
                 itemTransform.localRotation = Quaternion.identity;
-                tileScript.OnTileMoveEnd = script.OnLastTileMoveEnd;
+                tileScript.OnTileMoveEnd = wheel.OnLastTileMoveEnd;
             }
 
-            script.Index = nLoop;
+            wheel.Index = nLoop;
 
-            lineList[nLoop] = script;
+            lineList[nLoop] = wheel;
 
-            script.OnWheelMoveEnd = OnWheelEnd;
-            script.OnWheelMoveTimesLeft = OnWheelMoveTimesLeft;
+            wheel.OnWheelMoveEnd = OnWheelEnd;
+            wheel.OnWheelMoveTimesLeft = OnWheelMoveTimesLeft;
             
 
         }        
@@ -316,9 +316,9 @@ public class FiveXSliding : SlotMachine
 
     void ResetWheels()
     {
-        foreach (Transform transform in lines)
+        foreach (Transform line in lines)
         {
-            transform.GetComponent<SlotWheel_FiveXSliding>().Reset();
+            line.GetComponent<SlotWheel_FiveXSliding>().Reset();
         }
     }
 
@@ -378,10 +378,10 @@ public class FiveXSliding : SlotMachine
         string[,] ret = new string[GameDefines.MaxLineNum, GameDefines.ResultCellNumPerLine];
         for (int lineNum = 0; lineNum < inMatrix.Count; ++lineNum)
         {
-            List<string> lines = inMatrix[lineNum];
-            for (int cellNum = 0; cellNum < lines.Count; ++cellNum)
+            List<string> line = inMatrix[lineNum];
+            for (int cellNum = 0; cellNum < line.Count; ++cellNum)
             {
-                string cell = lines[cellNum].ToLower();
+                string cell = line[cellNum].ToLower();
                 ret[lineNum, cellNum] = cell;
             }
         }
@@ -496,8 +496,8 @@ public class FiveXSliding : SlotMachine
 
     public void OnWheelEnd(SlotWheelBase wheel)
     {
-        SlotWheel_FiveXSliding rouletteWheel = wheel as SlotWheel_FiveXSliding;
-        switch (rouletteWheel.Index)
+        SlotWheel_FiveXSliding slidingWheel = wheel as SlotWheel_FiveXSliding;
+        switch (slidingWheel.Index)
         {
             case 0:
                 OnExpectWinWheelOneEnd();
@@ -836,7 +836,7 @@ public class FiveXSliding : SlotMachine
         if (spinResultData != null)
         {
             DDSpinResult result = JsonHelper.DeserializeObject<DDSpinResult>(spinResultData["result"] as JsonObject);
-            User mUser = JsonHelper.DeserializeObject<User>(spinResultData["user"] as JsonObject);
+            User user = JsonHelper.DeserializeObject<User>(spinResultData["user"] as JsonObject);
             LevelUpBonus levelUpBonus = JsonHelper.DeserializeObject<LevelUpBonus>(spinResultData["expAndLevelAndBonus"] as JsonObject);
 
             // WinChips is reset to 0 when each reply arrives and then set to the spin's total,
@@ -849,7 +849,7 @@ public class FiveXSliding : SlotMachine
                     PlayerDataManager.Instance.UpdatePlayerChipsText(UserController.Instance.User.player.chips, true, time);
                 }));
             }
-            UserController.Instance.UpdateUser(mUser);
+            UserController.Instance.UpdateUser(user);
             
             PlayerDataManager.Instance.UpdateLevelBarProgress();
             PlayerDataManager.Instance.ShowLevelUpWindow(levelUpBonus);
@@ -870,17 +870,17 @@ public class FiveXSliding : SlotMachine
         {
             for (int i = 0; i < CurWins.Count; ++i)
             {
-                Win cell = CurWins[i];
-                for (int j = 0; j < cell.line.Count; ++j)
+                Win win = CurWins[i];
+                for (int j = 0; j < win.line.Count; ++j)
                 {
                     // Win line entries past the reel count are ignored. Each entry is a row offset
                     // from the middle row.
                     if (j < totalLine)
                     {
-                        Transform transform = lines[j];
-                        SlotWheel_FiveXSliding wheelscript = transform.GetComponent<SlotWheel_FiveXSliding>();                        
-                        if (bHighlight) wheelscript.ShowChoice(GameDefines.WheelMiddleLineIndex + cell.line[j], 1f, 0);
-                        else wheelscript.StopShowChoice(GameDefines.WheelMiddleLineIndex + cell.line[j]);
+                        Transform line = lines[j];
+                        SlotWheel_FiveXSliding wheelscript = line.GetComponent<SlotWheel_FiveXSliding>();                        
+                        if (bHighlight) wheelscript.ShowChoice(GameDefines.WheelMiddleLineIndex + win.line[j], 1f, 0);
+                        else wheelscript.StopShowChoice(GameDefines.WheelMiddleLineIndex + win.line[j]);
                     }
                 }                                
             }
@@ -940,14 +940,14 @@ public class FiveXSliding : SlotMachine
             
             for (int i = 0; i < CurWins.Count; ++i)
             {
-                Win cell = CurWins[i];
-                for (int j = 0; j < cell.line.Count; ++j)
+                Win win = CurWins[i];
+                for (int j = 0; j < win.line.Count; ++j)
                 {
                     if (j < totalLine)
                     {
-                        Transform transform = lines[j];
-                        SlotWheel_FiveXSliding wheelscript = transform.GetComponent<SlotWheel_FiveXSliding>();
-                        wheelscript.ShowChoice(GameDefines.WheelMiddleLineIndex + cell.line[j], showAllLinesTime, 1);
+                        Transform line = lines[j];
+                        SlotWheel_FiveXSliding wheelscript = line.GetComponent<SlotWheel_FiveXSliding>();
+                        wheelscript.ShowChoice(GameDefines.WheelMiddleLineIndex + win.line[j], showAllLinesTime, 1);
                     }
                 }
             }
@@ -955,14 +955,14 @@ public class FiveXSliding : SlotMachine
             
             for (int i = 0; i < CurWins.Count; ++i)
             {
-                Win cell = CurWins[i];
-                for (int j = 0; j < cell.line.Count; ++j)
+                Win win = CurWins[i];
+                for (int j = 0; j < win.line.Count; ++j)
                 {
                     if (j < totalLine)
                     {
-                        Transform transform = lines[j];
-                        SlotWheel_FiveXSliding wheelscript = transform.GetComponent<SlotWheel_FiveXSliding>();
-                        wheelscript.ShowChoice(GameDefines.WheelMiddleLineIndex + cell.line[j], showPerItemTime, 1);
+                        Transform line = lines[j];
+                        SlotWheel_FiveXSliding wheelscript = line.GetComponent<SlotWheel_FiveXSliding>();
+                        wheelscript.ShowChoice(GameDefines.WheelMiddleLineIndex + win.line[j], showPerItemTime, 1);
                     }
                 }
                 yield return new WaitForSeconds(showPerItemTime);
