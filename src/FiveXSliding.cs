@@ -122,7 +122,7 @@ public class FiveXSliding : SlotMachine
     const string DOUBLEDIAMONDS = "DOUBLEDIAMONDS";
     float NormalAutoStopTime = 1f;                          
     float MaxWaitStopTime = 30f;                           
-    private float[] WinSoundPlayTime = new float[10];
+    private float[] WinSoundPlayTime = new float[(int)WinType.WT_MAXNUM];
 
     struct DelaySoundData
     {
@@ -258,7 +258,7 @@ public class FiveXSliding : SlotMachine
             wheel.Items = new SlotTile_FiveXSliding[totalCell];
             for (int j = 0; j < totalCell; ++j)
             {
-                GameObject instObj = (GameObject)Instantiate(cellItemPrefab);
+                GameObject instObj = Instantiate(cellItemPrefab);
                 instObj.name = "Tile" + (j + 1).ToString("000");
                 Transform itemTransform = instObj.transform;
                 SlotTile_FiveXSliding tileScript = instObj.GetComponent<SlotTile_FiveXSliding>();
@@ -591,8 +591,7 @@ public class FiveXSliding : SlotMachine
     private void OnExpectWinWheelThreeEnd()
     {
         StopSpinSound();        
-        float delayTime = 0f;
-        delayTime = CheckSliding();
+        float delayTime = CheckSliding();
         // The win effects wait until the nudge slide is over. Otherwise the win lines would be lit
         // on cells that are still moving.
         StartCoroutine(DelayAction(delayTime, () => 
@@ -716,7 +715,6 @@ public class FiveXSliding : SlotMachine
             bIsShowResultEnd = false;
             SetBetDownButtonActive(false);
             SetBetUpButtonActive(false);
-            string[,] winLines = new string[GameDefines.MaxLineNum, GameDefines.ResultCellNumPerLine];
             for (int i = 0; i < GameDefines.MaxLineNum; ++i)
             {
                 ResultHaveBlank[i] = false;
@@ -1323,14 +1321,14 @@ public class FiveXSliding : SlotMachine
     public override void OnSpinButtonPressed()
     {
         Debug.Log("Current state:" + GetCurState());
-        (GetCurState() as ISlotMachineUI).OnSpinButtonPressed();
+        GetCurState().OnSpinButtonPressed();
         bSpinButtonPressed = true;
     }
 
     public override void OnSpinButtonReleased()
     {
         Debug.Log("Current state:" + GetCurState());
-        (GetCurState() as ISlotMachineUI).OnSpinButtonReleased();
+        GetCurState().OnSpinButtonReleased();
         bSpinButtonPressed = false;
     }
 
