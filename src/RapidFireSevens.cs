@@ -450,7 +450,7 @@ public class RapidFireSevens : SlotMachine
     /// </summary>
     private void JudgeExpectWin(out int[] wheelCount, out float[] repeatMoveTime, out float[] lastMoveTime)
     {
-        int baseRepeatTime = GameDefines.ResultCellNumPerLine + 1;
+        int baseCount = GameDefines.ResultCellNumPerLine + 1;
         int extraRepeat = 8;
         if (bIsForceToStop)
         {
@@ -460,9 +460,9 @@ public class RapidFireSevens : SlotMachine
         // exceed 3, or the loop below and DoExpectWinRoll index past the end.
         wheelCount = new int[]
         {
-            baseRepeatTime,
-            baseRepeatTime,
-            baseRepeatTime
+            baseCount,
+            baseCount,
+            baseCount
         };
         repeatMoveTime = new float[]
         {
@@ -478,7 +478,7 @@ public class RapidFireSevens : SlotMachine
         };
         for (int i = 0; i < totalLine; ++i)
         {
-            wheelCount[i] = baseRepeatTime + i * extraRepeat;
+            wheelCount[i] = baseCount + i * extraRepeat;
         }
     }
 
@@ -568,8 +568,8 @@ public class RapidFireSevens : SlotMachine
     Color OriBreathColor = new Color(0, 255, 255, 255);
     void ShowFreespinLight(bool bShow) {
         if (bShow) {
-            foreach (Image bg in BreathLights) {
-                bg.color = FireColor;
+            foreach (Image breathLight in BreathLights) {
+                breathLight.color = FireColor;
             }
             FreespinBG.color = new Color(FireColor.r, FireColor.g, FireColor.b, 0.3f);
             FreespinBG.gameObject.SetActive(true);
@@ -579,8 +579,8 @@ public class RapidFireSevens : SlotMachine
         }
         else {
             FreespinBG.gameObject.SetActive(false);
-            foreach (Image bg in BreathLights) {
-                bg.color = OriBreathColor;
+            foreach (Image breathLight in BreathLights) {
+                breathLight.color = OriBreathColor;
             }
             UtilityFunctions.ShowImageEffect(FireEffectArray, false);
         }
