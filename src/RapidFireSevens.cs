@@ -85,7 +85,7 @@ public class RapidFireSevens : SlotMachine
     [HideInInspector] public int totalLine;
     private int totalCell;
     [HideInInspector] public bool bGetResult = false;
-    [HideInInspector] public long WinChips = (long)150;
+    [HideInInspector] public long WinChips = 150;
     bool bStopSpinWhenRoll = false;
     [HideInInspector] public bool bIsShowResultEnd = true;
 
@@ -593,7 +593,6 @@ public class RapidFireSevens : SlotMachine
     /// third-reel callback of the first free spin takes the OnOnceFreespinEnd branch.
     /// </summary>
     void CheckFreespin() {
-        float delayShowing = 0;
         if (!isInFreespin) {
             if (spinResponse.freeSpins.Count > 0) {
                 // Reel index 2, tile index 2 is the cell that shows the bonus effect. Tile type 6
@@ -1189,13 +1188,13 @@ public class RapidFireSevens : SlotMachine
     public override void OnSpinButtonPressed()
     {
         Debug.Log("Current state:" + GetCurState());
-        ((ISlotMachineUI)GetCurState()).OnSpinButtonPressed();
+        GetCurState().OnSpinButtonPressed();
         bSpinButtonPressed = true;
     }
     public override void OnSpinButtonReleased()
     {
         Debug.Log("Current state:" + GetCurState());
-        ((ISlotMachineUI)GetCurState()).OnSpinButtonReleased();
+        GetCurState().OnSpinButtonReleased();
         bSpinButtonPressed = false;
     }
 
@@ -1281,7 +1280,6 @@ public class RapidFireSevens : SlotMachine
     {
         for (int i = 0; i < DelaySounds.Count; ++i)
         {
-            DelaySoundData dsd = DelaySounds[i];
             if (AudioManager.Instance.IsPlaying(DelaySounds[i].PlayingSound))
             {
                 if (DelaySounds[i].CoroutineHandler != null)
