@@ -284,9 +284,9 @@ public class TripleRedHotSevensFreespin : SlotMachine
         lineList = new SlotWheel_TripleRedHotSevensFreespin[totalLine];
 
         //get the width and height of the prefab(in canvas)
-        float w = cellItemPrefab.GetComponent<SlotTile_TripleRedHotSevensFreespin>().ShapeWidth;
-        float h = cellItemPrefab.GetComponent<SlotTile_TripleRedHotSevensFreespin>().ShapeHeight;
-        float h_2 = h / 2;
+        float tileWidth = cellItemPrefab.GetComponent<SlotTile_TripleRedHotSevensFreespin>().ShapeWidth;
+        float tileHeight = cellItemPrefab.GetComponent<SlotTile_TripleRedHotSevensFreespin>().ShapeHeight;
+        float halfTileHeight = tileHeight / 2;
 
         Debug.Log("LeftTopLocPos:" + LeftTopLocPos.localPosition);
         Debug.Log("BottomRightLocPos:" + BottomRightLocPos.localPosition);
@@ -294,43 +294,43 @@ public class TripleRedHotSevensFreespin : SlotMachine
         for (int i = 0; i < totalLine; i++)
         {
             //create the wheel base
-            GameObject obj_base = new GameObject();
-            obj_base.name = "Base" + (i + 1).ToString("000");
+            GameObject lineBase = new GameObject();
+            lineBase.name = "Base" + (i + 1).ToString("000");
 
-            RectTransform p_base = obj_base.AddComponent<RectTransform>();
+            RectTransform lineBaseRect = lineBase.AddComponent<RectTransform>();
             // parent
-            obj_base.transform.SetParent(this.transform);
-            obj_base.transform.localScale = Vector3.one;
+            lineBase.transform.SetParent(this.transform);
+            lineBase.transform.localScale = Vector3.one;
 
             //create the wheel
-            GameObject obj = new GameObject();
-            obj.transform.parent = obj_base.transform;
-            RectTransform p = obj.AddComponent<RectTransform>();
-            SlotWheel_TripleRedHotSevensFreespin wheel = obj.AddComponent<SlotWheel_TripleRedHotSevensFreespin>();
+            GameObject line = new GameObject();
+            line.transform.parent = lineBase.transform;
+            RectTransform lineRect = line.AddComponent<RectTransform>();
+            SlotWheel_TripleRedHotSevensFreespin wheel = line.AddComponent<SlotWheel_TripleRedHotSevensFreespin>();
             //parent
-            Transform trans = obj.transform;
-            trans.SetParent(obj_base.transform);
+            Transform lineTransform = line.transform;
+            lineTransform.SetParent(lineBase.transform);
             //position
-            p_base.localPosition = new Vector3(0, 0, 0);
+            lineBaseRect.localPosition = new Vector3(0, 0, 0);
             // Reels are laid out left to right from the LeftTopLocPos anchor, one tile width plus
             // LineSepratorSpace apart.
-            float x = LeftTopLocPos.localPosition.x + i * (w + LineSepratorSpace) + w / 2;
-            float y = h_2;
-            trans.localPosition = new Vector3(x, y, 0);
+            float x = LeftTopLocPos.localPosition.x + i * (tileWidth + LineSepratorSpace) + tileWidth / 2;
+            float y = halfTileHeight;
+            lineTransform.localPosition = new Vector3(x, y, 0);
             //scale
-            trans.localScale = Vector3.one;
+            lineTransform.localScale = Vector3.one;
 
-            obj.name = "Line" + (i + 1).ToString("000");
+            line.name = "Line" + (i + 1).ToString("000");
 
             wheel.Items = new SlotTile_TripleRedHotSevensFreespin[totalCell];
 
             for (int j = 0; j < totalCell; j++)
             {
-                GameObject item = GameObject.Instantiate(cellItemPrefab) as GameObject;
-                item.name = "Tile" + (j + 1).ToString("000");
-                Transform tran = item.transform;
+                GameObject tileObject = GameObject.Instantiate(cellItemPrefab) as GameObject;
+                tileObject.name = "Tile" + (j + 1).ToString("000");
+                Transform tileTransform = tileObject.transform;
 
-                SlotTile_TripleRedHotSevensFreespin tile = item.GetComponent<SlotTile_TripleRedHotSevensFreespin>();
+                SlotTile_TripleRedHotSevensFreespin tile = tileObject.GetComponent<SlotTile_TripleRedHotSevensFreespin>();
 
                 if (j % 2 == 0)
                 {
@@ -347,13 +347,13 @@ public class TripleRedHotSevensFreespin : SlotMachine
                 tile.idx = j;
 
                 //position
-                tran.SetParent(trans);
+                tileTransform.SetParent(lineTransform);
                 // Tiles are spaced half a tile apart, starting half a tile above the reel's
                 // centre.
-                tran.localPosition = Vector3.down * (j * h_2 - h_2);
+                tileTransform.localPosition = Vector3.down * (j * halfTileHeight - halfTileHeight);
                 //scale in the wheel
-                tran.localScale = Vector3.one;
-                tran.localRotation = Quaternion.identity;
+                tileTransform.localScale = Vector3.one;
+                tileTransform.localRotation = Quaternion.identity;
 
                 tile.OnTileMoveEnd = new SlotTileBase.TileMoveEnd(wheel.OnLastTileMoveEnd);
             }
@@ -1566,9 +1566,9 @@ public class TripleRedHotSevensFreespin : SlotMachine
 
     public void StopAllRollingSounds()
     {
-        foreach (AudioClip RollingSoundClipType in RollingSoundClipArray)
+        foreach (AudioClip clip in RollingSoundClipArray)
         {
-            StopDelaySound(RollingSoundClipType);
+            StopDelaySound(clip);
         }
     }
 
