@@ -186,7 +186,7 @@ public class TripleRedHotSevensFreespin : SlotMachine
 
     private void Start()
     {
-        ((Component)PlayerDataManager.Instance).gameObject.SetActive(true);
+        PlayerDataManager.Instance.gameObject.SetActive(true);
         PlayerDataManager.Instance.InitPlayerBar();
 
         InitStates();
@@ -326,7 +326,7 @@ public class TripleRedHotSevensFreespin : SlotMachine
 
             for (int j = 0; j < totalCell; j++)
             {
-                GameObject tileObject = GameObject.Instantiate(cellItemPrefab) as GameObject;
+                GameObject tileObject = GameObject.Instantiate(cellItemPrefab);
                 tileObject.name = "Tile" + (j + 1).ToString("000");
                 Transform tileTransform = tileObject.transform;
 
@@ -355,7 +355,7 @@ public class TripleRedHotSevensFreespin : SlotMachine
                 tileTransform.localScale = Vector3.one;
                 tileTransform.localRotation = Quaternion.identity;
 
-                tile.OnTileMoveEnd = new SlotTileBase.TileMoveEnd(wheel.OnLastTileMoveEnd);
+                tile.OnTileMoveEnd = wheel.OnLastTileMoveEnd;
             }
 
             //index
@@ -364,8 +364,8 @@ public class TripleRedHotSevensFreespin : SlotMachine
             lineList[i] = wheel;
 
             //regist events
-            wheel.OnWheelMoveEnd = new SlotWheelBase.WheelMoveEndMethod(OnWheelEnd);
-            wheel.OnWheelMoveTimesLeft = new SlotWheelBase.OnWheelMoveTimesLeftMethod(OnWheelMoveTimesLeft);
+            wheel.OnWheelMoveEnd = OnWheelEnd;
+            wheel.OnWheelMoveTimesLeft = OnWheelMoveTimesLeft;
         }
     }
 
@@ -1343,7 +1343,6 @@ public class TripleRedHotSevensFreespin : SlotMachine
         }
 
         AnalyticsManager.LogSlotSpin(SlotID, mTotalBetAmount);
-        string[,] res = new string[GameDefines.MaxLineNum, GameDefines.ResultCellNumPerLine];
         for (int i = 0; i < GameDefines.MaxLineNum; ++i)
         {
             ResultHaveBlank[i] = false;
