@@ -542,9 +542,7 @@ public class TripleRedHotSevensFreespin : SlotMachine
         {
             for (int j = 1; j < GameDefines.ResultCellNumPerLine - 1; ++j)
             {
-                // Cell type 6 is counted as a scatter here, while OnWheelEnd tests
-                // CellType.CT_SCATTER.
-                if (Globals.Instance.ResultMatrix[i, j] == 6)
+                if (Globals.Instance.ResultMatrix[i, j] == (int)CellType.CT_SCATTER)
                 {
                     nScatterNum++;
                 }
