@@ -381,8 +381,7 @@ public class FiveXSliding : SlotMachine
             List<string> line = inMatrix[lineNum];
             for (int cellNum = 0; cellNum < line.Count; ++cellNum)
             {
-                string cell = line[cellNum].ToLower();
-                ret[lineNum, cellNum] = cell;
+                ret[lineNum, cellNum] = line[cellNum].ToLower();
             }
         }
         return ret;

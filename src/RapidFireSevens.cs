@@ -355,8 +355,7 @@ public class RapidFireSevens : SlotMachine
             var line = inMatrix[i];
             for (int j = 0; j < line.Count; ++j)
             {
-                var item = line[j].ToLower();
-                matrix[i, j] = item;
+                matrix[i, j] = line[j].ToLower();
             }
         }
         return matrix;

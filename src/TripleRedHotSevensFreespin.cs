@@ -433,17 +433,16 @@ public class TripleRedHotSevensFreespin : SlotMachine
     private void SetResultMatrix(List<List<string>> inMatrix)
     {
         // use server matrix as result
-        string[,] res = new string[GameDefines.MaxLineNum, GameDefines.ResultCellNumPerLine];
+        string[,] matrix = new string[GameDefines.MaxLineNum, GameDefines.ResultCellNumPerLine];
         for (int i = 0; i < inMatrix.Count; i++)
         {
             List<string> col = inMatrix[i];
             for (int j = 0; j < col.Count; j++)
             {
-                string s = col[j].ToLower();
-                res[i, j] = s;
+                matrix[i, j] = col[j].ToLower();
             }
         }
-        Globals.Instance.SetResultMatrix(res);
+        Globals.Instance.SetResultMatrix(matrix);
     }
 
     //rolling
