@@ -85,7 +85,7 @@ public class RapidFireSevens : SlotMachine
     [HideInInspector] public int totalLine;
     private int totalCell;
     [HideInInspector] public bool bGetResult = false;
-    [HideInInspector] public long WinChips = (long)150;
+    [HideInInspector] public long WinChips = 150;
     bool bStopSpinWhenRoll = false;
     [HideInInspector] public bool bIsShowResultEnd = true;
 
@@ -355,8 +355,7 @@ public class RapidFireSevens : SlotMachine
             var line = inMatrix[i];
             for (int j = 0; j < line.Count; ++j)
             {
-                var item = line[j].ToLower();
-                matrix[i, j] = item;
+                matrix[i, j] = line[j].ToLower();
             }
         }
         return matrix;
@@ -450,7 +449,7 @@ public class RapidFireSevens : SlotMachine
     /// </summary>
     private void JudgeExpectWin(out int[] wheelCount, out float[] repeatMoveTime, out float[] lastMoveTime)
     {
-        int baseRepeatTime = GameDefines.ResultCellNumPerLine + 1;
+        int baseCount = GameDefines.ResultCellNumPerLine + 1;
         int extraRepeat = 8;
         if (bIsForceToStop)
         {
@@ -460,9 +459,9 @@ public class RapidFireSevens : SlotMachine
         // exceed 3, or the loop below and DoExpectWinRoll index past the end.
         wheelCount = new int[]
         {
-            baseRepeatTime,
-            baseRepeatTime,
-            baseRepeatTime
+            baseCount,
+            baseCount,
+            baseCount
         };
         repeatMoveTime = new float[]
         {
@@ -478,7 +477,7 @@ public class RapidFireSevens : SlotMachine
         };
         for (int i = 0; i < totalLine; ++i)
         {
-            wheelCount[i] = baseRepeatTime + i * extraRepeat;
+            wheelCount[i] = baseCount + i * extraRepeat;
         }
     }
 
@@ -568,8 +567,8 @@ public class RapidFireSevens : SlotMachine
     Color OriBreathColor = new Color(0, 255, 255, 255);
     void ShowFreespinLight(bool bShow) {
         if (bShow) {
-            foreach (Image bg in BreathLights) {
-                bg.color = FireColor;
+            foreach (Image breathLight in BreathLights) {
+                breathLight.color = FireColor;
             }
             FreespinBG.color = new Color(FireColor.r, FireColor.g, FireColor.b, 0.3f);
             FreespinBG.gameObject.SetActive(true);
@@ -579,8 +578,8 @@ public class RapidFireSevens : SlotMachine
         }
         else {
             FreespinBG.gameObject.SetActive(false);
-            foreach (Image bg in BreathLights) {
-                bg.color = OriBreathColor;
+            foreach (Image breathLight in BreathLights) {
+                breathLight.color = OriBreathColor;
             }
             UtilityFunctions.ShowImageEffect(FireEffectArray, false);
         }
@@ -593,7 +592,6 @@ public class RapidFireSevens : SlotMachine
     /// third-reel callback of the first free spin takes the OnOnceFreespinEnd branch.
     /// </summary>
     void CheckFreespin() {
-        float delayShowing = 0;
         if (!isInFreespin) {
             if (spinResponse.freeSpins.Count > 0) {
                 // Reel index 2, tile index 2 is the cell that shows the bonus effect. Tile type 6
@@ -1189,13 +1187,13 @@ public class RapidFireSevens : SlotMachine
     public override void OnSpinButtonPressed()
     {
         Debug.Log("Current state:" + GetCurState());
-        ((ISlotMachineUI)GetCurState()).OnSpinButtonPressed();
+        GetCurState().OnSpinButtonPressed();
         bSpinButtonPressed = true;
     }
     public override void OnSpinButtonReleased()
     {
         Debug.Log("Current state:" + GetCurState());
-        ((ISlotMachineUI)GetCurState()).OnSpinButtonReleased();
+        GetCurState().OnSpinButtonReleased();
         bSpinButtonPressed = false;
     }
 
@@ -1281,7 +1279,6 @@ public class RapidFireSevens : SlotMachine
     {
         for (int i = 0; i < DelaySounds.Count; ++i)
         {
-            DelaySoundData dsd = DelaySounds[i];
             if (AudioManager.Instance.IsPlaying(DelaySounds[i].PlayingSound))
             {
                 if (DelaySounds[i].CoroutineHandler != null)
