@@ -521,16 +521,16 @@ public class SlotTile_Davinci : MonoBehaviour
     {
         List<Vector3> vs = new List<Vector3>();
 
-        float halLineWidth = lineWidth / 2;
+        float halfLineWidth = lineWidth / 2;
 
-        vs.Add(GetAnchorPos(TileAnchorType.TopLeft, -halLineWidth));
-        vs.Add(GetAnchorPos(TileAnchorType.TopRight, halLineWidth));
+        vs.Add(GetAnchorPos(TileAnchorType.TopLeft, -halfLineWidth));
+        vs.Add(GetAnchorPos(TileAnchorType.TopRight, halfLineWidth));
 
         vs.Add(GetAnchorPos(TileAnchorType.TopRight));
         vs.Add(GetAnchorPos(TileAnchorType.BottomRight));
 
-        vs.Add(GetAnchorPos(TileAnchorType.BottomRight, halLineWidth));
-        vs.Add(GetAnchorPos(TileAnchorType.BottomLeft, -halLineWidth));
+        vs.Add(GetAnchorPos(TileAnchorType.BottomRight, halfLineWidth));
+        vs.Add(GetAnchorPos(TileAnchorType.BottomLeft, -halfLineWidth));
 
         vs.Add(GetAnchorPos(TileAnchorType.BottomLeft));
         vs.Add(GetAnchorPos(TileAnchorType.TopLeft));
