@@ -758,11 +758,11 @@ public class LightningLink : SlotMachine
                 // The last entry of a line is the number of framed reels counted from the left.
                 // The entries before it are row indexes, one per reel. For example, [1,1,0,2,1,3]
                 // frames reels 0 to 2.
-                int excellIdx = lineWin.line[lineWin.line.Count-1];
+                int framedReelCount = lineWin.line[lineWin.line.Count-1];
                 WinLineData data = new WinLineData();
                 for (int j = 0; j < lineWin.line.Count-1; j++)
                 {
-                    if (j < excellIdx)
+                    if (j < framedReelCount)
                     {
                         data.FrameDatas[j] = true;
                     }
