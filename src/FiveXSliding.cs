@@ -89,7 +89,7 @@ public class FiveXSliding : SlotMachine
 
     private bool bNeedExpectWin;                           
     private bool[] beginExpectionRespinWheel = new bool[3];
-    private bool bBenginExpectRespinWheelThree;             
+    private bool bBeginExpectRespinWheelThree;             
 
     [HideInInspector]
     public bool bNeedWheelTwoExpectWin;                     

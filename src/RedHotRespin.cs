@@ -81,7 +81,7 @@ public class RedHotRespin : SlotMachine
 
     private bool bNeedExpectWin;
 
-    private bool bBenginExpectRespinWheelThree;
+    private bool bBeginExpectRespinWheelThree;
 
     [HideInInspector]
     public bool bNeedWheelTwoExpectWin;
