@@ -43,9 +43,9 @@ namespace Assets.Casino.Scripts.Controller {
 
     void Start () {
       EnterSlotCount = 2;
-      bool isLoadSucess = LoadFromStorage();
+      bool isLoadSuccess = LoadFromStorage();
       Debug.Log("Facebook id:" + FacebookId);
-      if (isLoadSucess) {
+      if (isLoadSuccess) {
         Debug.Log("Login data from storage success");
       }
     }
