@@ -706,7 +706,7 @@ public class DavinciDiamond : SlotMachine
 
                         if (items.Count > 0)
                         {
-                            curDelayTime = lines[i].GetComponent<SlotWheel_Davinci>().SetDropItmesAndDrop(items, 0.1f);
+                            curDelayTime = lines[i].GetComponent<SlotWheel_Davinci>().SetDropItemsAndDrop(items, 0.1f);
                             if (curDelayTime > maxDelayTime)
                             {
                                 maxDelayTime = curDelayTime;
@@ -891,7 +891,7 @@ public class DavinciDiamond : SlotMachine
 
                         if (items.Count > 0)
                         {
-                            curDelayTime = lines[i].GetComponent<SlotWheel_Davinci>().SetDropItmesAndDrop(items, 0.1f);
+                            curDelayTime = lines[i].GetComponent<SlotWheel_Davinci>().SetDropItemsAndDrop(items, 0.1f);
                             if (curDelayTime > maxDelayTime)
                             {
                                 maxDelayTime = curDelayTime;

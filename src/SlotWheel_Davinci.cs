@@ -134,7 +134,7 @@ public class SlotWheel_Davinci : MonoBehaviour
 
     }
 
-    public float SetDropItmesAndDrop(List<int> dropItemTypes, float speed)
+    public float SetDropItemsAndDrop(List<int> dropItemTypes, float speed)
     {
         StartCoroutine(DelayMoveCancelItems(cancelEffectTime, dropItemTypes, speed));
 

@@ -63,7 +63,7 @@ namespace Casino.Tests
                 for (int row = 0; row < 3; row++) wheel.SetTileType(row, row);
 
                 wheel.CancelItems(new List<int> { 0, 2 });
-                float wait = wheel.SetDropItmesAndDrop(new List<int> { 5, 6 }, 0.1f);
+                float wait = wheel.SetDropItemsAndDrop(new List<int> { 5, 6 }, 0.1f);
                 // the removal effect (1s), the top symbol's fall of 5 rows at 0.1s each, then 0.5s
                 Assert.Equal(1f + 0.5f + 0.5f, wait, 3);
                 Game.Wait(3f);
