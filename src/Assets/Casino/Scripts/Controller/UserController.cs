@@ -153,7 +153,7 @@ namespace Assets.Casino.Scripts.Controller {
         return false;
       }
       
-      int firstNDay = GetFisrtNDays();
+      int firstNDay = GetFirstNDays();
 
       // Missing settings mean ads are allowed. Google Play settings are the default, and Amazon
       // replaces them only on an exact store-type match.
@@ -213,7 +213,7 @@ namespace Assets.Casino.Scripts.Controller {
       return true;
     }
     
-    public int GetFisrtNDays()
+    public int GetFirstNDays()
     {
       DateTime registerDayClient = JsonHelper.ConvertJsonStringToDateTime(User.createdDateTime);
       DateTime currentDayClient = DateTime.UtcNow;
