@@ -65,7 +65,7 @@ public class DavinciDiamond : SlotMachine
     [HideInInspector] public bool bNeedPlayBonus2 = false;
     [HideInInspector] public bool bNeedPlayBonus3 = false;
 
-    public bool NeedPlayBounus2 { get { return bNeedPlayBonus2; } set { bNeedPlayBonus2 = value; } }
+    public bool NeedPlayBonus2 { get { return bNeedPlayBonus2; } set { bNeedPlayBonus2 = value; } }
     public bool NeedPlayBounus3 { get { return bNeedPlayBonus3; } set { bNeedPlayBonus3 = value; } }
 
     private ExpectWinStrategy expectWinStry;

@@ -87,7 +87,7 @@ public class DoubleDiamond : SlotMachine
 
     private float[] WinSoundPlayTime = new float[(int)WinType.WT_MAXNUM];
 
-    public bool NeedPlayBounus2
+    public bool NeedPlayBonus2
     {
         get { return bNeedPlayBonus2; }
         set { bNeedPlayBonus2 = value; }

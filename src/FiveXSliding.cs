@@ -103,7 +103,7 @@ public class FiveXSliding : SlotMachine
     [HideInInspector]
     public bool bNeedPlayBonus3 = false;                    
 
-    public bool NeedPlayBounus2
+    public bool NeedPlayBonus2
     {
         get { return bNeedPlayBonus2; }
         set { bNeedPlayBonus2 = value; }

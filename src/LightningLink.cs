@@ -142,7 +142,7 @@ public class LightningLink : SlotMachine
     public bool bNeedPlayBonus2 = false;
     [HideInInspector]
     public bool bNeedPlayBonus3 = false;
-    public bool NeedPlayBounus2
+    public bool NeedPlayBonus2
     {
         get { return bNeedPlayBonus2; }
         set { bNeedPlayBonus2 = value; }

@@ -73,7 +73,7 @@ public class LightningLink2 : SlotMachine
     [HideInInspector]
     public bool bNeedPlayBonus3 = false;
 
-    public bool NeedPlayBounus2
+    public bool NeedPlayBonus2
     {
         get { return bNeedPlayBonus2; }
         set { bNeedPlayBonus2 = value; }

@@ -120,7 +120,7 @@ public class QuickHit : SlotMachine
     public bool bNeedPlayBonus2 = false;
     [HideInInspector]
     public bool bNeedPlayBonus3 = false;
-    public bool NeedPlayBounus2 { get { return bNeedPlayBonus2; } set { bNeedPlayBonus2 = value; } }
+    public bool NeedPlayBonus2 { get { return bNeedPlayBonus2; } set { bNeedPlayBonus2 = value; } }
     public bool NeedPlayBounus3 { get { return bNeedPlayBonus3; } set { bNeedPlayBonus3 = value; } }
 
     ExpectWinStrategy expectWinStry;

@@ -95,7 +95,7 @@ public class RedHotRespin : SlotMachine
     [HideInInspector]
     public bool bNeedPlayBonus3;
 
-    public bool NeedPlayBounus2
+    public bool NeedPlayBonus2
     {
         get { return bNeedPlayBonus2; }
         set { bNeedPlayBonus2 = value; }

@@ -101,7 +101,7 @@ public class TripleRedHotSevensFreespin : SlotMachine
     // sound
     private IList<DelaySoundData> DelaySounds = new List<DelaySoundData>();
 
-    public bool NeedPlayBounus2 { get { return bNeedPlayBonus2; } set { bNeedPlayBonus2 = value; } }
+    public bool NeedPlayBonus2 { get { return bNeedPlayBonus2; } set { bNeedPlayBonus2 = value; } }
     [HideInInspector]
     public bool bNeedPlayBonus2;
     public bool NeedPlayBounus3 { get { return bNeedPlayBonus3; } set { bNeedPlayBonus3 = value; } }
