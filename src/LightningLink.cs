@@ -499,7 +499,7 @@ public class LightningLink : SlotMachine
         StopWinEffects();
         StopTextEffect();
         FallDownCoinEffect.StopToFall();
-        HideLightninEffect();
+        HideLightningEffect();
     }
 
     /// <summary>
@@ -549,7 +549,7 @@ public class LightningLink : SlotMachine
         bIsForceToStop = false;
         bStopSpinWhenRoll = false;
 
-        HideLightninEffect();
+        HideLightningEffect();
 
         StartCoroutine(InfiniteRoll(GameDefines.RepeatTime));
 
@@ -675,7 +675,7 @@ public class LightningLink : SlotMachine
 
     }
 
-    void HideLightninEffect()
+    void HideLightningEffect()
     {
         for (int i = 0; i < lineList.Length; i++)
         {

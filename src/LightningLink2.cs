@@ -444,7 +444,7 @@ public class LightningLink2 : SlotMachine
         StopWinEffects();
         StopTextEffect();
         FallDownCoinEffect.StopToFall();
-        HideLightninEffect();
+        HideLightningEffect();
     }
 
     void StartRoll()
@@ -475,7 +475,7 @@ public class LightningLink2 : SlotMachine
         bIsForceToStop = false;
         bStopSpinWhenRoll = false;
 
-        HideLightninEffect();
+        HideLightningEffect();
         StartCoroutine(InfiniteRoll(GameDefines.RepeatTime));
         StartCoroutine(DelayAction(time, () =>
         {
@@ -495,7 +495,7 @@ public class LightningLink2 : SlotMachine
 
     void QuickRollWithBigWheel(float time)
     {
-        HideLightninEffect();
+        HideLightningEffect();
         // Wheels 0, the big wheel and 4 get 40, 60 and 120 rolls, so they stop in that order.
         StartCoroutine(lineList[0].RollWheel(40, GameDefines.RepeatTime, GameDefines.TheLastMoveTime));
         var matrix = Globals.Instance.ResultMatrix;
@@ -616,7 +616,7 @@ public class LightningLink2 : SlotMachine
         }
     }
 
-    void HideLightninEffect()
+    void HideLightningEffect()
     {
         for (int i=0; i<lineList.Length; i++)
         {
