@@ -16,7 +16,7 @@ public class SlotTile : MonoBehaviour
     private float _width = 1f;
     private float _halfHeight;
     private float _halfWidth;
-    private float lineSeperator;
+    private float lineSeparator;
     private int winLineNum = 5;
 
     private int _winLineIndex;
@@ -398,14 +398,14 @@ public class SlotTile : MonoBehaviour
     {
         // Gap between win lines when MaxWinLinePerTile lines share the tile height; a tile count
         // of 1 would divide by zero.
-        lineSeperator = (_height - GameDefines.WinLineWidth * GameDefines.MaxWinLinePerTile) / (GameDefines.MaxWinLinePerTile - 1);
+        lineSeparator = (_height - GameDefines.WinLineWidth * GameDefines.MaxWinLinePerTile) / (GameDefines.MaxWinLinePerTile - 1);
     }
 
     public Vector3 GetCurAvailableWinLinePos(bool leftOrRight)
     {
         float directionOffset = leftOrRight ? -_halfWidth : _halfWidth;
         float offsetX = transform.position.x + directionOffset;
-        float offsetY = transform.position.y + _halfHeight - GameDefines.WinLineWidth * (WinLineIndex + .5f) - WinLineIndex * (lineSeperator);
+        float offsetY = transform.position.y + _halfHeight - GameDefines.WinLineWidth * (WinLineIndex + .5f) - WinLineIndex * (lineSeparator);
 
         return new Vector3(offsetX, offsetY, transform.position.z);
     }
@@ -414,7 +414,7 @@ public class SlotTile : MonoBehaviour
     {
         float directionOffset = leftOrRight ? -_width / 2 : _width / 2;
         float offsetX = transform.position.x + directionOffset;
-        float offsetY = transform.position.y + _height / 2 - GameDefines.WinLineWidth * (index + .5f) - index * (lineSeperator);
+        float offsetY = transform.position.y + _height / 2 - GameDefines.WinLineWidth * (index + .5f) - index * (lineSeparator);
 
         return new Vector3(offsetX, offsetY, transform.position.z);
     }

@@ -20,7 +20,7 @@ public class SlotTile_Davinci : MonoBehaviour
     private float _width = 1.0f;
     private float _halfHeight;
     private float _halfWidth;
-    private float lineSeperator;
+    private float lineSeparator;
 
     private int _winLineIndex;
 
@@ -413,7 +413,7 @@ public class SlotTile_Davinci : MonoBehaviour
     {
         // Spreads MaxWinLinePerTile lines evenly over the height. This needs MaxWinLinePerTile
         // greater than 1, or the divisor is zero.
-        lineSeperator = (_height - GameDefines.WinLineWidth * GameDefines.MaxWinLinePerTile) /
+        lineSeparator = (_height - GameDefines.WinLineWidth * GameDefines.MaxWinLinePerTile) /
                         (GameDefines.MaxWinLinePerTile - 1);
     }
 
@@ -424,7 +424,7 @@ public class SlotTile_Davinci : MonoBehaviour
 
         // Measures down from the top edge on world y, as GetWinLinePosAt does.
         float y = transform.position.y + _halfHeight - GameDefines.WinLineWidth * (WinLineIndex + 0.5f) -
-                  WinLineIndex * lineSeperator;
+                  WinLineIndex * lineSeparator;
 
         return new Vector3(x, y, transform.position.z);
     }
@@ -435,7 +435,7 @@ public class SlotTile_Davinci : MonoBehaviour
         float x = transform.position.x + xOffset;
 
         float y = transform.position.y + _height / 2 - GameDefines.WinLineWidth * (index + 0.5f) -
-                  index * lineSeperator;
+                  index * lineSeparator;
 
         return new Vector3(x, y, transform.position.z);
     }

@@ -14,7 +14,7 @@ public class SlotTile_LightningLink : SlotTileBase
 {
     public SlotMachine slotMachine;
     public int LineIdx;
-    private float lineSeperator;
+    private float lineSeparator;
 
     private int _winLineIndex;
 
@@ -248,7 +248,7 @@ public class SlotTile_LightningLink : SlotTileBase
         // This is the gap between win-line slots when MaxWinLinePerTile lines of WinLineWidth are
         // spread over the tile height. For example, with height 100, width 10 and 4 lines, the gap
         // is (100-40)/3 = 20. A MaxWinLinePerTile of 1 divides by zero.
-        lineSeperator = (_height - GameDefines.WinLineWidth * GameDefines.MaxWinLinePerTile) / (GameDefines.MaxWinLinePerTile - 1);
+        lineSeparator = (_height - GameDefines.WinLineWidth * GameDefines.MaxWinLinePerTile) / (GameDefines.MaxWinLinePerTile - 1);
     }
 
     public Vector3 GetCurAvailableWinLinePos(bool leftOrRight)
@@ -256,7 +256,7 @@ public class SlotTile_LightningLink : SlotTileBase
         float halfwidth = leftOrRight ? -_halfWidth : _halfWidth;
         float x = transform.position.x + halfwidth;
         // The offset goes along world y, as GetWinLinePosAt below does.
-        float y = transform.position.y + _halfHeight - GameDefines.WinLineWidth * (WinLineIndex + 0.5f) - WinLineIndex * lineSeperator;
+        float y = transform.position.y + _halfHeight - GameDefines.WinLineWidth * (WinLineIndex + 0.5f) - WinLineIndex * lineSeparator;
         return new Vector3(x, y, transform.position.z);
     }
 
@@ -264,7 +264,7 @@ public class SlotTile_LightningLink : SlotTileBase
     {
         float halfwidth = leftOrRight ? -_width / 2 : _width / 2;
         float x = transform.position.x + halfwidth;
-        float y = transform.position.y + _height / 2 - GameDefines.WinLineWidth * ( index + 0.5f)- index * lineSeperator;
+        float y = transform.position.y + _height / 2 - GameDefines.WinLineWidth * ( index + 0.5f)- index * lineSeparator;
         return new Vector3(x, y, transform.position.z);
     }
 

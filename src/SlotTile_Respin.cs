@@ -53,7 +53,7 @@ public class SlotTile_Respin : MonoBehaviour {
     }
     private float _halfWidth;
 
-    private float lineSeperator;
+    private float lineSeparator;
     private int winLineNum = 5;
 
     private int _winLineIndex;
@@ -312,7 +312,7 @@ public class SlotTile_Respin : MonoBehaviour {
     {
         // Spreads MaxWinLinePerTile lines evenly over the height, so MaxWinLinePerTile must be
         // above 1 or this divides by zero.
-        lineSeperator = (_height - GameDefines.WinLineWidth * GameDefines.MaxWinLinePerTile) / (GameDefines.MaxWinLinePerTile - 1);
+        lineSeparator = (_height - GameDefines.WinLineWidth * GameDefines.MaxWinLinePerTile) / (GameDefines.MaxWinLinePerTile - 1);
     }
 
     public Vector3 GetCurAvailableWinLinePos(bool leftOrRight)
@@ -320,7 +320,7 @@ public class SlotTile_Respin : MonoBehaviour {
         float pos_x = leftOrRight ? -_halfWidth : _halfWidth;
         pos_x = transform.position.x + pos_x;
         // Slot WinLineIndex is measured down from the top edge on y, as GetWinLinePosAt does.
-        float pos_y = transform.position.y + _halfHeight - GameDefines.WinLineWidth * (WinLineIndex + 0.5f) - WinLineIndex * lineSeperator;
+        float pos_y = transform.position.y + _halfHeight - GameDefines.WinLineWidth * (WinLineIndex + 0.5f) - WinLineIndex * lineSeparator;
         return new Vector3(pos_x, pos_y, transform.position.z);
     }
 
@@ -328,7 +328,7 @@ public class SlotTile_Respin : MonoBehaviour {
     {
         float pos_x = leftOrRight ? -_width / 2f : _width / 2f;
         pos_x = transform.position.x + pos_x;
-        float pos_y = transform.position.y + _height / 2f - GameDefines.WinLineWidth * (index + 0.5f) - index * lineSeperator;
+        float pos_y = transform.position.y + _height / 2f - GameDefines.WinLineWidth * (index + 0.5f) - index * lineSeparator;
         return new Vector3(pos_x, pos_y, transform.position.z);
     }
 
