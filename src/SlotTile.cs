@@ -33,7 +33,7 @@ public class SlotTile : MonoBehaviour
 
     #endregion
 
-    private Coroutine _FlashGrayConroutine;
+    private Coroutine _FlashGrayCoroutine;
 
     private Coroutine _WinHighlightCoroutine;
     private Coroutine _ExpectWinHighlightCoroutine;
@@ -190,11 +190,11 @@ public class SlotTile : MonoBehaviour
         }
         _WinHighlightCoroutine = StartCoroutine(WinHighlightFlashTile(t, loopLimit));
 
-        if (_FlashGrayConroutine != null)
+        if (_FlashGrayCoroutine != null)
         {
-            StopCoroutine(_FlashGrayConroutine);
+            StopCoroutine(_FlashGrayCoroutine);
         }
-        _FlashGrayConroutine = StartCoroutine(GrayFlashTile(t, loopLimit));
+        _FlashGrayCoroutine = StartCoroutine(GrayFlashTile(t, loopLimit));
     }
 
     public void StopShowChoice()
@@ -205,10 +205,10 @@ public class SlotTile : MonoBehaviour
             _WinHighlightCoroutine = null;
         }
 
-        if (_FlashGrayConroutine != null)
+        if (_FlashGrayCoroutine != null)
         {
-            StopCoroutine(_FlashGrayConroutine);
-            _FlashGrayConroutine = null;
+            StopCoroutine(_FlashGrayCoroutine);
+            _FlashGrayCoroutine = null;
         }
 
         // The grey flash may be stopped mid-cycle, so the symbol colour is forced back to white

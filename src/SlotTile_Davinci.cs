@@ -35,7 +35,7 @@ public class SlotTile_Davinci : MonoBehaviour
     private float _CurFlashPassTime;
 
     private float _FlashIntervalTime = 1.0f;
-    private Coroutine _FlashGrayConroutine;
+    private Coroutine _FlashGrayCoroutine;
     private Color _FlashGrayColor = new Color(0.2f, 0.2f, 0.2f);
 
     public int StartPos
@@ -226,11 +226,11 @@ public class SlotTile_Davinci : MonoBehaviour
         }
         _WinHighlightCoroutine = StartCoroutine(WinHighlightFlashTile(t, loopLimit));
 
-        if (_FlashGrayConroutine != null)
+        if (_FlashGrayCoroutine != null)
         {
-            StopCoroutine(_FlashGrayConroutine);
+            StopCoroutine(_FlashGrayCoroutine);
         }
-        _FlashGrayConroutine = StartCoroutine(GrayFlashTile(t, loopLimit));
+        _FlashGrayCoroutine = StartCoroutine(GrayFlashTile(t, loopLimit));
     }
 
     public void StopShowChoice()
@@ -240,10 +240,10 @@ public class SlotTile_Davinci : MonoBehaviour
             StopCoroutine(_WinHighlightCoroutine);
             _WinHighlightCoroutine = null;
         }
-        if (_FlashGrayConroutine != null)
+        if (_FlashGrayCoroutine != null)
         {
-            StopCoroutine(_FlashGrayConroutine);
-            _FlashGrayConroutine = null;
+            StopCoroutine(_FlashGrayCoroutine);
+            _FlashGrayCoroutine = null;
         }
 
         // Restores the picture tint, because a stopped gray flash can leave it mid-fade.

@@ -14,7 +14,7 @@ public class SlotTile_FiveXSliding : SlotTileBase
     private float _CurFlashPassTime;
     private float _FlashIntervalTime = 1.0f;
     private Color _FlashGrayColor = new Color(0.2f, 0.2f, 0.2f);
-    private Coroutine _FlashGrayConroutine;
+    private Coroutine _FlashGrayCoroutine;
     #endregion
 
     private Color OriWinHighlightColor;
@@ -85,12 +85,12 @@ public class SlotTile_FiveXSliding : SlotTileBase
         }
         _WinHighlightCoroutine = StartCoroutine(WinHighlightFlashTile(t, loopLimit));
 
-        if (_FlashGrayConroutine != null)
+        if (_FlashGrayCoroutine != null)
         {
-            StopCoroutine(_FlashGrayConroutine);
+            StopCoroutine(_FlashGrayCoroutine);
         }
 
-        _FlashGrayConroutine = StartCoroutine(GrayFlashTile(t, loopLimit));
+        _FlashGrayCoroutine = StartCoroutine(GrayFlashTile(t, loopLimit));
     }
 
     /// <summary>
@@ -104,10 +104,10 @@ public class SlotTile_FiveXSliding : SlotTileBase
             StopCoroutine(_WinHighlightCoroutine);
             _WinHighlightCoroutine = null;
         }
-        if (_FlashGrayConroutine != null)
+        if (_FlashGrayCoroutine != null)
         {
-            StopCoroutine(_FlashGrayConroutine);
-            _FlashGrayConroutine = null;
+            StopCoroutine(_FlashGrayCoroutine);
+            _FlashGrayCoroutine = null;
         }
 
         ShapeImage.color = Color.white;

@@ -24,7 +24,7 @@ public class SlotTile_LightningLink : SlotTileBase
         set { _winLineIndex = value; }
     }
 
-    private Coroutine _FlashGrayConroutine;
+    private Coroutine _FlashGrayCoroutine;
     private Coroutine _WinHighlightCoroutine;
     private Coroutine _ExpectWinHighlightCoroutine;
 
@@ -118,11 +118,11 @@ public class SlotTile_LightningLink : SlotTileBase
 
         _WinHighlightCoroutine = StartCoroutine(WinHighlightFlashTile(t, loopLimit));
 
-        if (_FlashGrayConroutine != null)
+        if (_FlashGrayCoroutine != null)
         {
-            StopCoroutine(_FlashGrayConroutine);
+            StopCoroutine(_FlashGrayCoroutine);
         }
-        _FlashGrayConroutine = StartCoroutine(GrayFlashTile(t, loopLimit));
+        _FlashGrayCoroutine = StartCoroutine(GrayFlashTile(t, loopLimit));
     }
 
     public void StopShowChoice()
@@ -133,10 +133,10 @@ public class SlotTile_LightningLink : SlotTileBase
             _WinHighlightCoroutine = null;
         }
 
-        if (_FlashGrayConroutine != null)
+        if (_FlashGrayCoroutine != null)
         {
-            StopCoroutine(_FlashGrayConroutine);
-            _FlashGrayConroutine = null;
+            StopCoroutine(_FlashGrayCoroutine);
+            _FlashGrayCoroutine = null;
         }
         // Stopping a coroutine mid-lerp leaves a partial colour, so the shape tint is reset here.
         ShapeImage.color = Color.white;

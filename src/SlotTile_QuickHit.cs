@@ -9,7 +9,7 @@ public class SlotTile_QuickHit : SlotTileBase
     private float _FlashIntervalTime = 1.0f;
     private Color _FlashGrayColor = new Color(0.2f,0.2f,0.2f);
     private float _CurFlashPassTime = 0;
-    private Coroutine _FlashGrayConroutine = null;
+    private Coroutine _FlashGrayCoroutine = null;
     private Coroutine _WinHighlightCoroutine = null;
     private Coroutine _ExpectWinHighlightCoroutine = null;
     public ImageAnimator[] ItemEffects;
@@ -68,9 +68,9 @@ public class SlotTile_QuickHit : SlotTileBase
         if (_WinHighlightCoroutine != null)
             StopCoroutine(_WinHighlightCoroutine);
         _WinHighlightCoroutine = StartCoroutine(WinHighlightFlashTile(t, loopLimit));
-        if (_FlashGrayConroutine != null)
-            StopCoroutine(_FlashGrayConroutine);
-        _FlashGrayConroutine = StartCoroutine(GrayFlashTile(t, loopLimit));
+        if (_FlashGrayCoroutine != null)
+            StopCoroutine(_FlashGrayCoroutine);
+        _FlashGrayCoroutine = StartCoroutine(GrayFlashTile(t, loopLimit));
     }
 
     public void StopShowChoice()
@@ -80,10 +80,10 @@ public class SlotTile_QuickHit : SlotTileBase
             StopCoroutine(_WinHighlightCoroutine);
             _WinHighlightCoroutine = null;
         }
-        if (_FlashGrayConroutine != null)
+        if (_FlashGrayCoroutine != null)
         {
-            StopCoroutine(_FlashGrayConroutine);
-            _FlashGrayConroutine = null;
+            StopCoroutine(_FlashGrayCoroutine);
+            _FlashGrayCoroutine = null;
         }
         // After stopping, the shape colour could be left partway through a gray flash, so reset it
         // to white.

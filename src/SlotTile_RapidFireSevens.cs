@@ -16,7 +16,7 @@ public class SlotTile_RapidFireSevens : SlotTileBase
     private float _FlashIntervalTime = 1f;
 
     private Color _FlashGrayColor = new Color(0.2f, 0.2f, 0.2f);
-    private Coroutine _FlashGrayConroutine = null;
+    private Coroutine _FlashGrayCoroutine = null;
     
     private Color OriWinHighlightColor;
     private Coroutine _WinHighlightCoroutine = null;
@@ -80,11 +80,11 @@ public class SlotTile_RapidFireSevens : SlotTileBase
             StopCoroutine(_WinHighlightCoroutine);
         }
         _WinHighlightCoroutine = StartCoroutine(WinHighlightFlashTile(t, loopLimit));
-        if (_FlashGrayConroutine != null)
+        if (_FlashGrayCoroutine != null)
         {
-            StopCoroutine(_FlashGrayConroutine);
+            StopCoroutine(_FlashGrayCoroutine);
         }
-        _FlashGrayConroutine = StartCoroutine(GrayFlashTile(t, loopLimit));
+        _FlashGrayCoroutine = StartCoroutine(GrayFlashTile(t, loopLimit));
     }
 
     /// <summary>
@@ -98,10 +98,10 @@ public class SlotTile_RapidFireSevens : SlotTileBase
             StopCoroutine(_WinHighlightCoroutine);
             _WinHighlightCoroutine = null;
         }
-        if (_FlashGrayConroutine != null)
+        if (_FlashGrayCoroutine != null)
         {
-            StopCoroutine(_FlashGrayConroutine);
-            _FlashGrayConroutine = null;
+            StopCoroutine(_FlashGrayCoroutine);
+            _FlashGrayCoroutine = null;
         }
         ShapeImage.color = Color.white;
         if (HighLight)

@@ -87,7 +87,7 @@ public class SlotTile_Respin : MonoBehaviour {
     private float _CurFlashPassTime = 0f;
     private Color _FlashGrayColor = new Color(0.2f, 0.2f, 0.2f);
 
-    private Coroutine _FlashGrayConroutine;
+    private Coroutine _FlashGrayCoroutine;
     private Coroutine _WinHighlightCoroutine;
     private Coroutine _ExpectWinHighlightCoroutine;
 
@@ -154,10 +154,10 @@ public class SlotTile_Respin : MonoBehaviour {
         }
         _WinHighlightCoroutine = StartCoroutine(WinHighlightFlashTile(t, loopLimit));
 
-        if (_FlashGrayConroutine != null) {
-            StopCoroutine(_FlashGrayConroutine);
+        if (_FlashGrayCoroutine != null) {
+            StopCoroutine(_FlashGrayCoroutine);
         }
-        _FlashGrayConroutine = StartCoroutine(GrayFlashTile(t, loopLimit));
+        _FlashGrayCoroutine = StartCoroutine(GrayFlashTile(t, loopLimit));
     }
 
     public void StopShowChoice() {
@@ -166,9 +166,9 @@ public class SlotTile_Respin : MonoBehaviour {
             _WinHighlightCoroutine = null;
         }
 
-        if (_FlashGrayConroutine != null) {
-            StopCoroutine(_FlashGrayConroutine);
-            _FlashGrayConroutine = null;
+        if (_FlashGrayCoroutine != null) {
+            StopCoroutine(_FlashGrayCoroutine);
+            _FlashGrayCoroutine = null;
         }
         shapeImage.color = Color.white;
         if (HighLight) HighLight.gameObject.SetActive(false);

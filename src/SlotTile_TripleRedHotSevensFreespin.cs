@@ -14,7 +14,7 @@ public class SlotTile_TripleRedHotSevensFreespin : SlotTileBase
     private float _CurFlashPassTime = 0f;
     private Color _FlashGrayColor = new Color(0.2f, 0.2f, 0.2f);
 
-    private Coroutine _FlashGrayConroutine;
+    private Coroutine _FlashGrayCoroutine;
     private Color OriWinHighlightColor;
     private Coroutine _WinHighlightCoroutine;
     private Coroutine _ExpectWinHighlightCoroutine;
@@ -74,10 +74,10 @@ public class SlotTile_TripleRedHotSevensFreespin : SlotTileBase
         }
         _WinHighlightCoroutine = StartCoroutine (WinHighlightFlashTile (t, loopLimit));
 
-        if (_FlashGrayConroutine != null) {
-            StopCoroutine (_FlashGrayConroutine);
+        if (_FlashGrayCoroutine != null) {
+            StopCoroutine (_FlashGrayCoroutine);
         }
-        _FlashGrayConroutine = StartCoroutine (GrayFlashTile (t, loopLimit));
+        _FlashGrayCoroutine = StartCoroutine (GrayFlashTile (t, loopLimit));
     }
 
     public void StopShowChoice () {
@@ -86,9 +86,9 @@ public class SlotTile_TripleRedHotSevensFreespin : SlotTileBase
             _WinHighlightCoroutine = null;
         }
 
-        if (_FlashGrayConroutine != null) {
-            StopCoroutine (_FlashGrayConroutine);
-            _FlashGrayConroutine = null;
+        if (_FlashGrayCoroutine != null) {
+            StopCoroutine (_FlashGrayCoroutine);
+            _FlashGrayCoroutine = null;
         }
         ShapeImage.color = Color.white;
         if (HighLight) HighLight.gameObject.SetActive (false);
