@@ -125,9 +125,9 @@ namespace Assets.Casino.Scripts.Controller {
     }
 
     public LevelEnum GetLevelEconomy(int level){
-      foreach (var l in economy.level.levelEnum){
-        if (l.id == level){
-          return l;
+      foreach (var levelEntry in economy.level.levelEnum){
+        if (levelEntry.id == level){
+          return levelEntry;
         }
       }
       // Levels missing from the table get a linear threshold, for example level 5 gives 100000 * 2
