@@ -104,23 +104,23 @@ using UnityEngine.UI;
             if (framesPerSecond > 0.0f)
             {
                 // mUpdate is set here but Update never reads it; Update times frames with mDelta
-                // and rate.
+                // and frameInterval.
                 mUpdate = Time.time + 1f / framesPerSecond;
             }
 
             // With framesPerSecond at 0 this gives infinity, but Update skips when framesPerSecond
             // is 0.
-            rate = 1 / framesPerSecond;
+            frameInterval = 1 / framesPerSecond;
         }
 
         public void SetFrameTime(float time)
         {
             // time is the total clip length, so the frame interval becomes time divided by
             // framesPerSecond. For example, 2 and 20 give 0.1 seconds.
-            rate = time / framesPerSecond;
+            frameInterval = time / framesPerSecond;
         }
 
-        private float rate = 0;
+        private float frameInterval = 0;
         private float mDelta = 0f;
 
         // Update is called once per frame
@@ -131,11 +131,11 @@ using UnityEngine.UI;
                 if (sprites != null && sprites.Length > 0)
                 {
                     mDelta += Time.deltaTime;
-                    if (rate < mDelta)
+                    if (frameInterval < mDelta)
                     {
-                        // Keeps any leftover time so the frame rate holds on uneven frames. A rate
+                        // Keeps any leftover time so the frame rate holds on uneven frames. An interval
                         // of 0 or less advances one frame per Update.
-                        mDelta = (rate > 0f) ? mDelta - rate : 0f;
+                        mDelta = (frameInterval > 0f) ? mDelta - frameInterval : 0f;
 
                         mCurIndex++;
                         // OnAnimEnd sets mCurIndex to 0 before the sprite is read, so the index
