@@ -42,7 +42,7 @@ namespace Assets.Casino.Scripts.Global
         };
         /// <summary>
         /// Number of networks the rotation cycles through. It also bounds the index modulo, so it
-        /// must never exceed the entries in intertitialsDict or rewardsDict, or a lookup throws
+        /// must never exceed the entries in interstitialsDict or rewardsDict, or a lookup throws
         /// KeyNotFoundException.
         /// </summary>
         int initializedAdsCount = 2;
@@ -67,9 +67,9 @@ namespace Assets.Casino.Scripts.Global
         public InterstitialAd adMobInterstitialAd;
         public RewardBasedVideoAd adMobRewardBasedVideoAd;
         bool InitializeAds = false;
-        Dictionary<int, Func<string, bool>> intertitialsDict;
+        Dictionary<int, Func<string, bool>> interstitialsDict;
         Dictionary<int, Func<bool>> rewardsDict;
-        int intertitialIndex;
+        int interstitialIndex;
         int rewardIndex;
 
         private void Awake()
@@ -82,7 +82,7 @@ namespace Assets.Casino.Scripts.Global
 
         private void Start()
         {
-            intertitialsDict = new Dictionary<int, Func<string, bool>>()
+            interstitialsDict = new Dictionary<int, Func<string, bool>>()
             {
                 { 0, ShowChartboostInterstitials },
                 { 1, ShowApplovinInterstitials }
@@ -92,10 +92,10 @@ namespace Assets.Casino.Scripts.Global
             // together.
             if (AppClient.StoreType != AppClient.amazon)
             {
-                intertitialsDict[2] = ShowAdmobInterstitials;
+                interstitialsDict[2] = ShowAdmobInterstitials;
             } else
             {
-                intertitialsDict[2] = ShowVungleInterstitials;
+                interstitialsDict[2] = ShowVungleInterstitials;
             }
 
             rewardsDict = new Dictionary<int, Func<bool>>()
@@ -308,17 +308,17 @@ namespace Assets.Casino.Scripts.Global
                 for (int tryRotation = 0; tryRotation < initializedAdsCount; tryRotation++)
                 {
                     //Get reference function from dictionary
-                    if (intertitialsDict[intertitialIndex](name))
+                    if (interstitialsDict[interstitialIndex](name))
                     {
-                        Debug.Log("I am displaying ads from " + intertitialIndex);
+                        Debug.Log("I am displaying ads from " + interstitialIndex);
                         //Incriment by 1.0
-                        intertitialIndex = (intertitialIndex + 1) % initializedAdsCount;
+                        interstitialIndex = (interstitialIndex + 1) % initializedAdsCount;
                         return true;// Loop is exit out
                     }
                     else
                     {
                         //Incriment by 1.0
-                        intertitialIndex = (intertitialIndex + 1) % initializedAdsCount;
+                        interstitialIndex = (interstitialIndex + 1) % initializedAdsCount;
                     }
 
                 }
