@@ -604,19 +604,19 @@ namespace Assets.Casino.Scripts.Global
                 // Chartboost resolves the location by the screen's name in chartboostPlacementMap
                 // (LevelUp3 is "Level Complete"). An unknown or null name throws, and the catch
                 // returns false.
-                CBLocation cbConst = CBLocation.locationFromName(chartboostPlacementMap[name]);
+                CBLocation location = CBLocation.locationFromName(chartboostPlacementMap[name]);
                 
                 //Will load we do nto have ads waiting
-                if (Chartboost.hasInterstitial(cbConst) ==false )
+                if (Chartboost.hasInterstitial(location) ==false )
                 {
-                    Chartboost.cacheInterstitial(cbConst);
+                    Chartboost.cacheInterstitial(location);
                     return false;
                 }
                 else
                 {
                     // The view is logged after showInterstitial is called. If that call throws,
                     // the catch returns false and no event is logged.
-                    Chartboost.showInterstitial(cbConst);
+                    Chartboost.showInterstitial(location);
                     AnalyticsManager.LogAds(AdsManager.InterstitialAdViewEvent, chartboostName);
                     Debug.Log("chartboost is played");
                     return true;
