@@ -99,19 +99,19 @@ public static class FileManager  {
 	/// <param name="dstPath">Dst path.</param>
 	public static void CopyFilesFromFolder( string srcPath, string dstPath ){
 		string[] files = Directory.GetFiles(srcPath);
-		foreach (string target in files)
+		foreach (string sourceFile in files)
 		{
 			// The relative name cuts srcPath plus one separator, so srcPath must not end with a
 			// separator.
-			string destFileName = dstPath + "/" + target.Substring(srcPath.Length + 1);
+			string destFileName = dstPath + "/" + sourceFile.Substring(srcPath.Length + 1);
 			//直接拷贝文件
 			if (File.Exists(destFileName))
 			{
-				File.Copy(target, destFileName, true); //直接覆盖同名文件
+				File.Copy(sourceFile, destFileName, true); //直接覆盖同名文件
 			}
 			else
 			{
-				File.Copy(target, destFileName);//不覆盖同名文件
+				File.Copy(sourceFile, destFileName);//不覆盖同名文件
 			}
 		}
 	}
