@@ -33,10 +33,10 @@ public class JackpotManager : MonoBehaviour
     /// </summary>
     public void SetEconomy(SlotEconomy slotEconomy)
     {
-        bool enabled = slotEconomy != null && slotEconomy.EnableJackpot();
-        jackpot = enabled ? slotEconomy.jackpot : null;
-        gameObject.SetActive(enabled);
-        if (enabled)
+        bool jackpotEnabled = slotEconomy != null && slotEconomy.EnableJackpot();
+        jackpot = jackpotEnabled ? slotEconomy.jackpot : null;
+        gameObject.SetActive(jackpotEnabled);
+        if (jackpotEnabled)
         {
             slotId = slotEconomy.slotCode;
             pool = jackpot.defaultBonus;
