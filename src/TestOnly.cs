@@ -7,8 +7,8 @@ using DG.Tweening;
 public class TestOnly : MonoBehaviour {
 
 	public Text testText;
-	private int i;
-	private Coroutine couHandler;
+	private int elapsedSeconds;
+	private Coroutine coroutineHandler;
 	public Image TestImage;
 	public RectTransform StartRT;
 	public RectTransform TargetRT;
@@ -41,7 +41,7 @@ public class TestOnly : MonoBehaviour {
 	IEnumerator Count() {
 		while (true) {
 			yield return new WaitForSeconds (1);
-			Debug.Log (i++);
+			Debug.Log (elapsedSeconds++);
 		}
 	}
 
