@@ -91,13 +91,13 @@ namespace Assets.Casino.Scripts.Common
         /// </summary>
         public JsonObject GetJsonObject(string key)
         {
-            object rtn=null;
+            object parsed=null;
             string serializedString = PlayerPrefs.GetString(key);
             if(!string.IsNullOrEmpty(serializedString))
             {
-                SimpleJson.SimpleJson.TryDeserializeObject(serializedString,out rtn);
+                SimpleJson.SimpleJson.TryDeserializeObject(serializedString,out parsed);
             } 
-            return (rtn == null) ? null : (JsonObject)rtn;
+            return (parsed == null) ? null : (JsonObject)parsed;
         }
         public string Get(string key)
         {
