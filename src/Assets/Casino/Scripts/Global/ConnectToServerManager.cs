@@ -25,7 +25,7 @@ namespace Assets.Casino.Scripts.Global
         void Update()
         {
             // Turns clockwise about Z at speed degrees per second, independent of frame rate: at
-            // 60 and 30 fps each frame turns 2 degrees.
+            // 60 fps each frame turns 1 degree, at 30 fps 2 degrees.
             Loading.transform.Rotate(new Vector3(0, 0, -1f), speed * Time.deltaTime);
         }
 
