@@ -93,7 +93,7 @@ public class DoubleDiamond : SlotMachine
         set { bNeedPlayBonus2 = value; }
     }
 
-    public bool NeedPlayBounus3
+    public bool NeedPlayBonus3
     {
         get { return bNeedPlayBonus3; }
         set { bNeedPlayBonus3 = value; }

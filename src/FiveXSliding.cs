@@ -108,7 +108,7 @@ public class FiveXSliding : SlotMachine
         get { return bNeedPlayBonus2; }
         set { bNeedPlayBonus2 = value; }
     }
-    public bool NeedPlayBounus3
+    public bool NeedPlayBonus3
     {
         get { return bNeedPlayBonus3; }
         set { bNeedPlayBonus3 = value; }

@@ -147,7 +147,7 @@ public class LightningLink : SlotMachine
         get { return bNeedPlayBonus2; }
         set { bNeedPlayBonus2 = value; }
     }
-    public bool NeedPlayBounus3
+    public bool NeedPlayBonus3
     {
         get { return bNeedPlayBonus3; }
         set { bNeedPlayBonus3 = value; }

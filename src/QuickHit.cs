@@ -121,7 +121,7 @@ public class QuickHit : SlotMachine
     [HideInInspector]
     public bool bNeedPlayBonus3 = false;
     public bool NeedPlayBonus2 { get { return bNeedPlayBonus2; } set { bNeedPlayBonus2 = value; } }
-    public bool NeedPlayBounus3 { get { return bNeedPlayBonus3; } set { bNeedPlayBonus3 = value; } }
+    public bool NeedPlayBonus3 { get { return bNeedPlayBonus3; } set { bNeedPlayBonus3 = value; } }
 
     ExpectWinStrategy expectWinStry;
     ExpectWinStrategyFactory expectWinStryFactory;

@@ -101,7 +101,7 @@ public class RedHotRespin : SlotMachine
         set { bNeedPlayBonus2 = value; }
     }
 
-    public bool NeedPlayBounus3
+    public bool NeedPlayBonus3
     {
         get { return bNeedPlayBonus3; }
         set { bNeedPlayBonus3 = value; }

@@ -104,7 +104,7 @@ public class TripleRedHotSevensFreespin : SlotMachine
     public bool NeedPlayBonus2 { get { return bNeedPlayBonus2; } set { bNeedPlayBonus2 = value; } }
     [HideInInspector]
     public bool bNeedPlayBonus2;
-    public bool NeedPlayBounus3 { get { return bNeedPlayBonus3; } set { bNeedPlayBonus3 = value; } }
+    public bool NeedPlayBonus3 { get { return bNeedPlayBonus3; } set { bNeedPlayBonus3 = value; } }
     [HideInInspector]
     public bool bNeedPlayBonus3;
 
