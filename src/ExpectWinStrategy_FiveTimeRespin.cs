@@ -77,7 +77,7 @@ public class ExpectWinStrategy_FiveTimeRespin : RespinExpectWinStrategy
         RespinCount = 0;
     }
 
-    public override void OnExpecteWinWheelTwoEnd()
+    public override void OnExpectWinWheelTwoEnd()
     {
         // do noting
     }

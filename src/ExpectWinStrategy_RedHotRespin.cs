@@ -79,7 +79,7 @@ public class ExpectWinStrategy_RedHotRespin : RespinExpectWinStrategy
     /// Anticipation on the middle wheel: up, down, then back to the result, 1.5 seconds each, with
     /// the loop sound swapped for the end sound at the end.
     /// </summary>
-    public override void OnExpecteWinWheelTwoEnd()
+    public override void OnExpectWinWheelTwoEnd()
     {
         if (gameSlot.bNeedRespin)
         {

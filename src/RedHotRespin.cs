@@ -653,7 +653,7 @@ public class RedHotRespin : SlotMachine
     {
         // The strategy runs first, so the flags checked below reflect what it sets when wheel two
         // stops.
-        expectWinStry.OnExpecteWinWheelTwoEnd();
+        expectWinStry.OnExpectWinWheelTwoEnd();
         
         if (bNeedWheelTwoExpectWin)
         {

@@ -46,7 +46,7 @@ public class RespinExpectWinStrategy {
     /// <summary>
     /// 处理第二轮转动结束时的expectWin效果.
     /// </summary>
-    public virtual void OnExpecteWinWheelTwoEnd() {
+    public virtual void OnExpectWinWheelTwoEnd() {
     }
 
     /// <summary>
