@@ -179,7 +179,7 @@ public class ExpectWinStrategy_FiveTimeRespin : RespinExpectWinStrategy
             // Wheel 0 rolls 70 cells to its result while wheel 2 rolls until it is stopped
             // elsewhere.
             gameSlot.RollWheel(0, GameDefines.RepeatTime, GameDefines.TheLastMoveTime, 70, gameSlot.OnRespinWheelOneStop, false);
-            gameSlot.SetBeginExpectionRespinWheel(2, false);
+            gameSlot.SetBeginExpectRespinWheel(2, false);
             gameSlot.StartCoroutine(gameSlot.InfiniteRollWheel(2, GameDefines.RepeatTime, gameSlot.OnRespinWheelThreeStart));
         }
     }

@@ -184,7 +184,7 @@ public class ExpectWinStrategy_RedHotRespin : RespinExpectWinStrategy
         gameSlot.RespinExpectEffect[0].Play();
 
         gameSlot.RollWheel(0, GameDefines.RepeatTime, GameDefines.TheLastMoveTime, 70, gameSlot.OnRespinWheelOneStop, false);
-        gameSlot.SetBeginExpectionRespinWheel(2, false);
+        gameSlot.SetBeginExpectRespinWheel(2, false);
         gameSlot.StartCoroutine(gameSlot.InfiniteRollWheel(2, GameDefines.RepeatTime, gameSlot.OnRespinWheelThreeStart));
     }
 

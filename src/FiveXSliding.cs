@@ -88,7 +88,7 @@ public class FiveXSliding : SlotMachine
     private SlotWheel_FiveXSliding[] lineList;              
 
     private bool bNeedExpectWin;                           
-    private bool[] beginExpectionRespinWheel = new bool[3];
+    private bool[] beginExpectRespinWheel = new bool[3];
     private bool bBeginExpectRespinWheelThree;             
 
     [HideInInspector]
@@ -438,7 +438,7 @@ public class FiveXSliding : SlotMachine
             
             // The flag is checked only after each full pass, so the callback can come up to
             // fRepeatTime seconds after the flag is set.
-            if (beginExpectionRespinWheel[index])
+            if (beginExpectRespinWheel[index])
             {
                 endCallBack();
                 break;
@@ -744,7 +744,7 @@ public class FiveXSliding : SlotMachine
             lineList[0].OnWheelMoveEnd = OnRespinWheelOneStop;
             // The flag is cleared before the infinite roll starts. If it were left set from the
             // last respin, reel 2 would stop after its first pass.
-            SetBeginExpectionRespinWheel(2, false);
+            SetBeginExpectRespinWheel(2, false);
             StartCoroutine(InfiniteRollWheel(2, GameDefines.RepeatTime, OnRespinWheelThreeStart));
 
         }
@@ -1257,9 +1257,9 @@ public class FiveXSliding : SlotMachine
     private bool isInRespin = false;                        
     FiveXSlidingSpin _curSpin;
 
-    public void SetBeginExpectionRespinWheel(int index, bool bBegin)
+    public void SetBeginExpectRespinWheel(int index, bool bBegin)
     {
-        beginExpectionRespinWheel[index] = bBegin;
+        beginExpectRespinWheel[index] = bBegin;
     }
 
     public void OnRespinWheelOneStop(SlotWheelBase wheel)
@@ -1274,7 +1274,7 @@ public class FiveXSliding : SlotMachine
         RespinExpectEffect[2].Play();
         // Setting this flag is what lets InfiniteRollWheel on reel 2 give way to its final timed
         // roll.
-        SetBeginExpectionRespinWheel(2, true);
+        SetBeginExpectRespinWheel(2, true);
     }
 
     public void OnRespinWheelThreeStart()

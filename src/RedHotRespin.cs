@@ -111,7 +111,7 @@ public class RedHotRespin : SlotMachine
 
     public Coroutine DelayShowEffectCoroutine;
 
-    private bool[] beginExpectionRespinWheel = new bool[3] {false, false, false };
+    private bool[] beginExpectRespinWheel = new bool[3] {false, false, false };
 
     private RespinExpectWinStrategy expectWinStry;
 
@@ -491,9 +491,9 @@ public class RedHotRespin : SlotMachine
 
 			lineScript.StartRollCell();
 			yield return new WaitForSeconds(fRepeatTime);
-			// Rolls a single wheel until its flag in beginExpectionRespinWheel is set, then runs
+			// Rolls a single wheel until its flag in beginExpectRespinWheel is set, then runs
 			// the callback once. Only indexes 0..2 are valid.
-			if (beginExpectionRespinWheel[index])
+			if (beginExpectRespinWheel[index])
 			{
 				endCallBack();
 				break;
@@ -1165,9 +1165,9 @@ public class RedHotRespin : SlotMachine
 		}
 	}
 
-	public void SetBeginExpectionRespinWheel(int index, bool bBegin)
+	public void SetBeginExpectRespinWheel(int index, bool bBegin)
 	{
-		beginExpectionRespinWheel[index] = bBegin;
+		beginExpectRespinWheel[index] = bBegin;
 	}
 
 	public void OnRespinWheelOneStop()
@@ -1187,7 +1187,7 @@ public class RedHotRespin : SlotMachine
         RespinExpectEffect[2].gameObject.SetActive(true);
         RespinExpectEffect[2].Play();
 
-        SetBeginExpectionRespinWheel(2, true);
+        SetBeginExpectRespinWheel(2, true);
     }
 
 	public void OnRespinWheelThreeStart()
