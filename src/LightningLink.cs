@@ -1040,7 +1040,7 @@ public class LightningLink : SlotMachine
     /// </summary>
     void OnRespinEnd()
     {
-        float playingAnimTime = ShowRespinLightingEffect(0.5f);
+        float playingAnimTime = ShowRespinLightningEffect(0.5f);
 
         HideRespin();
 
@@ -1454,7 +1454,7 @@ public class LightningLink : SlotMachine
     /// and its value is added interval seconds later. With interval 0.5 and 3 balls, strikes come
     /// at 0, 1 and 2 s, and the function returns 3 s. With no balls it returns interval.
     /// </summary>
-    float ShowRespinLightingEffect(float intervalTime)
+    float ShowRespinLightningEffect(float intervalTime)
     {
         int orderCount = 0;
         float showWinNumTime = 0.5f;

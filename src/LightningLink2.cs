@@ -987,7 +987,7 @@ public class LightningLink2 : SlotMachine
     {
         // Lightning is shown before the respin counter is hidden; the rest waits for the lightning
         // plus 0.5 seconds.
-        float showWinEffectTime = ShowRespinLightingEffect(0.5f);
+        float showWinEffectTime = ShowRespinLightningEffect(0.5f);
         HideRespin();
 
         showWinEffectTime += 0.5f;
@@ -1506,7 +1506,7 @@ public class LightningLink2 : SlotMachine
         lightingAnim.Play();
     }
 
-    float ShowRespinLightingEffect(float intervalTime)
+    float ShowRespinLightningEffect(float intervalTime)
     {
         int orderCount = 0;
         float showWinNumTime = 0.5f;
