@@ -3,8 +3,8 @@ using UnityEngine;
 using DG.Tweening;
 
 /// <summary>
-/// A large reel. On its final roll it lands on TargetTypeID, and for type 11 it shows TargetNumStr
-/// as the prize.
+/// A large reel. On its final roll it lands on TargetTypeID, and for the ball symbol it shows
+/// TargetNumStr as the prize.
 /// </summary>
 public class BigSlotWheel : SlotWheelBase
 {

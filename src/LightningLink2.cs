@@ -640,7 +640,7 @@ public class LightningLink2 : SlotMachine
             (tile as BigSlotTile).ShowBonusEffect(true);
             AudioManager.Instance.PlaySoundEffect(ScatterSCArray[2], false);
         }
-        else if (tile.GetTileType() == 11)
+        else if (tile.GetTileType() == (int)GameDefines.Reels.TILE_LIGHTNINGLINK_BALLx2)
         {
             (tile as BigSlotTile).ShowLightningEffect(true);
         }
@@ -704,7 +704,7 @@ public class LightningLink2 : SlotMachine
 
     private void OnSubWheelEnd(SlotTileBase hitTile)
     {
-        if (hitTile.GetTileType() == 11)
+        if (hitTile.GetTileType() == (int)GameDefines.Reels.TILE_LIGHTNINGLINK_BALLx2)
         {
             AudioManager.Instance.PlaySoundEffect(RespinBallStopSC, false);
         }
@@ -2082,7 +2082,7 @@ public class LightningLink2 : SlotMachine
 
         if (Input.GetKeyUp(KeyCode.T))
         {
-            BigSW.StartRollWheel(11, "", 30);
+            BigSW.StartRollWheel((int)GameDefines.Reels.TILE_LIGHTNINGLINK_BALLx2, "", 30);
         }
 
         Debug.DrawLine(lightningStartPos, lightningEndPos, Color.green);
