@@ -2056,7 +2056,7 @@ public class LightningLink : SlotMachine
             data.FrameDatas[3] = false;
             data.FrameDatas[4] = false;
             DisplayOneLineResult(ref data);
-            lineList[0].RespinTile(1, 12, "50", 50);
+            lineList[0].RespinTile(1, (int)TileType.Respin, "50", 50);
             HighlightJackpot(JackpotType.JT_MEGA);
         }
         // Shows the last lightning path in the Scene view.

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using Assets.Casino.Scripts.Modularization;
 
 /// <summary>
 /// Reel tile for the main grid. Besides showing a symbol, it can flash as part of a win, hold one
@@ -377,8 +378,9 @@ public class SlotTile_LightningLink : SlotTileBase
 
     public virtual int GetBallTypeID()
     {
-        // The main-grid ball symbol id. The wheel tests the same literal 12 when reading results.
-        return 12;
+        // The main-grid ball symbol id. The wheel tests the same TileType.Respin when reading
+        // results.
+        return (int)TileType.Respin;
     }
 
     public void HideSubWheel()

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using Assets.Casino.Scripts.Modularization;
 
 /// <summary>
 /// A main-grid reel column. Each roll rotates the bottom tile to the top and renumbers idx, so idx
@@ -44,7 +45,7 @@ public class SlotWheel_LightningLink : MonoBehaviour
                 int cellTypeNum = Globals.Instance.ResultMatrix[idx, count - 1];
                 items[i].SetTileType(cellTypeNum);
 
-                if (cellTypeNum == 12)
+                if (cellTypeNum == (int)TileType.Respin)
                 {
                     items[i].RespinTargetNumStr = Globals.Instance.NumberResultMatrix[idx, count - 1];
                     items[i].ShowNumberText(Globals.Instance.NumberResultMatrix[idx, count - 1]);
@@ -167,7 +168,7 @@ public class SlotWheel_LightningLink : MonoBehaviour
         {
             var tile = GetHitTile(i);
 
-            if (tile.GetTileType() == 12)
+            if (tile.GetTileType() == (int)TileType.Respin)
             {
                 tile.ShowLightningEffect(bShow);
             }
