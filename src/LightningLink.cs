@@ -1590,53 +1590,53 @@ public class LightningLink : SlotMachine
             case WinType.WT_NOWIN:
                 break;
             case WinType.WT_LE_1X:
-                winSoundIdx = 0;
-                winStopSoundIdx = 1;
+                winSoundIdx = (int)RollingSoundType.RST_ROLLING1;
+                winStopSoundIdx = (int)RollingSoundType.RST_ROLLING1TERMINATOR;
                 break;
             case WinType.WT_1X_2X:
-                winSoundIdx = 0;
-                winStopSoundIdx = 1;
+                winSoundIdx = (int)RollingSoundType.RST_ROLLING1;
+                winStopSoundIdx = (int)RollingSoundType.RST_ROLLING1TERMINATOR;
                 break;
             case WinType.WT_2X_4X:
-                winSoundIdx = 0;
-                winStopSoundIdx = 1;
+                winSoundIdx = (int)RollingSoundType.RST_ROLLING1;
+                winStopSoundIdx = (int)RollingSoundType.RST_ROLLING1TERMINATOR;
                 break;
             case WinType.WT_4X_5X:
-                winSoundIdx = 0;
-                winStopSoundIdx = 1;
+                winSoundIdx = (int)RollingSoundType.RST_ROLLING1;
+                winStopSoundIdx = (int)RollingSoundType.RST_ROLLING1TERMINATOR;
                 break;
             case WinType.WT_5X_6X:
-                winSoundIdx = 2;
-                winStopSoundIdx = 3;
+                winSoundIdx = (int)RollingSoundType.RST_ROLLING2;
+                winStopSoundIdx = (int)RollingSoundType.RST_ROLLING2TERMINATOR;
                 // Tiers of 5x and above also show the popup and falling coins.
                 winPopupbox.SetActive(true);
                 NumberCounter.Instance.SetTextCountTo(winPopupLabel, winNum, showNumTime);
                 FallDownCoinEffect.StartToFall();
                 break;
             case WinType.WT_6X_9X:
-                winSoundIdx = 2;
-                winStopSoundIdx = 3;
+                winSoundIdx = (int)RollingSoundType.RST_ROLLING2;
+                winStopSoundIdx = (int)RollingSoundType.RST_ROLLING2TERMINATOR;
                 winPopupbox.SetActive(true);
                 NumberCounter.Instance.SetTextCountTo(winPopupLabel, winNum, showNumTime);
                 FallDownCoinEffect.StartToFall();
                 break;
             case WinType.WT_9X_12X:
-                winSoundIdx = 2;
-                winStopSoundIdx = 3;
+                winSoundIdx = (int)RollingSoundType.RST_ROLLING2;
+                winStopSoundIdx = (int)RollingSoundType.RST_ROLLING2TERMINATOR;
                 winPopupbox.SetActive(true);
                 NumberCounter.Instance.SetTextCountTo(winPopupLabel, winNum, showNumTime);
                 FallDownCoinEffect.StartToFall();
                 break;
             case WinType.WT_12X_15X:
-                winSoundIdx = 2;
-                winStopSoundIdx = 3;
+                winSoundIdx = (int)RollingSoundType.RST_ROLLING2;
+                winStopSoundIdx = (int)RollingSoundType.RST_ROLLING2TERMINATOR;
                 winPopupbox.SetActive(true);
                 NumberCounter.Instance.SetTextCountTo(winPopupLabel, winNum, showNumTime);
                 FallDownCoinEffect.StartToFall();
                 break;
             case WinType.WT_15X_MORE:
-                winSoundIdx = 2;
-                winStopSoundIdx = 3;
+                winSoundIdx = (int)RollingSoundType.RST_ROLLING2;
+                winStopSoundIdx = (int)RollingSoundType.RST_ROLLING2TERMINATOR;
                 winPopupbox.SetActive(true);
                 NumberCounter.Instance.SetTextCountTo(winPopupLabel, winNum, showNumTime);
                 FallDownCoinEffect.StartToFall();

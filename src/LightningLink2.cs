@@ -1654,22 +1654,22 @@ public class LightningLink2 : SlotMachine
             case WinType.WT_1X_2X:
             case WinType.WT_2X_4X:
             case WinType.WT_4X_5X:
-                winSoundIdx = 0;
-                winStopSoundIdx = 1;
+                winSoundIdx = (int)RollingSoundType.RST_ROLLING1;
+                winStopSoundIdx = (int)RollingSoundType.RST_ROLLING1TERMINATOR;
                 break;
             case WinType.WT_5X_6X:
             case WinType.WT_6X_9X:
             case WinType.WT_9X_12X:
             case WinType.WT_12X_15X:
-                winSoundIdx = 2;
-                winStopSoundIdx = 3;
+                winSoundIdx = (int)RollingSoundType.RST_ROLLING2;
+                winStopSoundIdx = (int)RollingSoundType.RST_ROLLING2TERMINATOR;
                 winPopupbox.SetActive(true);
                 NumberCounter.Instance.SetTextCountTo(winPopupLabel, winNum, time, "#,##0", null);
                 FallDownCoinEffect.StartToFall();
                 break;
             case WinType.WT_15X_MORE:
-                winSoundIdx = 4;
-                winStopSoundIdx = 5;
+                winSoundIdx = (int)RollingSoundType.RST_ROLLING3;
+                winStopSoundIdx = (int)RollingSoundType.RST_ROLLING3TERMINATOR;
                 winPopupbox.SetActive(true);
                 NumberCounter.Instance.SetTextCountTo(winPopupLabel, winNum, time, "#,##0", null);
                 FallDownCoinEffect.StartToFall();
