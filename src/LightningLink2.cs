@@ -945,9 +945,9 @@ public class LightningLink2 : SlotMachine
                     // a new tile.
                     if (string.IsNullOrEmpty(dropCol[j])) continue;
                     var wheel = lineList[i];
-                    // Each dropped tile starts 10 ms after the one before, from 20 ms.
-                    int delayShowMs = 20 + (activeIndex * 10);
-                    float tileStopTime = wheel.RespinTile(j, Globals.Instance.GetItemIdByName(dropCol[j].ToLower()), showCol[j], delayShowMs);
+                    // Each dropped tile starts 10 steps later than the one before, from 20 steps.
+                    int rollTimes = 20 + (activeIndex * 10);
+                    float tileStopTime = wheel.RespinTile(j, Globals.Instance.GetItemIdByName(dropCol[j].ToLower()), showCol[j], rollTimes);
                     if (tileStopTime > respinStopTime) respinStopTime = tileStopTime;
                     activeIndex++;
                 }
