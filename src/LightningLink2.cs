@@ -649,31 +649,31 @@ public class LightningLink2 : SlotMachine
     private void OnWheelEnd(SlotWheelBase wheel)
     {
         //wheel end
-        var slw = wheel as SlotWheel_LightningLink2;
-        slw.CheckAndShowLightningEffect(true);
-        var slwIdx = slw.Index;
+        var stoppedWheel = wheel as SlotWheel_LightningLink2;
+        stoppedWheel.CheckAndShowLightningEffect(true);
+        var wheelIndex = stoppedWheel.Index;
         // Scatter sounds start on the second wheel; on the third and fourth wheel they only play
         // if enough bonus symbols landed on earlier wheels, and CurHitBonusNum counts the bonuses
         // seen so far.
-        if (slwIdx >= 1)
+        if (wheelIndex >= 1)
         {
             for (int i=0; i<GameDefines.MaxShowCellsPerLine; i++)
             {
-                var tile = lineList[slwIdx].GetTileByIndex(i) as SlotTile_LightningLink2;
+                var tile = lineList[wheelIndex].GetTileByIndex(i) as SlotTile_LightningLink2;
                 if (tile.GetTileType() == 10)
                 {
-                    if (slwIdx == 1)
+                    if (wheelIndex == 1)
                     {
                         AudioManager.Instance.PlaySoundEffect(ScatterSCArray[0], false);
                     }
-                    else if (slwIdx == 2)
+                    else if (wheelIndex == 2)
                     {
                         if (CurHitBonusNum >= 1)
                         {
                             AudioManager.Instance.PlaySoundEffect(ScatterSCArray[1], false);
                         }
                     }
-                    else if (slwIdx == 3)
+                    else if (wheelIndex == 3)
                     {
                         if (CurHitBonusNum >= 2)
                         {
@@ -687,7 +687,7 @@ public class LightningLink2 : SlotMachine
 
         // Wheels report in order of their roll counts, so the last wheel ending means all have
         // stopped.
-        if (slwIdx == (totalLine - 1))
+        if (wheelIndex == (totalLine - 1))
         {
             OnAllWheelEnd();
         }
