@@ -1459,7 +1459,7 @@ public class LightningLink : SlotMachine
         int orderCount = 0;
         float showWinNumTime = 0.5f;
         float delayTime = 0f;
-        float tempDelayTime = 0f;
+        float lightningDelay = 0f;
         RespinWinNumber = 0;
         RespinWinBox.gameObject.SetActive(true);
 
@@ -1475,12 +1475,12 @@ public class LightningLink : SlotMachine
                 SlotTile_LightningLink curTile = lineList[i].GetTileByIdx(j);
                 if (curTile.GetTileType() == (int)TileType.Respin)
                 {
-                    tempDelayTime = (intervalTime + showWinNumTime) * orderCount;
-                    StartCoroutine(DelayAction(tempDelayTime, () =>
+                    lightningDelay = (intervalTime + showWinNumTime) * orderCount;
+                    StartCoroutine(DelayAction(lightningDelay, () =>
                     {
                         LightningTo(curWheelIdx, curRowIdx, intervalTime);
                     }));
-                    delayTime = intervalTime + tempDelayTime;
+                    delayTime = intervalTime + lightningDelay;
                     StartCoroutine(DelayShowLightningEffect(delayTime, winMaps[curWheelIdx][curRowIdx], curTile, orderCount));
                     orderCount++;
                 }
