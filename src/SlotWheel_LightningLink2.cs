@@ -17,20 +17,20 @@ public class SlotWheel_LightningLink2 : SlotWheelBase {
     public override void RollCells(int count, float fRepeatMoveTime, float fLastMoveTime)
     {
         List<SlotTileBase> items = new List<SlotTileBase>();
-        int idx = 0;
+        int newIndex = 0;
 
-        int i = GameDefines.MaxCellsPerLine;
-        bool lastCount = false;
+        int i;
+        bool isFinalMove = false;
         // A count of 1 marks the final step, which gets the elastic settle and the completion
         // flag.
-        if (count == 1) lastCount = true;
+        if (count == 1) isFinalMove = true;
 
 
         // This loop runs once, for the last item only, which is the one wrapping to the top.
         for (i = GameDefines.MaxCellsPerLine - 1; i < GameDefines.MaxCellsPerLine; i++)
         {
             items.Add(this.Items[i]);
-            this.Items[i].idx = idx++;
+            this.Items[i].idx = newIndex++;
             this.Items[i].MoveToTop();
             this.Items[i].transform.SetAsFirstSibling();
 
@@ -59,14 +59,14 @@ public class SlotWheel_LightningLink2 : SlotWheelBase {
         for (i = 0; i < GameDefines.MaxCellsPerLine-1; i++)
         {
             items.Add(this.Items[i]);
-            this.Items[i].idx = idx++;
+            this.Items[i].idx = newIndex++;
         }
 
         this.Items = items.ToArray();
 
         for (i = 0; i < GameDefines.MaxCellsPerLine; i++)
         {
-            if (lastCount)
+            if (isFinalMove)
             {
                 // Only the last slot's tween gets the completion flag, so completion fires once
                 // per reel.
@@ -87,14 +87,14 @@ public class SlotWheel_LightningLink2 : SlotWheelBase {
     public void StartRollCell()
     {
         List<SlotTileBase> items = new List<SlotTileBase>();
-        int idx = 0;
+        int newIndex = 0;
 
-        int i = GameDefines.MaxCellsPerLine;
+        int i;
 
         for (i = GameDefines.MaxCellsPerLine - 1; i < GameDefines.MaxCellsPerLine; i++)
         {
             items.Add(this.Items[i]);
-            this.Items[i].idx = idx++;
+            this.Items[i].idx = newIndex++;
             this.Items[i].MoveToTop();
             this.Items[i].transform.SetAsFirstSibling();
 
@@ -104,7 +104,7 @@ public class SlotWheel_LightningLink2 : SlotWheelBase {
         for (i = 0; i < GameDefines.MaxCellsPerLine - 1; i++)
         {
             items.Add(this.Items[i]);
-            this.Items[i].idx = idx++;
+            this.Items[i].idx = newIndex++;
         }
 
         this.Items = items.ToArray();
