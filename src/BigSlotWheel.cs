@@ -29,20 +29,20 @@ public class BigSlotWheel : SlotWheelBase
 
     public override void RollCells(int count, float fRepeatMoveTime, float fLastMoveTime)
     {
-        List<SlotTileBase> tempList = new List<SlotTileBase>();
-        int counting = 0;
+        List<SlotTileBase> tiles = new List<SlotTileBase>();
+        int newIndex = 0;
 
-        bool lastTurnTile = false;
+        bool isFinalMove = false;
 
         if (count == 1)
         {
-            lastTurnTile = true;
+            isFinalMove = true;
         }
 
         for (int i = TileNum - 1; i < TileNum; i++)
         {
-            tempList.Add(Items[i]);
-            Items[i].idx = counting++;
+            tiles.Add(Items[i]);
+            Items[i].idx = newIndex++;
             Items[i].MoveToTop();
             Items[i].transform.SetAsFirstSibling();
 
@@ -65,14 +65,14 @@ public class BigSlotWheel : SlotWheelBase
 
         for (int i = 0; i < TileNum - 1; i++)
         {
-            tempList.Add(Items[i]);
-            Items[i].idx = counting++;
+            tiles.Add(Items[i]);
+            Items[i].idx = newIndex++;
         }
-        Items = tempList.ToArray();
+        Items = tiles.ToArray();
 
         for (int i = 0; i < TileNum; i++)
         {
-            if (lastTurnTile)
+            if (isFinalMove)
             {
                 Items[i].TweenMoveTo(i, DG.Tweening.Ease.OutSine, fLastMoveTime, i == TileNum - 1);
             }

@@ -21,21 +21,21 @@ public class SlotWheel_LightningLink : MonoBehaviour
     /// </summary>
     public void RollCells(int count, float fRepeatMoveTime, float fLastMoveTime, bool isLinear)
     {
-        List<SlotTile_LightningLink> tempList = new List<SlotTile_LightningLink>();
-        int counting = 0;
+        List<SlotTile_LightningLink> tiles = new List<SlotTile_LightningLink>();
+        int newIndex = 0;
 
-        bool lastTurnTile = false;
+        bool isFinalMove = false;
 
         if (count == 1)
         {
-            lastTurnTile = true;
+            isFinalMove = true;
         }
 
         // This loop runs only once, taking the bottom tile out to recycle it as the new top.
         for (int i = GameDefines.MaxCellsPerLine - 1; i < GameDefines.MaxCellsPerLine; i++)
         {
-            tempList.Add(items[i]);
-            items[i].idx = counting++;
+            tiles.Add(items[i]);
+            items[i].idx = newIndex++;
             items[i].MoveToTop();
             items[i].transform.SetAsFirstSibling();
             if (count <= GameDefines.ResultCellNumPerLine)
@@ -61,15 +61,15 @@ public class SlotWheel_LightningLink : MonoBehaviour
 
         for (int i = 0; i < GameDefines.MaxCellsPerLine - 1; i++)
         {
-            tempList.Add(items[i]);
-            items[i].idx = counting++;
+            tiles.Add(items[i]);
+            items[i].idx = newIndex++;
         }
         // The new order is the recycled tile first, then the rest, matching the idx values 0..N-1.
-        items = tempList.ToArray();
+        items = tiles.ToArray();
 
         for (int i = 0; i < GameDefines.MaxCellsPerLine; i++)
         {
-            if (lastTurnTile)
+            if (isFinalMove)
             {
                 if (i == GameDefines.MaxCellsPerLine - 1)
                 {
@@ -95,13 +95,13 @@ public class SlotWheel_LightningLink : MonoBehaviour
     /// </summary>
     public void StartRollCell()
     {
-        List<SlotTile_LightningLink> tempList = new List<SlotTile_LightningLink>();
-        int counting = 0;
+        List<SlotTile_LightningLink> tiles = new List<SlotTile_LightningLink>();
+        int newIndex = 0;
 
         for (int i = GameDefines.MaxCellsPerLine - 1; i < GameDefines.MaxCellsPerLine; i++)
         {
-            tempList.Add(items[i]);
-            items[i].idx = counting++;
+            tiles.Add(items[i]);
+            items[i].idx = newIndex++;
             items[i].MoveToTop();
             items[i].transform.SetAsFirstSibling();
             items[i].SetTileType(UnityEngine.Random.Range(0, (GameDefines.MaxCellTypeNum)) % GameDefines.MaxCellTypeNum);
@@ -109,10 +109,10 @@ public class SlotWheel_LightningLink : MonoBehaviour
 
         for (int i = 0; i < GameDefines.MaxCellsPerLine - 1; i++)
         {
-            tempList.Add(items[i]);
-            items[i].idx = counting++;
+            tiles.Add(items[i]);
+            items[i].idx = newIndex++;
         }
-        items = tempList.ToArray();
+        items = tiles.ToArray();
 
         for (int i = 0; i < GameDefines.MaxCellsPerLine; i++)
         {
