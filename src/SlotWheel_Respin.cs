@@ -35,7 +35,7 @@ public class SlotWheel_Respin : MonoBehaviour
     /// 滚动cell
     /// </summary>
     public void RollCells(int count, bool isLinear) {
-        List<SlotTile_Respin> tmpItems = new List<SlotTile_Respin> ();
+        List<SlotTile_Respin> tiles = new List<SlotTile_Respin> ();
         
         int newIndex = 0;
 
@@ -46,7 +46,7 @@ public class SlotWheel_Respin : MonoBehaviour
 
         // The loop runs only once, for the last tile, which wraps to the top with idx 0.
         for (int i = GameDefines.MaxCellsPerLine - 1; i < GameDefines.MaxCellsPerLine; i++) {
-            tmpItems.Add(items[i]);
+            tiles.Add(items[i]);
             items[i].idx = newIndex++;
 
             items[i].MoveToTop(0.5f);
@@ -85,12 +85,12 @@ public class SlotWheel_Respin : MonoBehaviour
         }
 
         for (int i = 0; i < GameDefines.MaxCellsPerLine - 1; i++) {
-            tmpItems.Add(items[i]);
+            tiles.Add(items[i]);
             items[i].idx = newIndex++;
         }
 
         // The wrapped tile now leads the array, so array order keeps matching idx.
-        items = tmpItems.ToArray();
+        items = tiles.ToArray();
 
         for (int i = 0; i < GameDefines.MaxCellsPerLine; i++) {
             // Only the last tile's tween on the final step reports the wheel stop, so it fires
@@ -107,11 +107,11 @@ public class SlotWheel_Respin : MonoBehaviour
     /// 启动之滚动cell.
     /// </summary>
     public void StartRollCell () {
-        List<SlotTile_Respin> tmpItems = new List<SlotTile_Respin> ();
+        List<SlotTile_Respin> tiles = new List<SlotTile_Respin> ();
         
         int newIndex = 0;
         for (int i = GameDefines.MaxCellsPerLine - 1; i < GameDefines.MaxCellsPerLine; i++) {
-            tmpItems.Add(items[i]);
+            tiles.Add(items[i]);
             items[i].idx = newIndex++;
 
             items[i].MoveToTop(1f);
@@ -126,11 +126,11 @@ public class SlotWheel_Respin : MonoBehaviour
         }
 
         for (int i = 0; i < GameDefines.MaxCellsPerLine - 1; i++) {
-            tmpItems.Add(items[i]);
+            tiles.Add(items[i]);
             items[i].idx = newIndex++;
         }
 
-        items = tmpItems.ToArray();
+        items = tiles.ToArray();
 
         for (int i = 0; i < GameDefines.MaxCellsPerLine; i++) {
             items[i].TweenMoveTo (i, Ease.Linear, GameDefines.RepeatTime, -1, null);

@@ -21,7 +21,7 @@ public class SlotWheel_TripleRedHotSevensFreespin : SlotWheelBase
     /// and the last one flags the stop.
     /// </summary>
     public override void RollCells (int count, float fRepeatMoveTime, float fLastMoveTime) {
-        List<SlotTileBase> tmpItems = new List<SlotTileBase> ();
+        List<SlotTileBase> tiles = new List<SlotTileBase> ();
 
         int newIndex = 0;
 
@@ -32,7 +32,7 @@ public class SlotWheel_TripleRedHotSevensFreespin : SlotWheelBase
         }
 
         for (int i = GameDefines.MaxCellsPerLine - 1; i < GameDefines.MaxCellsPerLine; i++) {
-            tmpItems.Add (Items[i]);
+            tiles.Add (Items[i]);
             Items[i].idx = newIndex++;
 
             Items[i].MoveToTop ();
@@ -53,12 +53,12 @@ public class SlotWheel_TripleRedHotSevensFreespin : SlotWheelBase
         }
 
         for (int i = 0; i < GameDefines.MaxCellsPerLine - 1; i++) {
-            tmpItems.Add (Items[i]);
+            tiles.Add (Items[i]);
             Items[i].idx = newIndex++;
         }
 
         // The wrapped tile now leads the array, so array order matches idx.
-        Items = tmpItems.ToArray ();
+        Items = tiles.ToArray ();
 
         for (int i = 0; i < GameDefines.MaxCellsPerLine; i++) {
             if (isFinalMove) {
@@ -74,11 +74,11 @@ public class SlotWheel_TripleRedHotSevensFreespin : SlotWheelBase
     /// </summary>
     public void StartRollCell () {
 
-        List<SlotTileBase> tmpItems = new List<SlotTileBase> ();
+        List<SlotTileBase> tiles = new List<SlotTileBase> ();
 
         int newIndex = 0;
         for (int i = GameDefines.MaxCellsPerLine - 1; i < GameDefines.MaxCellsPerLine; i++) {
-            tmpItems.Add (Items[i]);
+            tiles.Add (Items[i]);
             Items[i].idx = newIndex++;
 
             Items[i].MoveToTop ();
@@ -93,11 +93,11 @@ public class SlotWheel_TripleRedHotSevensFreespin : SlotWheelBase
         }
 
         for (int i = 0; i < GameDefines.MaxCellsPerLine - 1; i++) {
-            tmpItems.Add (Items[i]);
+            tiles.Add (Items[i]);
             Items[i].idx = newIndex++;
         }
 
-        Items = tmpItems.ToArray ();
+        Items = tiles.ToArray ();
 
         for (int i = 0; i < GameDefines.MaxCellsPerLine; i++) {
             Items[i].TweenMoveTo (i, Ease.Linear, GameDefines.RepeatTime, false);
