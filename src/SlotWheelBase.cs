@@ -40,15 +40,15 @@ public class SlotWheelBase : MonoBehaviour
         {
             // Tiles are created once at Awake; idx is left at 0 here, so GetTileByIndex relies on
             // subclasses assigning it.
-            SlotTileBase tmpTile = Object.Instantiate(SlotTilePrfb, Vector3.zero, Quaternion.identity);
-            tmpTile.transform.SetParent(this.transform);
-            tmpTile.transform.localScale = Vector3.one;
+            SlotTileBase tile = Object.Instantiate(SlotTilePrfb, Vector3.zero, Quaternion.identity);
+            tile.transform.SetParent(this.transform);
+            tile.transform.localScale = Vector3.one;
 
             // Every tile points at the same handler, but it only fires for a tween marked as the
             // last move.
-            tmpTile.OnTileMoveEnd = OnLastTileMoveEnd;
+            tile.OnTileMoveEnd = OnLastTileMoveEnd;
 
-            Items[i] = tmpTile;
+            Items[i] = tile;
         }
     }
 
@@ -93,9 +93,8 @@ public class SlotWheelBase : MonoBehaviour
         StartCoroutine(RollWheel(rollTimes, 0.2f, GameDefines.TheLastMoveTime));
 
         //全部滚动完成时长
-        float rollCompTime = (rollTimes - 1) * (GameDefines.RepeatTime + 0.01f) + GameDefines.TheLastMoveTime;
         // For 5 rolls: 4 * (RepeatTime + 0.01) + TheLastMoveTime.
-        return rollCompTime;
+        return (rollTimes - 1) * (GameDefines.RepeatTime + 0.01f) + GameDefines.TheLastMoveTime;
     }
 
     public SlotTileBase GetTileByIndex(int index)
