@@ -654,15 +654,15 @@ public class FiveXSliding : SlotMachine
             // the sum. The extra 0.1 seconds after the sound gives the last tile time to settle
             // before the wins are shown.
             float maxNeedSlidingTime = 0;
-            float tmpNeedSlidingTime = 0;
+            float slidingTime = 0;
             for (int i = 0; i < nudgeNums.Length; ++i)
             {
                 if (nudgeNums[i] != 0)
                 {
-                    tmpNeedSlidingTime = lineList[i].RollCellWithOffset(nudgeNums[i], 0.2f, 0.1f);
-                    if (tmpNeedSlidingTime > maxNeedSlidingTime)
+                    slidingTime = lineList[i].RollCellWithOffset(nudgeNums[i], 0.2f, 0.1f);
+                    if (slidingTime > maxNeedSlidingTime)
                     {
-                        maxNeedSlidingTime = tmpNeedSlidingTime;
+                        maxNeedSlidingTime = slidingTime;
                     }
                 }
             }
