@@ -1760,7 +1760,6 @@ public class LightningLink : SlotMachine
         }
         AnalyticsManager.LogSlotSpin(SlotID, mTotalBetAmount);
 
-        string[,] matrix = new string[GameDefines.MaxLineNum, GameDefines.ResultCellNumPerLine];
         for (int i = 0; i < GameDefines.MaxLineNum; i++)
         {
             ResultHaveBlank[i] = false;
