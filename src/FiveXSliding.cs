@@ -237,7 +237,7 @@ public class FiveXSliding : SlotMachine
 
             GameObject newLine = new GameObject();
             newLine.transform.parent = baseLine.transform;
-            RectTransform newLineRect = newLine.AddComponent<RectTransform>();
+            newLine.AddComponent<RectTransform>();
             SlotWheel_FiveXSliding wheel = newLine.AddComponent<SlotWheel_FiveXSliding>();
 
             Transform transLine = newLine.transform;

@@ -305,7 +305,7 @@ public class TripleRedHotSevensFreespin : SlotMachine
             //create the wheel
             GameObject line = new GameObject();
             line.transform.parent = lineBase.transform;
-            RectTransform lineRect = line.AddComponent<RectTransform>();
+            line.AddComponent<RectTransform>();
             SlotWheel_TripleRedHotSevensFreespin wheel = line.AddComponent<SlotWheel_TripleRedHotSevensFreespin>();
             //parent
             Transform lineTransform = line.transform;
