@@ -1883,13 +1883,13 @@ public class LightningLink : SlotMachine
 
     public override void OnSpinButtonPressed()
     {
-        ((ISlotMachineUI)GetCurState()).OnSpinButtonPressed();
+        GetCurState().OnSpinButtonPressed();
         bSpinButtonPressed = true;
     }
 
     public override void OnSpinButtonReleased()
     {
-        ((ISlotMachineUI)GetCurState()).OnSpinButtonReleased();
+        GetCurState().OnSpinButtonReleased();
         bSpinButtonPressed = false;
     }
 

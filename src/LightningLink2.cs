@@ -1916,14 +1916,14 @@ public class LightningLink2 : SlotMachine
 
     public override void OnSpinButtonPressed()
     {
-        ((ISlotMachineUI)GetCurState()).OnSpinButtonPressed();
+        GetCurState().OnSpinButtonPressed();
         bSpinButtonPressed = true;
     }
 
 
     public override void OnSpinButtonReleased()
     {
-        ((ISlotMachineUI)GetCurState()).OnSpinButtonReleased();
+        GetCurState().OnSpinButtonReleased();
         bSpinButtonPressed = false;
     }
 
