@@ -451,9 +451,9 @@ public class DavinciDiamond : SlotMachine
         if (bShow)
         {
             FreespinBG.gameObject.SetActive(true);
-            Color tmp = FreespinBG.color;
-            tmp.a = 0;
-            FreespinBG.color = tmp;
+            Color bgColor = FreespinBG.color;
+            bgColor.a = 0;
+            FreespinBG.color = bgColor;
             FreespinBG.DOFade(1f, time);
         }
         else
@@ -481,9 +481,9 @@ public class DavinciDiamond : SlotMachine
     private void HideFreespinMsg()
     {
         FreespinMsgTextPro.gameObject.SetActive(false);
-        Color tmp = FreespinMsgTextPro.color;
-        tmp.a = 1f;
-        FreespinMsgTextPro.color = tmp;
+        Color msgColor = FreespinMsgTextPro.color;
+        msgColor.a = 1f;
+        FreespinMsgTextPro.color = msgColor;
     }
 
     /// <summary>
