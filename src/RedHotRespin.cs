@@ -767,7 +767,7 @@ public class RedHotRespin : SlotMachine
 	{
 		if (spinResultData != null)
 		{
-			DDSpinResult spinResult = JsonHelper.DeserializeObject<DDSpinResult>(spinResultData["result"]);
+			DDSpinResult result = JsonHelper.DeserializeObject<DDSpinResult>(spinResultData["result"]);
             User user = JsonHelper.DeserializeObject<User>(spinResultData["user"]);
             LevelUpBonus levelUpBonus = JsonHelper.DeserializeObject<LevelUpBonus>(spinResultData["expAndLevelAndBonus"]);
 
@@ -882,9 +882,9 @@ public class RedHotRespin : SlotMachine
 
 		// The wins are re-read from the stored result so that HighlightWinLines can clear exactly
 		// these lines later.
-		DDSpinResult spinResult = JsonHelper.DeserializeObject<DDSpinResult>(spinResultData["result"]);
+		DDSpinResult result = JsonHelper.DeserializeObject<DDSpinResult>(spinResultData["result"]);
 
-		CurWins = spinResult.wins;
+		CurWins = result.wins;
 
 		float showAllLinesTime = 1f;
 		
