@@ -1214,14 +1214,14 @@ public class RedHotRespin : SlotMachine
 	public override void OnSpinButtonPressed()
 	{
         Debug.Log("Current state:" + this.GetCurState());
-        ((ISlotMachineUI)GetCurState()).OnSpinButtonPressed();
+        GetCurState().OnSpinButtonPressed();
         bSpinButtonPressed = true;
 	}
 
 	public override void OnSpinButtonReleased()
 	{
         Debug.Log("Current state:" + this.GetCurState());
-        ((ISlotMachineUI)GetCurState()).OnSpinButtonReleased();
+        GetCurState().OnSpinButtonReleased();
         bSpinButtonPressed = false;
 	}
 
