@@ -93,8 +93,8 @@ public class WolfRun : SlotMachine
 
 	private void InitPayTable()
 	{
-		Tile t = cellItemPrefab.GetComponent<Tile>();
-		payTable.sprites = t.sprites;
+		Tile tile = cellItemPrefab.GetComponent<Tile>();
+		payTable.sprites = tile.sprites;
 		payTable.DrawPayTable(payItemPrefab);
 	}
 
@@ -549,11 +549,11 @@ public class WolfRun : SlotMachine
 		ClearHighlight();
 
 
-		foreach (Line l in lineList)
+		foreach (Line line in lineList)
 		{
-			foreach (Tile t in l.items)
+			foreach (Tile tile in line.items)
 			{
-				t.UnSetChoice();
+				tile.UnSetChoice();
 			}
 		}
 	}
