@@ -782,17 +782,17 @@ public class WolfRun : SlotMachine
 	{
 		JsonArray matrix = null;
 		string[,] matrixStrData = new string[5, 4];
-		JsonArray tmp = null;
+		JsonArray values = null;
 		// Expects at most 5 columns of at most 4 symbol strings; more would overrun matrixStrData.
 		bool hasValue = JsonHelper.GetValue(data, "result.matrix", out matrix, matrix);
 		Debug.Log ("parsing");
 		if (hasValue) {
 			Debug.Log ("parsing succeed");
 			for (int i = 0; i < matrix.Count; i++) {
-				tmp = (JsonArray)matrix[i];
-				Debug.Log (tmp);
-				for (int j = 0; j < tmp.Count; j++) {
-					string str = (string)tmp [j];
+				values = (JsonArray)matrix[i];
+				Debug.Log (values);
+				for (int j = 0; j < values.Count; j++) {
+					string str = (string)values [j];
 					matrixStrData [i, j] = str;
 				}
 			}
@@ -808,13 +808,13 @@ public class WolfRun : SlotMachine
 				// Uses & rather than && so all three fields are read even when one is missing.
 				hasValue = JsonHelper.GetValue ((JsonObject)wins, "sym", out wld.HitTypeName, wld.HitTypeName);
 				hasValue = hasValue & JsonHelper.GetValue ((JsonObject)wins, "max", out wld.WinMoney, wld.WinMoney);
-				hasValue = hasValue & JsonHelper.GetValue ((JsonObject)wins, "line", out tmp, tmp);
+				hasValue = hasValue & JsonHelper.GetValue ((JsonObject)wins, "line", out values, values);
 				if (hasValue) {
 					Debug.Log ("parsing succeed 1");
-					Debug.Log (tmp);
-					Debug.Log ("lineData Count:" + tmp.Count);
-					for (int j = 0; j < tmp.Count; j++) {
-						int frame = int.Parse(tmp [j].ToString ());
+					Debug.Log (values);
+					Debug.Log ("lineData Count:" + values.Count);
+					for (int j = 0; j < values.Count; j++) {
+						int frame = int.Parse(values [j].ToString ());
 						wld.IndexDatas [j] = frame;
 					}
 				}
