@@ -610,8 +610,7 @@ public class WolfRun : SlotMachine
 		ResetCurWinlinePos(0, IndexFromBottom);
 		// The cycle runs one step per win plus one, then all lines return and it restarts through
 		// DisplayAllLineResult. It keeps going until ClearHighlight stops these coroutines.
-		int totalDispCount = WinResults.Count;
-		DelayDisplayCoroutine = StartCoroutine(RepeatAction(1f, totalDispCount+1, (int count) =>
+		DelayDisplayCoroutine = StartCoroutine(RepeatAction(1f, WinResults.Count+1, (int count) =>
 		 {
 			 Debug.Log("count:" + count);
 			 if (highlightCounter < WinResults.Count)
@@ -792,8 +791,7 @@ public class WolfRun : SlotMachine
 				values = (JsonArray)matrix[i];
 				Debug.Log (values);
 				for (int j = 0; j < values.Count; j++) {
-					string str = (string)values [j];
-					matrixStrData [i, j] = str;
+					matrixStrData [i, j] = (string)values [j];
 				}
 			}
 		}
@@ -814,8 +812,7 @@ public class WolfRun : SlotMachine
 					Debug.Log (values);
 					Debug.Log ("lineData Count:" + values.Count);
 					for (int j = 0; j < values.Count; j++) {
-						int frame = int.Parse(values [j].ToString ());
-						wld.IndexDatas [j] = frame;
+						wld.IndexDatas [j] = int.Parse(values [j].ToString ());
 					}
 				}
 				// A win is added even when its fields fail to parse; its line indexes then stay
