@@ -801,7 +801,7 @@ public class WolfRun : SlotMachine
 		{
 			Debug.Log ("parsing succeed 0");
 			WinResults.Clear ();
-			foreach (object wins in (List<object>) matrix) {
+			foreach (object wins in matrix) {
 				WinLineData wld = new WinLineData ();
 				// Uses & rather than && so all three fields are read even when one is missing.
 				hasValue = JsonHelper.GetValue ((JsonObject)wins, "sym", out wld.HitTypeName, wld.HitTypeName);
