@@ -266,7 +266,7 @@ public class DavinciDiamond : SlotMachine
         float tileCenterBottomLocPosY = spriteHeight / 2.0f;
         Debug.Log("spriteHeight:" + spriteHeight);
         Debug.Log("spriteSizeY:" + spriteSizeY);
-        float screenHeight = (float)Screen.height;
+        float screenHeight = Screen.height;
         float pixelPerUnit = screenHeight / 6.0f;
         Debug.Log("pixelPerUnit:" + pixelPerUnit);
         float tilePixelHeight = pixelPerUnit * cellSize.y;

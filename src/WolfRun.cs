@@ -202,7 +202,7 @@ public class WolfRun : SlotMachine
 		Debug.Log("spriteHeight:" + spriteHeight);
 		Debug.Log("spriteSizeY:" + spriteSizeY);
 
-		float screenHeight = (float)Screen.height;
+		float screenHeight = Screen.height;
 		float pixelPerUnit = screenHeight / 6f;
 
 		Debug.Log("pixelPerUnit:" + pixelPerUnit);
