@@ -769,8 +769,6 @@ public class WolfRun : SlotMachine
 	{
 		Debug.Log ("Spin!");
 
-		string apiPath = AppClient.SlotSpinRoute;
-
 		JsonObject queryValue = new JsonObject ();
 		queryValue ["slotId"] = "WR";
 		queryValue ["betPerLine"] = 5;
