@@ -442,8 +442,7 @@ public class DoubleDiamond : SlotMachine
         }
         for (int i = 0; i < this.totalLine; i++)
         {
-            int TotalCellCount = resultCellNum + i * (int)lineSep;
-            RollWheel(i, GameDefines.RepeatTime, 0.05f, TotalCellCount);                 
+            RollWheel(i, GameDefines.RepeatTime, 0.05f, resultCellNum + i * (int)lineSep);                 
         }
 
         float allRollingTime = (resultCellNum + (this.totalLine - 1) * lineSep) * GameDefines.RepeatTime + GameDefines.TheLastMoveTime + 0.2f;

@@ -568,8 +568,7 @@ public class RedHotRespin : SlotMachine
 
 		for (int i = 0; i < totalLine; i++)
 		{
-			int nRollCount = ncurRollCount + i * nAddCountPerTime;
-			RollWheel(i, GameDefines.RepeatTime, 0.05f, nRollCount);
+			RollWheel(i, GameDefines.RepeatTime, 0.05f, ncurRollCount + i * nAddCountPerTime);
 		}
 
 		// Waits for the last wheel to finish. Example with 3 wheels and 3 extra rolls per wheel:
