@@ -608,18 +608,18 @@ public class RedHotRespin : SlotMachine
 
 	private void DoExpectWinRoll()
     {
-        int[] ncurRollCounts;
-        float[] nRepeatTimes, nLastMoveTimes;
+        int[] rollCounts;
+        float[] repeatTimes, lastMoveTimes;
 
-        expectWinStry.DoExpectWin(out ncurRollCounts, out nRepeatTimes, out nLastMoveTimes);
+        expectWinStry.DoExpectWin(out rollCounts, out repeatTimes, out lastMoveTimes);
 
         SetCurSpinState(SpinStateType.SST_SHOWRESULTROLLING);
 
-        RollWheel(0, nRepeatTimes[0], nLastMoveTimes[0], ncurRollCounts[0], OnExpectWinWheelOneEnd);
+        RollWheel(0, repeatTimes[0], lastMoveTimes[0], rollCounts[0], OnExpectWinWheelOneEnd);
 
-        RollWheel(1, nRepeatTimes[1], nLastMoveTimes[1], ncurRollCounts[1], OnExpectWinWheelTwoEnd);
+        RollWheel(1, repeatTimes[1], lastMoveTimes[1], rollCounts[1], OnExpectWinWheelTwoEnd);
 
-        RollWheel(2, nRepeatTimes[2], nLastMoveTimes[2], ncurRollCounts[2], OnExpectWinWheelThreeEnd);
+        RollWheel(2, repeatTimes[2], lastMoveTimes[2], rollCounts[2], OnExpectWinWheelThreeEnd);
     }
 
     public override void OnLineStopped(int lineIdx)
