@@ -321,21 +321,21 @@ public class RedHotRespin : SlotMachine
 
 		for (int i = 0; i < totalLine; i++)
 		{
-			GameObject go = new GameObject();
-			go.name = "Base" + (i + 1).ToString("000");
-			RectTransform baseGameObjectTransform = go.AddComponent<RectTransform>();
-			go.transform.SetParent(transform);
-			go.transform.localScale = Vector3.one;
+			GameObject baseObj = new GameObject();
+			baseObj.name = "Base" + (i + 1).ToString("000");
+			RectTransform baseGameObjectTransform = baseObj.AddComponent<RectTransform>();
+			baseObj.transform.SetParent(transform);
+			baseObj.transform.localScale = Vector3.one;
 			GameObject line = new GameObject();
 
-			line.transform.parent = go.transform;
+			line.transform.parent = baseObj.transform;
 
 			RectTransform lineRT = line.AddComponent<RectTransform>();
 			SlotWheel_Respin lineWheel = line.AddComponent<SlotWheel_Respin>();
 			lineWheel.idx = i;
 			Transform lineTransform = line.transform;
 			lines[i] = lineTransform;
-			lineTransform.SetParent(go.transform);
+			lineTransform.SetParent(baseObj.transform);
 
 			baseGameObjectTransform.localPosition = new Vector3(0, 0, 0);
 			// Columns are placed by the sprite's pixel width, not by the cellSize computed above.
