@@ -378,8 +378,6 @@ public class RedHotRespin : SlotMachine
 				// Tiles are stacked downward by half a sprite height each, starting half a height
 				// above the column's origin.
 				cellTransform.localPosition = Vector3.down * (j * wheelCenterOffsetY - wheelCenterOffsetY);
-				float localPositionX = 0;
-				float localPositionY = LeftTopLocPos.localPosition.y + j * cellSize.y + halfCellSizeY;
 				cellTransform.localScale = Vector3.one;
 				cellTransform.localRotation = Quaternion.identity;
 			}
