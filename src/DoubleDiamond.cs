@@ -480,15 +480,6 @@ public class DoubleDiamond : SlotMachine
     /// </summary>
     private void DoExpectWinRoll()
     {
-        int resultCellNum = GameDefines.ResultCellNumPerLine;
-        // lineSep here does not affect the timing, which comes only from the strategy. Force-stop
-        // only changes it locally.
-        float lineSep = 8;
-        if (bIsForceToStop)
-        {
-            lineSep = 0;
-        }
-
         int[] TotalCountArray;
         float[] RepeatTimeArray;
         float[] LastMoveTimeArray;
