@@ -328,8 +328,6 @@ public class DavinciDiamond : SlotMachine
                 trans.SetParent(line);
                 // Tiles are stacked downward one sprite height apart, row 0 at the top.
                 trans.localPosition = Vector3.down * (j * spriteHeight);
-                float cellLocPosX = 0;
-                float cellLocPosY = LeftTopLocPos.localPosition.y + ((j) * cellSize.y) + (halfCellSizeY);
                 trans.localScale = Vector3.one;
                 trans.localRotation = Quaternion.identity;
             }
@@ -1253,7 +1251,6 @@ public class DavinciDiamond : SlotMachine
         // dropped, e.g. mTotalBetAmount 1010 sends betPerLine 50.
         spinRequest["betPerLine"] = mTotalBetAmount / 20L;
         spinRequest["betLines"] = 20;
-        string[,] spinResult = new string[GameDefines.MaxLineNum, GameDefines.ResultCellNumPerLine];
         if (Assets.Casino.Scripts.Controller.EconomyController.Instance.GetSlotEconomy(SlotID).enableChallenge)
         {
             spinRequest["enableChallenge"] = true;
