@@ -266,7 +266,7 @@ public class DavinciDiamond : SlotMachine
         float tileCenterBottomLocPosY = spriteHeight / 2.0f;
         Debug.Log("spriteHeight:" + spriteHeight);
         Debug.Log("spriteSizeY:" + spriteSizeY);
-        float screenHeight = (float)Screen.height;
+        float screenHeight = Screen.height;
         float pixelPerUnit = screenHeight / 6.0f;
         Debug.Log("pixelPerUnit:" + pixelPerUnit);
         float tilePixelHeight = pixelPerUnit * cellSize.y;
@@ -328,8 +328,6 @@ public class DavinciDiamond : SlotMachine
                 trans.SetParent(line);
                 // Tiles are stacked downward one sprite height apart, row 0 at the top.
                 trans.localPosition = Vector3.down * (j * spriteHeight);
-                float cellLocPosX = 0;
-                float cellLocPosY = LeftTopLocPos.localPosition.y + ((j) * cellSize.y) + (halfCellSizeY);
                 trans.localScale = Vector3.one;
                 trans.localRotation = Quaternion.identity;
             }
@@ -451,9 +449,9 @@ public class DavinciDiamond : SlotMachine
         if (bShow)
         {
             FreespinBG.gameObject.SetActive(true);
-            Color tmp = FreespinBG.color;
-            tmp.a = 0;
-            FreespinBG.color = tmp;
+            Color bgColor = FreespinBG.color;
+            bgColor.a = 0;
+            FreespinBG.color = bgColor;
             FreespinBG.DOFade(1f, time);
         }
         else
@@ -481,9 +479,9 @@ public class DavinciDiamond : SlotMachine
     private void HideFreespinMsg()
     {
         FreespinMsgTextPro.gameObject.SetActive(false);
-        Color tmp = FreespinMsgTextPro.color;
-        tmp.a = 1f;
-        FreespinMsgTextPro.color = tmp;
+        Color msgColor = FreespinMsgTextPro.color;
+        msgColor.a = 1f;
+        FreespinMsgTextPro.color = msgColor;
     }
 
     /// <summary>
@@ -1253,7 +1251,6 @@ public class DavinciDiamond : SlotMachine
         // dropped, e.g. mTotalBetAmount 1010 sends betPerLine 50.
         spinRequest["betPerLine"] = mTotalBetAmount / 20L;
         spinRequest["betLines"] = 20;
-        string[,] spinResult = new string[GameDefines.MaxLineNum, GameDefines.ResultCellNumPerLine];
         if (Assets.Casino.Scripts.Controller.EconomyController.Instance.GetSlotEconomy(SlotID).enableChallenge)
         {
             spinRequest["enableChallenge"] = true;

@@ -321,21 +321,21 @@ public class RedHotRespin : SlotMachine
 
 		for (int i = 0; i < totalLine; i++)
 		{
-			GameObject go = new GameObject();
-			go.name = "Base" + (i + 1).ToString("000");
-			RectTransform baseGameObjectTransform = go.AddComponent<RectTransform>();
-			go.transform.SetParent(transform);
-			go.transform.localScale = Vector3.one;
+			GameObject baseObj = new GameObject();
+			baseObj.name = "Base" + (i + 1).ToString("000");
+			RectTransform baseGameObjectTransform = baseObj.AddComponent<RectTransform>();
+			baseObj.transform.SetParent(transform);
+			baseObj.transform.localScale = Vector3.one;
 			GameObject line = new GameObject();
 
-			line.transform.parent = go.transform;
+			line.transform.parent = baseObj.transform;
 
 			RectTransform lineRT = line.AddComponent<RectTransform>();
 			SlotWheel_Respin lineWheel = line.AddComponent<SlotWheel_Respin>();
 			lineWheel.idx = i;
 			Transform lineTransform = line.transform;
 			lines[i] = lineTransform;
-			lineTransform.SetParent(go.transform);
+			lineTransform.SetParent(baseObj.transform);
 
 			baseGameObjectTransform.localPosition = new Vector3(0, 0, 0);
 			// Columns are placed by the sprite's pixel width, not by the cellSize computed above.
@@ -378,8 +378,6 @@ public class RedHotRespin : SlotMachine
 				// Tiles are stacked downward by half a sprite height each, starting half a height
 				// above the column's origin.
 				cellTransform.localPosition = Vector3.down * (j * wheelCenterOffsetY - wheelCenterOffsetY);
-				float localPositionX = 0;
-				float localPositionY = LeftTopLocPos.localPosition.y + j * cellSize.y + halfCellSizeY;
 				cellTransform.localScale = Vector3.one;
 				cellTransform.localRotation = Quaternion.identity;
 			}
@@ -568,8 +566,7 @@ public class RedHotRespin : SlotMachine
 
 		for (int i = 0; i < totalLine; i++)
 		{
-			int nRollCount = ncurRollCount + i * nAddCountPerTime;
-			RollWheel(i, GameDefines.RepeatTime, 0.05f, nRollCount);
+			RollWheel(i, GameDefines.RepeatTime, 0.05f, ncurRollCount + i * nAddCountPerTime);
 		}
 
 		// Waits for the last wheel to finish. Example with 3 wheels and 3 extra rolls per wheel:
@@ -609,18 +606,18 @@ public class RedHotRespin : SlotMachine
 
 	private void DoExpectWinRoll()
     {
-        int[] ncurRollCounts;
-        float[] nRepeatTimes, nLastMoveTimes;
+        int[] rollCounts;
+        float[] repeatTimes, lastMoveTimes;
 
-        expectWinStry.DoExpectWin(out ncurRollCounts, out nRepeatTimes, out nLastMoveTimes);
+        expectWinStry.DoExpectWin(out rollCounts, out repeatTimes, out lastMoveTimes);
 
         SetCurSpinState(SpinStateType.SST_SHOWRESULTROLLING);
 
-        RollWheel(0, nRepeatTimes[0], nLastMoveTimes[0], ncurRollCounts[0], OnExpectWinWheelOneEnd);
+        RollWheel(0, repeatTimes[0], lastMoveTimes[0], rollCounts[0], OnExpectWinWheelOneEnd);
 
-        RollWheel(1, nRepeatTimes[1], nLastMoveTimes[1], ncurRollCounts[1], OnExpectWinWheelTwoEnd);
+        RollWheel(1, repeatTimes[1], lastMoveTimes[1], rollCounts[1], OnExpectWinWheelTwoEnd);
 
-        RollWheel(2, nRepeatTimes[2], nLastMoveTimes[2], ncurRollCounts[2], OnExpectWinWheelThreeEnd);
+        RollWheel(2, repeatTimes[2], lastMoveTimes[2], rollCounts[2], OnExpectWinWheelThreeEnd);
     }
 
     public override void OnLineStopped(int lineIdx)
@@ -767,7 +764,7 @@ public class RedHotRespin : SlotMachine
 	{
 		if (spinResultData != null)
 		{
-			DDSpinResult spinResult = JsonHelper.DeserializeObject<DDSpinResult>(spinResultData["result"]);
+			DDSpinResult result = JsonHelper.DeserializeObject<DDSpinResult>(spinResultData["result"]);
             User user = JsonHelper.DeserializeObject<User>(spinResultData["user"]);
             LevelUpBonus levelUpBonus = JsonHelper.DeserializeObject<LevelUpBonus>(spinResultData["expAndLevelAndBonus"]);
 
@@ -882,9 +879,9 @@ public class RedHotRespin : SlotMachine
 
 		// The wins are re-read from the stored result so that HighlightWinLines can clear exactly
 		// these lines later.
-		DDSpinResult spinResult = JsonHelper.DeserializeObject<DDSpinResult>(spinResultData["result"]);
+		DDSpinResult result = JsonHelper.DeserializeObject<DDSpinResult>(spinResultData["result"]);
 
-		CurWins = spinResult.wins;
+		CurWins = result.wins;
 
 		float showAllLinesTime = 1f;
 		
@@ -1214,14 +1211,14 @@ public class RedHotRespin : SlotMachine
 	public override void OnSpinButtonPressed()
 	{
         Debug.Log("Current state:" + this.GetCurState());
-        ((ISlotMachineUI)GetCurState()).OnSpinButtonPressed();
+        GetCurState().OnSpinButtonPressed();
         bSpinButtonPressed = true;
 	}
 
 	public override void OnSpinButtonReleased()
 	{
         Debug.Log("Current state:" + this.GetCurState());
-        ((ISlotMachineUI)GetCurState()).OnSpinButtonReleased();
+        GetCurState().OnSpinButtonReleased();
         bSpinButtonPressed = false;
 	}
 

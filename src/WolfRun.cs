@@ -93,8 +93,8 @@ public class WolfRun : SlotMachine
 
 	private void InitPayTable()
 	{
-		Tile t = cellItemPrefab.GetComponent<Tile>();
-		payTable.sprites = t.sprites;
+		Tile tile = cellItemPrefab.GetComponent<Tile>();
+		payTable.sprites = tile.sprites;
 		payTable.DrawPayTable(payItemPrefab);
 	}
 
@@ -202,7 +202,7 @@ public class WolfRun : SlotMachine
 		Debug.Log("spriteHeight:" + spriteHeight);
 		Debug.Log("spriteSizeY:" + spriteSizeY);
 
-		float screenHeight = (float)Screen.height;
+		float screenHeight = Screen.height;
 		float pixelPerUnit = screenHeight / 6f;
 
 		Debug.Log("pixelPerUnit:" + pixelPerUnit);
@@ -549,11 +549,11 @@ public class WolfRun : SlotMachine
 		ClearHighlight();
 
 
-		foreach (Line l in lineList)
+		foreach (Line line in lineList)
 		{
-			foreach (Tile t in l.items)
+			foreach (Tile tile in line.items)
 			{
-				t.UnSetChoice();
+				tile.UnSetChoice();
 			}
 		}
 	}
@@ -610,8 +610,7 @@ public class WolfRun : SlotMachine
 		ResetCurWinlinePos(0, IndexFromBottom);
 		// The cycle runs one step per win plus one, then all lines return and it restarts through
 		// DisplayAllLineResult. It keeps going until ClearHighlight stops these coroutines.
-		int totalDispCount = WinResults.Count;
-		DelayDisplayCoroutine = StartCoroutine(RepeatAction(1f, totalDispCount+1, (int count) =>
+		DelayDisplayCoroutine = StartCoroutine(RepeatAction(1f, WinResults.Count+1, (int count) =>
 		 {
 			 Debug.Log("count:" + count);
 			 if (highlightCounter < WinResults.Count)
@@ -770,8 +769,6 @@ public class WolfRun : SlotMachine
 	{
 		Debug.Log ("Spin!");
 
-		string apiPath = AppClient.SlotSpinRoute;
-
 		JsonObject queryValue = new JsonObject ();
 		queryValue ["slotId"] = "WR";
 		queryValue ["betPerLine"] = 5;
@@ -782,18 +779,17 @@ public class WolfRun : SlotMachine
 	{
 		JsonArray matrix = null;
 		string[,] matrixStrData = new string[5, 4];
-		JsonArray tmp = null;
+		JsonArray values = null;
 		// Expects at most 5 columns of at most 4 symbol strings; more would overrun matrixStrData.
 		bool hasValue = JsonHelper.GetValue(data, "result.matrix", out matrix, matrix);
 		Debug.Log ("parsing");
 		if (hasValue) {
 			Debug.Log ("parsing succeed");
 			for (int i = 0; i < matrix.Count; i++) {
-				tmp = (JsonArray)matrix[i];
-				Debug.Log (tmp);
-				for (int j = 0; j < tmp.Count; j++) {
-					string str = (string)tmp [j];
-					matrixStrData [i, j] = str;
+				values = (JsonArray)matrix[i];
+				Debug.Log (values);
+				for (int j = 0; j < values.Count; j++) {
+					matrixStrData [i, j] = (string)values [j];
 				}
 			}
 		}
@@ -803,19 +799,18 @@ public class WolfRun : SlotMachine
 		{
 			Debug.Log ("parsing succeed 0");
 			WinResults.Clear ();
-			foreach (object wins in (List<object>) matrix) {
+			foreach (object wins in matrix) {
 				WinLineData wld = new WinLineData ();
 				// Uses & rather than && so all three fields are read even when one is missing.
 				hasValue = JsonHelper.GetValue ((JsonObject)wins, "sym", out wld.HitTypeName, wld.HitTypeName);
 				hasValue = hasValue & JsonHelper.GetValue ((JsonObject)wins, "max", out wld.WinMoney, wld.WinMoney);
-				hasValue = hasValue & JsonHelper.GetValue ((JsonObject)wins, "line", out tmp, tmp);
+				hasValue = hasValue & JsonHelper.GetValue ((JsonObject)wins, "line", out values, values);
 				if (hasValue) {
 					Debug.Log ("parsing succeed 1");
-					Debug.Log (tmp);
-					Debug.Log ("lineData Count:" + tmp.Count);
-					for (int j = 0; j < tmp.Count; j++) {
-						int frame = int.Parse(tmp [j].ToString ());
-						wld.IndexDatas [j] = frame;
+					Debug.Log (values);
+					Debug.Log ("lineData Count:" + values.Count);
+					for (int j = 0; j < values.Count; j++) {
+						wld.IndexDatas [j] = int.Parse(values [j].ToString ());
 					}
 				}
 				// A win is added even when its fields fail to parse; its line indexes then stay
